@@ -1,0 +1,10 @@
+using UnityEngine;
+using UI;
+namespace BR.UI
+{
+    public class GUIPopupsGenerics : GUISubGUIBase
+    {
+
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+
+
+/// <summary>
+/// Marker base type for input components.
+/// </summary>
+public class CharacterInput : MonoBehaviour {
+}

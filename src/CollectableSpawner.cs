@@ -1,0 +1,10 @@
+using ExtensionMethod;
+using UnityEngine;
+using BR.Store;
+
+/// <summary>
+/// Adds no members of its own.
+/// </summary>
+public class CollectableSpawner : ChanceObjectSpawner
+{
+}

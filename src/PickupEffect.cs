@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PickupEffect : MonoBehaviour
+{
+    public virtual void ApplyEffect(BR.Multiplayer.MultiplayerPickup pickup, GameObject hitObject)
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace VALVINOR.Store
+{
+    /// <summary>
+    /// Marker with no members; it only tags a field as a PropertyAttribute.
+    /// </summary>
+    public class EnumFlagAttribute : PropertyAttribute
+    {  }
+}

@@ -12,7 +12,7 @@ using UI;
 using BR.UI.Multiplayer;
 using BR.UI;
 using Fabric.Crashlytics;
-using BusEvent;
+using static BusEvent;
 using Language;
 
 /// <summary>

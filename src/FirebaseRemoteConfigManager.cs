@@ -17,6 +17,7 @@ public class FirebaseRemoteConfigManager : Singleton<FirebaseRemoteConfigManager
 	public Action onFetchCompleted;
 
 	public bool IsFetching { get; protected set;}
+	public bool Fetched { get { return IsFetching; } }
 
 	private void Awake () 
 	{

@@ -1,6 +1,5 @@
 using Language;
 using UnityEngine;
-using Log = AlbeTix.Diagnostic.BxLog;
 using System.Xml;
 using System.IO;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Log = AlbeTix.Diagnostic.BxLog;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;

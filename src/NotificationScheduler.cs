@@ -1,5 +1,5 @@
 using System;
-using BusEvent;
+using static BusEvent;
 using AlbeTix;
 using AlbeTix.Store;
 using BR.Store;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using BusEvent;
+using static BusEvent;
 using System.Collections;
 using System;
 using Bus.Member;

@@ -211,6 +211,19 @@ namespace AlbeTix {
             androidClass.CallStatic("onGameOver");
         }
         
+        /// <summary>
+        /// BxAds 1 members of iBxAds; the Android plugin classes override them.
+        /// </summary>
+        public virtual void ShowRewardedAd() { }
+        public virtual void OnEnterIngame() { }
+        public virtual void OnExitIngame() { }
+        public virtual bool IsDoubleCoinsAvailable() { return false; }
+        public virtual int IsRateAvailable() { return 0; }
+        public virtual void SetAdReward(int reward) { }
+        public virtual int GetAdReward() { return 0; }
+        public virtual bool IsAdRewardAvailable() { return false; }
+        public virtual string GetCountry(string country) { return country; }
+
         public virtual string GetClassName()
         {
             return androidClassName;

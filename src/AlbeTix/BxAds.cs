@@ -7,6 +7,7 @@ namespace AlbeTix
 	using UnityEngine;
 
 	using AlbeTix.Ads;
+	using RalreZo;
 
 	public class BxAds : MonoBehaviour, iGameFlowEvent
 	{
@@ -94,6 +95,9 @@ namespace AlbeTix
         private bool m_IsCheckCallCallbackFromFocus;
         [SerializeField]
         private int m_TimeForceCallback = 10;
+        [SerializeField]
+        private int m_startGameTimeoutSeconds = 5;
+        public GeneralConfig Config { get; private set; }
         public void Awake()
 		{
             if (instance == this)
@@ -144,6 +148,7 @@ namespace AlbeTix
             {
                 Debug.Log("BxAds.Initialize()");
             }
+            this.Config = new GeneralConfig { StartGameTimeoutSeconds = m_startGameTimeoutSeconds };
             this.platformDependentCode = new BxAds1Android("BxAds", "com.bridadex.BxAds");
             this.platformDependentCode.Initialize();
         }
@@ -596,7 +601,7 @@ namespace AlbeTix
         /**
 		 * Check if interstitial placement is available to show (BxAds 1)
 		 **/
-		public bool IsInterstitialAvailableToShow(AdPlacementId placement)
+		public bool IsInterstitialAvailableToShow(AdPlacementId placement = AdPlacementId.Loaded)
         {
             if(this.debugging)
 			{     

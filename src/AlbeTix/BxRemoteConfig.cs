@@ -72,6 +72,8 @@ namespace AlbeTix
       }
     }
 
+    public bool Fetched { get { return IsQueryExecuted(); } }
+
     public bool IsQueryExecuted () {
       return androidObj.CallStatic<bool>("isAdServerQueryExcecuted");
     }

@@ -1,0 +1,131 @@
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction; runtime listeners run for real, no persistent (inspector) calls.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] List<Delegate> m_runtimeCalls;
+
+        List<Delegate> m_calls => m_runtimeCalls ?? (m_runtimeCalls = new List<Delegate>());
+
+        internal void Add(Delegate d)
+        {
+            if (d != null) m_calls.Add(d);
+        }
+
+        internal void Remove(Delegate d)
+        {
+            if (d == null) return;
+            m_calls.RemoveAll(c => c.Equals(d));
+        }
+
+        /// <summary>Listeners as they are when Invoke starts (added ones run next time).</summary>
+        internal Delegate[] Snapshot() => m_calls.ToArray();
+
+        public void RemoveAllListeners() => m_calls.Clear();
+
+        public int GetPersistentEventCount() => 0;
+        public Object GetPersistentTarget(int index) => null;
+        public string GetPersistentMethodName(int index) => string.Empty;
+        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
+
+        /// <summary>The method Unity would bind: by name, with those parameter types (base classes searched).</summary>
+        public static MethodInfo GetValidMethodInfo(object obj, string functionName, Type[] argumentTypes)
+            => obj == null ? null : GetValidMethodInfo(obj.GetType(), functionName, argumentTypes);
+
+        public static MethodInfo GetValidMethodInfo(Type objectType, string functionName, Type[] argumentTypes)
+        {
+            argumentTypes = argumentTypes ?? Type.EmptyTypes;
+            for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
+            {
+                var m = t.GetMethod(functionName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                    null, argumentTypes, null);
+                if (m == null) continue;
+                var ps = m.GetParameters();
+                bool ok = true;
+                for (int i = 0; i < ps.Length; i++)
+                {
+                    var p = ps[i].ParameterType;
+                    if (argumentTypes[i].IsPrimitive ? argumentTypes[i] != p : !p.IsAssignableFrom(argumentTypes[i])) { ok = false; break; }
+                }
+                if (ok) return m;
+            }
+            return null;
+        }
+
+        public override string ToString() => base.ToString() + " " + GetType().FullName;
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public UnityEvent() { }
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+
+        public void Invoke()
+        {
+            foreach (var d in Snapshot()) ((UnityAction)d)();
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (var d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (var d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+        {
+            foreach (var d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
+        }
+    }
+}

@@ -1,5 +1,4 @@
 using UnityEngine; 
-using Stores; 
 using AlbeTix.Ads.Admob;
 	
 /// <summary>

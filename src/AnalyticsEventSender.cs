@@ -119,7 +119,7 @@ public class AnalyticsEventSender : MonoBehaviour
         // Screen events need both the screen flag and the custom-event flag.
         if (m_sendScreenEvents && m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.EnterScreen(screen);
+            BxAnalytics.instance.SaveEnterScreen(screen);
         }
     }
 
@@ -157,7 +157,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.ButtonPress(buttonName);
+            BxAnalytics.instance.SaveButtonPress(buttonName);
         }
     }
 
@@ -165,7 +165,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.BackButtonPress();
+            BxAnalytics.instance.SaveBackButtonPress();
         }
     }
 
@@ -173,7 +173,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.LevelStart(levelName);
+            BxAnalytics.instance.SaveLevelStart(levelName);
         }
     }
 
@@ -181,7 +181,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.LevelComplete(levelName);
+            BxAnalytics.instance.SaveLevelComplete(levelName);
         }
     }
 
@@ -189,7 +189,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.LevelDie(levelName);
+            BxAnalytics.instance.SaveLevelDie(levelName);
         }
     }
 
@@ -197,7 +197,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.LevelRevive(levelName, reviveMethod);
+            BxAnalytics.instance.SaveLevelRevive(levelName, reviveMethod);
         }
     }
 
@@ -214,7 +214,7 @@ public class AnalyticsEventSender : MonoBehaviour
         if (m_sendBxCustomEvent)
         {
             // Prices are passed as text in the current culture's number format.
-            JPBxAnalytics.instance.ItemBuy(itemId, quantity, price.ToString());
+            BxAnalytics.instance.SaveItemBuy(itemId, quantity, price.ToString());
         }
     }
 
@@ -222,7 +222,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.ItemEquip(itemId);
+            BxAnalytics.instance.SaveItemEquip(itemId);
         }
     }
 
@@ -230,7 +230,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.ItemSpend(itemId, quantity);
+            BxAnalytics.instance.SaveItemSpend(itemId, quantity);
         }
     }
 
@@ -238,7 +238,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.ItemWin(itemId, quantity);
+            BxAnalytics.instance.SaveItemWin(itemId, quantity);
         }
     }
 
@@ -246,7 +246,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.InAppItemBuy(itemId, quantity, price.ToString());
+            BxAnalytics.instance.SaveInAppItemBuy(itemId, quantity, price.ToString());
         }
     }
 
@@ -254,7 +254,7 @@ public class AnalyticsEventSender : MonoBehaviour
     {
         if (m_sendBxCustomEvent)
         {
-            JPBxAnalytics.instance.InAppItemTryBuy(itemId, quantity, price.ToString());
+            BxAnalytics.instance.SaveInAppItemTryBuy(itemId, quantity, price.ToString());
         }
     }
 

@@ -15,7 +15,7 @@ public class AnalyticsListener : MonoBehaviour
 	{
 		m_sender = AnalyticsEventSender.Instance;
 
-		Messenger.AddListener<BR.UI.GUIBase>((uint)BusEvent.GUIManagerEvents.FocusUI, OnGUIFocus);
+		Messenger.AddListener<global::UI.GUIBase>((uint)BusEvent.GUIManagerEvents.FocusUI, OnGUIFocus);
 		
 		Messenger.AddListener((uint)BusEvent.GameStateEvents.GameStart, OnGameStart);
 		Messenger.AddListener<Level>((uint)BusEvent.MissionModeEvents.MissionCompleted, OnLevelCompleted);
@@ -23,7 +23,7 @@ public class AnalyticsListener : MonoBehaviour
 		Messenger.AddListener((uint)BusEvent.GameStateEvents.GameAborted, OnGameAborted);
 		Messenger.AddListener((uint)BusEvent.GameStateEvents.GameOver, OnGameOver);
         Messenger.AddListener<ReviveType>((uint)BusEvent.GameStateEvents.Revive, OnRevive);
-        Messenger.AddListener<string, BR.UI.GUIBase>((uint)BusEvent.AdsEvents.RewardedAd, OnGiveReward);
+        Messenger.AddListener<string, global::UI.GUIBase>((uint)BusEvent.AdsEvents.RewardedAd, OnGiveReward);
         Messenger.AddListener<BR.Store.BusIAPProduct>((uint)BusEvent.InventoryEvents.IapTryBuyProduct, OnIapTryBuy);
         Messenger.AddListener<AlbeTix.Store.Product>((uint)BusEvent.InventoryEvents.ProductPurchased, OnProductPurchased);
         Messenger.AddListener<AlbeTix.Store.Product, float>((uint)BusEvent.InventoryEvents.ProductGifted, OnProductGifted);
@@ -61,7 +61,7 @@ public class AnalyticsListener : MonoBehaviour
         Messenger.RemoveListener<MultiplayerConsumableType>((uint)BusEvent.InventoryEvents.MultiplayerConsumableUsed, OnMultiplayerConsumableUsed);
         Messenger.RemoveListener<CharacterType>((uint)BusEvent.InventoryEvents.SelectedCharacterChanged, OnSelectedCharacterChanged);
         Messenger.RemoveListener<BoardType>((uint)BusEvent.InventoryEvents.SelectedBoardChanged, OnSelectedBoardChanged);
-        Messenger.RemoveListener<string, BR.UI.GUIBase>((uint)BusEvent.AdsEvents.RewardedAd, OnGiveReward);
+        Messenger.RemoveListener<string, global::UI.GUIBase>((uint)BusEvent.AdsEvents.RewardedAd, OnGiveReward);
         Messenger.RemoveListener<string>((uint)BusEvent.NotificationEvents.AccessByNotification, OnAccessByNotification);
 
 		Messenger.RemoveListener<int>((uint)BusEvent.DailyGifts.DailyGiftClaimed, OnDailyGiftClaimed);
@@ -131,7 +131,7 @@ public class AnalyticsListener : MonoBehaviour
         }
 	}
 
-    private void OnGiveReward(string status, BR.UI.GUIBase gui)
+    private void OnGiveReward(string status, global::UI.GUIBase gui)
     {
         // The reward is named after the screen that showed the ad; any other screen logs nothing.
         if (gui is BR.UI.GUIIAPStore) {
@@ -701,7 +701,7 @@ public class AnalyticsListener : MonoBehaviour
     {
     }
 
-    private void OnGUIFocus(BR.UI.GUIBase gui)
+    private void OnGUIFocus(global::UI.GUIBase gui)
     {
 		string guiName = gui.name;
 

@@ -1,5 +1,4 @@
 using BR.Attachment;
-using BR.Attachment.Runtime;
 using UnityEngine;
 
 [RequireComponent(typeof(Collider))]

@@ -30,8 +30,8 @@ public class BalanceStart : MonoBehaviour {
         m_characterBalanceInput = input.GetComponent<CharacterBalanceInput>();
         m_characterBalanceInput.SetPreviousInput(previousInput);
         m_characterBalanceInput.motorGO = col.gameObject;
-        m_characterBalanceInput.motor = col.GetComponentInParent<BR.BusRushCharacter>().motor;
-        m_characterBalanceInput.armature = col.GetComponentInParent<BR.BusRushCharacter>().armature;
+        m_characterBalanceInput.motor = col.GetComponentInParent<BusRushCharacter>().motor;
+        m_characterBalanceInput.armature = col.GetComponentInParent<BusRushCharacter>().armature;
         // Parented beside the hidden input, under the colliding object's parent.
         input.transform.parent = col.gameObject.transform.parent;
 		ShowTutorialA();

@@ -37,6 +37,8 @@ public class BezierCurve : MonoBehaviour
 		return Vector3.Cross(up, GetDirection(t));
 	}
 
+	public Vector3 GetRight (float t) { return GetRight(t, Vector3.up); }
+
 
 	public void Reset () {
 		points = new Vector3[]{

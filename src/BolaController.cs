@@ -52,7 +52,7 @@ public class BolaController : MonoBehaviour {
         Debug.Log("START " + m_startRotation);
         Debug.Log("END " + m_endRotation);
 
-		m_character     = BR.GameRules.current.character;
+		m_character     = GameRules.current.character;
 
         m_streetReference  = PathController.GetStreetAt(transform.position);
         obstacleController = GetComponentInParent<ObstacleController>();

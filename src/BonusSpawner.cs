@@ -27,7 +27,7 @@ public class BonusSpawner : Spawner {
     public override void Initialize(PrefabManager m_prefabManager, BusRushCharacter checkTransform) {
         base.Initialize(m_prefabManager, checkTransform);
         // Players who have not finished the skate park tutorial always get the tutorial list.
-        if (Configuration.lastCompletedSkateParkTutorialPhase >= SkateParkTutorialPhase.COMPLETED) {
+        if (Configuration.lastCompletedSkateParkTutorialPhase >= SkateParkTutorialPhase.Completed) {
             // The spawn list is instantiated so its progress state is not written back to the
             // shared asset.
             m_spawnList = GameObject.Instantiate(m_spawnLists[UnityEngine.Random.Range(0, m_spawnLists.Count)]);

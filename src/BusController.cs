@@ -89,7 +89,7 @@ public class BusController : MonoBehaviour {
             m_pivot = transform;
         }
 
-        m_character     = BR.GameRules.current.character;
+        m_character     = GameRules.current.character;
         StreetController str        = PathController.GetStreetAt (m_pivot.position);
         ObstacleController controller = GetComponent<ObstacleController>();
 

@@ -490,7 +490,7 @@ public class BusRushCharacter : MonoBehaviour, IBusRushCharacterType
         }
     }
 
-    public virtual void Crash(float forwardImpact, float sideImpact)
+    public virtual void Crash(float forwardImpact, float sideImpact = 0)
     {
         // The argument order is swapped on purpose: the armature takes side impact first.
         armature.Crash(sideImpact, forwardImpact);

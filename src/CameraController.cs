@@ -66,9 +66,9 @@ public class CameraController : MonoBehaviour
     private void Awake()
     {
         m_cameraShakeManager = GetComponentInChildren<CameraShakeManager>();
-        Messenger.AddListener(BR.BusEvent.GameStateEvents.InGame, OnGameEnterInGame);
-        Messenger.AddListener(BR.BusEvent.GameStateEvents.Reset, OnGameReset);
-        Messenger.AddListener<BusRushCharacter>(BR.BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
+        Messenger.AddListener(BusEvent.GameStateEvents.InGame, OnGameEnterInGame);
+        Messenger.AddListener(BusEvent.GameStateEvents.Reset, OnGameReset);
+        Messenger.AddListener<BusRushCharacter>(BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
         Messenger.AddListener<Collision>(BusEvent.CollisionEvents.Side, OnCharacterCollision);
         Messenger.AddListener<Collision>(BusEvent.CollisionEvents.Front, OnCharacterCollision);
         Messenger.AddListener<Collectable>(BusEvent.CollectableEvents.Jetpack, OnJetpackGrabbed);
@@ -91,11 +91,11 @@ public class CameraController : MonoBehaviour
 
     private void OnDestroy()
     {
-        Messenger.RemoveListener(BR.BusEvent.GameStateEvents.InGame, OnGameEnterInGame);
-        Messenger.RemoveListener(BR.BusEvent.GameStateEvents.Reset, OnGameReset);
+        Messenger.RemoveListener(BusEvent.GameStateEvents.InGame, OnGameEnterInGame);
+        Messenger.RemoveListener(BusEvent.GameStateEvents.Reset, OnGameReset);
         Messenger.RemoveListener<Collision>(BusEvent.CollisionEvents.Side, OnCharacterCollision);
         Messenger.RemoveListener<Collision>(BusEvent.CollisionEvents.Front, OnCharacterCollision);
-        Messenger.RemoveListener<BusRushCharacter>(BR.BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
+        Messenger.RemoveListener<BusRushCharacter>(BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
         Messenger.RemoveListener<Collectable>(BusEvent.CollectableEvents.Jetpack, OnJetpackGrabbed);
         Messenger.RemoveListener(BusEvent.PowerUpEvents.JetpackEquipped, OnJetpackEquipped);
         Messenger.RemoveListener(BusEvent.PowerUpEvents.JetpackOver, OnJetpackOver);

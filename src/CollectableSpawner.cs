@@ -1,4 +1,3 @@
-using ExtensionMethod;
 using UnityEngine;
 using BR.Store;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using Facebook=BR.Facebook;
+using BR.Facebook;
 
 public class CurrentLevelIndicator : UIBehaviour
 {
@@ -17,7 +17,7 @@ public class CurrentLevelIndicator : UIBehaviour
     /// </summary>
     public Animation GetInstanceCurrentIndicator(Transform parent)
     {
-        if (Facebook.BusFacebookManager.Instance.isPlayerLogged)
+        if (BusFacebookManager.Instance.isPlayerLogged)
         {
             return GetIndicatorFacebook(parent);
         }
@@ -35,7 +35,7 @@ public class CurrentLevelIndicator : UIBehaviour
         Image userImage = newIndicator.transform.Find("UserScale/UserPicture").GetComponent<Image>();
         // The picture arrives later through the callback; until then the image keeps the sprite
         // from the prefab.
-        Facebook.BusFacebookManager.Instance.GetUserPicture(Facebook.BusFacebookManager.Instance.userLocalId, 
+        BusFacebookManager.Instance.GetUserPicture(BusFacebookManager.Instance.userLocalId, 
             (Sprite sprite)=> 
             {
                 userImage.sprite = sprite;

@@ -21,7 +21,7 @@ public class EffectSound : Effect {
         }
 
         m_soundDatabase = character.armature.GetComponent<BR2.Sound.SoundCharacter>().soundDatabase;
-        AudioClip audioClip = m_soundDatabase.GetAudioClipById(soundId);
+        AudioClip audioClip = m_soundDatabase.GetAudioClipById((uint)soundId);
         BR.SoundManager.Instance.PlayOneShotSfx(audioClip);
 
         base.Execute(character);

@@ -46,11 +46,11 @@ public class EnhancePremiumButton : AIAPButton
             if (success)
             {
                 alredyBought();
-                GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionSuccess, new object[]{"index", 1});
+                GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, new object[]{"index", 1});
             }
             else
             {
-                GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionSuccess, new object[]{"index", 0});
+                GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, new object[]{"index", 0});
             }
         });
     }

@@ -123,6 +123,14 @@ public static class ExtensionMethods
 	}
 
 	/// <summary>
+	/// A sprite showing the whole texture, pivot at its centre.
+	/// </summary>
+	public static Sprite Create(this Texture2D texture)
+	{
+		return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+	}
+
+	/// <summary>
 	/// Number of bits set.
 	/// </summary>
 	public static int CountFlags(this uint flags)

@@ -103,6 +103,16 @@ public static class FilePlayerPrefs
         return Convert.ToInt32(GetDataFromSaveFile(key, defaultValue, LongType));
     }
 
+    public static void SetLong(string key, long value)
+    {
+        AddDataToSaveFile(key, value);
+    }
+
+    public static long GetLong(string key, long defaultValue = 0)
+    {
+        return Convert.ToInt64(GetDataFromSaveFile(key, defaultValue, LongType));
+    }
+
     public static void SetFloat(string key, float value)
     {
         AddDataToSaveFile(key, Convert.ToDouble(value));

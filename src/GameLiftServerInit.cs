@@ -21,7 +21,7 @@ public class GameLiftServerInit : Singleton<GameLiftServerInit>
     string m_portsFilePath = "ports.txt";
     string m_debugFilePath = "serverlogs/log-";
 
-    public void Init(System.Action<bool> callback)
+    public void Init(System.Action<bool> callback = null)
     {
     }
 

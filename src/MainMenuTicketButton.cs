@@ -85,7 +85,7 @@ public class MainMenuTicketButton : MonoBehaviour
         if (m_IsShowed && m_BusProduct.IsBought())
         {
             BR.SoundManager.Instance.PlayButtonGeneric();
-            UI.GUIManager.instance.ShowPopup((int)UI.PopupName.GenericMessage, "re_open_available",true);
+            UI.GUIManager.instance.ShowPopup(ConstGUI.ticketRandom, "re_open_available",true);
         }
     }
 

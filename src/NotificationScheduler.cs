@@ -91,7 +91,7 @@ public class NotificationScheduler : MonoBehaviour {
             // The store popup opens at most once per scheduler instance, even if this is called
             // again.
             if (notificationType.Equals(NotificationTypes.StarterPack.ToString()) && m_showStore) {
-                GUIManager.instance.ShowPopup((int)GUIPopups.POPUP_STORE);
+                GUIManager.instance.ShowPopup(ConstGUI.inapStore);
                 m_showStore = false;
                 return true;
             }

@@ -21,7 +21,7 @@ public class ObstacleController : MonoBehaviour {
     [SerializeField]
     private bool m_killOnWalkOver;
     [SerializeField]
-    private BezierSpline m_respawnPath;
+    private BezierCurve m_respawnPath;
 
     /// <summary>
     /// Not serialized, so it is always true and SetAdjustPosition never changes it.

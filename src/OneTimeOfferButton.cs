@@ -36,7 +36,7 @@ public class OneTimeOfferButton : AIAPButton
     public override void ButtonOnClick()
     {
         SoundManager.Instance.PlayButtonGeneric();
-        GUIManager.instance.ShowPopup(GUIIndex.IAPProduct, new object[]{"index", 3});
+        GUIManager.instance.ShowPopup(ConstGUI.push, new object[]{"index", 3});
         GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[] {"callbackOnClose", (Action)(CheckButtonState), "isStore", true});
     }
 

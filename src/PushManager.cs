@@ -190,7 +190,7 @@ public class PushManager : MonoBehaviour
     /// Pushs the logic.
     /// </summary>
     /// <param name="callbackOnClose">Callback on close.</param>
-    public void PushLogic(Action callbackOnClose)
+    public void PushLogic(Action callbackOnClose = null)
     {
         // The saved index picks which entry in the order is tried first.
         int index = FilePlayerPrefs.GetInt("Push_index", 0);
@@ -208,7 +208,7 @@ public class PushManager : MonoBehaviour
                     var offerKey = PushType.starterpack1.ToString();
                     if (!OfferManager.Instance.OfferFinished(offerKey) && !BusInventory.Instance.FindProduct(offerKey).IsBought())
                     {
-                        GUIManager.instance.ShowPopup((int)GUIPopups.POPUP_PUSHSLIDER, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.push, "index", 0);
                         if (callbackOnClose != null)
                         {
                             // The extras attach to whatever GUI is current, so the popup must be
@@ -227,7 +227,7 @@ public class PushManager : MonoBehaviour
                     offerKey = PushType.starterpack2.ToString();
                     if (!OfferManager.Instance.OfferFinished(offerKey) && !BusInventory.Instance.FindProduct(offerKey).IsBought())
                     {
-                        GUIManager.instance.ShowPopup((int)GUIPopups.POPUP_PUSHSLIDER, "index", 1);
+                        GUIManager.instance.ShowPopup(ConstGUI.push, "index", 1);
                         if (callbackOnClose != null)
                         {
                             GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "callbackOnClose", callbackOnClose);
@@ -243,7 +243,7 @@ public class PushManager : MonoBehaviour
                     var product = OfferBusManager.Instance.IAPOffer();
                     if (product != null)
                     {
-                        GUIManager.instance.ShowPopup((int)GUIPopups.POPUP_PUSHSLIDER, "index", 2);
+                        GUIManager.instance.ShowPopup(ConstGUI.push, "index", 2);
                         if (callbackOnClose != null)
                         {
                             GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "product", product, "callbackOnClose", callbackOnClose);

@@ -76,7 +76,7 @@ public class PushUtils : MonoBehaviour
     private void InitPushIAP()
     {
         // -1 marks that nothing is saved; the value is a DateTime tick count.
-        long value = PlayerPrefsUtils.GetLong(NextShowPushIAPId, -1);
+        long value = FilePlayerPrefs.GetLong(NextShowPushIAPId, -1);
         if (value != -1)
         {
             m_isInitializedPushIAP = true;
@@ -85,7 +85,7 @@ public class PushUtils : MonoBehaviour
                 m_isAvailablePushIAP = false;
             // The saved shown flag is read only when a saved time exists, falling back to the
             // current value.
-            m_isShowedPushIAP = PlayerPrefsUtils.GetBool(IsShowedPushIAPId, m_isShowedPushIAP);
+            m_isShowedPushIAP = FilePlayerPrefs.GetBool(IsShowedPushIAPId, m_isShowedPushIAP);
         }
     }
 
@@ -105,7 +105,7 @@ public class PushUtils : MonoBehaviour
         // Index -1 from an empty list would throw here.
         PushSettings pushIAPDatas = m_pushIap[GetIdPushIAPToShow()];
         m_isShowedPushIAP = true;
-        PlayerPrefsUtils.SetBool(IsShowedPushIAPId, m_isShowedPushIAP);
+        FilePlayerPrefs.SetBool(IsShowedPushIAPId, m_isShowedPushIAP);
         SetNextShowPushIAP();
         return m_isShowedPushIAP;
     }
@@ -115,7 +115,7 @@ public class PushUtils : MonoBehaviour
         if (!m_isInitializedPushIAP)
             return;
         // A time already saved is reused, so showing a prompt never moves the deadline later.
-        long nextTicks = PlayerPrefsUtils.GetLong(NextShowPushIAPId, -1);
+        long nextTicks = FilePlayerPrefs.GetLong(NextShowPushIAPId, -1);
         if (nextTicks == -1)
         {
             m_nextShowPushIAP = DateTime.Now.AddHours(m_timeInvertalPushIap);
@@ -124,13 +124,13 @@ public class PushUtils : MonoBehaviour
         {
             m_nextShowPushIAP = new System.DateTime(nextTicks);
         }
-        PlayerPrefsUtils.SetLong(NextShowPushIAPId, m_nextShowPushIAP.Ticks);
+        FilePlayerPrefs.SetLong(NextShowPushIAPId, m_nextShowPushIAP.Ticks);
     }
 
     private void ResetShowedPushIAP()
     {
         m_isShowedPushIAP = false;
-        PlayerPrefsUtils.SetBool(IsShowedPushIAPId, m_isShowedPushIAP);
+        FilePlayerPrefs.SetBool(IsShowedPushIAPId, m_isShowedPushIAP);
     }
 
     /// <summary>
@@ -165,7 +165,7 @@ public class PushUtils : MonoBehaviour
         {
             // The saved key depends on productId, so two offers with the same product share one
             // deadline.
-            long value = PlayerPrefsUtils.GetLong(starterPackDurationId, -1);
+            long value = FilePlayerPrefs.GetLong(starterPackDurationId, -1);
             if (value != -1)
             {
                 finishDate = new System.DateTime(value);
@@ -180,7 +180,7 @@ public class PushUtils : MonoBehaviour
                 return;
             offerInitialized = true;
             finishDate = DateTime.Now.AddHours(durationHours);
-            PlayerPrefsUtils.SetLong(starterPackDurationId, finishDate.Ticks);
+            FilePlayerPrefs.SetLong(starterPackDurationId, finishDate.Ticks);
         }
 
         public bool OfferFinished()

@@ -9,7 +9,6 @@ using System.Linq;
 using UI;
 using UnityEngine;
 using BR2.Sound;
-using AlbeTix.Tools;
 
 /// <summary>
 /// Tracks the equipped set for music, announces completed purchases and manages the try-a-set

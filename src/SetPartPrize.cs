@@ -41,7 +41,7 @@ public class SetPartPrize
     /// </summary>
     public bool ContainSetPartPrize()
     {
-        return characterCustomSet != CharacterCustomizationSet.NONE && characterCustomSet != CharacterCustomizationSet.Max;
+        return characterCustomSet != CharacterCustomizationSet.None && characterCustomSet != CharacterCustomizationSet.Max;
     }
 
     public bool isClaimed

@@ -20,7 +20,7 @@ public class ShowIAPStoreButton : MonoBehaviour
 
         if (store == null)//Si no ha cargado la Store la carga 
         {
-            UI.GUIManager.instance.ShowPopup((int)UI.PopupName.IAPStore, "focusChild", m_valueNormalized);
+            UI.GUIManager.instance.ShowPopup(ConstGUI.inapStore, "focusChild", m_valueNormalized);
         }
         else//Si la store Existe solo hace focus en la respectiva opcion.
         {

@@ -2,9 +2,7 @@ using UnityEngine;
 using static BusEvent;
 using System.Collections;
 using System;
-using Bus.Member;
 using System.Collections.Generic;
-using Bus.Purchasing;
 using UnityEngine.Playables;
 using BR.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DALTETEC.BusRush;
 
 /// <summary>
 /// This script is attached in RampTrigger (child) and is responsible for make the player jump when it detects a collision.

@@ -41,7 +41,7 @@ public class SkateparkFinishLine : MonoBehaviour
         {
             // The character is captured here so the later trigger exit can restore its speed
             // getter.
-            m_character = BR.GameRules.current.character;
+            m_character = GameRules.current.character;
             
             FindObjectOfType<BR.UI.GUIInGameOffline>().pauseButton.SetActive(false);
             m_boxAnimator = m_bonusBox.GetComponent<Animator>();

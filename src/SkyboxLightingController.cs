@@ -87,7 +87,7 @@ public class SkyboxLightingController : MonoBehaviour
         _RightTexHash = Shader.PropertyToID("_RightTex");
         _TexAlphaHash = Shader.PropertyToID("_TexAlpha");
         
-        Messenger.AddListener<BusRushCharacter>(BR.BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
+        Messenger.AddListener<BusRushCharacter>(BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
 
         // Fix for in game unity editor since character can be destroyed and recreated after the gamerules already init.
         if(GameRules.current != null)
@@ -102,7 +102,7 @@ public class SkyboxLightingController : MonoBehaviour
 
     private void OnDestroy()
     {
-        Messenger.RemoveListener<BusRushCharacter>(BR.BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
+        Messenger.RemoveListener<BusRushCharacter>(BusEvent.GameStateEvents.CharacterInstanceChanged, OnCharacterInstanceChanged);
     }
 
     private void OnCharacterInstanceChanged(BusRushCharacter newChar)

@@ -1,5 +1,5 @@
 using System.Collections;
-using VALVINOR;
+using BR;
 using UnityEngine;
 
 /// <summary>

@@ -73,7 +73,7 @@ public class StarterPackButton : AIAPButton
     public override void ButtonOnClick()
     {
         SoundManager.Instance.PlayButtonGeneric();
-        GUIManager.instance.ShowPopup(GUIIndex.IAPProduct, new object[]{"index", m_index});
+        GUIManager.instance.ShowPopup(ConstGUI.push, new object[]{"index", m_index});
     }
 
     protected override void OnOfferEnds(string offerId)

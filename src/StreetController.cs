@@ -1,5 +1,4 @@
 using UnityEngine;
-using DALTETEC.BusRush;
 using UnityEngine.Assertions;
 
 /// <summary>

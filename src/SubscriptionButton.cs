@@ -58,7 +58,7 @@ public class SubscriptionButton : AIAPButton
     public override void ButtonOnClick()
     {
         SoundManager.Instance.PlayButtonGeneric();
-        GUIManager.instance.ShowPopup(GUIIndex.IAPProduct, new object[]{"index", m_index});
+        GUIManager.instance.ShowPopup(ConstGUI.push, new object[]{"index", m_index});
         // State is refreshed when the purchase popup closes, covering purchases made inside it.
         GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[] {"callbackOnClose", (Action)(CheckBought)});
     }

@@ -9,4 +9,8 @@ public enum TutorialPhase
 	/// MovementTutorial is implicitly 5, continuing after Board's explicit 4.
 	/// </summary>
 	MovementTutorial,
+	/// <summary>
+	/// The basic tutorial is complete once its last phase, MovementTutorial, is.
+	/// </summary>
+	Completed = MovementTutorial,
 }

@@ -37,10 +37,10 @@ using System.Collections.Generic;
 			// The popup is destroyed only in the loading screen's callback, so it stays up until
 			// the loader is showing; the extras tell the loader which screen to open in the Home
 			// scene.
-			UI.GUIManager.instance.ShowGUIIndependent((int)StaticValues.EWatchUIType.Loading,()=>{
-				UI.GUIManager.instance.DestroyGUI((int)StaticValues.EWatchUIType.TutorialPopup);
+			UI.GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame,()=>{
+				UI.GUIManager.instance.DestroyGUI(ConstGUI.tutorialPopUpLvls);
 			},new Dictionary<object, object>{
-				{"gui" , (int)StaticValues.EWatchUIType.Missions},
+				{"gui" , ConstGUI.levelsMenu},
 				{"sceneName" , "Home"},
 				{"isReplaceBeforeChangeScene" , true},
 			});
@@ -48,10 +48,10 @@ using System.Collections.Generic;
 
 		public void loadMP()
 		{
-			UI.GUIManager.instance.ShowGUIIndependent((int)StaticValues.EWatchUIType.Loading,()=>{
-				UI.GUIManager.instance.DestroyGUI((int)StaticValues.EWatchUIType.TutorialPopup);
+			UI.GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame,()=>{
+				UI.GUIManager.instance.DestroyGUI(ConstGUI.tutorialPopUpMP);
 			},new Dictionary<object, object>{
-				{"gui" , (int)StaticValues.EWatchUIType.MP},
+				{"gui" , ConstGUI.multiplayerHome},
 				{"sceneName" , "Home"},
 				{"isReplaceBeforeChangeScene" , true},
 			});

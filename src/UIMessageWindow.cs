@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using HCPool;
 using Language.Components;
 
 public class UIMessageWindow : MonoBehaviour

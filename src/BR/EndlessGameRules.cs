@@ -163,10 +163,10 @@ namespace BR
                 case GameMode.Mission:
                     // UI ids 42 and 43 must match the GUIManager's screens for mission and
                     // multiplayer.
-                    UI.GUIManager.instance.ReplaceUI(42);                                
+                    global::UI.GUIManager.instance.ReplaceUI(42);                                
                 break;
                 case GameMode.Multiplayer :
-                    UI.GUIManager.instance.ReplaceUI(43);                    
+                    global::UI.GUIManager.instance.ReplaceUI(43);                    
                     break;
             }
         }

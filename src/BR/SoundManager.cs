@@ -123,7 +123,7 @@ namespace BR{
             VolumenUpAudio(m_audioSourceMusic, 2f);
         }
 
-        public void PlayMusicClip(AudioClip newClip, float timeTransition){
+        public void PlayMusicClip(AudioClip newClip, float timeTransition = 2f){
             // Setting the same clip again is ignored, so the track does not restart from the
             // beginning.
             if (m_audioSourceMusic.clip != newClip){
@@ -224,7 +224,7 @@ namespace BR{
         /// Starting a fade-in stops any fade-out, so that fade-out's callback, such as muting or
         /// stopping, never runs.
         /// </summary>
-        private void VolumenUpAudio(AudioSource audioSource, float timeTransition, BR.Callback callback = null){
+        private void VolumenUpAudio(AudioSource audioSource, float timeTransition, Callback callback = null){
             if (m_volumenDownCoroutine != null)
                 StopCoroutine(m_volumenDownCoroutine);
             m_volumenUpCoroutine = StartCoroutine(VolumenUpCoroutine(audioSource, timeTransition, callback));
@@ -232,13 +232,13 @@ namespace BR{
 
        
 
-        private void VolumenDownAudio(AudioSource audioSource, float timeTransition, BR.Callback callback = null){
+        private void VolumenDownAudio(AudioSource audioSource, float timeTransition, Callback callback = null){
             if (m_volumenUpCoroutine != null)
                 StopCoroutine(m_volumenUpCoroutine);
             m_volumenDownCoroutine = StartCoroutine(VolumenDownCoroutine(audioSource, timeTransition, callback));
         }
 
-        private System.Collections.IEnumerator VolumenUpCoroutine(AudioSource audioSource, float timeTransition, BR.Callback callback = null){
+        private System.Collections.IEnumerator VolumenUpCoroutine(AudioSource audioSource, float timeTransition, Callback callback = null){
 
             float elapsed = 0f;
             float percentage = 0f;
@@ -274,7 +274,7 @@ namespace BR{
                 callback();
         }
 
-        private System.Collections.IEnumerator VolumenDownCoroutine(AudioSource audioSource, float timeTransition, BR.Callback callback = null){
+        private System.Collections.IEnumerator VolumenDownCoroutine(AudioSource audioSource, float timeTransition, Callback callback = null){
 
             float elapsed = 0f;
             float percentage = 0f;

@@ -50,7 +50,7 @@ namespace CrossPromotion
 		private Vector3 dockOffset;
 		
 		[SerializeField]
-		private UI.GraphicRaycaster m_rayCaster;
+		private UnityEngine.UI.GraphicRaycaster m_rayCaster;
 		
 		[SerializeField]
 		private GameObject m_bubble;
@@ -210,7 +210,7 @@ namespace CrossPromotion
 		IEnumerator DisableBackgroundCollider()
 		{
 			yield return new WaitForEndOfFrame();
-			this.m_background.GetComponent<UI.Image>().enabled = false;
+			this.m_background.GetComponent<UnityEngine.UI.Image>().enabled = false;
 		}
 
 		private void CreateCameraBounds()

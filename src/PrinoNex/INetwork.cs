@@ -29,8 +29,8 @@ namespace PrinoNex
         /// <param name="messageId">Message identifier.</param>
         /// <param name="data">Data.</param>
         /// <param name="reliable">True if the message must reach the receiver with no errors</param>
-        /// <param name="destination">Destination, 'broadcast' for message to all clients, 'server' for sending mensages to server(host)</param>
-        void Send(string messageId, byte[] data, bool reliable, string destination = "broadcast");
+        /// <param name="clientIdTarget">Destination, 'broadcast' for message to all clients, 'server' for sending mensages to server(host)</param>
+        void Send(string messageId, byte[] data, bool reliable, string clientIdTarget = "broadcast");
 
         void Disconnect();
 

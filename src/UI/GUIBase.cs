@@ -173,6 +173,42 @@ namespace UI
 			return true;
 		}
 
+		/// <summary>
+		/// Puts a flat key, value, key, value… list, e.g. PutExtra("title", t, "callback", c). Each
+		/// pair goes through PutExtra(key, data), so a key already present keeps its first value. A
+		/// trailing key with no value is dropped with a warning. False if any pair was refused.
+		/// </summary>
+		public bool PutExtra(params object[] keyValues)
+		{
+			if (keyValues == null)
+				return false;
+			if (keyValues.Length % 2 != 0)
+			{
+				Debug.LogWarningFormat("PutExtra: key {0} has no value", keyValues[keyValues.Length - 1]);
+			}
+			bool allPut = true;
+			for (int i = 0; i < keyValues.Length - 1; i += 2)
+			{
+				allPut &= PutExtra(keyValues[i], keyValues[i + 1]);
+			}
+			return allPut;
+		}
+
+		/// <summary>
+		/// Puts key/value pairs on another screen, usually GUIManager.instance.currentGUI right after
+		/// ShowPopup has made the new popup current (its Start has not run yet, so it still reads
+		/// them). A null screen is logged and skipped.
+		/// </summary>
+		public static bool PutExtra(GUIBase gui, params object[] keyValues)
+		{
+			if (gui == null)
+			{
+				Debug.LogError("PutExtra: there is no screen to put the extras on");
+				return false;
+			}
+			return gui.PutExtra(keyValues);
+		}
+
 		public object GetObjectExtra(object key, object defaultValue = null)
 		{
 			if (key != null && m_objsExtras.ContainsKey(key))

@@ -45,6 +45,20 @@ namespace UI
 		/// </summary>
 		private bool m_lockBack;
 
+		private int m_lastGUILoadingIndependent = -1;
+
+		/// <summary>
+		/// Id of the screen that was on top when ShowGUIIndependent last opened a screen (e.g. the
+		/// loading screen), -1 before that. Its callback destroys that screen with DestroyGUI.
+		/// </summary>
+		public int LGUILoadingIndependnet
+		{
+			get
+			{
+				return m_lastGUILoadingIndependent;
+			}
+		}
+
 		/// <summary>
 		/// Current GUI id of stack
 		/// </summary>
@@ -532,7 +546,7 @@ namespace UI
 		/// <param name="callbackHide">Callback hide.</param>
 		/// <param name="callbackShow">Callback show.</param>
 		/// <param name="datas">User interface datas.</param>
-		public void ReplaceUI(int uiId, bool lockbackNewUI, float delayShowNewUI, Action callbackHide, Action callbackShow, Dictionary<object, object> datas)
+		public void ReplaceUI(int uiId, bool lockbackNewUI, float delayShowNewUI, Action callbackHide, Action callbackShow, Dictionary<object, object> datas = null)
 		{
 			// The path depends on what the running transition is doing. Nothing running, or a
 			// transition between its steps, starts a fresh replace. A hide in progress is allowed
@@ -910,6 +924,8 @@ namespace UI
 		{
 			// Lock back before start transition animation
 			m_lockBack = true;
+
+			m_lastGUILoadingIndependent = currentGUIId;
 
 			//Lost focus hide guilast
 			m_guiInstances[currentGUIId].LostFocus();

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using VALVINOR;
+using BR;
 using UnityEngine;
 
 namespace UI

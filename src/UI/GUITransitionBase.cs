@@ -1,5 +1,5 @@
 using System;
-using VALVINOR;
+using BR;
 using UnityEngine.EventSystems;
 
 namespace UI

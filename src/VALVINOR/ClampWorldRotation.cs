@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VALVINOR
+namespace BR
 {
     public class ClampWorldRotation : MonoBehaviour
     {

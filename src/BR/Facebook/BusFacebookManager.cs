@@ -82,7 +82,7 @@ namespace BR.Facebook
 
 		private void GameOver()
 		{
-			if (Configuration.currentGameMode == ModeGame.Endless)
+			if (Configuration.currentGameMode == GameMode.Endless)
 			{
 				// Scores are only pushed after endless runs; the one-second delay lets the high
 				// score be saved before it is read.
@@ -153,19 +153,19 @@ namespace BR.Facebook
 
 						// If the cosmetics popup is already open, switch its sub-view instead of
 						// opening a second popup.
-						if (GUIManager.instance.currentGUIId == (int)GUIPages.Page.CosmeticsPopup)
+						if (GUIManager.instance.currentGUIId == ConstGUI.facebook)
 						{
-							if (GUIManager.instance.currentGUI is UI.GUISubGUIBase)
+							if (GUIManager.instance.currentGUI is global::UI.GUISubGUIBase)
 							{
-								var tempGUI = GUIManager.instance.currentGUI as UI.GUISubGUIBase;
-								tempGUI.ShowSubGui((int)CosmeticPopup.CosmeticPopupViewState.RearranableCharacter);
+								var tempGUI = GUIManager.instance.currentGUI as global::UI.GUISubGUIBase;
+								tempGUI.ShowSubGui(ConstGUI.Facebook.connected);
 							}
 						}
 						else
 
 						{
-							GUIManager.instance.ShowPopup((int)GUIPages.Page.CosmeticsPopup,
-								"index", (int)CosmeticPopup.CosmeticPopupViewState.RearranableCharacter);
+							GUIManager.instance.ShowPopup(ConstGUI.facebook,
+								"index", ConstGUI.Facebook.connected);
 						}
 
 						// Set only after the gifts are given, so a crash before this line could
@@ -179,8 +179,8 @@ namespace BR.Facebook
 				}
 				else
 				{
-					GUIManager.instance.ShowPopup((int)UI.GUIPages.Page.Info, "index", (int)UI.GUIPages.Popups.Info.RemoteConfigFailInfo);
-					UI.GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "descriptionId", "facebook_connect_failed_lbl");
+					GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", ConstGUI.PopupGeneric.acceptNoTitle);
+					global::UI.GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "descriptionId", "facebook_connect_failed_lbl");
 				}
 				
 				if (callback != null)

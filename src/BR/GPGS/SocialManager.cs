@@ -71,7 +71,7 @@ namespace BR.GPGS
         {
             Social.localUser.Authenticate((bool success) =>
             {
-                PlayerPrefsUtils.SetBool(m_playerIsLogged, success);
+                FilePlayerPrefs.SetBool(m_playerIsLogged, success);
                 if (success) Messenger.Broadcast((uint)BusEvent.SocialEvents.logged);
                 callback(success);
             });
@@ -83,12 +83,12 @@ namespace BR.GPGS
         /// </summary>
         public void FirstAuthenticate(Action<bool> callback)
         {
-            bool firstLogin = PlayerPrefsUtils.GetBool(m_firstLoginId, true);
+            bool firstLogin = FilePlayerPrefs.GetBool(m_firstLoginId, true);
             // The first-login flag is cleared before authenticating, so a failed or cancelled
             // first attempt is not repeated on the next launch.
-            if (firstLogin) PlayerPrefsUtils.SetBool(m_firstLoginId, false);
+            if (firstLogin) FilePlayerPrefs.SetBool(m_firstLoginId, false);
 
-            if (firstLogin || PlayerPrefsUtils.GetBool(m_playerIsLogged, false))
+            if (firstLogin || FilePlayerPrefs.GetBool(m_playerIsLogged, false))
             {
                 Authenticate((bool success) =>
                 {
@@ -104,7 +104,7 @@ namespace BR.GPGS
         /// </summary>
         public void Signout()
         {
-            PlayerPrefsUtils.SetBool(m_playerIsLogged, false);
+            FilePlayerPrefs.SetBool(m_playerIsLogged, false);
             PlayGamesPlatform.Instance.SignOut();
             Messenger.Broadcast((uint)BusEvent.SocialEvents.signout);
         }

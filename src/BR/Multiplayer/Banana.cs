@@ -97,7 +97,7 @@ namespace BR.Multiplayer
 		{
 			base.OnTriggerPlayer(other);
 
-			string characterClientId = other.GetComponentInParent<CharacterPathProgressSynchronizer>().clientId;
+			string characterClientId = other.GetComponentInParent<MultiplayerBusRushCharacterSynchronizer>().clientId;
 			if (characterClientId != ownerId)
 			{
 				m_animation.transform.parent.parent = null;

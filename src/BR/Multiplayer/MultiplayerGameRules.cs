@@ -375,7 +375,7 @@ namespace BR.Multiplayer
 
         //--------------------------------------------------------
 
-        protected IEnumerator LoadMapSceneRoutine(System.Action callback)
+        protected IEnumerator LoadMapSceneRoutine(System.Action callback = null)
         {
             Debug.Log("Loading Map");
             AsyncOperation loadOp = SceneManager.LoadSceneAsync(m_session.networkGameInfo.mapName, LoadSceneMode.Additive);

@@ -4,7 +4,6 @@ using UnityEngine;
 using PrinoNex;
 using BR;
 using BR.Multiplayer;
-using CloudBillingInfo;
 using System.Linq;
 using System.Diagnostics;
 
@@ -274,7 +273,7 @@ namespace BR.Multiplayer
 
             FilePlayerPrefs.SetInt("MultiplayerFirstIngameEntry", 1);
 
-            UI.GUIManager.instance.ReplaceUI(UI.UIType.Ingame);
+            global::UI.GUIManager.instance.ReplaceUI(ConstGUI.ingameMultiplayer);
 
             var botCount = 0;
             foreach (KeyValuePair<NetworkPlayerInfo, BusRushCharacter> keyValuePair in playerInfoToCharacter)
@@ -361,7 +360,7 @@ namespace BR.Multiplayer
             // brought to a halt. Otherwise the debrief opens after 4 seconds, and a disconnect in
             // that window cancels it.
             if(MultiplayerGameRules.current.playerInfoToCharacter.Count == 1){
-                UI.GUIManager.instance.ReplaceUI(UI.UIType.Debrief, 1);
+                global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverMultiplayer, 1);
 
                 foreach(KeyValuePair<BusRushCharacter, NetworkPlayerInfo> keyValuePair in characterToPlayerInfo)
                 {
@@ -384,7 +383,7 @@ namespace BR.Multiplayer
             else
             {
                 gameoverCoroutine = this.WaitAndCall(() => {
-                    UI.GUIManager.instance.ReplaceUI(UI.UIType.Debrief);
+                    global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverMultiplayer);
                 }, 4);
             }
                 

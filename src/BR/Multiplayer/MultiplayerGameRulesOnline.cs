@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BxLiftServerSdk;
 
 namespace BR.Multiplayer {
 	public class MultiplayerGameRulesOnline : MultiplayerGameRules {
@@ -211,7 +210,7 @@ namespace BR.Multiplayer {
             if (!network.isHost) {
                 FilePlayerPrefs.SetInt("MultiplayerFirstIngameEntry", 1);
 
-                UI.GUIManager.instance.ReplaceUI((int)UIStatesMenu.MODE_FIRST_TIME);
+                global::UI.GUIManager.instance.ReplaceUI(ConstGUI.ingameMultiplayer);
 
                 var haveBot = false;
 
@@ -279,14 +278,14 @@ namespace BR.Multiplayer {
             base.OnGameOver();
 
             if (!network.isHost) {
-                SoundManager.Instance.ReplaceDefaultMusicDataBase();
+                SoundManager.Instance.ReplaceDefaultMusicDataBase(null);
                 SoundManager.Instance.PlayInGame(0.5f);
 
                 // When only one character is left, the score screen shows right away and that
                 // character is stopped with a stopFinish multiplier that goes to zero. Otherwise
                 // the score screen waits 4 s, and a disconnect cancels that wait.
                 if (MultiplayerGameRules.current.playerInfoToCharacter.Count == 1) {
-                    UI.GUIManager.instance.ReplaceUI((int)UIStatesMenu.SCORE, 1);
+                    global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverMultiplayer, 1);
 
                     foreach (var playerInfo in characterToPlayerInfo) {
                         var character = playerInfo.Key;
@@ -299,7 +298,7 @@ namespace BR.Multiplayer {
                     }
                 } else {
                     gameoverCoroutine = this.WaitAndCall(() => {
-                        UI.GUIManager.instance.ReplaceUI((int)UIStatesMenu.SCORE);
+                        global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverMultiplayer);
                     }, 4f, false);
                 }
 

@@ -597,7 +597,7 @@ namespace BR.Multiplayer
                     this.OnPlayerDisconnectedEvent(playerInfo);
                 }
 
-                if (m_network.isHost && m_players.Count < 3 && networkGameInfo.state < NetworkGameState.TowerPhase)
+                if (m_network.isHost && m_players.Count < 3 && networkGameInfo.state < NetworkGameState.StartingGame)
                 {
                     refuseIncomingConnections = false;
                 }

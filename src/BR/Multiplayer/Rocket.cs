@@ -80,7 +80,7 @@ namespace BR.Multiplayer
         {
             Rocket hobj = Instantiate(this.gameObject).GetComponent<Rocket>();
             var pickupOwner = handler.GetComponent<BusRushCharacter>();
-            var pathPosition = PathController.Instance.GetPosition(pickupOwner.currentDistance, leftRight: 0, mid: true);
+            var pathPosition = PathController.Instance.GetPosition(pickupOwner.currentDistance, lane: 0);
             pathPosition.x = pickupOwner.transform.position.x;
             pathPosition.y = pickupOwner.transform.position.y + 1;
             var pathDirection = PathController.Instance.GetDirection(pickupOwner.currentDistance);

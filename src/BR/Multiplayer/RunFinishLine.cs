@@ -9,9 +9,9 @@ namespace BR.Multiplayer
     public class RunFinishLine : NetworkEntityComponent
     {
 
-        private List<CharacterMultiplayerInput> m_podium = new List<CharacterMultiplayerInput>();
+        private List<MultiplayerBusRushCharacterSynchronizer> m_podium = new List<MultiplayerBusRushCharacterSynchronizer>();
 
-        public List<CharacterMultiplayerInput> podium
+        public List<MultiplayerBusRushCharacterSynchronizer> podium
         {
             get
             {
@@ -34,21 +34,21 @@ namespace BR.Multiplayer
         {
             if (network.isHost && other.CompareTag("Player"))
             {
-                var character = other.GetComponentInChildren<CharacterMultiplayerInput>();
+                var character = other.GetComponentInParent<MultiplayerBusRushCharacterSynchronizer>();
 
                 if (!podium.Contains(character))
                 {
                     podium.Add(character);
                     
                     SendNetworkPodiumState();
-                    SendLocalPodiumState();
+                    SendLocalPodiumState(other.GetComponentInParent<BusRushCharacter>());
                 }
             }
         }
 
-        private void SendLocalPodiumState()
+        private void SendLocalPodiumState(BusRushCharacter character)
         {
-            Messenger.Broadcast(MultiplayerEvents.GameRulesEvents.CharacterReachedFinishLine, this);
+            Messenger.Broadcast(MultiplayerEvents.GameRulesEvents.CharacterReachedFinishLine, character);
         }
 
         private void SendNetworkPodiumState()
@@ -77,7 +77,7 @@ namespace BR.Multiplayer
                 byte podiumCount = reader.ReadByte();
                 if (podiumCount > 0)
                 {
-                    var all = GameObject.FindObjectsOfType<CharacterMultiplayerInput>();
+                    var all = GameObject.FindObjectsOfType<MultiplayerBusRushCharacterSynchronizer>();
                     for (byte i = 0; i < podiumCount; i++)
                     {
                         var id = reader.ReadString();

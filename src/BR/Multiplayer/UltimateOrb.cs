@@ -1,6 +1,5 @@
 using PrinoNex;
 using PrinoNex.UNet;
-using PrinoNex.UNet.Matchmaking;
 using System.Collections.Generic;
 using System.Collections;
 using System.IO;

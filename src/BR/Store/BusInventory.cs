@@ -623,7 +623,7 @@ namespace BR.Store
 				if (s)
 				{
 					Save();
-					Messenger.Broadcast<Product>(BusEvent.InventoryEvents.ProductPurchased, p);
+					Messenger.Broadcast<AlbeTix.Store.Product>(BusEvent.InventoryEvents.ProductPurchased, p);
 				}
 			};
 			b.Excecute(this, callback);
@@ -638,13 +638,13 @@ namespace BR.Store
 				if (s)
 				{
 					Save();
-					Messenger.Broadcast<Product>(BusEvent.InventoryEvents.ProductPurchased, p);
+					Messenger.Broadcast<AlbeTix.Store.Product>(BusEvent.InventoryEvents.ProductPurchased, p);
 				}
 			};
 			b.Excecute(this, callback);
 		}
 
-		public void GiveProduct(BusProduct p, float q, bool onlyOnce, TransactionVirtual.ExcecuteDelegate callback)
+		public void GiveProduct(BusProduct p, float q, bool onlyOnce = false, TransactionVirtual.ExcecuteDelegate callback = null)
 		{
 			var t = new TransactionVirtual(0, q, p, this.GetCurrency(CurrencyType.virtualCoin), onlyOnce);
 			callback += OnProductGive;
@@ -653,7 +653,7 @@ namespace BR.Store
 		private void OnProductGive(TransactionVirtual tr, bool result)
 		{
 			Save();
-			Messenger.Broadcast<Product, float>(BusEvent.InventoryEvents.ProductGifted, tr.product, tr.stock);
+			Messenger.Broadcast<AlbeTix.Store.Product, float>(BusEvent.InventoryEvents.ProductGifted, tr.product, tr.stock);
 		}
 		public void BuyCharacter(CharacterType charType, CurrencyType curr, TransactionVirtual.ExcecuteDelegate callback)
 		{
@@ -776,7 +776,7 @@ namespace BR.Store
 
 		public virtual T FindProductIAP<T>(string id) where T : UnityIAPProduct
 		{
-			Product p = FindProductIAP(id);
+			AlbeTix.Store.Product p = FindProductIAP(id);
 			if (p is T)
 				return (T)p;
 			return null;
@@ -841,7 +841,7 @@ namespace BR.Store
 			transaction.Excecute((t, success) =>
 			{
 				if (success)
-					Messenger.Broadcast<Product>(BusEvent.InventoryEvents.ProductPurchased, t.product);
+					Messenger.Broadcast<AlbeTix.Store.Product>(BusEvent.InventoryEvents.ProductPurchased, t.product);
 
 				ProcessPurchaseIAP(t.product);
 
@@ -1243,7 +1243,7 @@ namespace BR.Store
 		{
 			PurchaseProcessingResult result = PurchaseProcessingResult.Pending;
 			Debug.LogFormat("ProcessPurchase: {0}", args.purchasedProduct.definition.id);
-			Product productIAP = FindProductIAP(args.purchasedProduct.definition.id);
+			AlbeTix.Store.Product productIAP = FindProductIAP(args.purchasedProduct.definition.id);
 			if (productIAP != null)
 			{
 				Debug.LogFormat("ProcessPurchase Product: {0}", productIAP.name);
@@ -1281,7 +1281,7 @@ namespace BR.Store
 				{
 					GivePremiumProduct(p);
 					Save();
-					Messenger.Broadcast<Product>(BusEvent.InventoryEvents.ProductPurchased, p);
+					Messenger.Broadcast<AlbeTix.Store.Product>(BusEvent.InventoryEvents.ProductPurchased, p);
 				}
 			};
 			b.Excecute(this, callback);

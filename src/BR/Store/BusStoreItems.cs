@@ -121,7 +121,7 @@ namespace BR.Store
                 get
                 {
                     float multiplier = 1;
-                    if (type == CurrencyType.coin || type == CurrencyType.premiumCoin)
+                    if (type == CurrencyType.virtualCoin || type == CurrencyType.premiumCoin)
                         multiplier = (float) Singleton<FirebaseRemoteConfigManager>.Instance.GetValueDouble(
                             "iaps_products_multiplier");
                     return Mathf.RoundToInt(quantity * multiplier);

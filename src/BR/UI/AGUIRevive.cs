@@ -77,20 +77,20 @@ namespace BR.UI
             // whichever screen is chosen.
             if (FindObjectOfType<HighscoreChecker>() != null && FindObjectOfType<HighscoreChecker>().highscoreMadeInCurrentRun)
             {
-                global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenNewRecord);
+                global::UI.GUIManager.instance.ReplaceUI(ConstGUI.highScore);
             }
             else
             {
                 switch (Configuration.currentGameMode)
                 {
                     case GameMode.Endless:
-                        global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenGameOverEndless);
+                        global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                         break;
                     case GameMode.Mission:
-                        global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenGameOverMissions);
+                        global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverMissions);
                         break;
                     default:
-                        global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenGameOverEndless);
+                        global::UI.GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                         break;
                 }
             }
@@ -157,12 +157,12 @@ namespace BR.UI
                 // broadcast only after the loading screen replaces this one.
                 this.WaitAndCall(() =>
                 {
-                    global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenLoadingGame, () => Messenger.Broadcast((uint)BusEvent.GameStateEvents.Revive, ReviveType.RewardedAd));
-                });
+                    global::UI.GUIManager.instance.ReplaceUI(ConstGUI.counterDown, () => Messenger.Broadcast((uint)BusEvent.GameStateEvents.Revive, ReviveType.RewardedAd));
+                }, 0f);
             }
             else
             {
-                global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupMessage, "index", 1);
+                global::UI.GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 1);
                 global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "title", Language.LanguageSettings.GetString("cancelwatchads_title_lbl"),
                 "description", Language.LanguageSettings.GetString("cancelwatchads_description_lbl"),
                 "callback", new System.Action(
@@ -188,11 +188,11 @@ namespace BR.UI
             {
                 // The cost is taken as a negative stock change before the revive is requested.
                 BR.Store.BusInventory.Instance.AddCurrencyStock(BR.Store.CurrencyType.premiumCoin, -m_quantityCoinRevive);
-                global::UI.GUIManager.instance.ReplaceUI((int)EnumGUIs.ScreenLoadingGame, ()=>Messenger.Broadcast((uint)BusEvent.GameStateEvents.Revive, ReviveType.Coins));
+                global::UI.GUIManager.instance.ReplaceUI(ConstGUI.counterDown, ()=>Messenger.Broadcast((uint)BusEvent.GameStateEvents.Revive, ReviveType.Coins));
             }
             else if (FirebaseRemoteConfigManager.Instance.GetValueBool("buy_premium_coin_direct_in_game"))
             {
-                global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupBuyCurrency, "index", 3);
+                global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 3);
                 global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI,
                                           "productCurrency", BR.Store.CurrencyType.premiumCoin,
 												"is_premium_coins_button_available", true,
@@ -201,7 +201,7 @@ namespace BR.UI
             }
             else
             {
-                global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupBuyCurrency, "index", 1);
+                global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 1);
                 global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI,
                                           "forceRewardOff", true,
                                           "productPrice", (float)m_quantityCoinRevive,

@@ -156,7 +156,7 @@ namespace BR.UI
                 {
                     Configuration.lastSelectedMissionLevelId = m_idBusStation;
 
-                    GUIManager.instance.ShowPopup(GUIId.RewardOpen, "callback",
+                    GUIManager.instance.ShowPopup(ConstGUI.busStation, "callback",
                     (System.Action)TicketComplete);
                 }
             }
@@ -175,7 +175,7 @@ namespace BR.UI
             {
                 Configuration.lastSelectedMissionLevelId = m_idBusStation;
 
-                GUIManager.instance.ShowPopup(GUIId.RewardOpen, "callback",
+                GUIManager.instance.ShowPopup(ConstGUI.busStation, "callback",
                 (System.Action)TicketComplete);
             }
         }
@@ -270,7 +270,7 @@ namespace BR.UI
                 // The prize is marked claimed before the popup opens, so closing the popup without
                 // acting still counts as claimed.
                 partProduct.Claimed();
-                GUIManager.instance.ShowPopup(GUIId.PartSetPopUp, "index", 3);
+                GUIManager.instance.ShowPopup(ConstGUI.sets, "index", 3);
                 // Extras are put on currentGUI, which is the popup that ShowPopup has just opened.
                 GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI,
 

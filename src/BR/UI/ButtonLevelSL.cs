@@ -4,9 +4,7 @@ using BR.Facebook;
 using BR.UI;
 using Facebook=BR.Facebook;
 using UnityEngine.UI;
-using BR.Utilities;
 using UnityEngine.Events;
-using BR.Localization;
 using UI;
 
 namespace BR.UI
@@ -87,7 +85,7 @@ namespace BR.UI
                 }
                 else if (BusFacebookManager.IsFacebookPopUpAvailable(6))
                 {
-                    GUIManager.instance.ShowPopup(GUIId.FacebookPopups,
+                    GUIManager.instance.ShowPopup(ConstGUI.facebook,
                         "index", 0);
                 }
             }
@@ -155,7 +153,7 @@ namespace BR.UI
                 {
                     Configuration.lastSelectedMissionLevelId = m_idLevel;
 
-                    GUIManager.instance.ShowPopup(GUIId.MissionSelectLevel);
+                    GUIManager.instance.ShowPopup(ConstGUI.selectLevel);
                 }
             }
             else
@@ -179,7 +177,7 @@ namespace BR.UI
             {
                 Configuration.lastSelectedMissionLevelId = m_idLevel;
 
-                GUIManager.instance.ShowPopup(GUIId.MissionSelectLevel);
+                GUIManager.instance.ShowPopup(ConstGUI.selectLevel);
             }
             else
             {

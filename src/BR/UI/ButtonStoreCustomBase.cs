@@ -177,10 +177,10 @@ namespace BR.UI
                 // of buying.
                 if (m_product.stock < 1 && m_product.id.Contains(loroSetId))
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUIPopupInGame, GUIPopupInGame.kStr_Options, GUIPopupInGame.ArmorOption);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.sets, "index", ConstGUI.Sets.buyLoroSet);
                     // Extras are attached to whatever GUI ShowPopup just made current, so this
                     // call must follow it.
-                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, UI.GUIPopupInGame.kStr_SetType, CharacterCustomizationSet.Loro, UI.GUIPopupInGame.kStr_Products, Store.BusInventory.Instance.GetCharacterCustomizationSetProducts(CharacterCustomizationSet.Loro));
+                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "setType", CharacterCustomizationSet.Loro, "products", Store.BusInventory.Instance.GetCharacterCustomizationSetProducts(CharacterCustomizationSet.Loro));
                 }
                 else
                 {
@@ -208,18 +208,18 @@ namespace BR.UI
                                 // premium-coin purchase and the forced reward-off popup.
                                 if (FirebaseRemoteConfigManager.Instance.GetValueBool("buy_premium_coin_direct_in_game"))
                                 {
-                                    global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUINoAdsFreeAnyMore, GUINoAdsFreeAnyMore.kStr_Options, GUINoAdsFreeAnyMore.PremiumInGameOption);
-                                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, GUINoAdsFreeAnyMore.kStr_ProductCurrency, Store.CurrencyType.premiumCoin, GUINoAdsFreeAnyMore.kStr_IsPremiumCoinButtonAvailable, true, GUINoAdsFreeAnyMore.kStr_CoinsPremiumRequired, xlibTransaction.price);
+                                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", ConstGUI.NoCoins.noPremiumAvailable);
+                                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "productCurrency", Store.CurrencyType.premiumCoin, "is_premium_coins_button_available", true, "coins_premium_required", xlibTransaction.price);
                                 }
                                 else
                                 {
-                                    global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUINoAdsFreeAnyMore, GUINoAdsFreeAnyMore.kStr_Options, GUINoAdsFreeAnyMore.ForceRewardOffOption);
-                                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, GUINoAdsFreeAnyMore.kStr_ForceRewardOff, true, GUINoAdsFreeAnyMore.kStr_ProductPrice, xlibTransaction.price, GUINoAdsFreeAnyMore.kStr_ProductCurrency, Store.CurrencyType.premiumCoin, GUINoAdsFreeAnyMore.kStr_InGamePopUp, true);
+                                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", ConstGUI.NoCoins.noAvailableGems);
+                                    global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "forceRewardOff", true, "productPrice", xlibTransaction.price, "productCurrency", Store.CurrencyType.premiumCoin, "inGamePopUp", true);
                                 }
                             }
                             else if (currency == BR.Store.CurrencyType.virtualCoin)
                             {
-                                global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUINoAdsFreeAnyMore, GUINoAdsFreeAnyMore.kStr_Options, GUINoAdsFreeAnyMore.GetMoreCoins);
+                                global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", ConstGUI.NoCoins.noAvailableCoins);
                             }
                         }
                     });

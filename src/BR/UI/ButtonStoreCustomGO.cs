@@ -41,7 +41,7 @@ namespace BR.UI
                     }
                     else
                     {
-                        global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUINoAdsFreeAnyMore, GUINoAdsFreeAnyMore.kStr_Options, GUINoAdsFreeAnyMore.GetMoreCoins);
+                        global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", ConstGUI.NoCoins.noAvailableCoins);
                     }
                 });
             }

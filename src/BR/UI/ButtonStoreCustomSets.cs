@@ -161,22 +161,22 @@ namespace BR.UI
             {
                 // Option 1 is used for a fully bought set, option 0 for other sets, and the armor
                 // option for Loro.
-                global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUIPopupInGame, GUIPopupInGame.kStr_Options, 1);
+                global::UI.GUIManager.instance.ShowPopup(ConstGUI.sets, "index", 1);
             }
             else
             {
                 // The set type is read from the first product, so the list must not be empty here.
                 if (m_products[0].set == CharacterCustomizationSet.Loro)
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUIPopupInGame, GUIPopupInGame.kStr_Options, GUIPopupInGame.ArmorOption);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.sets, "index", ConstGUI.Sets.buyLoroSet);
                 }
                 else
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIs.GUIPopupInGame, GUIPopupInGame.kStr_Options, 0);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.sets, "index", 0);
                 }
             }
             // Extras must be attached after ShowPopup so they reach the popup that is now current.
-            global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, GUIPopupInGame.kStr_SetType, m_products[0].set, GUIPopupInGame.kStr_Products, m_products);
+            global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "setType", m_products[0].set, "products", m_products);
         }
 
         void GetProductsByTokens()

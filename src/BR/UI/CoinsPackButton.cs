@@ -98,9 +98,9 @@ namespace BR.UI {
 
             BusInventory.Instance.BuyPackCoinsIAP(productId, (success) => {
                 if (success) {
-                    GUIManager.instance.ShowPopup(GUIManager.BusPopup.ShopPurchaseResult, "index", 1);
+                    GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 1);
                 }else {
-                    GUIManager.instance.ShowPopup(GUIManager.BusPopup.ShopPurchaseResult, "index", 0);
+                    GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                 }
             });
         }

@@ -3,9 +3,7 @@ using UI;
 using I2.Loc;
 using Language;
 using AlbeTix;
-using AlbeTix.RCHelper;
 using AlbeTix.Store;
-using AlbeTix.Scenes;
 using BR.Store;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,11 +48,11 @@ namespace BR.UI
             {
                 if (success)
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionSuccess, new object[]{"index", 1});
+                    GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, new object[]{"index", 1});
                 }
                 else
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionFailed, new object[]{ "index", 1 });
+                    GUIManager.instance.ShowPopup(ConstGUI.noCoins, new object[]{ "index", 1 });
                     // Extras are attached to whatever GUI ShowPopup just made current, so this
                     // call must follow the failure popup.
                     GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[] {"forceRewardOff", true, "currencyType", CurrencyType.premiumCoin});

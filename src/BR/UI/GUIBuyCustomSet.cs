@@ -149,7 +149,7 @@ namespace BR.UI
                 }
                
                 // Goes back only when the main menu is not on the GUI stack.
-                if (!global::UI.GUIManager.instance.Contains((int)EnumGUIs.ScreenMainMenu))
+                if (!global::UI.GUIManager.instance.Contains(ConstGUI.mainMenu))
                 {
                     global::UI.GUIManager.instance.BackUI();
                 }
@@ -157,14 +157,14 @@ namespace BR.UI
             else {
                 if (needPremiumCoin && needVirtCoin)
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupBuyCurrency, "index", 2);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 2);
                 }else if (needPremiumCoin && !needVirtCoin)
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupBuyCurrency, "index", 1);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 1);
                 }
                 else
                 {
-                    global::UI.GUIManager.instance.ShowPopup((int)EnumGUIs.PopupBuyCurrency, "index", 0);
+                    global::UI.GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 0);
                 }
                 // Rewards stay on only when virtual coins alone are short; any premium shortfall
                 // forces them off.

@@ -123,7 +123,7 @@ namespace BR.UI
                 }
                 else
                 {
-                    GUIManager.instance.ShowPopup(GUIPopupType.Buy_Confirm_Fail, "index", 0);
+                    GUIManager.instance.ShowPopup(ConstGUI.noCoins, "index", 0);
                     SoundManager.Instance.PlayButtonGeneric();
                 }
             });

@@ -40,7 +40,7 @@ namespace BR.UI
                 inputActive = false;
                 // Input stays locked after login; only a failed login closes this screen, without
                 // the callback.
-                FacebookManager.Instance.Login(delegate(bool success)
+                BusFacebookManager.Instance.Login(delegate(bool success)
                 {
                     if (!success)
                     {

@@ -48,7 +48,7 @@ namespace BR.UI
             {
                 inputActive = false;
 
-                FacebookManager.Instance.Login(delegate(bool success)
+                BusFacebookManager.Instance.Login(delegate(bool success)
                 {
                     if (!success)
                     {

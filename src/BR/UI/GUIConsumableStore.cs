@@ -91,9 +91,9 @@ namespace BR.UI {
         public override void OnCancel() {
             SoundManager.Instance.PlayButtonGeneric();
             GUIGradient.ShowGradient(0.45f, 0f, 0.25f, false, true, null, null);
-            GUIManager.instance.ReplaceUI(GUIManager.BusScenes.Initial, () => {
+            GUIManager.instance.ReplaceUI(ConstGUI.mainMenu, () => {
                 GUIGradient.ContinueGradient();
-            }, null);
+            }, (System.Action)null);
         }
 
         public void CancelConsumableAutoDrag()

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UI;
-using Common.Commands;
-using Common;
 using UnityEngine.UI;
 using BR.Endless;
 
@@ -140,33 +138,33 @@ namespace BR.UI
             switch (Configuration.currentGameMode)
             {
                 case GameMode.Endless:
-                    if (GUIManager.instance.Contains((int)GUINames.GUIGame))
+                    if (GUIManager.instance.Contains(ConstGUI.ingameEndless))
                     {
                         GUIManager.instance.BackUI();
                     }
                     else
                     {
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIGame);
+                        GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
                     }
                     break;
                 case GameMode.Mission:
-                    if (GUIManager.instance.Contains((int)GUINames.GUIGameInMissions))
+                    if (GUIManager.instance.Contains(ConstGUI.ingameMissions))
                     {
                         GUIManager.instance.BackUI();
                     }
                     else
                     {
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIGameInMissions);
+                        GUIManager.instance.ReplaceUI(ConstGUI.ingameMissions);
                     }
                     break;
                 default:
-                    if (GUIManager.instance.Contains((int)GUINames.GUIGame))
+                    if (GUIManager.instance.Contains(ConstGUI.ingameEndless))
                     {
                         GUIManager.instance.BackUI();
                     }
                     else
                     {
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIGame);
+                        GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
                     }
                     break;
             }
@@ -190,13 +188,13 @@ namespace BR.UI
                     case GameMode.Endless:
                         // The "index" extra selects the revive layout: 0 for endless and 1 for
                         // mission.
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIReviveOptions, "index", 0);
+                        GUIManager.instance.ReplaceUI(ConstGUI.revive, "index", 0);
                         break;
                     case GameMode.Mission:
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIReviveOptions, "index", 1);
+                        GUIManager.instance.ReplaceUI(ConstGUI.revive, "index", 1);
                         break;
                     default:
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUIReviveOptions, "index", 0);
+                        GUIManager.instance.ReplaceUI(ConstGUI.revive, "index", 0);
                         break;
                 }
             }
@@ -209,20 +207,20 @@ namespace BR.UI
                 {
                     if (checker.highscoreMadeInCurrentRun)
                     {
-                        GUIManager.instance.ReplaceUI((int)GUINames.GUINewHighscore);
+                        GUIManager.instance.ReplaceUI(ConstGUI.highScore);
                     }
                     else
                     {
                         switch (gameType)
                         {
                             case GameMode.Endless:
-                                GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverEndless);
+                                GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                                 break;
                             case GameMode.Mission:
-                                GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverMissions);
+                                GUIManager.instance.ReplaceUI(ConstGUI.gameoverMissions);
                                 break;
                             default:
-                                GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverEndless);
+                                GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                                 break;
                         }
                     }
@@ -232,13 +230,13 @@ namespace BR.UI
                     switch (gameType)
                     {
                         case GameMode.Endless:
-                            GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverEndless);
+                            GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                             break;
                         case GameMode.Mission:
-                            GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverMissions);
+                            GUIManager.instance.ReplaceUI(ConstGUI.gameoverMissions);
                             break;
                         default:
-                            GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverEndless);
+                            GUIManager.instance.ReplaceUI(ConstGUI.gameoverEndless);
                             break;
                     }
                 }
@@ -255,7 +253,7 @@ namespace BR.UI
 
             // The delay before showing the screen is twice m_delayShowGameOver; with the default
             // of 0.5 that is 1 second.
-            GUIManager.instance.ReplaceUI((int)GUINames.GUIGameOverMissions, false, m_delayShowGameOver * 2, null, () =>
+            GUIManager.instance.ReplaceUI(ConstGUI.gameoverMissions, false, m_delayShowGameOver * 2, null, () =>
             {
                 GUIRate.CheckShowRate("GameOver");
             });
@@ -275,10 +273,10 @@ namespace BR.UI
                 switch (Configuration.currentGameMode)
                 {
                     case GameMode.Endless:
-                        GUIManager.instance.ChangeUI((int)GUINames.GUIPauseEndless);
+                        GUIManager.instance.ChangeUI(ConstGUI.pauseEndless);
                         break;
                     case GameMode.Mission:
-                        GUIManager.instance.ChangeUI((int)GUINames.GUIPauseMissions);
+                        GUIManager.instance.ChangeUI(ConstGUI.pauseMissions);
                         break;
                 }
             }

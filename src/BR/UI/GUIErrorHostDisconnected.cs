@@ -64,16 +64,16 @@ namespace BR.UI
             if(m_IsLoadScene)
             {
                 // Only one multiplayer home is torn down: online if it is open, otherwise offline.
-                if (GUIManager.instance.Contains((int)GUIState.MULTIPLAYER_ONLINE_HOME))
+                if (GUIManager.instance.Contains(ConstGUI.multiplayerLobby))
                 {
-                    GUIManager.instance.DestroyGUI((int)GUIState.MULTIPLAYER_ONLINE_HOME);
+                    GUIManager.instance.DestroyGUI(ConstGUI.multiplayerLobby);
                 }
                 else
                 {
-                    GUIManager.instance.DestroyGUI((int)GUIState.MULTIPLAYER_OFFLINE_HOME);
+                    GUIManager.instance.DestroyGUI(ConstGUI.multiplayerHome);
                 }
                 // Returns to the Home scene through the loading screen.
-                GUIManager.instance.ShowGUIIndependent((int)GUIState.LOADING_SCENE, data: new Dictionary<object, object>{{ "gui", (int)GUIState.HOME }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
+                GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, null, new Dictionary<object, object>{{ "gui", ConstGUI.mainMenu }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
             }
             else
             {

@@ -39,7 +39,7 @@ namespace BR.UI
             // The shop popup opens only after this popup has closed.
             GUIManager.instance.BackUI(()=> 
             {
-                GUIManager.instance.ShowPopup((int)GUIState.SHOP_POPUP_PICKUP_BOX, new object[]
+                GUIManager.instance.ShowPopup(ConstGUI.buyPickupBox, new object[]
                 {
                     "OnCloseCallback",
                     new Action(()=> {

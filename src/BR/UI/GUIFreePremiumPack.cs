@@ -2,7 +2,6 @@ using System;
 using BR.Store;
 using Firebase.Analytics;
 using AlbeTix;
-using AlbeTix.Tryds;
 using AlbeTix.UnityServicesIAP;
 using Language.Components;
 using UI;

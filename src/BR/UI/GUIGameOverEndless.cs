@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using BR;
 using Facebook;
-using Common;
 using UI;
 
 namespace BR.UI
@@ -94,8 +93,8 @@ namespace BR.UI
                 // whatever that call shows first.
                 AlbeTix.BxAds.instance.OnLose(() =>
                 {
-                    GUIManager.instance.ShowGUIIndependent((int)GUINames.GUILoadScene, () => { },
-                    new Dictionary<object, object> { { "gui", (int)CommonGUINames.GUIHome}, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
+                    GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () => { },
+                    new Dictionary<object, object> { { "gui", ConstGUI.mainMenu}, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
                 });
             }
         }
@@ -111,10 +110,10 @@ namespace BR.UI
                 {
                     Configuration.currentGameMode = GameMode.Endless;
 
-                    GUIManager.instance.ShowGUIIndependent((int)CommonGUINames.GUILoadScene, () =>
+                    GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () =>
                     {
-                        GUIManager.instance.DestroyGUI((int)GUINames.GUIGameOverEndless);
-                    }, new Dictionary<object, object> { { "gui", (int)GUINames.GUIGame }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode) } });
+                        GUIManager.instance.DestroyGUI(ConstGUI.gameoverEndless);
+                    }, new Dictionary<object, object> { { "gui", ConstGUI.ingameEndless }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode) } });
                 });
 
                 // This is called straight away, without waiting for the OnLose callback.
@@ -163,7 +162,7 @@ namespace BR.UI
             }
             else
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUIFailedToLoadAD, "index", 1);
+                GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 1);
                 // This writes extras to currentGUI, which relies on ShowPopup making the new popup
                 // current.
                 PutExtra(GUIManager.instance.currentGUI, "title", Language.LanguageSettings.GetString("cancelwatchads_title_lbl"), "description", Language.LanguageSettings.GetString("cancelwatchads_description_lbl"));
@@ -213,7 +212,7 @@ namespace BR.UI
         {
             if (Singleton<FacebookManagerBase<Facebook.BusUserData>>.Instance.isPlayerLogged)
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUISharing, "index", 3);
+                GUIManager.instance.ShowPopup(ConstGUI.facebook, "index", 3);
             }
             else
             {
@@ -235,7 +234,7 @@ namespace BR.UI
             SoundManager.Instance.PlayButtonGeneric();
             GUIGradient.ShowGradient(0.25f, 0, 0.25f, false, true, null, () =>
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUIShareScreenshot, "index", 0);
+                GUIManager.instance.ShowPopup(ConstGUI.shareScreenshot, "index", 0);
                 GUIGradient.ContinueGradient();
             });
         }
@@ -299,13 +298,13 @@ namespace BR.UI
 
         private void ShowGUIShareFacebookSuccess()
         {
-            GUIManager.instance.ShowPopup((int)GUINames.GUIFailedToLoadAD, "index", 4);
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 4);
             PutExtra(GUIManager.instance.currentGUI, "descriptionId", "shared_facebook_success_lbl");
         }
 
         private void ShowGUIShareFacebookFailed()
         {
-            GUIManager.instance.ShowPopup((int)GUINames.GUIFailedToLoadAD, "index", 4);
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 4);
             PutExtra(GUIManager.instance.currentGUI, "descriptionId", "shared_facebook_failed_lbl");
         }
 
@@ -353,7 +352,7 @@ namespace BR.UI
 
             if (GUIDailyGift.isDailyGiftAvailable())
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUIDailyGift);
+                GUIManager.instance.ShowPopup(ConstGUI.dailyGift);
             }
             else if (PushManager.Instance.IsTimeToPush())
             {

@@ -1,7 +1,6 @@
 using System.Collections;
 using UI;
 using UnityEngine;
-using Common;
 using System.Collections.Generic;
 using Language.Components;
 using Facebook;
@@ -115,11 +114,11 @@ namespace BR.UI
 
         void GoLevelsMenu()
         {
-            GUIManager.instance.ShowGUIIndependent((int)GUINames.GUILoadScene, () =>
+            GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () =>
             {
-                GUIManager.instance.DestroyGUI((int)GUINames.GUIGameOverMissions);
+                GUIManager.instance.DestroyGUI(ConstGUI.gameoverMissions);
             }, new Dictionary<object, object>
-            { { "gui", (int)GUINames.GUIInGameMenu }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
+            { { "gui", ConstGUI.levelsMenu }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
         }
 
         public void RestartButtonOnClick()
@@ -146,10 +145,10 @@ namespace BR.UI
         void RestartGame()
         {
             Configuration.currentGameMode = GameMode.Mission;
-            GUIManager.instance.ShowGUIIndependent((int)GUINames.GUILoadScene, () =>
+            GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () =>
             {
-                GUIManager.instance.DestroyGUI((int)GUINames.GUIGameOverMissions);
-            }, new Dictionary<object, object> { { "gui", (int)GUINames.GUIGameInMissions }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode) } });
+                GUIManager.instance.DestroyGUI(ConstGUI.gameoverMissions);
+            }, new Dictionary<object, object> { { "gui", ConstGUI.ingameMissions }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode) } });
         }
 
         public void ContinueButtonOnClick()
@@ -177,11 +176,11 @@ namespace BR.UI
 
         public void ShareButtonOnClick()
         {
-            GUIManager.instance.ShowPopup((int)GUINames.GUISharing, "index", 3);
+            GUIManager.instance.ShowPopup(ConstGUI.facebook, "index", 3);
 
             if (Singleton<FacebookManagerBase<Facebook.BusUserData>>.Instance.isPlayerLogged)
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUISharing, "index", 3);
+                GUIManager.instance.ShowPopup(ConstGUI.facebook, "index", 3);
             }
         }
 
@@ -190,7 +189,7 @@ namespace BR.UI
             SoundManager.Instance.PlayButtonGeneric();
             GUIGradient.ShowGradient(0.25f, 0, 0.25f, false, true, null, () =>
             {
-                GUIManager.instance.ShowPopup((int)GUINames.GUIShareScreenshot, "index", 0);
+                GUIManager.instance.ShowPopup(ConstGUI.shareScreenshot, "index", 0);
                 GUIGradient.ContinueGradient();
             });
         }
@@ -211,13 +210,13 @@ namespace BR.UI
 
         private void ShowGUIShareFacebookSuccess()
         {
-            GUIManager.instance.ShowPopup((int)GUINames.GUIFailedToLoadAD, "index", 4);
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 4);
             PutExtra(GUIManager.instance.currentGUI, "descriptionId", "shared_facebook_success_lbl");
         }
 
         private void ShowGUIShareFacebookFailed()
         {
-            GUIManager.instance.ShowPopup((int)GUINames.GUIFailedToLoadAD, "index", 4);
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 4);
             PutExtra(GUIManager.instance.currentGUI, "descriptionId", "shared_facebook_failed_lbl");
         }
 

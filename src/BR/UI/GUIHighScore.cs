@@ -26,10 +26,10 @@ namespace BR.UI
             switch (Configuration.currentGameMode)
             {
                 case GameMode.Endless:
-                    screenToGo = (int)GUIScene.EndlessMenu;
+                    screenToGo = ConstGUI.gameoverEndless;
                     break;
                 case GameMode.Mission:
-                    screenToGo = (int)GUIScene.MissionMenu;
+                    screenToGo = ConstGUI.gameoverMissions;
                     break;
             }
 

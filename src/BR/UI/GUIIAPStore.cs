@@ -46,7 +46,7 @@ namespace BR.UI {
                 showPopups.Add(0);
             
             if (showPopups.Count > 0) {
-                GUIManager.instance.ShowPopup(GUIManager.BusPopup.WelcomeShop, "index", showPopups[UnityEngine.Random.Range(0, showPopups.Count)]);
+                GUIManager.instance.ShowPopup(ConstGUI.push, "index", showPopups[UnityEngine.Random.Range(0, showPopups.Count)]);
             }
             
             // Children are named and separated by ';', for example "packA;packB". Names that are

@@ -54,7 +54,7 @@ namespace BR.UI
 
         protected override void InitTutotial()
         {
-            GUIManager.instance.InsertIntoUI((int)GUIScene.EndlessTutorial);
+            GUIManager.instance.InsertIntoUI(ConstGUI.basicTutorialIngame);
         }
 
         protected override void OnGameLose()
@@ -62,13 +62,13 @@ namespace BR.UI
             base.OnGameLose();
             inputActive = false;
             // The "index" extra is 0 for endless and 1 for missions on the shared game-over path.
-            GUIManager.instance.ReplaceUI((int)GUIScene.EndlessGameOver, m_delayShowGameOver, new object[] { "index", 0 });
+            GUIManager.instance.ReplaceUI(ConstGUI.revive, m_delayShowGameOver, new object[] { "index", 0 });
         }
 
         public override void PauseButtonOnClick()
         {
             base.PauseButtonOnClick();
-            GUIManager.instance.PushUI((int)GUIScene.PauseIngameEndless);
+            GUIManager.instance.PushUI(ConstGUI.pauseEndless);
         }
     }
 }

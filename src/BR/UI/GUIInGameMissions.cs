@@ -125,13 +125,13 @@ namespace BR.UI
 
         protected override void InitTutotial()
         {
-            GUIManager.instance.InsertIntoUI((int)GUIScene.MissionsTutorial);
+            GUIManager.instance.InsertIntoUI(ConstGUI.basicTutorialIngame);
         }
 
         public override void PauseButtonOnClick()
         {
             base.PauseButtonOnClick();
-            GUIManager.instance.PushUI((int)GUIScene.PauseIngameMissions);
+            GUIManager.instance.PushUI(ConstGUI.pauseMissions);
         }
 
         protected override void OnDestroy()
@@ -152,7 +152,7 @@ namespace BR.UI
         {
             base.OnGameLose();
             inputActive = false;
-            GUIManager.instance.ReplaceUI((int)GUIScene.MissionsGameOver, m_delayShowGameOver, new object[] { "index", 1 });
+            GUIManager.instance.ReplaceUI(ConstGUI.revive, m_delayShowGameOver, new object[] { "index", 1 });
         }
 
         protected void OnGameAbortedAndGameOver()
@@ -170,7 +170,7 @@ namespace BR.UI
             Debug.Log("OnLevelCompleted");
             // Waits twice the game-over delay, 1 second with the default 0.5, before returning to
             // the mission menu and then checking the rate prompt.
-            GUIManager.instance.ReplaceUI((int)GUIScene.MissionMenu, false, m_delayShowGameOver*2,
+            GUIManager.instance.ReplaceUI(ConstGUI.gameoverMissions, false, m_delayShowGameOver*2,
                 null,
                 () => {
                     GUIRate.CheckShowRate(GUIRate.Place.GameOver);

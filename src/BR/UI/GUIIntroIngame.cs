@@ -87,10 +87,10 @@ public class GUIIntroIngame : GUIBase
             {
 
                 case GameMode.Endless:
-                    GUIManager.instance.ReplaceUI((int)GUIScene.EndlessIngame);
+                    GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
                     break;
                 case GameMode.Mission:
-                    GUIManager.instance.ReplaceUI((int)GUIScene.MissionsIngame);
+                    GUIManager.instance.ReplaceUI(ConstGUI.ingameMissions);
                     break;
             }
         }

@@ -251,7 +251,7 @@ namespace BR.UI
 			
 			if (GUIDailyGift.isDailyGiftAvailable())
 			{
-				GUIManager.instance.ShowPopup((int)GUIPopups.DailyGift, "callback", callback);
+				GUIManager.instance.ShowPopup(ConstGUI.dailyGift, "callback", callback);
 			}
 			else if (PushManager.Instance.IsTimeToPush())
 			{
@@ -269,7 +269,7 @@ namespace BR.UI
 			}
 			else if (BR.Facebook.BusFacebookManager.IsFacebookPopUpAvailable(6))
 			{
-				GUIManager.instance.ShowPopup((int) GUIPopups.Facebook, "index", 0);
+				GUIManager.instance.ShowPopup(ConstGUI.facebook, "index", 0);
 				GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "callback", callback);
 			}
 			else
@@ -483,7 +483,7 @@ namespace BR.UI
 		{
 			SoundManager.Instance.PlayButtonGeneric();
 			GUIGradient.ShowGradient(0.25f, 0f, 0.25f, false, true);
-			GUIManager.instance.ReplaceUI((int)GUIGui.iOS, () =>
+			GUIManager.instance.ReplaceUI(ConstGUI.mainMenu, () =>
 			{
 				// The home screen is reloaded only when leaving from the Missions scene; otherwise
 				// the iOS GUI replaces this one in the current scene.

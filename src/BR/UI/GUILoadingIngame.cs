@@ -147,11 +147,11 @@ namespace BR.UI
 				if (m_guiId != -1)
 				{
 					//ADD USE OF OBJ EXTRAS USED TO SEND PARAMETERS TO THE NEW UI
-					GUIManager.instance.ReplaceUI(m_guiId, dataNewGui: m_dataNewGui);
+					GUIManager.instance.ReplaceUI(m_guiId, true, 0, null, null, m_dataNewGui);
 				}
 				else
 				{
-					GUIManager.instance.ReplaceUI((int)GUIGui.iOS);
+					GUIManager.instance.ReplaceUI(ConstGUI.mainMenu);
 				}
 			}
 
@@ -165,11 +165,11 @@ namespace BR.UI
 			{
 				if (m_guiId != -1)
 				{
-					GUIManager.instance.ReplaceUI(m_guiId, dataNewGui: m_dataNewGui);
+					GUIManager.instance.ReplaceUI(m_guiId, true, 0, null, null, m_dataNewGui);
 				}
 				else
 				{
-					GUIManager.instance.ReplaceUI((int)GUIGui.iOS);
+					GUIManager.instance.ReplaceUI(ConstGUI.mainMenu);
 				}
 			}
 

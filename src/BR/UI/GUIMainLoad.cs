@@ -7,15 +7,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 
 using UI;
-using AlbeTix.Logs;
 using AlbeTix;
-using BR.UI.MenuPromotion;
 using AlbeTix.CrossPromotion;
 using BR.Store;
-using BR.Store.Gems;
 
-using BR.Common;
-using BR.Analytics;
 using BR.GPGS;
 
 using ToggleG = Singleton<FirebaseRemoteConfigManager>;
@@ -255,7 +250,7 @@ namespace BR.UI
 			{
 				AnalyticsEventSender.Instance.LogEvent("Load_callback");
 			}
-			if (GUIManager.instance.currentGUIId == (int)GUIGui.iOS)
+			if (GUIManager.instance.currentGUIId == ConstGUI.mainMenu)
 			{
 				return;
 			}
@@ -264,7 +259,7 @@ namespace BR.UI
 		
 		private void OnApplicationFocus(bool hasFocus)
 		{
-			if (GUIManager.instance.currentGUIId == (int)GUIGui.iOS)
+			if (GUIManager.instance.currentGUIId == ConstGUI.mainMenu)
 			{
 				return;
 			}
@@ -292,7 +287,7 @@ namespace BR.UI
 			Destroy(gameObject);
 			SceneManager.UnloadSceneAsync("Main");
 			SceneManager.SetActiveScene(m_nextScene);
-			GUIManager.instance.ReplaceUI((int)GUIGui.iOS);
+			GUIManager.instance.ReplaceUI(ConstGUI.mainMenu);
 		}
 
 		void OnLoaded(System.Action callback)

@@ -66,7 +66,7 @@ namespace BR.UI
         {
             SoundManager.Instance.PlayButtonGeneric();
 
-            GUIManager.instance.ShowPopup(GUIId.GUIShop);
+            GUIManager.instance.ShowPopup(ConstGUI.inapStore);
         }
 
         public void ButtonConsumableShopOnClick()
@@ -74,10 +74,10 @@ namespace BR.UI
             SoundManager.Instance.PlayButtonGeneric();
 
 			GUIGradient.ShowGradient(0.25f, 0f, 0.25f, false, true, null, null);
-			GUIManager.instance.ReplaceUI(GUIId.GUIStoreMenu, delegate
+			GUIManager.instance.ReplaceUI(ConstGUI.consumableShop, delegate
 			{
 				GUIGradient.ContinueGradient();
-			}, null);
+			}, (System.Action)null);
         }
 
         public void ButtonShopCustomOnClick()
@@ -86,7 +86,7 @@ namespace BR.UI
                 SoundManager.Instance.PlayButtonGeneric();
 
                 GUIGradient.ShowGradient(0.25f, 0f, 0.25f, false, true, null, null);
-				GUIManager.instance.ReplaceUI(GUIId.GUIShopMenu, delegate
+				GUIManager.instance.ReplaceUI(ConstGUI.customizerStore, delegate
 				{
 					GUIGradient.ContinueGradient();
 				}, null, "index", 0);
@@ -97,7 +97,7 @@ namespace BR.UI
         {
 			SoundManager.Instance.PlayButtonGeneric();
 
-            GUIManager.instance.ShowPopup(GUIId.STORE_CONFIG);
+            GUIManager.instance.ShowPopup(ConstGUI.config);
         }
 
         public void ButtonLevelsMenu()
@@ -117,7 +117,7 @@ namespace BR.UI
             {
                 AnalyticsEventSender.Instance.LogEvent("levels_selection");
 				GUIGradient.ShowGradient(0.25f, 0f, 0.25f, false, true, null, null);
-				GUIManager.instance.ReplaceUI(GUIId.LevelMiniMap, delegate
+				GUIManager.instance.ReplaceUI(ConstGUI.levelsMenu, delegate
 				{
 					GUIGradient.ContinueGradient();
 				}, delegate
@@ -151,15 +151,15 @@ namespace BR.UI
                 {
                     Configuration.currentGameMode = GameMode.Multiplayer;
                     GUIGradient.ShowGradient(0.25f, 0f, 0.25f, false, true, null, null);
-                    GUIManager.instance.ReplaceUI(GUIId.MultiRoomSearching, delegate
+                    GUIManager.instance.ReplaceUI(ConstGUI.multiplayerHome, delegate
                     {
                         GUIGradient.ContinueGradient();
-                    }, null);
+                    }, (System.Action)null);
                 }
             }
             else
             {
-                GUIManager.instance.ShowPopup(GUIId.GUIGenericTwoButtons, "index", 0);
+                GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 0);
                 const string ID_MESSAGE = "btnmultiplayer_locked_lbl";
 
                 object[] aParameter =
@@ -201,7 +201,7 @@ namespace BR.UI
                 {
                     System.Action gameAction = LoadGame;
 
-                    GUIManager.instance.ShowPopup(GUIId.GUITutorialSetEndless, "index", 4);
+                    GUIManager.instance.ShowPopup(ConstGUI.sets, "index", 4);
                     // When the set popup is shown, it starts the game through this callback rather
                     // than the menu doing so.
                     GUIManager.instance.currentGUI.PutExtra("callback", gameAction);
@@ -223,14 +223,14 @@ namespace BR.UI
 		{
 			Configuration.currentGameMode = GameMode.Endless;
 
-			GUIManager.instance.ShowGUIIndependent(GUIId.GUILoadingIngame, delegate
+			GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, delegate
 			{
 				// Runs when the independent loading GUI has finished and removes it.
 				GUIManager.instance.DestroyGUI(GUIManager.instance.LGUILoadingIndependnet);
 			}, new Dictionary<object, object>
 					{
 						{
-							"gui", GUIId.GUIIngame
+							"gui", ConstGUI.ingameEndless
 						},
 						{
                             "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode)
@@ -257,7 +257,7 @@ namespace BR.UI
             if (GUIFreePremiumPack.CheckIsActiveFreePremiumPack() && premiumPack.stock != premiumStockOld &&
             FilePlayerPrefs.GetInt("free_premium_pack_pushed", 0) == 0)
             {
-                GUIManager.instance.ShowPopup(GUIId.OneButton, "index", 4);
+                GUIManager.instance.ShowPopup(ConstGUI.push, "index", 4);
                 // The pushed flags are stored as soon as the popup is shown, so each offer is
                 // pushed once per install even if it is dismissed without buying.
                 FilePlayerPrefs.SetInt("free_premium_pack_pushed", 1);
@@ -267,13 +267,13 @@ namespace BR.UI
             }
             else if (GUI_OneTimeOfferPack.CheckIsActiveOneTimeOfferPack() && PlayerPrefs.GetInt("one_time_offer_pushed") == 0)
             {
-                GUIManager.instance.ShowPopup(GUIId.OneButton, "index", 3);
+                GUIManager.instance.ShowPopup(ConstGUI.push, "index", 3);
                 PlayerPrefs.SetInt("one_time_offer_pushed", 1);
                 m_IsPushed = true;
             }
             else if (GUISubscriptionPopup.IsSubscriptionAvailable() && PlayerPrefs.GetInt("subscription_1_pushed") == 0)
             {
-                GUIManager.instance.ShowPopup(GUIId.OneButton, "index", 5);
+                GUIManager.instance.ShowPopup(ConstGUI.push, "index", 5);
                 // Marks the subscription popup as shown automatically rather than opened by the
                 // player.
                 GUIManager.instance.currentGUI.PutExtra("is_pushed", true);
@@ -287,13 +287,13 @@ namespace BR.UI
                 FilePlayerPrefs.GetBool("multiplayer_unlock_pushed", false) == false)
                 {
                     SendAnalyticsMultiplayerUnlock();
-                    GUIManager.instance.ShowPopup(GUIId.GUIGenericTwoButtons, "index", 0);
+                    GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 0);
                     GUIManager.instance.currentGUI.PutExtra("descriptionId", "multiplayer_unlocked_lbl");
                     FilePlayerPrefs.SetBool("multiplayer_unlock_pushed", true);
                 }
                 else if (GUIDailyGift.isDailyGiftAvailable())
                 {
-                    GUIManager.instance.ShowPopup(GUIId.GUIDailyGift);
+                    GUIManager.instance.ShowPopup(ConstGUI.dailyGift);
                 }
                 else if (PushManager.Instance.IsTimeToPush())
                 {
@@ -301,7 +301,7 @@ namespace BR.UI
                 }
                 else if (BusFacebookManager.IsFacebookPopUpAvailable(1))
                 {
-                    GUIManager.instance.ShowPopup(GUIId.GUIFacebook, "index", 1);
+                    GUIManager.instance.ShowPopup(ConstGUI.facebook, "index", 1);
                 }
                 else
                 {
@@ -322,7 +322,7 @@ namespace BR.UI
             }
             else if (Singleton<FirebaseRemoteConfigManager>.Instance.GetValueBool("exitpopup_enable"))
             {
-                GUIManager.instance.ShowPopup(GUIId.GUIGenericTwoButtons, "index", 7);
+                GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 7);
                 GUIManager.instance.currentGUI.PutExtra(
                         "descriptionId", "guigeneric_exitgamedescription_lbl",
                         "closePressYes", false,
@@ -387,7 +387,7 @@ namespace BR.UI
                 FilePlayerPrefs.GetBool("multiplayer_unlock_pushed", false) == false)
             {
                 SendAnalyticsMultiplayerUnlock();
-                GUIManager.instance.ShowPopup(GUIId.GUIGenericTwoButtons, "index", 0);
+                GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 0);
                 GUIManager.instance.currentGUI.PutExtra("descriptionId", "multiplayer_unlocked_lbl");
                 FilePlayerPrefs.SetBool("multiplayer_unlock_pushed", true);
             }
@@ -586,13 +586,13 @@ namespace BR.UI
             // then called from the completion callback.
             BusRush.MiniGame.GameManager.autoInit = false;
 
-            GUIManager.instance.ShowGUIIndependent(GUIId.GUILoadingIngame, delegate
+            GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, delegate
             {
                 GUIManager.instance.DestroyGUI(GUIManager.instance.LGUILoadingIndependnet);
             }, new Dictionary<object, object>
                 {
                     {
-                        "gui", GUIId.GUIMiniGame
+                        "gui", ConstGUI.changeOrientation
                     },
                     {
                         "sceneName", "MiniGame"

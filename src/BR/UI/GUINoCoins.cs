@@ -1,4 +1,5 @@
 using SimpleScrollSnap;
+using AlbeTix;
 using Language;
 using Language.Components;
 using UI;
@@ -115,12 +116,12 @@ namespace BR.UI
 				{
 					// The success notice opens only after this popup has closed, so it is not
 					// stacked under it.
-					GUIManager.instance.ShowPopup(GUIId.GUINotification, "index", 2);
+					GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 2);
 				});
 			}
             else
             {
-                GUIManager.instance.ShowPopup(GUIId.GUIGenericTwoButtons, "index", 1);
+                GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, "index", 1);
                 GUIManager.instance.currentGUI.PutExtra("title", LanguageSettings.GetString("cancelwatchads_title_lbl"), 
                               "description", LanguageSettings.GetString("cancelwatchads_description_lbl"));
             }
@@ -140,9 +141,9 @@ namespace BR.UI
             {
                 // If the shop is already below on the stack, going back reaches it instead of
                 // opening a second one.
-                if (!GUIManager.instance.Contains(GUIId.GUIShop))
+                if (!GUIManager.instance.Contains(ConstGUI.inapStore))
                 {
-                    GUIManager.instance.ShowPopup(GUIId.GUIShop,
+                    GUIManager.instance.ShowPopup(ConstGUI.inapStore,
                         "focusChild", "PremiumCoinsPack1Panel",
                         "removeChilds", "StarterPack1Panel;StarterPack2Panel;Coinspack1PremiumPanel;Coinspack2PremiumPanel;Coinspack3PremiumPanel",
                         "hideRewarded", m_hideRewardedInStore);
@@ -156,9 +157,9 @@ namespace BR.UI
             {
                 GUIManager.instance.BackUI(delegate
                     {
-                        if (!GUIManager.instance.Contains(GUIId.GUIShop))
+                        if (!GUIManager.instance.Contains(ConstGUI.inapStore))
                         {
-                            GUIManager.instance.ShowPopup(GUIId.GUIShop,
+                            GUIManager.instance.ShowPopup(ConstGUI.inapStore,
                                 "focusChild", "PremiumCoinsPack1Panel",
                                 "removeChilds", "StarterPack1Panel;StarterPack2Panel",
                                 "hideRewarded", m_hideRewardedInStore);

@@ -49,11 +49,11 @@ namespace BR.UI
                 BusInventory.Instance.BuyPremiumCoinsIAP(premiumProduct.id, (success) =>
                 {
                     if (success) {
-                        GUIManager.instance.ShowPopup(GUIId.GUINotification, "index", 1);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 1);
                         GUIManager.instance.currentGUI.PutExtra("callbackOnClose", new Action(GuiTransactionSuccessClosed));
                     } else
                     {
-                        GUIManager.instance.ShowPopup(GUIId.GUINotification, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                     }
                 });
             }
@@ -82,9 +82,9 @@ namespace BR.UI
             SoundManager.Instance.PlayButtonGeneric();
             // If the shop is already below on the stack, going back reaches it instead of opening
             // a second shop.
-            if (!GUIManager.instance.Contains(GUIId.GUIShop))
+            if (!GUIManager.instance.Contains(ConstGUI.inapStore))
             {
-                GUIManager.instance.ShowPopup(GUIId.GUIShop,
+                GUIManager.instance.ShowPopup(ConstGUI.inapStore,
                     "focusChild", "PremiumCoinsPack1Panel",
                     "removeChilds", "StarterPack1Panel;StarterPack2Panel;Coinspack1PremiumPanel;Coinspack2PremiumPanel;Coinspack3PremiumPanel",
                     "hideRewarded", true);

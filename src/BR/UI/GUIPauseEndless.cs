@@ -57,7 +57,7 @@ namespace BR.UI {
 
             // Runs right after OnLose is called, not after the ad, so the stats are read from the
             // current run before any scene change.
-            if (Configuration.lastCompletedBasicTutorialPhase >= BasicTutorialPhase.PhaseComplete) {
+            if (Configuration.lastCompletedBasicTutorialPhase >= TutorialPhase.Completed) {
                 EndlessGameRules egr = EndlessGameRules.current;
 
                 Dictionary<string, object> parameters = new Dictionary<string, object>()
@@ -115,7 +115,7 @@ namespace BR.UI {
                     , new Dictionary<object, object>() { { "gui", 1 }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
             });
 
-            if (Configuration.lastCompletedBasicTutorialPhase >= BasicTutorialPhase.PhaseComplete) {
+            if (Configuration.lastCompletedBasicTutorialPhase >= TutorialPhase.Completed) {
                 EndlessGameRules egr = EndlessGameRules.current;
 
                 Dictionary<string, object> parameters = new Dictionary<string, object>()

@@ -72,7 +72,7 @@ namespace BR.UI
 		{
 			SoundManager.Instance.PlayButtonGeneric();
 
-			global::UI.GUIManager.instance.ChangeUI((int)global::UI.GUIId.Popup36, "timeScale", 0.0f, "time", 1.0f);
+			global::UI.GUIManager.instance.ChangeUI(ConstGUI.counterDown, "timeScale", 0.0f, "time", 1.0f);
 			
 			AlbeTix.BxAds.instance.OnEnterIngame();
 
@@ -89,10 +89,10 @@ namespace BR.UI
 			Messenger.Broadcast((uint)BusEvent.GameStateEvents.GameAborted);
 			m_pressBtnRestart = true;
 			AlbeTix.BxAds.instance.OnLose(() => {
-				global::UI.GUIManager.instance.ShowGUIIndependent((int)global::UI.GUIId.Popup37, () => {
-					global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup20);
-					global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup10);
-				}, new Dictionary<object, object>() { { "gui", (int)global::UI.GUIId.Popup10 }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode)} });
+				global::UI.GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () => {
+					global::UI.GUIManager.instance.DestroyGUI(ConstGUI.pauseMissions);
+					global::UI.GUIManager.instance.DestroyGUI(ConstGUI.ingameMissions);
+				}, new Dictionary<object, object>() { { "gui", ConstGUI.ingameMissions }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode)} });
 			});
 			AlbeTix.BxAds.instance.OnEnterIngame();
 		}
@@ -106,10 +106,10 @@ namespace BR.UI
 
 			Messenger.Broadcast((uint)BusEvent.GameStateEvents.GameAborted);
 			AlbeTix.BxAds.instance.OnLose(() => {
-				global::UI.GUIManager.instance.ShowGUIIndependent((int)global::UI.GUIId.Popup37, () => {
-					global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup20);
-					global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup10);
-				}, new Dictionary<object, object>() { { "gui", (int)global::UI.GUIId.Popup3 }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
+				global::UI.GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () => {
+					global::UI.GUIManager.instance.DestroyGUI(ConstGUI.pauseMissions);
+					global::UI.GUIManager.instance.DestroyGUI(ConstGUI.ingameMissions);
+				}, new Dictionary<object, object>() { { "gui", ConstGUI.levelsMenu }, { "sceneName", "Home" }, { "isReplaceBeforeChangeScene", true } });
 			});
 		}
 		

@@ -1,5 +1,3 @@
-using AlbeTix.RCHelper;
-using AlbeTix.UIKitMobile;
 using BR.Store;
 using I2.Loc;
 using UI;
@@ -35,9 +33,9 @@ namespace BR.UI
         {
             // If the store is already in the stack, this popup is closed back to it with
             // closeByFocus set instead of opening a second store.
-            if (!GUIManager.instance.Contains(GUIIndex.GUIIAPStore))
+            if (!GUIManager.instance.Contains(ConstGUI.inapStore))
             {
-                GUIManager.instance.ReplaceUI(GUIIndex.GUIIAPStore, new object[]{"index", 0});
+                GUIManager.instance.ReplaceUI(ConstGUI.inapStore, new object[]{"index", 0});
             }
             else
             {

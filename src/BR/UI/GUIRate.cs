@@ -1,7 +1,5 @@
 using System;
 using AlbeTix;
-using AlbeTix.Analytic;
-using AlbeTix.Tryds;
 using UI;
 using UnityEngine;
 
@@ -19,6 +17,14 @@ namespace BR.UI
             rateFeedback = 1,
             rateGooglePlay = 2,
             rateThanksFeedback = 3
+        }
+
+        /// <summary>
+        /// Where the prompt is offered; the name is matched against "rate_show_interfaces".
+        /// </summary>
+        public enum Place
+        {
+            GameOver
         }
 
         static bool rateShowedThisSession = false;
@@ -80,8 +86,13 @@ namespace BR.UI
             {
                 var guiIndex = GetRateSubGui();
                 if (guiIndex >= 0)
-                    GUIManager.instance.ShowPopup((int)PopupType.RateGame, "index", guiIndex);
+                    GUIManager.instance.ShowPopup(ConstGUI.rate, "index", guiIndex);
             }
+        }
+
+        public static void CheckShowRate(Place place)
+        {
+            CheckShowRate(place.ToString());
         }
 
         public void CloseButtonOnClick()

@@ -1,5 +1,3 @@
-using AlbeTix.RCHelper;
-using AlbeTix.UIKitMobile;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

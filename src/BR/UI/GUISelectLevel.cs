@@ -49,7 +49,7 @@ namespace BR.UI
 			if ( isTrySetAvailable )
 			{
 				System.Action _callback = LoadGame;
-				global::UI.GUIManager.instance.ShowPopup((int)global::UI.GUIId.Popup38, "index", 4);
+				global::UI.GUIManager.instance.ShowPopup(ConstGUI.sets, "index", 4);
 				global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI, "callback", _callback);
 			}
 			else
@@ -62,10 +62,10 @@ namespace BR.UI
 		{
 			// Must be set before GetGameSceneName reads it, so the mission scene is chosen.
 			Configuration.currentGameMode = GameMode.Mission;
-			global::UI.GUIManager.instance.ShowGUIIndependent((int)global::UI.GUIId.Popup37, () => {
-				global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup3);
-				global::UI.GUIManager.instance.DestroyGUI((int)global::UI.GUIId.Popup29);
-			}, new Dictionary<object, object>() { { "gui", (int)global::UI.GUIId.Popup10 }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode)} });
+			global::UI.GUIManager.instance.ShowGUIIndependent(ConstGUI.loadingIngame, () => {
+				global::UI.GUIManager.instance.DestroyGUI(ConstGUI.levelsMenu);
+				global::UI.GUIManager.instance.DestroyGUI(ConstGUI.selectLevel);
+			}, new Dictionary<object, object>() { { "gui", ConstGUI.ingameMissions }, { "sceneName", GameManager.Instance.GetGameSceneName(Configuration.currentGameMode)} });
 		
 			AlbeTix.BxAds.instance.OnEnterIngame();
 		}

@@ -1,4 +1,3 @@
-using AlbeTix.Crossmedia.PromotionCrossmedia;
 using UnityEngine;
 using UnityEngine.UI;
 using BR.Store;

@@ -1,5 +1,4 @@
 using BR.Facebook;
-using BxPopup;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -69,7 +68,7 @@ namespace BR.UI
         public void ShareButtonOnClick()
         {
             // No input lock here, unlike the image share.
-            FacebookManager.Instance.PublishFeed(m_message.text, delegate(bool result)
+            BusFacebookManager.Instance.PublishFeed(m_message.text, delegate(bool result)
             {
                 // The result popup opens only after this screen has closed.
                 GUIManager.instance.BackUI(delegate()
@@ -101,7 +100,7 @@ namespace BR.UI
                     // The PNG goes in an "image" multipart field; this file name is sent with it.
                     form.AddBinaryData("image", dataBytes, "BusRush2.png");
 
-                    FacebookManager.Instance.PublishPhoto(m_message.text, form, delegate (bool result) {
+                    BusFacebookManager.Instance.PublishPhoto(m_message.text, form, delegate (bool result) {
                         GUIManager.instance.BackUI(delegate () {
                             if (result) {
                                 // Mode 0 means sharing from a mission or endless run, 1 from
@@ -150,9 +149,9 @@ namespace BR.UI
 
         private void ShowGUIShareFacebookSuccess(System.Action callback = null)
         {
-            GUIManager.instance.ShowPopup(GUIManager.GUI_NAMES.CONFIRMATION_POPUP, new object[]
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, new object[]
                     {
-                        "index", (int)ConfirmationPopup.TYPE_BUTTONS.OK
+                        "index", ConstGUI.PopupGeneric.acceptNoTitleFacebook
                     });
             // Extras go to the popup just opened, so this must follow ShowPopup.
             GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[]
@@ -164,9 +163,9 @@ namespace BR.UI
 
         private void ShowGUIShareFacebookFailed()
         {
-            GUIManager.instance.ShowPopup(GUIManager.GUI_NAMES.CONFIRMATION_POPUP, new object[]
+            GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, new object[]
                     {
-                        "index", (int)ConfirmationPopup.TYPE_BUTTONS.OK
+                        "index", ConstGUI.PopupGeneric.acceptNoTitleFacebook
                     });
             GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[]
                     {

@@ -1,5 +1,4 @@
 using BR.Store;
-using AlbeTix.Database;
 using AlbeTix.Store;
 using System.Collections;
 using System.Linq;
@@ -90,9 +89,9 @@ namespace BR.UI {
             SoundManager.Instance.PlayButtonGeneric();
 
             GUIGradient.ShowGradient(0.35f, 0f, 0.25f, false, true, null, null);
-            GUIManager.instance.ReplaceUI(GUIManager.BusScenes.Initial, () => {
+            GUIManager.instance.ReplaceUI(ConstGUI.mainMenu, () => {
                 GUIGradient.ContinueGradient();
-            }, null);
+            }, (System.Action)null);
         }
 
         public override void OnCancel() {

@@ -127,7 +127,7 @@ namespace BR.UI
                 }
                 else
                 {
-                    m_PriceText.text = product.currencyCode + " " + product.price.ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
+                    m_PriceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency(product.price, Language.LanguageSettings.currentLanguage);
                 }
             }
         }
@@ -152,7 +152,7 @@ namespace BR.UI
                 {
                     if (success)
                     {
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 1);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 1);
                         var product = BusInventory.Instance.FindProductIAP(m_ProductId);
                         // The purchase event takes the store's ISO currency code and localized
                         // price, read again after the purchase.
@@ -160,7 +160,7 @@ namespace BR.UI
                     }
                     else
                     {
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                     }
 
                     // Runs on both outcomes so the result pop-up always gets the close callback.

@@ -26,7 +26,7 @@ namespace BR.UI
 		UIBrush m_brushTicket;
 		
 		[SerializeField]
-		RandomGameObjectGetter m_randomPrize;
+		BR.Utils.RandomGameObjectGetter m_randomPrize;
 		
 		[SerializeField]
 		float m_pencentageScraping = 0.35f;

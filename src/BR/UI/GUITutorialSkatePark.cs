@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-using BR.Localization;
 
 namespace BR.UI
 {

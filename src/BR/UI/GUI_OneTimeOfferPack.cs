@@ -213,12 +213,12 @@ namespace BR.UI
                 {
                     if (success)
                     {
-                        GUIManager.instance.ShowPopup(GUIPopupType.IAP_Confirm, "index", 1);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 1);
                         GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "callbackOnClose", m_callbackOnClose);
                     }
                     else
                     {
-                        GUIManager.instance.ShowPopup(GUIPopupType.IAP_Confirm, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                         GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "callbackOnClose", m_callbackOnClose);
                     }
                 });

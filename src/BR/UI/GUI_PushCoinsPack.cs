@@ -1,10 +1,7 @@
 using System;
 using AlbeTix;
 using AlbeTix.UnityServicesIAP;
-using BR.Languages;
 using BR.Store;
-using AlbeTix.Analytic;
-using AlbeTix.Tryds;
 using Language;
 using TMPro;
 using UI;
@@ -116,7 +113,7 @@ namespace BR.UI
                     {
                         // Index 1 selects the success panel of the result pop-up, index 0 the
                         // failure panel.
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 1);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 1);
                         GUIManager.instance.currentGUI.PutExtra("callbackOnClose", m_callbackOnClose);
                         // Only a successful purchase removes the offer, so after a failure it can
                         // still be shown.
@@ -124,7 +121,7 @@ namespace BR.UI
                     }
                     else
                     {
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                         GUIManager.instance.currentGUI.PutExtra("callbackOnClose", m_callbackOnClose);
                     }
 
@@ -149,8 +146,8 @@ namespace BR.UI
         private void SetOfferPrice(UnityIAPProduct product)
         {
             // The old price is shown as double the real one plus 0.01, e.g. 4.99 becomes 9.99.
-            m_lastPriceText.text = product.currencyCode + " " + (product.price*2 + 0.01f).ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
-            m_priceText.text = product.currencyCode + " " + product.price.ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
+            m_lastPriceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency((product.price*2 + 0.01f), Language.LanguageSettings.currentLanguage);
+            m_priceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency(product.price, Language.LanguageSettings.currentLanguage);
         }
         
         protected virtual void PriceUpdatedCallback(UnityIAPProduct product)
@@ -158,8 +155,8 @@ namespace BR.UI
             // Updates for other products arrive on the same event and are ignored.
             if (product.id.Equals(m_IAPId))
             {
-                m_lastPriceText.text = product.currencyCode + " " + (product.price * 2 + 0.01f).ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
-                m_priceText.text = product.currencyCode + " " + product.price.ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
+                m_lastPriceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency((product.price * 2 + 0.01f), Language.LanguageSettings.currentLanguage);
+                m_priceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency(product.price, Language.LanguageSettings.currentLanguage);
             }
         }
 

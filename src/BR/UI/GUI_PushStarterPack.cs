@@ -1,6 +1,5 @@
 using System;
 using BR.Store;
-using BR.Analytics;
 using AlbeTix.UnityServicesIAP;
 using System.Collections;
 using AlbeTix;
@@ -135,12 +134,12 @@ namespace BR.UI
                     {
                         // Index 3 selects the starter pack result panel, which also receives the
                         // product to list what was granted.
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 3);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 3);
                         GUIManager.instance.currentGUI.PutExtra("product", BusInventory.Instance.FindProductIAP(m_starterPackId), "callbackOnClose", m_callbackOnClose);
                     }
                     else
                     {
-                        GUIManager.instance.ShowPopup((int)PopupType.ResultPremiumCoins, "index", 0);
+                        GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, "index", 0);
                         GUIManager.instance.currentGUI.PutExtra("callbackOnClose", m_callbackOnClose);
                     }
                 });
@@ -168,8 +167,8 @@ namespace BR.UI
                 {
                     m_lastPriceText.enabled = true;
                     // The old price is double the real one plus 0.01, e.g. 2.99 becomes 5.99.
-                    m_lastPriceText.text = product.currencyCode + " " + (product.price * 2 + 0.01f).ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
-                    m_priceText.text = product.currencyCode + " " + product.price.ConvertNumberToCurrency(Language.LanguageSettings.currentLanguage);
+                    m_lastPriceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency((product.price * 2 + 0.01f), Language.LanguageSettings.currentLanguage);
+                    m_priceText.text = product.currencyCode + " " + LanguageUtils.ConvertNumberToCurrency(product.price, Language.LanguageSettings.currentLanguage);
                 }
             }
         }

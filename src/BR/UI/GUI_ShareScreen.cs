@@ -1,5 +1,4 @@
 using BR;
-using Shared;
 using UnityEngine;
 using UnityEngine.UI;
 using UI;

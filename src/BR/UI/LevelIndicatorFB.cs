@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using BR.Facebook;
-using BR.Localization;
 
 namespace BR.UI
 {

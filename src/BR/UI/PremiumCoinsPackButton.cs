@@ -4,9 +4,7 @@ using UI;
 using I2.Loc;
 using Language;
 using AlbeTix;
-using AlbeTix.RCHelper;
 using AlbeTix.Store;
-using AlbeTix.Scenes;
 using AlbeTix.UnityServicesIAP;
 using BR.Store;
 using UnityEngine;
@@ -118,11 +116,11 @@ namespace BR.UI
             {
                 if (success)
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionSuccess, new object[]{"index", 1});
+                    GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, new object[]{"index", 1});
                 }
                 else
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.IAPTransactionSuccess, new object[]{"index", 0});
+                    GUIManager.instance.ShowPopup(ConstGUI.transactionInfo, new object[]{"index", 0});
                 }
             });
         }

@@ -25,12 +25,12 @@ namespace BR.UI
             {
                 if (success)
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.GenericSuccessPayment, new object[] {"index", 0});
+                    GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, new object[] {"index", 0});
                     GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[] { "descriptionId", "global_restoresuccess_lbl" });
                 }
                 else
                 {
-                    GUIManager.instance.ShowPopup(GUIIndex.GenericSuccessPayment, new object[] { "index", 0 });
+                    GUIManager.instance.ShowPopup(ConstGUI.popupGeneric, new object[] { "index", 0 });
                     GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, new object[] { "descriptionId", "global_restorefailed_lbl" });
                 }
             });

@@ -117,7 +117,7 @@ namespace Bus.Achievement
         /// </summary>
         /// <param name="progress">Progress.</param>
         /// <param name="callback">Callback.</param>
-        protected void ReportProgress(float progress, Action<bool> callback)
+        protected void ReportProgress(float progress, Action<bool> callback = null)
         {
             GetCompleted(delegate (bool completed)
                     {

@@ -61,7 +61,7 @@ namespace Bus.Achievement
             }
             
             // Parts that belong to no set never affect this achievement.
-            if ((product as BusCharacterCustomizationPartProduct).set == CharacterCustomizationSet.NONE)
+            if ((product as BusCharacterCustomizationPartProduct).set == CharacterCustomizationSet.None)
             {
                 return;
             }

@@ -61,7 +61,7 @@ namespace Bus.Achievement
                 return;
             }
             
-            if ((product as BusCharacterCustomizationPartProduct).set == CharacterCustomizationSet.NONE)
+            if ((product as BusCharacterCustomizationPartProduct).set == CharacterCustomizationSet.None)
             {
                 return;
             }

@@ -122,7 +122,7 @@ namespace BusRush.MiniGame {
                 callback();
         }
 
-        public void ZoomSize(float size, float time, System.Action callback)
+        public void ZoomSize(float size, float time, System.Action callback = null)
         {
             StopAllCoroutines();
             StartCoroutine(ZoomSizeCoroutine(size, time, callback));
@@ -224,7 +224,7 @@ namespace BusRush.MiniGame {
                 callback();
         }
 
-        public void SetGameCamera(float time, System.Action callback)
+        public void SetGameCamera(float time, System.Action callback = null)
         {
             StopAllCoroutines();
             StartCoroutine(SetGameCameraCoroutine(time, callback));

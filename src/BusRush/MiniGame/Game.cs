@@ -5,6 +5,7 @@ using UnityEngine;
 using BR;
 using BR.Store;
 using Random = UnityEngine.Random;
+using BusRush.MiniGame.UI;
 
 namespace BusRush.MiniGame
 {
@@ -488,7 +489,7 @@ namespace BusRush.MiniGame
             ///<init collectable list
             m_collectableGrabbed = new List<CollectableInfo>();
             // Entries are added in reverse enum order. Lookups go by type, not by index.
-            for (int i = (int)CollectableType.count - 1; i >= 0; --i)
+            for (int i = (int)CollectableType.max - 1; i >= 0; --i)
             {
                 m_collectableGrabbed.Add(new CollectableInfo()
                 {

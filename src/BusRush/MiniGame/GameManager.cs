@@ -2,7 +2,6 @@ using System;
 using BR;
 using Language;
 using UI;
-using BusRush.MiniGame.Map;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -120,7 +119,7 @@ namespace BusRush.MiniGame
 			HideAll();
 			// Leaving waits for the player to rotate the device to portrait; the callback loads
 			// the Home scene.
-			GUIManager.instance.ShowPopup(Popups.DeviceOrientation, "device_rotation_target", UnityEngine.DeviceOrientation.Portrait, "change_rotation_complete", new System.Action(() =>
+			GUIManager.instance.ShowPopup(ConstGUI.changeOrientation, "device_rotation_target", UnityEngine.DeviceOrientation.Portrait, "change_rotation_complete", new System.Action(() =>
 				{
 					// Subscribed before LoadScene so the handler sees the Home scene load.
 					SceneManager.sceneLoaded += SceneManager_sceneLoaded;

@@ -1,7 +1,6 @@
 using BusRush;
 using UnityEngine;
 using UnityEngine.UI;
-using HCPool;
 using Language.Components;
 
 namespace BusRush.MiniGame

@@ -2,7 +2,6 @@ using BusRush;
 using UnityEngine;
 using UnityEngine.UI;
 using BR;
-using HCPool;
 using Language.Components;
 
 namespace BusRush.MiniGame

@@ -1,4 +1,3 @@
-using Language.Interfaces;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

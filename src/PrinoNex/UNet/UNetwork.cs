@@ -528,12 +528,12 @@ namespace PrinoNex.UNet
                 m_connectedClientIdMap[connectionId] : "unknown";
         }
         
-        public void Send(string messageId, byte[] data, bool reliable, string destination = "broadcast")
+        public void Send(string messageId, byte[] data, bool reliable, string clientIdTarget = "broadcast")
         {
             Send(messageId,
                 data,
                 reliable,
-                destination,
+                clientIdTarget,
                 localClientId);
         }
 

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-namespace VALVINOR.Endless {
-    using VALVINOR;
+namespace BR.Endless {
+    using BR;
     /// <summary>
     /// Keeps the best distance in memory. It loads it once in Awake and writes it back when a run
     /// ends, restarts or is aborted.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VALVINOR.GUI
+namespace BR.GUI
 {
     /// <summary>Clase generica para el control de los power-ups desde el HUD.</summary>
     public abstract class PowerUpTimer :MonoBehaviour

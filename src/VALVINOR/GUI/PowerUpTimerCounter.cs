@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace VALVINOR.GUI
+namespace BR.GUI
 {
     /// <summary>
     /// Implementación de la clase generica para mostrar contadores.

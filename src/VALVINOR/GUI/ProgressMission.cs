@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace VALVINOR.GUI
+namespace BR.GUI
 {
     public class ProgressMission : MonoBehaviour {
 

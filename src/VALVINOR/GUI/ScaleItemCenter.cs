@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace VALVINOR.GUI
+namespace BR.GUI
 {
     /// <summary>
     /// Clase para escalar los items de un Scroll segun su posición con respecto al punto central.

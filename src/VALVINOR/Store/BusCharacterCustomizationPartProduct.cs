@@ -1,7 +1,7 @@
 using UnityEngine;
 using AlbeTix.Store;
 
-namespace VALVINOR.Store
+namespace BR.Store
 {
     [System.Serializable]
     public class BusCharacterCustomizationPartProduct : BusTypedProduct<CharacterCustomizationType>
@@ -12,7 +12,7 @@ namespace VALVINOR.Store
         public CharacterType characterType;
 
         [SerializeField, HideInInspector]
-        public CustomizationPart customizationPart = null;
+        public CustomizationPart customizationPart;
 
         /// <summary>
         /// Max stock is fixed at 1, so Give never holds more than one of a part.

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace VALVINOR.Store
+namespace BR.Store
 {
     [System.Serializable]
     public class BusProduct : AlbeTix.Store.Product

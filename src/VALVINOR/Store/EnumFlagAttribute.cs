@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VALVINOR.Store
+namespace BR.Store
 {
     /// <summary>
     /// Marker with no members; it only tags a field as a PropertyAttribute.

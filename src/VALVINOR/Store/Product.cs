@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace VALVINOR.Store
+namespace BR.Store
 {
 	/// <summary>
 	/// Product that also carries a serialized value of type T next to the base product data.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VALVINOR.UI
+namespace BR.UI
 {
     /// <summary>
     /// Endless-mode tutorial overlay. It shows each early phase as it starts and destroys itself

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace VALVINOR.UI
+namespace BR.UI
 {
     /// <summary>
     /// Scrolls the vertical ScrollRect to bring a child of the button container into view, either

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace VALVINOR.UI
+namespace BR.UI
 {
 	/// <summary>
 	/// The Image is what the EventSystem raycasts, so drag events reach this component only while

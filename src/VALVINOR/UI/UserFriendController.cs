@@ -1,14 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using VALVINOR.Facebook;
+using BR.Facebook;
 using Facebook;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Action = System.Action;
 using Random = UnityEngine.Random;
 
-namespace VALVINOR.UI
+namespace BR.UI
 {
     /// <summary>
     /// Tracks the nearest friend whose high score is above the current distance. It shows the
@@ -40,9 +40,9 @@ namespace VALVINOR.UI
             // to distance updates.
             yield return new WaitForSeconds(0.5f);
 
-            if (FacebookManager.Instance.isPlayerLogged)
+            if (BusFacebookManager.Instance.isPlayerLogged)
             {
-                FacebookManager.Instance.GetUserFriendsData(delegate(IList<BusUserData> busUsersData)
+                BusFacebookManager.Instance.GetUserFriendsData(delegate(IList<BusUserData> busUsersData)
                 {
                     if (busUsersData != null)
                     {
@@ -79,7 +79,7 @@ namespace VALVINOR.UI
             base.OnDestroy();
 
             // Removes the listener under the same logged-in condition that added it.
-            if (FacebookManager.Instance != null && FacebookManager.Instance.isPlayerLogged)
+            if (BusFacebookManager.Instance != null && BusFacebookManager.Instance.isPlayerLogged)
             {
                 Messenger.RemoveListener<float>((uint)BusEvent.CharacterEvents.DistanceUpdated, OnDistanceChanged);
             }
@@ -99,7 +99,7 @@ namespace VALVINOR.UI
                 m_currentUserToReach = GetNextUserFriendToReach(distance);
                 if (m_currentUserToReach != null)
                 {
-                    FacebookManager.Instance.GetUserPicture(m_currentUserToReach.userId, delegate(Sprite picture)
+                    BusFacebookManager.Instance.GetUserPicture(m_currentUserToReach.userId, delegate(Sprite picture)
                     {
                         m_userFriendEndless.SetPicture(picture);
                     });

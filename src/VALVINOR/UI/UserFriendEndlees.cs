@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-namespace VALVINOR.UI
+namespace BR.UI
 {
     public class UserFriendEndlees : MonoBehaviour
     {

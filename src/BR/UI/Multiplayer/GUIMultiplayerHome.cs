@@ -2,7 +2,6 @@ using BR.Store;
 using System.Collections.Generic;
 using System.Linq;
 using UI;
-using UI.Multiplayer;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -618,7 +617,7 @@ namespace BR.UI.Multiplayer
 				{
 					GUIManager.instance.ShowPopup(20, "index", 1);
 					// This marks the popup that was just shown so it does not load a scene.
-					GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, 1, "is_load_scene", false);
+					GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "is_load_scene", false);
 				}
 			}
 			else

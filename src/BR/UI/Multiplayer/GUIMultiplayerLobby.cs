@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using RalreZo;
 using System;
 using BR.Multiplayer;
-using NetworkPlayer = BR.Multiplayer.NetworkPlayer;
 
 namespace BR.UI.Multiplayer
 {
@@ -139,8 +138,8 @@ namespace BR.UI.Multiplayer
                                 }
                                 else
                                 {
-                                    GUIManager.instance.ShowPopup((int) Screens.NoConnection,
-                                        "index", (int) NoConnectionMessageType.MultiplayerNotFound);
+                                    GUIManager.instance.ShowPopup(ConstGUI.error,
+                                        "index", ConstGUI.Error.ConnectionError);
                                     GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI,
                                         "isTimeScale0", false);
                                     Messenger.Broadcast<string>((uint) MultiplayerEvents.GameRulesEvents.PlayerDisconnected, result.Error);
@@ -156,8 +155,8 @@ namespace BR.UI.Multiplayer
                     }
                     else
                     {
-                        GUIManager.instance.ShowPopup((int) Screens.NoConnection,
-                            "index", (int) NoConnectionMessageType.MultiplayerNotFound);
+                        GUIManager.instance.ShowPopup(ConstGUI.error,
+                            "index", ConstGUI.Error.ConnectionError);
                         GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "isTimeScale0", false);
                     }
                 }));
@@ -178,7 +177,7 @@ namespace BR.UI.Multiplayer
             }
             else
             {
-                GUIManager.instance.ShowPopup((int)Screens.NoConnection, "index", (int)NoConnectionMessageType.MultiplayerNotFound);
+                GUIManager.instance.ShowPopup(ConstGUI.error, "index", ConstGUI.Error.ConnectionError);
                 GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "isTimeScale0", false, "errorMessage", error);
             }
         }
@@ -341,7 +340,7 @@ namespace BR.UI.Multiplayer
                 inputActive = false;
                 MultiplayerSessionManager.CloseCurrentSession();
                 GUIGradient.ShowGradient(0.01f, 0f, 0.25f, false, true);
-                GUIManager.instance.ReplaceUI((int)Screens.MULTIPLAYER_GRID_SCREEN, () =>
+                GUIManager.instance.ReplaceUI(ConstGUI.multiplayerHome, () =>
                 {
                     SceneManager.LoadScene("Home");
                     GUIGradient.ContinueGradient();
@@ -443,7 +442,7 @@ namespace BR.UI.Multiplayer
             // freeing a panel.
             if (string.IsNullOrEmpty(network.localClientId))
             {
-                GUIManager.instance.ShowPopup((int)Screens.NoConnection, "index", (int)NoConnectionMessageType.MultiplayerNotFound);
+                GUIManager.instance.ShowPopup(ConstGUI.error, "index", ConstGUI.Error.ConnectionError);
                 GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "isTimeScale0", false);
             }
             else
@@ -529,9 +528,9 @@ namespace BR.UI.Multiplayer
         private void CloseMultiplayerGame()
         {
             // The guard stops a pause and a lost connection from stacking two popups.
-            if (!GUIManager.instance.Contains((int)Screens.NoConnection))
+            if (!GUIManager.instance.Contains(ConstGUI.error))
             {
-                GUIManager.instance.ShowPopup((int)Screens.NoConnection, "index", (int)NoConnectionMessageType.MultiplayerNotFound);
+                GUIManager.instance.ShowPopup(ConstGUI.error, "index", ConstGUI.Error.ConnectionError);
                 GUISubGUIBase.PutExtra(GUIManager.instance.currentGUI, "isTimeScale0", true);
                 Messenger.Broadcast<string>((uint)MultiplayerEvents.GameRulesEvents.PlayerDisconnected, "Error: Party Offline Lost Focus");
             }

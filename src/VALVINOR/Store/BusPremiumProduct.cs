@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace VALVINOR.Store
+namespace BR.Store
 {
     /// <summary>
     /// Pack that grants currencies and products. Every granted amount is scaled by the remote

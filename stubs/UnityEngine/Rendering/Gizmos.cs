@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Gizmos (Unity engine): editor drawing, nothing is drawn in a player; colour and matrix are kept.
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+}

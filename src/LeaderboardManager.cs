@@ -40,7 +40,7 @@ public class LeaderboardManager : MonoBehaviour
                 // never posted.
                 if (highscoreChecker.highscoreMadeInCurrentRun)
                 {
-                    BR.GPGS.SocialManager.Instance.ReportScore(highscoreChecker.highScore, "YOUR_LEADERBOARD_ID", (bool success) => 
+                    BR.GPGS.SocialManager.Instance.ReportScore((long)highscoreChecker.highScore, "YOUR_LEADERBOARD_ID", (bool success) => 
                     {
                     });
                 }

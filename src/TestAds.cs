@@ -36,10 +36,7 @@ public class TestAds : MonoBehaviour
     {
         // The callback is routed through the main-thread dispatcher before msgBox is touched,
         // because Unity UI may only be changed on the main thread.
-        BxAds.instance.ShowInterstitial((sender, args) => UnityMainThreadDispatcher.Instance.Enqueue(() =>
-        {
-            msgBox.text = "Interstitial Showed!";
-        }));
+        BxAds.instance.ShowInterstitial(interstitialShowed, interstitialClosed);
     }
 
     public void ShowRewarded()
@@ -48,8 +45,8 @@ public class TestAds : MonoBehaviour
         // one.
         m_gotReward = false;
         // Only the second callback records the reward; the first does nothing.
-        BxAds.instance.ShowRewardedVideo((sender, args) => { },
-            (sender, args) => { m_gotReward = true; });
+        BxAds.instance.ShowRewardedAd(provider => { },
+            reward => { m_gotReward = true; });
     }
 
     public void ShowBanner()

@@ -92,6 +92,21 @@ namespace AlbeTix
       return value;
     }
 
+    /// <summary>
+    /// The "count#url#imageUrl#..." line kept under "crosspromotion", as the standalone config
+    /// keeps it; empty when the server sent none.
+    /// </summary>
+    public string GetCrossPromotionString () {
+      return GetStringProperty("crosspromotion", string.Empty);
+    }
+
+    /// <summary>
+    /// Only the value 1 of "cross_promotion_enabled" enables it, as in the standalone config.
+    /// </summary>
+    public bool IsCrossPromotionEnabled () {
+      return GetIntProperty("cross_promotion_enabled", 0) == 1;
+    }
+
     public bool IsAvailable () {
       bool value = false;
       value = androidObj.CallStatic<bool>("isAdsServerConnectionAvalaible");

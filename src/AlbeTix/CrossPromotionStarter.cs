@@ -1,4 +1,4 @@
-using CrossPromotion;
+using AlbeTix.CrossPromotion;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UI = UnityEngine.UI;
 using AlbeTix;
+using AlbeTix.CrossPromotion;
 using System.Collections;
 using System.Collections.Generic;
 

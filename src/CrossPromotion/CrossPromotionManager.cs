@@ -1,18 +1,44 @@
 using UnityEngine;
 using AlbeTix;
+using System;
 using System.Collections.Generic;
 
-namespace CrossPromotion
+namespace AlbeTix.CrossPromotion
 {
 	/// <summary>
 	/// Singleton that holds the parsed ad list, downloads the images one by one, and gives out the
 	/// next ready ad to one waiting callback.
+	/// One manager for both cross-promotions: the bubble one (namespace CrossPromotion: SetAds,
+	/// GetNextAd(GetNextAdDelegate)) and the views one (ads and proxy from Initialize, views made
+	/// from prefabs by InstantiateAd, shown-state kept on the ads).
 	/// </summary>
 	public class CrossPromotionManager : MonoBehaviour
 	{
 		public delegate void GetNextAdDelegate(CrossPromotionAd crossPromotionAd);
 		
 		private static CrossPromotionManager s_instance;
+
+		[SerializeField]
+		private AdType m_AdType;
+
+		[SerializeField]
+		private List<ACPView> m_AdPrefabs = new List<ACPView>();
+
+		[SerializeField]
+		private Transform m_AdParent;
+
+		[SerializeField]
+		private GameObject m_InfoPanel;
+
+		private ICrossPromotionProxy m_Proxy;
+		private ACPView m_AdShown;
+		private GameObject m_InfoPanelInstance;
+
+		private AdType m_NextAdType;
+		private Action<CrossPromotionAd> m_NextAdCallback = null;
+
+		public event Action<CrossPromotionAd> onAdClicked;
+		public event Action<GameObject> onInfoPanelShowed;
 
 		private bool isInitialized;
 
@@ -43,6 +69,27 @@ namespace CrossPromotion
 		public static CrossPromotionManager GetInstance()
 		{
 			return s_instance;
+		}
+
+		public static CrossPromotionManager Instance
+		{
+			get { return s_instance; }
+		}
+
+		/// <summary>
+		/// Null until Initialize(list, proxy) is called.
+		/// </summary>
+		public ICrossPromotionProxy proxy
+		{
+			get { return m_Proxy; }
+		}
+
+		/// <summary>
+		/// The kind of view InstantiateAd() makes; set on the manager in the scene.
+		/// </summary>
+		public AdType adType
+		{
+			get { return m_AdType; }
 		}
 		
 		void Awake()
@@ -101,6 +148,25 @@ namespace CrossPromotion
 			}
 		}
 
+		/// <summary>
+		/// Takes the proxy's list as it is (the proxy keeps handing out the same list) and starts
+		/// the image downloads.
+		/// </summary>
+		public void Initialize(List<CrossPromotionAd> ads, ICrossPromotionProxy proxy)
+		{
+			this.m_Proxy = proxy;
+			this._adsList = ads;
+			this._downloadIndex = 0;
+			this._currentIndex = 0;
+			isInitialized = true;
+
+			if(!this._imagesDownloadStarted)
+			{
+				this._imagesDownloadStarted = true;
+				this.DownloadNextAdImage();
+			}
+		}
+
 		private void DownloadNextAdImage()
 		{
 			if(this._downloadIndex < this._adsList.Count)
@@ -119,6 +185,7 @@ namespace CrossPromotion
 				this._downloadIndex++;
 		
 			this.GetNextAd();
+			this.GiveNextAdOfType();
 			this.DownloadNextAdImage();
 		}
 
@@ -154,6 +221,158 @@ namespace CrossPromotion
 			}
 		}
 
+		/// <summary>
+		/// Gives callback the first downloaded ad of type not shown yet; without one it waits for
+		/// the next finished download. A new request replaces a waiting one.
+		/// </summary>
+		public void GetNextAd(AdType type, Action<CrossPromotionAd> callback)
+		{
+			if(!this._imagesDownloadStarted)
+			{
+				this._imagesDownloadStarted = true;
+				this.DownloadNextAdImage();
+			}
+
+			this.m_NextAdType = type;
+			this.m_NextAdCallback = callback;
+
+			this.GiveNextAdOfType();
+		}
+
+		private void GiveNextAdOfType()
+		{
+			if(this.m_NextAdCallback == null)
+				return;
+
+			CrossPromotionAd ad = this._adsList.Find(x => x.adType == this.m_NextAdType && !x.isShowed && x.IsAvailable());
+			if(ad != null)
+			{
+				Action<CrossPromotionAd> callback = this.m_NextAdCallback;
+				this.m_NextAdCallback = null;
+				callback(ad);
+			}
+		}
+
+		/// <summary>
+		/// True while an ad of adType has not been shown yet (downloaded or still downloading;
+		/// failed downloads leave the list).
+		/// </summary>
+		public bool HasAdAvailable()
+		{
+			return this._adsList.Exists(x => x.adType == this.m_AdType && !x.isShowed);
+		}
+
+		public void RestartAdShowed(AdType type)
+		{
+			foreach(CrossPromotionAd ad in this._adsList)
+			{
+				if(ad.adType == type)
+					ad.isShowed = false;
+			}
+		}
+
+		public ACPView InstantiateAd()
+		{
+			return this.InstantiateAd(this.m_AdType);
+		}
+
+		/// <summary>
+		/// Makes the view of type from its prefab. Nothing is made (null) while another view is
+		/// shown, without a prefab of that type, or, for views that show downloaded ads (all but
+		/// LoadScreen, which brings its own games), before an image of that type has arrived.
+		/// </summary>
+		public ACPView InstantiateAd(AdType type)
+		{
+			if(this.m_AdShown != null)
+				return null;
+
+			if(type != AdType.LoadScreen && !this._adsList.Exists(x => x.adType == type && x.IsAvailable()))
+				return null;
+
+			ACPView prefab = this.m_AdPrefabs.Find(x => x != null && x.adType == type);
+			if(prefab == null)
+				return null;
+
+			ACPView view = this.m_AdParent != null ? Instantiate(prefab, this.m_AdParent) : Instantiate(prefab);
+			view.adClosed += () => this.OnAdViewClosed(view);
+			this.m_AdShown = view;
+			return view;
+		}
+
+		private void OnAdViewClosed(ACPView view)
+		{
+			if(object.ReferenceEquals(this.m_AdShown, view))
+			{
+				this.m_AdShown = null;
+				this.m_NextAdCallback = null;
+			}
+		}
+
+		public bool ExistAdsShown()
+		{
+			return this.m_AdShown != null || this.m_InfoPanelInstance != null;
+		}
+
+		/// <summary>
+		/// Back press: closes the info panel when it is open, else the shown view.
+		/// </summary>
+		public void CloseAdShown()
+		{
+			if(this.m_InfoPanelInstance != null)
+			{
+				Destroy(this.m_InfoPanelInstance);
+				this.m_InfoPanelInstance = null;
+			}
+			else if(this.m_AdShown != null)
+			{
+				Destroy(this.m_AdShown.gameObject);
+				this.m_AdShown = null;
+				this.m_NextAdCallback = null;
+			}
+		}
+
+		/// <summary>
+		/// Removes the shown view and the info panel, e.g. when the screen under them loses focus.
+		/// </summary>
+		public void DestroyAd()
+		{
+			if(this.m_InfoPanelInstance != null)
+			{
+				Destroy(this.m_InfoPanelInstance);
+				this.m_InfoPanelInstance = null;
+			}
+
+			if(this.m_AdShown != null)
+			{
+				Destroy(this.m_AdShown.gameObject);
+				this.m_AdShown = null;
+			}
+			this.m_NextAdCallback = null;
+		}
+
+		/// <summary>
+		/// Opens the ad's store page and tells the listeners (analytics).
+		/// </summary>
+		public void AdOnClick(CrossPromotionAd ad)
+		{
+			ad.isShowed = true;
+			Application.OpenURL(ad.url);
+
+			if(this.onAdClicked != null)
+				this.onAdClicked(ad);
+		}
+
+		public void ShowInfoPanel()
+		{
+			if(this.m_InfoPanelInstance != null || this.m_InfoPanel == null)
+				return;
+
+			this.m_InfoPanelInstance = Instantiate(this.m_InfoPanel);
+
+			if(this.onInfoPanelShowed != null)
+				this.onInfoPanelShowed(this.m_InfoPanelInstance);
+		}
+
 		public void RestartAdSequence()
 		{
 			this._currentIndex = 0;
@@ -161,9 +380,9 @@ namespace CrossPromotion
 
 		public void ExitBubbleMode()
 		{
-			CrossPromotionController[] controllers = FindObjectsOfType<CrossPromotionController>();
+			global::CrossPromotion.CrossPromotionController[] controllers = FindObjectsOfType<global::CrossPromotion.CrossPromotionController>();
 			
-			foreach(CrossPromotionController c in controllers)
+			foreach(global::CrossPromotion.CrossPromotionController c in controllers)
 			{
 				c.OnBackgroundTouch();
 				c.OnBackgroundRelease();

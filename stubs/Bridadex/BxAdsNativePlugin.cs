@@ -14,10 +14,15 @@ namespace Bridadex
         static bool s_requested;
         static bool s_executed;
 
+        /// <summary>What the game last set with SetAdsEnabled (the native side keeps it).</summary>
+        public static bool AdsEnabled { get; private set; } = true;
+
         static BxAdsNativePlugin()
         {
-            Engine.Resetting += () => { s_requested = false; s_executed = false; };
+            Engine.Resetting += () => { s_requested = false; s_executed = false; AdsEnabled = true; };
         }
+
+        public static void SetAdsEnabled(bool enabled) { AdsEnabled = enabled; }
 
         static void Request()
         {
@@ -29,6 +34,25 @@ namespace Bridadex
                 var receiver = GameObject.Find("BxAds");
                 if (receiver != null)
                     receiver.SendMessage("onAdsServerRequestCompleted", "", SendMessageOptions.DontRequireReceiver);
+            });
+        }
+
+        // Show requests: no ad is filled, so the native side answers in the next frame that the ad closed
+        // without showing, as it does when it has nothing to show.
+        public static void OnLoaded() { Closed("onAdLoadClosedResult", ""); }
+        public static void OnWin(int a, int b) { Closed("onAdWinClosedResult", ""); }
+        public static void OnDie(int a, int b) { Closed("onAdLoseClosedResult", ""); }
+        public static void OnApplicationExit() { Closed("onAdExitClosedResult", ""); }
+        public static void showInterstitial(int placement) { Closed("onInterstitialClosed", "network=0"); }
+        public static void ShowRewardedAd(string name) { Closed("onAdRewardedClosedResult", "false"); }
+
+        static void Closed(string callback, string data)
+        {
+            Engine.NextFrame(() =>
+            {
+                var receiver = GameObject.Find("BxAds");
+                if (receiver != null)
+                    receiver.SendMessage(callback, data, SendMessageOptions.DontRequireReceiver);
             });
         }
 

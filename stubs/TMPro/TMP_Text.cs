@@ -6,33 +6,33 @@ namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic
     {
-        [SerializeField] protected string m_text = string.Empty;
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected bool m_enableVertexGradient;
-        [SerializeField] protected TMP_ColorGradient m_fontColorGradientPreset;
-        [SerializeField] protected VertexGradient m_fontColorGradient = new VertexGradient(Color.white);
-        [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected bool m_enableAutoSizing;
-        [SerializeField] protected float m_fontSizeMin = 18f;
-        [SerializeField] protected float m_fontSizeMax = 72f;
-        [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
-        [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-        [SerializeField] protected float m_characterSpacing;
-        [SerializeField] protected float m_wordSpacing;
-        [SerializeField] protected float m_lineSpacing;
-        [SerializeField] protected float m_paragraphSpacing;
-        [SerializeField] protected bool m_enableWordWrapping = true;
-        [SerializeField] protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
-        [SerializeField] protected TextureMappingOptions m_horizontalMapping = TextureMappingOptions.Character;
-        [SerializeField] protected TextureMappingOptions m_verticalMapping = TextureMappingOptions.Character;
-        [SerializeField] protected bool m_enableKerning = true;
-        [SerializeField] protected bool m_enableExtraPadding;
-        [SerializeField] protected Vector4 m_margin;
-        [SerializeField] protected VertexSortingOrder m_geometrySortingOrder = VertexSortingOrder.Normal;
-        [SerializeField] protected bool m_isRichText = true;
-        [SerializeField] protected bool m_parseCtrlCharacters = true;
-        [SerializeField] protected bool m_useMaxVisibleDescender = true;
-        [SerializeField] protected TMP_SpriteAsset m_spriteAsset;
+        [SerializeField] private string m_text = string.Empty;
+        [SerializeField] private TMP_FontAsset m_fontAsset;
+        [SerializeField] private bool m_enableVertexGradient;
+        [SerializeField] private TMP_ColorGradient m_fontColorGradientPreset;
+        [SerializeField] private VertexGradient m_fontColorGradient = new VertexGradient(Color.white);
+        [SerializeField] private float m_fontSize = 36f;
+        [SerializeField] private bool m_enableAutoSizing;
+        [SerializeField] private float m_fontSizeMin = 18f;
+        [SerializeField] private float m_fontSizeMax = 72f;
+        [SerializeField] private FontStyles m_fontStyle = FontStyles.Normal;
+        [SerializeField] private TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
+        [SerializeField] private float m_characterSpacing;
+        [SerializeField] private float m_wordSpacing;
+        [SerializeField] private float m_lineSpacing;
+        [SerializeField] private float m_paragraphSpacing;
+        [SerializeField] private bool m_enableWordWrapping = true;
+        [SerializeField] private TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
+        [SerializeField] private TextureMappingOptions m_horizontalMapping = TextureMappingOptions.Character;
+        [SerializeField] private TextureMappingOptions m_verticalMapping = TextureMappingOptions.Character;
+        [SerializeField] private bool m_enableKerning = true;
+        [SerializeField] private bool m_enableExtraPadding;
+        [SerializeField] private Vector4 m_margin;
+        [SerializeField] private VertexSortingOrder m_geometrySortingOrder = VertexSortingOrder.Normal;
+        [SerializeField] private bool m_isRichText = true;
+        [SerializeField] private bool m_parseCtrlCharacters = true;
+        [SerializeField] private bool m_useMaxVisibleDescender = true;
+        [SerializeField] private TMP_SpriteAsset m_spriteAsset;
 
         /// <summary>The shown string; null is kept as empty.</summary>
         public virtual string text { get => m_text; set => m_text = value ?? string.Empty; }

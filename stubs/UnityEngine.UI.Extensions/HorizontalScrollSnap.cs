@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Extensions.HorizontalScrollSnap (Unity UI Extensions): a carousel of pages side by side in the ScrollRect's
-// content; GoToScreen moves the content to a page at transitionSpeed, a drag ends on the nearest page, and the page events fire for real.
+// Stand-in for UnityEngine.UI.Extensions.HorizontalScrollSnap (Unity UI Extensions): pages side by side in the ScrollRect's content; GoToScreen moves to a page at transitionSpeed, a drag ends on the nearest page, the page events fire for real.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -20,7 +20,7 @@ namespace UnityEngine
         Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29,
         Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36,
         Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41,
-        Unknown = 42, Hindi = 43,
+        Unknown = 42, Hindi = 43, Serbian = 44,
         [Obsolete("Use Hungarian instead")] Hugarian = 18
     }
 

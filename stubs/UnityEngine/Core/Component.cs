@@ -48,6 +48,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
         public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
+        public void GetComponents(Type type, List<Component> results) { results.Clear(); results.AddRange(m_gameObject.GetComponents(type)); }
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public Component GetComponentInChildren(Type type) => m_gameObject.GetComponentInChildren(type, false);

@@ -27,22 +27,22 @@ namespace UnityEngine.EventSystems
         /// <summary>True while a selection change is sending its Deselect/Select.</summary>
         public bool alreadySelecting => m_SelectionGuard;
 
-        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        /// <summary>Selects the object: Deselect goes to the one selected before, then Select to this one.</summary>
+        public void SetSelectedGameObject(GameObject selected)
         {
             if (m_SelectionGuard)
             {
-                Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
+                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
                 return;
             }
             m_SelectionGuard = true;
+            var eventData = new BaseEventData(this);
             try
             {
                 if (selected == m_CurrentSelected) return;
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+                ExecuteEvents.Execute(m_CurrentSelected, eventData, ExecuteEvents.deselectHandler);
                 m_CurrentSelected = selected;
-                ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+                ExecuteEvents.Execute(m_CurrentSelected, eventData, ExecuteEvents.selectHandler);
             }
             finally
             {

@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine.UI.Button (Unity UI): a click (pointer or submit) on an active, interactable button runs onClick's listeners.
+// Stand-in for UnityEngine.UI.Button (Unity UI): a click on an active, interactable button runs onClick's listeners.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -27,7 +27,5 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             Press();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 }

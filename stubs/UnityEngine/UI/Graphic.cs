@@ -15,12 +15,12 @@ namespace UnityEngine.UI
             Engine.Resetting += () => s_DefaultUI = null;
         }
 
-        [SerializeField] protected Material m_Material;
+        [SerializeField] private Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
         /// <summary>The material UI elements share when none is set (named as Unity names it).</summary>
-        public static Material defaultGraphicMaterial
+        static Material defaultGraphicMaterial
         {
             get
             {
@@ -32,11 +32,9 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
 
-        public virtual Material defaultMaterial => defaultGraphicMaterial;
-
         public virtual Material material
         {
-            get => m_Material != null ? m_Material : defaultMaterial;
+            get => m_Material != null ? m_Material : defaultGraphicMaterial;
             set => m_Material = value;
         }
 
@@ -46,8 +44,5 @@ namespace UnityEngine.UI
     /// <summary>A Graphic that a Mask can clip.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
     }
 }

@@ -7,12 +7,12 @@ namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
+        public enum ContentType { Standard = 0, IntegerNumber = 2, DecimalNumber = 3 }
 
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
-        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
@@ -37,19 +37,12 @@ namespace UnityEngine.UI
 
         string Filter(string value)
         {
-            if (m_ContentType != ContentType.IntegerNumber && m_ContentType != ContentType.DecimalNumber && m_ContentType != ContentType.Pin
-                && m_ContentType != ContentType.Alphanumeric)
-                return value;
+            if (m_ContentType != ContentType.IntegerNumber && m_ContentType != ContentType.DecimalNumber) return value;
             var sb = new StringBuilder(value.Length);
             foreach (char c in value)
             {
                 if (char.IsDigit(c) && c <= '9') { sb.Append(c); continue; }
-                if (m_ContentType == ContentType.Alphanumeric)
-                {
-                    if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z')) sb.Append(c);
-                    continue;
-                }
-                if (c == '-' && m_ContentType != ContentType.Pin && sb.Length == 0) { sb.Append(c); continue; }
+                if (c == '-' && sb.Length == 0) { sb.Append(c); continue; }
                 if ((c == '.' || c == ',') && m_ContentType == ContentType.DecimalNumber && sb.ToString().IndexOfAny(new[] { '.', ',' }) < 0) sb.Append(c);
             }
             return sb.ToString();

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect (Unity UI): moves its content for drags, inertia and the elastic/clamped limits, and reports
-// the normalized scroll position through onValueChanged, with Unity's arithmetic; no rendering.
+// Stand-in for UnityEngine.UI.ScrollRect (Unity UI): moves its content for drags, inertia and the elastic/clamped limits, and reports the normalized position through onValueChanged; no rendering.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

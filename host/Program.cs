@@ -1,13 +1,13 @@
-// The start: does Unity's part for the boot and no more. It registers the scenes that the boot flow loads,
-// with the objects each holds and the serialized values they need, loads the first scene (index 0), runs
-// frames and prints the log; it stops once the game's own code has loaded scene 3 ("Main"), or after a
-// bounded game time.
+// The start: does Unity's part for the boot and no more. It registers the scenes of the build (Scenes.cs) with the
+// objects each holds and the serialized values they need, loads the first scene (index 0), runs frames and prints
+// the log; it stops once the game's own code has opened the main menu, or after a bounded game time.
 using System;
 using System.Collections.Generic;
 using AlbeTix;
+using BR.UI;
 using Language;
+using UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -16,25 +16,65 @@ public static class Program
     public static int Main()
     {
         Engine.Reset();
-        RegisterScenes();
-        Engine.LoadSceneNow(0);
-        bool reached = Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 3, MaxSeconds);
+        bool reached = StartToMainMenu(MaxSeconds);
         Console.WriteLine(reached
-            ? $"Boot reached scene 3 \"Main\" after {Time.unscaledTime:0.00} s of game time."
-            : $"Boot did not reach scene 3 within {MaxSeconds} s.");
+            ? $"The main menu is open after {Time.unscaledTime:0.00} s of game time (scene \"{UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}\")."
+            : $"The main menu did not open within {MaxSeconds} s of game time.");
         return reached ? 0 : 1;
     }
 
-    /// <summary>The scenes of the build settings that the boot flow loads, as Unity would load them.</summary>
+    /// <summary>
+    /// Registers the scenes, loads scene 0 and runs frames until the main menu is open (its Start, Focus and OpenGUI
+    /// have run); false if it did not open within maxSeconds of game time.
+    /// </summary>
+    public static bool StartToMainMenu(float maxSeconds = 60f)
+    {
+        RegisterScenes();
+        Engine.LoadSceneNow(0);
+        return RunToMainMenu(maxSeconds);
+    }
+
+    /// <summary>Runs frames until the main menu GUIManager put on its stack has opened (one frame after it is put there).</summary>
+    public static bool RunToMainMenu(float maxSeconds = 60f)
+    {
+        if (!Engine.RunUntil(MainMenuOnStack, maxSeconds)) return false;
+        Engine.Frame();
+        return true;
+    }
+
+    /// <summary>True while GUIManager has the main menu on its stack (it opens in the frame after it is put there).</summary>
+    public static bool MainMenuOnStack() => GUIManager.instance != null && GUIManager.instance.guiStack.Contains(ConstGUI.mainMenu);
+
+    /// <summary>The scenes of the build settings as Unity would load them (the boot flow, Home, the scenes the menu leads to), and the level assets.</summary>
     public static void RegisterScenes()
     {
+        DefineLayers();
+        Catalogue.RegisterLevels();
         Engine.RegisterScene("sceneZero", 0, BuildBootScene);
         Engine.RegisterScene("sceneAds", 1, () => { });
         Engine.RegisterScene("testAds", 2, () => { });
-        Engine.RegisterScene("Main", 3, () => { });
+        Engine.RegisterScene("Main", 3, Scenes.BuildMainScene);
+        Engine.RegisterScene("Home", 4, Scenes.BuildHomeScene);
+        Engine.RegisterScene(Scenes.Endless, 5, () => { });
+        Engine.RegisterScene(Scenes.Missions, 6, () => { });
+        Engine.RegisterScene(Scenes.MultiplayerLobby, 7, () => { });
+        Engine.RegisterScene(Scenes.MultiplayerOffline, 8, () => { });
+        Engine.RegisterScene(Scenes.MiniGame, 9, () => { });
     }
 
-    /// <summary>Scene 0: the boot objects. Those that call DontDestroyOnLoad carry the others across loads.</summary>
+    /// <summary>The project's layers that the code names (its tag manager).</summary>
+    public static void DefineLayers()
+    {
+        Engine.DefineLayer(8, "Character");
+        Engine.DefineLayer(9, "Floor");
+        Engine.DefineLayer(10, "Obstacle");
+        Engine.DefineLayer(11, "UI3D");
+    }
+
+    /// <summary>
+    /// Scene 0: the boot objects. Those that call DontDestroyOnLoad carry their object across loads; the remote config
+    /// manager sits on an object of its own and goes with the scene (Main brings its own).
+    /// </summary>
     public static void BuildBootScene()
     {
         var ads = new GameObject("BxAds");
@@ -42,13 +82,17 @@ public static class Program
         ads.AddComponent<BxRemoteConfig>();
         ads.AddComponent<NativeMessageReceiver>();
 
+        var remoteConfig = new GameObject("FirebaseRemoteConfig");
+        Engine.SetField(remoteConfig.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
+
         var boot = new GameObject("GameInit");
         boot.AddComponent<SceneDirector>();
-        boot.AddComponent<GameManager>();
+        // The game scene of each mode (GameMode: 0 Endless, 1 Mission, 2 Multiplayer).
+        JsonUtility.FromJsonOverwrite("{\"m_modes\":[{\"mode\":0,\"scene\":\"" + Scenes.Endless + "\"},{\"mode\":1,\"scene\":\""
+            + Scenes.Missions + "\"},{\"mode\":2,\"scene\":\"" + Scenes.MultiplayerOffline + "\"}]}", boot.AddComponent<GameManager>());
         boot.AddComponent<UnityMainThreadDispatcher>();
         boot.AddComponent<BxNativeLanguage>();
         boot.AddComponent<InitializeLanguage>();
-        Engine.SetField(boot.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
         var prefs = boot.AddComponent<FilePlayerPrefsInitialized>();
         Engine.SetField(prefs, "m_filePlayerPrefsSetting", Engine.CreateAsset<FilePlayerPrefsSetting>(s => s.isEncrypted = true));
         Engine.SetField(prefs, "m_keyToCheck", "SessionCounter");

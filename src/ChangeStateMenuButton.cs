@@ -4,7 +4,7 @@ public class ChangeStateMenuButton : MonoBehaviour
 {
     [SerializeField]
     private string m_VarServer;
-    public int serverPos { get; private set; }
+    public int serverPos { get; private set; } = -1;
 
     private void Awake()
     {
@@ -21,8 +21,8 @@ public class ChangeStateMenuButton : MonoBehaviour
             return;
         }
         bool isEnabled = System.Convert.ToBoolean(splitValue[0]);
-        // serverPos stays 0 when the key is empty or malformed, so such buttons still take part in
-        // ordering.
+        // serverPos stays -1 when the key is empty or malformed, so GUIOrderButtons keeps the
+        // authored order.
         serverPos = System.Convert.ToInt32(splitValue[1]);
         gameObject.SetActive(isEnabled);
     }

@@ -240,7 +240,7 @@ public class DebugManager : MonoBehaviour
         isActive = !isActive;
         PlayerPrefs.SetString("isShowLog", isActive ? "1" : "0");
         m_objectLog.SetActive(isActive);
-        transform.Find("PanelContent").Find("ContainerButtons").Find("Panel Log").gameObject.SetActive(isActive);
+        m_debugBase.transform.Find("PanelContent").Find("ContainerButtons").Find("Panel Log").gameObject.SetActive(isActive);
     }
 
     public void ChangeStateFilter()

@@ -18,9 +18,9 @@ public class FPS : MonoBehaviour
     private void Update()
     {
         timeLeft -= Time.deltaTime;
-        // Dividing the time scale by the scaled deltaTime gives the real rate. At 0.5 scale and 60
-        // fps, 0.5 / (0.5/60) = 60.
-        accum += Time.timeScale / Time.deltaTime;
+        // The real rate comes from the unscaled deltaTime, so it holds at any time scale, 0 (the
+        // debug overlay's pause) included. At 0.5 scale and 60 fps it is 1 / (1/60) = 60.
+        accum += 1f / Time.unscaledDeltaTime;
         ++frames;
         if (timeLeft <= 0.0)
         {

@@ -91,6 +91,10 @@ public class GlobalPool : MonoBehaviour {
 		return GetElement (prefab, position, rotation, null, getOnlyPooled);
 	}
 
+	public GameObject GetElement(GameObject prefab, Vector3 position, Quaternion rotation, Transform parent){
+		return GetElement (prefab, position, rotation, parent, false);
+	}
+
 	public GameObject GetElement(GameObject prefab, Vector3 position, Quaternion rotation, Transform parent, bool getOnlyPooled){
 		Pool pool;
 		GameObject go = null;

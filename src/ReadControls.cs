@@ -65,7 +65,7 @@ public class ReadControls : MonoBehaviour
     }
     void Update()
     {
-        if (InputCheck.HasFlag(InputFlag.None))
+        if (InputCheck == InputFlag.None)
             return;
 
         // The double-tap window counts down to zero and stays clamped there. Zero means no first

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.AndroidJavaObject / AndroidJavaClass (Unity's bridge to Java on Android).
 // There is no Java here: a call goes to the C# stand-in registered for that Java class name with
-// [JavaClassStandIn] (stubs/Bridadex for the native ad and remote-config plugin); an unknown class or
-// method is a plain no-op that returns the default value.
+// [JavaClassStandIn] (stubs/Bridadex for the native ad and remote-config plugin; below, the current activity
+// and its launch intent, whose extras a test sets); an unknown class or method is a plain no-op that returns
+// the default value.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,5 +75,30 @@ namespace UnityEngine
     public static class UnityPlayerStandIn
     {
         public static readonly AndroidJavaObject currentActivity = new AndroidJavaObject("android.app.Activity");
+    }
+
+    /// <summary>The current activity: hands out the intent it was launched with.</summary>
+    [JavaClassStandIn("android.app.Activity")]
+    public static class ActivityStandIn
+    {
+        public static AndroidJavaObject getIntent() { return new AndroidJavaObject("android.content.Intent"); }
+    }
+
+    /// <summary>
+    /// The launch intent. Not Unity API: a test puts the extras the app was launched with (e.g. a tapped
+    /// notification's) in Extras; Engine.Reset clears them.
+    /// </summary>
+    [JavaClassStandIn("android.content.Intent")]
+    public static class LaunchIntentStandIn
+    {
+        public static readonly Dictionary<string, string> Extras = new Dictionary<string, string>();
+
+        static LaunchIntentStandIn() { Engine.Resetting += Extras.Clear; }
+
+        public static string getStringExtra(string name)
+        {
+            string value;
+            return Extras.TryGetValue(name, out value) ? value : null;
+        }
     }
 }

@@ -38,7 +38,8 @@ namespace AlbeTix.Store
 		public bool onlyOnce;
 
 		/// <summary>
-		/// Fails (nothing changes) when there is no product, a once-only product is already owned, a
+		/// Fails (nothing changes) when there is no product, the product has no price in the currency
+		/// (a negative price, as BusProduct.GetPrice gives then), a once-only product is already owned, a
 		/// price is asked and the currency is missing or not enough, or the product cannot take more
 		/// stock (max stock or max level reached). Otherwise the price is taken from the currency and
 		/// the product given.
@@ -54,7 +55,7 @@ namespace AlbeTix.Store
 
 		private bool Apply(Inventory inv)
 		{
-			if (inv == null || product == null || stock <= 0)
+			if (inv == null || product == null || stock <= 0 || price < 0)
 				return false;
 			if (onlyOnce && product.IsBought())
 				return false;

@@ -288,7 +288,7 @@ namespace BR.GPGS
             FilePlayerPrefs.DeleteAll();
 
             if (dictionary.ContainsKey("store"))
-                BR.Store.BusInventory.Instance.Deserialize((byte[])dictionary["store"]);
+                BR.Store.BusInventory.Instance.Deserialize(Convert.FromBase64String((string)dictionary["store"]));
 
             if (dictionary.ContainsKey("characterSelected"))
                 BR.Store.BusInventory.Instance.selectedCharacter = (CharacterType)Convert.ToInt32(dictionary["characterSelected"]);
@@ -449,25 +449,23 @@ namespace BR.GPGS
             if (dictionary.ContainsKey("LastLevelComplete"))
                 FilePlayerPrefs.SetInt("LastLevelComplete", Convert.ToInt32(dictionary["LastLevelComplete"]));
 
-            // These values are cast straight to int, so the stored value has to come back as a
-            // boxed Int32.
             if (dictionary.ContainsKey("FacebookLogin"))
-                FilePlayerPrefs.SetInt("FacebookLogin", (int)dictionary["FacebookLogin"]);
+                FilePlayerPrefs.SetInt("FacebookLogin", Convert.ToInt32(dictionary["FacebookLogin"]));
 
             if (dictionary.ContainsKey("MultiplayerUnlockPopupShowed"))
-                FilePlayerPrefs.SetInt("MultiplayerUnlockPopupShowed", (int)dictionary["MultiplayerUnlockPopupShowed"]);
+                FilePlayerPrefs.SetInt("MultiplayerUnlockPopupShowed", Convert.ToInt32(dictionary["MultiplayerUnlockPopupShowed"]));
 
             if (dictionary.ContainsKey("MultiplayerFirstIngameEntry"))
-                FilePlayerPrefs.SetInt("MultiplayerFirstIngameEntry", (int)dictionary["MultiplayerFirstIngameEntry"]);
+                FilePlayerPrefs.SetInt("MultiplayerFirstIngameEntry", Convert.ToInt32(dictionary["MultiplayerFirstIngameEntry"]));
 
             if (dictionary.ContainsKey("LevelsEndlessUnlocked"))
-                FilePlayerPrefs.SetInt("LevelsEndlessUnlocked", (int)dictionary["LevelsEndlessUnlocked"]);
+                FilePlayerPrefs.SetInt("LevelsEndlessUnlocked", Convert.ToInt32(dictionary["LevelsEndlessUnlocked"]));
 
             if (dictionary.ContainsKey("LastCompletedTutorialPhase"))
-                FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)dictionary["LastCompletedTutorialPhase"]);
+                FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", Convert.ToInt32(dictionary["LastCompletedTutorialPhase"]));
 
             if (dictionary.ContainsKey("minigame_snake_tutorial_completed"))
-                FilePlayerPrefs.SetInt("minigame_snake_tutorial_completed", (int)dictionary["minigame_snake_tutorial_completed"]);
+                FilePlayerPrefs.SetInt("minigame_snake_tutorial_completed", Convert.ToInt32(dictionary["minigame_snake_tutorial_completed"]));
             
             // Everything restored above is written to storage in one save at the end; an exception
             // before this leaves the wiped state unsaved.

@@ -264,7 +264,7 @@ namespace BR.Multiplayer
             }
             UnityEngine.Debug.LogFormat("WaitStatus {0} finished.", status.ToString());
         }
-        public IEnumerator WaitForAllPlayerStatus(NetworkPlayerStatus status, float timeOut, bool exactStatus = true, float pollingDelay = 0.5f)
+        public IEnumerator WaitForAllPlayerStatus(NetworkPlayerStatus status, float timeOut, bool exactStatus = false, float pollingDelay = 0.5f)
         {
             UnityEngine.Debug.LogFormat("Waiting for all players to be {0}...", status.ToString());
             var pollingDelay_wait = new UnityEngine.WaitForSeconds(pollingDelay);

@@ -360,7 +360,7 @@ namespace BR.Store
 		{
 			if (add > 0 && SetCurrencyStock(currency, currency.stock + add))
 			{
-				Messenger.Broadcast<Currency, float>(BusEvent.InventoryEvents.CurrencyGifted, currency, currency.stock);
+				Messenger.Broadcast<Currency, float>(BusEvent.InventoryEvents.CurrencyGifted, currency, add);
 			}
 		}
 		public bool SetCurrencyStock(CurrencyType type, float stock)
@@ -759,6 +759,7 @@ namespace BR.Store
 			//Multiplayer Consumabes
 			for (int i = 0; i < m_equippedMultiplayerConsumables.Length; i++)
 				FilePlayerPrefs.SetInt(string.Format("EquippedConsumable{0}", i.ToString()), (int)(byte)m_equippedMultiplayerConsumables[i]);
+			FilePlayerPrefs.Save();
 		}
 		#endregion
 

@@ -196,7 +196,7 @@ namespace BR.UI
                 global::UI.GUISubGUIBase.PutExtra(global::UI.GUIManager.instance.currentGUI,
                                           "productCurrency", BR.Store.CurrencyType.premiumCoin,
 												"is_premium_coins_button_available", true,
-												"coins_premium_required", GameRules.current.reviveCount+1);
+												"coins_premium_required", (float)(GameRules.current.reviveCount+1));
                 m_resetCounter = true;
             }
             else

@@ -43,11 +43,8 @@ namespace BR.UI
             {
                 m_portraitIcon.SetActive(false);
                 m_landscapeLeftIcon.SetActive(false);
-                // The first target maps to LandscapeLeft and any other match to LandscapeRight,
-                // whatever the target values are.
-                Screen.orientation = Input.deviceOrientation == m_deviceOrientationTarget
-                    ? ScreenOrientation.LandscapeLeft
-                    : ScreenOrientation.LandscapeRight;
+                // The screen follows the matched device orientation (the two enums share its values).
+                Screen.orientation = (ScreenOrientation)Input.deviceOrientation;
                 // m_callbackIsCall makes the completion callback fire only once, even though
                 // Update keeps matching every frame.
                 if (m_rotationCompleteCallback != null && !m_callbackIsCall)

@@ -82,7 +82,7 @@ namespace BR.UI
             string uis = BxRemoteConfig.instance.GetStringProperty("rate_show_interfaces", "MainMenu, GameOver");
             // This is a substring match, so any name contained in the list, e.g. "Menu", also
             // matches.
-            if (ShouldShowRate() && uis.Contains(uiName, StringComparison.OrdinalIgnoreCase))
+            if (uis.Contains(uiName, StringComparison.OrdinalIgnoreCase) && ShouldShowRate())
             {
                 var guiIndex = GetRateSubGui();
                 if (guiIndex >= 0)

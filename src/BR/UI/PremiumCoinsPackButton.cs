@@ -80,9 +80,8 @@ namespace BR.UI
 
         private void OnProductPurchased(Product product)
         {
-            // Assumes m_productOffer is set; a pack with no linked offer product would throw on
-            // any purchase event.
-            if (m_productOffer.id.Equals(product.id))
+            // Buying this pack's offer product ends the offer; a pack without one has nothing to end.
+            if (m_productOffer != null && m_productOffer.id.Equals(product.id))
             {
                 DisableOffer();
                 OfferManager.Instance.RemoveOffer(storeId);
@@ -133,7 +132,8 @@ namespace BR.UI
         protected override void PriceUpdatedCallback(UnityIAPProduct product)
         {
             base.PriceUpdatedCallback(product);
-            // Cast assumes every product reaching this callback is a BusPackCoinsProduct.
+            // Prices of every product arrive here; only this pack's own updates its quantity.
+            if (!product.id.Equals(storeId)) return;
             BusPackCoinsProduct temp = (BusPackCoinsProduct) product;
             m_quantityText.text = LanguageUtils.ConvertNumberToCurrency(temp.quantityCoins, LanguageSettings.currentLanguage);
         }

@@ -12,8 +12,8 @@ namespace BusRush.MiniGame
 		public static PrefsManager Instance { get { return _instance; } }
 
 		/// <summary>
-		/// Starts at 4 until SetControl is called; HUDController uses it as an index into its HUDs
-		/// array.
+		/// The control saved by SetControl, 4 until one is saved; HUDController uses it as an index
+		/// into its HUDs array.
 		/// </summary>
 		private int controlType = 4;
 
@@ -22,6 +22,7 @@ namespace BusRush.MiniGame
 			if (_instance == null)
 			{
 				_instance = this;
+				controlType = FilePlayerPrefs.GetInt ("control_selected", controlType);
 			}
 			else 
 			{

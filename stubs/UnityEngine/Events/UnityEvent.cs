@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction; runtime listeners run for real, no persistent (inspector) calls.
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction; runtime listeners run for real, and so do
+// persistent (inspector) calls, which a prefab or scene gets through Engine.AddPersistentListener and keeps when cloned
+// (with the event's argument, or a fixed int argument as the inspector can give).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -20,6 +22,42 @@ namespace UnityEngine.Events
 
         List<Delegate> m_calls => m_runtimeCalls ?? (m_runtimeCalls = new List<Delegate>());
 
+        /// <summary>An inspector call: a method of a scene or prefab object, by name (Instantiate points it at the clone).</summary>
+        [Serializable]
+        internal sealed class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+            public bool hasIntArgument;
+            public int intArgument;
+        }
+
+        List<PersistentCall> m_persistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistent(Object target, string methodName) =>
+            m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
+        internal void AddPersistent(Object target, string methodName, int argument) =>
+            m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasIntArgument = true, intArgument = argument });
+
+        /// <summary>Runs the inspector calls (before the runtime ones, as Unity does); a destroyed target is skipped.</summary>
+        internal void InvokePersistent(params object[] args)
+        {
+            foreach (var call in m_persistentCalls.ToArray())
+            {
+                if (!Object.IsAlive(call.target)) continue;
+                var callArgs = call.hasIntArgument ? new object[] { call.intArgument } : args;
+                var types = Array.ConvertAll(callArgs, a => a?.GetType() ?? typeof(object));
+                var method = GetValidMethodInfo(call.target, call.methodName, types) ?? GetValidMethodInfo(call.target, call.methodName, Type.EmptyTypes);
+                if (method == null) throw new MissingMethodException(call.target.GetType().FullName, call.methodName);
+                try { method.Invoke(call.target, method.GetParameters().Length == 0 ? null : callArgs); }
+                catch (TargetInvocationException e) when (e.InnerException != null)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
+
         internal void Add(Delegate d)
         {
             if (d != null) m_calls.Add(d);
@@ -36,9 +74,9 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => m_calls.Clear();
 
-        public int GetPersistentEventCount() => 0;
-        public Object GetPersistentTarget(int index) => null;
-        public string GetPersistentMethodName(int index) => string.Empty;
+        public int GetPersistentEventCount() => m_persistentCalls.Count;
+        public Object GetPersistentTarget(int index) => m_persistentCalls[index].target;
+        public string GetPersistentMethodName(int index) => m_persistentCalls[index].methodName;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         /// <summary>The method Unity would bind: by name, with those parameter types (base classes searched).</summary>
@@ -77,6 +115,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (var d in Snapshot()) ((UnityAction)d)();
         }
     }
@@ -89,6 +128,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (var d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity IAP package's store (UnityEngine.Purchasing): initialization, purchases, restore. It answers
-// UNPAID: every purchase fails with UserCancelled unless a test paid for it with StandInStore.PayNext (not Unity API).
+// UNPAID: every purchase fails with UserCancelled unless a test paid for it with StandInStore.PayNext (not Unity API);
+// StandInStore.EndSubscription (not Unity API) ends a paid subscription as the store would when it is not renewed.
 using System;
 using System.Collections.Generic;
 
@@ -104,6 +105,12 @@ namespace UnityEngine.Purchasing
         {
             if (!s_payments.TryGetValue(productId, out var queue)) s_payments[productId] = queue = new Queue<TimeSpan>();
             queue.Enqueue(TimeSpan.FromDays(subscriptionDays));
+        }
+
+        /// <summary>For tests only: the account's subscription to productId ends now (its period is over, as if it was not renewed).</summary>
+        public static void EndSubscription(string productId)
+        {
+            if (s_owned.TryGetValue(productId, out var p)) p.subscriptionPeriod = DateTime.UtcNow - p.purchaseDate;
         }
 
         /// <summary>For tests only: the store's listing (price, currency) of productId. Unlisted products have price 0 and no currency.</summary>

@@ -1,0 +1,235 @@
+using System.Linq;
+using BR.Store;
+using BR.UI;
+using BusRush.MiniGame;
+using Language.Components;
+using UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static SnakeDriver;
+using State = BusRush.MiniGame.GameState;
+using SnakeDirection = BusRush.MiniGame.Direction;
+using SnakeCollectable = BusRush.MiniGame.CollectableType;
+using MiniGameManager = BusRush.MiniGame.GameManager;
+using MiniSoundManager = BusRush.MiniGame.SoundManager;
+
+public class MiniGameTests : GameTest
+{
+    static State GameState => GameStateManager.instance.state;
+
+    /// <summary>
+    /// The scenes registered (the mini game with that many obstacles), the board's randomness seeded, the tutorial
+    /// done unless a test wants it.
+    /// </summary>
+    static void Prepare(int obstacles, bool tutorialDone)
+    {
+        Random.InitState(1);
+        if (tutorialDone) FilePlayerPrefs.SetInt("minigame_snake_tutorial_completed", 1);
+        Program.RegisterScenes();
+        MiniGameScenes.Register(obstacles);
+    }
+
+    /// <summary>
+    /// The mini game scene loaded on its own (as its reload does: the run starts by itself), with the device in
+    /// landscape; the countdown run out.
+    /// </summary>
+    static Game LoadMiniGame(int obstacles = 0, bool tutorialDone = true)
+    {
+        Prepare(obstacles, tutorialDone);
+        MiniGameManager.autoInit = true;
+        Engine.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
+        Engine.LoadSceneNow(MiniGameScenes.SceneName);
+        Engine.RunFor(2.5f);
+        Assert.Equal(State.InGame, GameState);
+        return RunningGame;
+    }
+
+    /// <summary>
+    /// From the start to the main menu, then its mini game button: the loading screen loads the scene and the run
+    /// waits for the device to be turned to landscape at the prompt; then the countdown run out.
+    /// </summary>
+    static Game PlayFromMenu()
+    {
+        Prepare(obstacles: 0, tutorialDone: true);
+        Engine.LoadSceneNow(0);
+        Assert.True(Program.RunToMainMenu());
+        var button = GUIManager.instance.currentGUI.transform.Find("Modes/BtnMiniGameSnake").GetComponent<Button>();
+        Assert.True(button.gameObject.activeInHierarchy);
+        button.onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIChangeOrientation, 5f));
+        Assert.Equal(MiniGameScenes.SceneName, SceneManager.GetActiveScene().name);
+        Engine.RunFor(1f);
+        Assert.Equal(State.MainMenu, GameState);
+        Engine.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
+        Assert.True(Engine.RunUntil(() => GameState == State.InGame, 1f));
+        Assert.Null(GUIManager.instance.currentGUI);
+        Engine.RunFor(2.5f);
+        return RunningGame;
+    }
+
+    /// <summary>What the inventory holds of a collectable's kind.</summary>
+    static float Stock(SnakeCollectable type) => type == SnakeCollectable.premiumCoin
+        ? BusInventory.Instance.GetCurrencyStock(CurrencyType.premiumCoin)
+        : BusInventory.Instance.GetConsumableProduct(type == SnakeCollectable.board ? ConsumableType.Board : ConsumableType.PickupBox).stock;
+
+    [Fact]
+    public void J32_SnakeMiniGame()
+    {
+        var game = PlayFromMenu();
+        var inventory = BusInventory.Instance;
+        float coins = inventory.GetCurrencyStock(CurrencyType.virtualCoin);
+        Assert.True(Ui("UIIngame/HUDDPad").activeSelf);
+
+        // A press back the way it came is refused: on it goes, Down.
+        Dpad(SnakeDirection.Up);
+        Assert.Equal(SnakeDirection.Down, game.nextDirection);
+
+        // It eats the character and grows by it; then picks up the collectable put on the board.
+        Assert.True(SteerTo(Food, Dpad));
+        Assert.Equal(1, game.points);
+        Assert.Equal(4, game.snake.NodeCount);
+        Assert.Equal("50", Ui("UIIngame/CoinsText").GetComponent<Text>().text);
+        var type = Collectable().collectableType;
+        float stock = Stock(type);
+        Assert.True(SteerTo(() => Collectable()?.gameObject, Dpad));
+        Engine.Frame();
+        Assert.Equal(1, game.collectableGrabbed.Single(c => c.collectableType == type).quantity);
+        Assert.Equal("1", Ui("UIIngame/Counter" + type + "/Text").GetComponent<Text>().text);
+
+        // Pause: both sounds off, the tap control chosen; play goes on after the countdown.
+        Click("UIIngame/BtnPause");
+        Assert.Equal(State.Paused, GameState);
+        Assert.True(Ui("UIPause").activeSelf);
+        Ui("UIPause/ToggleSfx").GetComponent<Toggle>().isOn = false;
+        Ui("UIPause/ToggleMusic").GetComponent<Toggle>().isOn = false;
+        Assert.False(MiniSoundManager.instance.sfxEnabled);
+        Assert.False(BR.SoundManager.Instance.sfxEnabled);
+        Assert.Equal(0, FilePlayerPrefs.GetInt("musicEnabled", 1));
+        Assert.False(MiniSoundManager.instance.GetComponents<AudioSource>()[0].isPlaying);
+        Click("UIPause/BtnControl" + MiniGameScenes.Tap);
+        Assert.Equal(MiniGameScenes.Tap, FilePlayerPrefs.GetInt("control_selected", -1));
+        Click("UIPause/BtnResume");
+        Assert.True(Ui("UIIngame/HUDTap").activeSelf);
+        Assert.False(Ui("UIIngame/HUDDPad").activeSelf);
+        Assert.True(Engine.RunUntil(() => Time.timeScale == 1f, 3f));
+        Assert.False(MiniSoundManager.instance.GetComponents<AudioSource>()[0].isPlaying);
+
+        // Left alone it runs into the border and dies; the run's coins and collectable go to the inventory.
+        Assert.True(Engine.RunUntil(() => GameState == State.GameOver, 20f));
+        Assert.True(Ui("UIGameOver").activeSelf);
+        Assert.Equal(coins + game.coins, inventory.GetCurrencyStock(CurrencyType.virtualCoin));
+        Assert.Equal(stock + 1, Stock(type));
+
+        // Home: the prompt to turn the device back; once it is upright, the Home scene and its main menu, upright.
+        Click("UIGameOver/BtnHome");
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIChangeOrientation, 2f));
+        Assert.Equal(MiniGameScenes.SceneName, SceneManager.GetActiveScene().name);
+        Engine.SetDeviceOrientation(DeviceOrientation.Portrait);
+        Assert.True(Program.RunToMainMenu(5f));
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+    }
+
+    /// <summary>The control saved in an earlier session is the HUD shown, and its input turns the snake (heading Down).</summary>
+    [Theory]
+    [InlineData(MiniGameScenes.Swipe, "HUDSwipe", SnakeDirection.Right, SnakeDirection.Right)]
+    [InlineData(MiniGameScenes.Tap, "HUDTap", SnakeDirection.TurnRight, SnakeDirection.Left)]
+    [InlineData(MiniGameScenes.Dpad, "HUDDPad", SnakeDirection.Left, SnakeDirection.Left)]
+    public void Controls_SavedChoiceTurnsTheSnake(int control, string hud, SnakeDirection input, SnakeDirection turned)
+    {
+        FilePlayerPrefs.SetInt("control_selected", control);
+        var game = LoadMiniGame();
+        Assert.Equal(new[] { hud }, new[] { "HUDSwipe", "HUDTap", "HUDDPad" }.Where(h => Ui("UIIngame/" + h).activeSelf));
+        // The other controls' input does nothing.
+        if (control != MiniGameScenes.Dpad) Dpad(SnakeDirection.Left);
+        if (control != MiniGameScenes.Swipe) Swipe(SnakeDirection.Right);
+        Assert.Equal(SnakeDirection.Down, game.nextDirection);
+
+        var (x, y) = Head;
+        if (control == MiniGameScenes.Swipe) Swipe(input);
+        else if (control == MiniGameScenes.Tap) Tap(input);
+        else Dpad(input);
+        Assert.Equal(turned, game.nextDirection);
+        Assert.True(Engine.RunUntil(() => Head != (x, y), 1f));
+        Assert.Equal((turned == SnakeDirection.Right ? x + 1 : x - 1, y), Head);
+    }
+
+    /// <summary>Two turns inside one step both take effect, one step after the other; a turn back is refused.</summary>
+    [Fact]
+    public void TwoTurnsInOneStep_TakeEffectOnTheNextTwoSteps()
+    {
+        var game = LoadMiniGame();
+        Assert.True(Engine.RunUntil(() => game.currentDirection == SnakeDirection.Down && Head.y == MiniGameScenes.Start.y - 1, 1f));
+        var (x, y) = Head;
+        Dpad(SnakeDirection.Left);
+        Dpad(SnakeDirection.Right);
+        Dpad(SnakeDirection.Up);
+        Assert.Equal(SnakeDirection.Left, game.nextDirection);
+        Assert.Equal(SnakeDirection.Up, game.queuedDirection);
+        Assert.True(Engine.RunUntil(() => Head != (x, y), 1f));
+        Assert.Equal((x - 1, y), Head);
+        Assert.True(Engine.RunUntil(() => Head != (x - 1, y), 1f));
+        Assert.Equal((x - 1, y + 1), Head);
+        Assert.Equal(SnakeDirection.Up, game.currentDirection);
+    }
+
+    /// <summary>Running into the border or into an obstacle kills: the snake falls apart and the game is over.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Collision_EndsTheRun(bool intoObstacle)
+    {
+        var game = LoadMiniGame(obstacles: intoObstacle ? 1 : 0);
+        var obstacle = Object.FindObjectsOfType<Rigidbody>().SingleOrDefault(r => r.name == "Obstacle");
+        Assert.Equal(intoObstacle, obstacle != null);
+        if (intoObstacle) Assert.False(SteerTo(() => obstacle.gameObject, Dpad));
+        Assert.True(Engine.RunUntil(() => GameState == State.PreGameOver, 10f));
+        Assert.NotEqual(0, game.snake.NodeCount);
+        Assert.True(Engine.RunUntil(() => GameState == State.GameOver, 5f));
+        Assert.Equal(0, game.snake.NodeCount);
+        Assert.True(Ui("UIGameOver").activeSelf);
+        if (intoObstacle) Assert.Equal(RigidbodyConstraints.FreezeAll, obstacle.constraints);
+    }
+
+    /// <summary>Leaving or restarting from the pause pays the run's coins; one goes to the orientation prompt, the other starts a new run.</summary>
+    [Theory]
+    [InlineData("BtnHome")]
+    [InlineData("BtnRestart")]
+    public void PauseLeaveOrRestart_PaysTheRun(string button)
+    {
+        var game = PlayFromMenu();
+        float coins = BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin);
+        Assert.True(SteerTo(Food, Dpad));
+        Click("UIIngame/BtnPause");
+        Click("UIPause/" + button);
+        Assert.Equal(coins + 50, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
+        Engine.Frames(3);
+        if (button == "BtnHome")
+        {
+            Assert.True(GUIManager.instance.currentGUI is GUIChangeOrientation);
+            Assert.False(Ui("UIPause").activeSelf);
+        }
+        else
+        {
+            Assert.True(game == null);
+            Assert.True(Engine.RunUntil(() => GameState == State.InGame, 1f));
+            Assert.Equal(0, RunningGame.points);
+        }
+    }
+
+    /// <summary>The first run is the tutorial: no pause, not even when the app goes to the background; the intro message after the countdown.</summary>
+    [Fact]
+    public void FirstRun_IsTheTutorial()
+    {
+        var game = LoadMiniGame(tutorialDone: false);
+        Assert.True(game.tutorialMode);
+        Assert.False(Ui("UIIngame/BtnPause").activeSelf);
+        Engine.ApplicationPause(true);
+        Assert.Equal(State.InGame, GameState);
+        Assert.True(Ui("UIMessageWindow").activeSelf);
+        Assert.Equal("tutorial_snake_minigame_tutorialMessageIntro_lbl", Ui("UIMessageWindow/Text").GetComponent<StringTMSettings>().stringId);
+        Assert.Equal(SnakeDirection.None, game.nextDirection);
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using Bridadex;
+using BR.Store;
+using BR.UI;
+using UI;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+using static StoreScenes;
+
+/// <summary>In-app purchases (J20): the store's packs through the billing stand-in, the timed product, the subscription, restore.</summary>
+public class StoreIAPTests : GameTest
+{
+    /// <summary>
+    /// A coin pack from the in-app store: unpaid, the failed popup and nothing granted (ads stay on); paid once by the
+    /// test, the success popup, the pack's coins (× 1.5), "removeads" with ads switched off in the native plugin, the
+    /// remove-ads panel hidden; all of it there after a reload.
+    /// </summary>
+    [Fact]
+    public void J20_InAppPurchases()
+    {
+        RemoteSettings("{\"any_purchase_removes_ads_enabled\": 1}");
+        StartToMainMenu();
+        var store = OpenIAPStore();
+        Assert.True(store.transform.Find("RemoveAdsPanel").gameObject.activeSelf);
+        var pack = store.transform.Find("Scroll/Viewport/Content/Coinspack1Panel");
+
+        Press(pack, "BtnBuy");
+        Assert.IsType<GUIPurchaseFailed>(ResultPanel());
+        Assert.Equal(0, Coins);
+        Assert.False(Inventory.FindProduct("removeads").IsBought());
+        Assert.True(BxAdsNativePlugin.AdsEnabled);
+        CloseResult();
+
+        StandInStore.PayNext("coinspack1");
+        Press(pack, "BtnBuy");
+        Assert.IsType<GUIPurchaseSuccess>(ResultPanel());
+        Assert.Equal(7500, Coins);
+        Assert.True(Inventory.FindProduct("removeads").IsBought());
+        Assert.False(BxAdsNativePlugin.AdsEnabled);
+        Assert.False(store.transform.Find("RemoveAdsPanel").gameObject.activeSelf);
+
+        Reload();
+        Assert.Equal(7500, Coins);
+        Assert.True(Inventory.FindProduct("removeads").IsBought());
+        NoExceptions();
+    }
+
+    /// <summary>
+    /// The 72 h premium multiplier, paid: it runs until its end time, which the main menu checks when it opens; with
+    /// the saved end time moved back so that it has passed, it ends (and can be bought again).
+    /// </summary>
+    [Theory]
+    [InlineData(30, true)]
+    [InlineData(-1, false)]
+    public void TimedProductEndsWhenItsTimeIsUp(int minutesLeft, bool running)
+    {
+        StartToMainMenu();
+        var store = OpenIAPStore();
+        StandInStore.PayNext("premiumCoinMultiplier");
+        Press(store.transform.Find("Scroll/Viewport/Content/EnhancePremiumPanel"), "BtnBuy");
+        Assert.IsType<GUIPurchaseSuccess>(ResultPanel());
+        var product = Inventory.FindProductIAP("premiumCoinMultiplier");
+        Assert.True(product.isAvailable);
+        Assert.InRange(new DateTime(product.activationTime) - DateTime.Now, TimeSpan.FromHours(71.9), TimeSpan.FromHours(72));
+
+        product.activationTime = DateTime.Now.AddMinutes(minutesLeft).Ticks;
+        Inventory.Save();
+        product = Reload().FindProductIAP("premiumCoinMultiplier");
+        HomeScenes.ReopenMainMenu();
+
+        Assert.Equal(running, product.isAvailable);
+        Assert.Equal(running, Reload().FindProductIAP("premiumCoinMultiplier").isAvailable);
+        NoExceptions();
+    }
+
+    /// <summary>
+    /// The subscription from its store button's popup: unpaid, nothing; paid, it gives what it includes (no ads, coin
+    /// multiplier) and its daily prize ticket; two days later (its saved last-grant time moved back) the next launch
+    /// gives two more tickets; once the store reports it ended, the next launch puts back what it included as it was
+    /// before, and the tickets stay.
+    /// </summary>
+    [Fact]
+    public void SubscriptionGrantsDailyAndEndsWithItsPeriod()
+    {
+        StartToMainMenu();
+        var store = OpenIAPStore();
+        var button = store.transform.Find("Scroll/Viewport/Content/Subscription1Panel");
+        Press(button, "BtnBuy");
+        Press(Panel<GUISubscriptionPopup>(RunToScreen<GUI_Push>(ConstGUI.push)), "BtnSubscribe");
+        Assert.IsType<GUIPurchaseFailed>(ResultPanel());
+        Assert.False(Inventory.FindProductIAP("subscrip1").isSubscribed);
+        Assert.False(Inventory.FindProduct("coinsMultiplier").IsBought());
+        CloseResult();
+
+        StandInStore.PayNext("subscrip1");
+        Press(button, "BtnBuy");
+        Press(Panel<GUISubscriptionPopup>(RunToScreen<GUI_Push>(ConstGUI.push)), "BtnSubscribe");
+        Assert.IsType<GUIPurchaseSuccess>(ResultPanel());
+        Assert.True(Inventory.FindProductIAP("subscrip1").isSubscribed);
+        Assert.True(Inventory.FindProduct("removeads").IsBought());
+        Assert.True(Inventory.FindProduct("coinsMultiplier").IsBought());
+        Assert.Equal(1, Tickets);
+
+        var subscription = Inventory.FindProductIAP<BusSubscriptionProduct>("subscrip1");
+        subscription.extraData.lastGiveTicks = DateTime.Now.AddDays(-2).AddMinutes(-1).Ticks;
+        Inventory.Save();
+        Reload();
+        Assert.Equal(3, Tickets);
+        Assert.Equal(2, Inventory.FindProductIAP<BusSubscriptionProduct>("subscrip1").dailyProductsGiven);
+
+        StandInStore.EndSubscription("subscrip1");
+        Reload();
+        Assert.False(Inventory.FindProductIAP("subscrip1").isSubscribed);
+        Assert.False(Inventory.FindProduct("removeads").IsBought());
+        Assert.False(Inventory.FindProduct("coinsMultiplier").IsBought());
+        Assert.Equal(3, Tickets);
+        NoExceptions();
+    }
+
+    /// <summary>
+    /// Restore from the in-app store (the button hides itself on this platform; its press is sent as the iOS layout
+    /// would): once the store has started, the store is asked again (success message); before it has started, it fails.
+    /// </summary>
+    [Theory]
+    [InlineData(true, "global_restoresuccess_lbl")]
+    [InlineData(false, "global_restorefailed_lbl")]
+    public void RestorePurchases(bool storeStarted, string message)
+    {
+        StartToMainMenu();
+        var store = OpenIAPStore();
+        if (!storeStarted) Reload(frames: 0);
+
+        Press(store.transform.Find("Scroll/Viewport/Content/RestorePurchases"), "BtnRestore");
+
+        var popup = RunToScreen<GUIPopupsGenerics>(ConstGUI.popupGeneric);
+        Assert.Equal(message, popup.GetStringExtra("descriptionId"));
+    }
+
+    static float Tickets => Inventory.GetConsumableProduct(ConsumableType.PrizeTicket).stock;
+
+    /// <summary>The in-app store from the main menu's shop button; its first opening pushes the starter pack offer, closed here.</summary>
+    static GUIIAPStore OpenIAPStore()
+    {
+        HomeScenes.Press("BtnShop");
+        var push = RunToScreen<GUI_Push>(ConstGUI.push);
+        Press(Panel<GUI_PushStarterPack>(push), "BtnClose");
+        return RunToScreen<GUIIAPStore>(ConstGUI.inapStore);
+    }
+
+    /// <summary>The panel of the purchase result popup, once the store has answered.</summary>
+    static GUIBase ResultPanel() => Panel<GUIBase>(RunToScreen<GUITransactionInfo>(ConstGUI.transactionInfo));
+
+    static void CloseResult()
+    {
+        Press(ResultPanel(), "BtnAccept");
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUIId != ConstGUI.transactionInfo, 5f));
+        Engine.Frames(3);
+    }
+}

@@ -52,7 +52,7 @@ public static class Screens
     public static GameObject MainMenu() => Engine.CreatePrefab("GUIMainMenu", go =>
     {
         var menu = go.AddComponent<GUIMainMenu>();
-        var modes = Child(go, "Modes");
+        var modes = Child(go, "ButtonsPanel");
         var endless = Button(modes, "BtnModeEndless", menu.ButtonInfinity);
         var levels = Button(modes, "BtnModeLevels", menu.ButtonLevelsMenu);
         var multiplayer = Button(modes, "BtnModeMultiplayer", menu.ButtonMultiplayerMenu);

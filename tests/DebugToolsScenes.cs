@@ -158,14 +158,6 @@ public static class DebugToolsScenes
 	public static void PressInScene(string name) =>
 		UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.GetComponentInParent<DebugManager>() == null).onClick.Invoke();
 
-	/// <summary>The main menu's mode buttons' panel as the project's menu prefab names it (the name DebugManager finds).</summary>
-	public static Transform NameMenuPanelAsTheProjectDoes()
-	{
-		var panel = UnityEngine.Object.FindObjectOfType<GUIMainMenu>().transform.Find("Modes");
-		panel.name = "ButtonsPanel";
-		return panel;
-	}
-
 	/// <summary>The overlay's child at that path ("DebugBase/Log"…).</summary>
 	public static GameObject OverlayPart(string path) => UnityEngine.Object.FindObjectOfType<DebugManager>().transform.Find(path).gameObject;
 

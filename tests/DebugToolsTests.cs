@@ -281,7 +281,7 @@ public class DebugToolsTests : GameTest
 	public void The_force_multiplayer_button_shows_the_modes_the_server_keeps_hidden()
 	{
 		StartWithOverlay();
-		var panel = NameMenuPanelAsTheProjectDoes();
+		var panel = Object.FindObjectOfType<GUIMainMenu>().transform.Find("ButtonsPanel");
 		var modes = Object.FindObjectOfType<GUIMainMenuButtonsTest>();
 		Assert.False(modes.ButtonEnabled);
 		Press("BtnDebug");

@@ -55,7 +55,7 @@ public class MiniGameTests : GameTest
         Prepare(obstacles: 0, tutorialDone: true);
         Engine.LoadSceneNow(0);
         Assert.True(Program.RunToMainMenu());
-        var button = GUIManager.instance.currentGUI.transform.Find("Modes/BtnMiniGameSnake").GetComponent<Button>();
+        var button = GUIManager.instance.currentGUI.transform.Find("ButtonsPanel/BtnMiniGameSnake").GetComponent<Button>();
         Assert.True(button.gameObject.activeInHierarchy);
         button.onClick.Invoke();
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIChangeOrientation, 5f));

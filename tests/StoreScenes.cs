@@ -23,10 +23,10 @@ using Xunit;
 public static class StoreScenes
 {
     /// <summary>
-    /// Boots from scene 0 to the open main menu, with the store screens registered in Main's GUIManager database;
-    /// main (if given) runs on Main's objects before they wake, as the scene file would hold them.
+    /// Boots from scene 0 to the open main menu, with the store screens registered in Main's GUIManager database and
+    /// Main's offer objects; the character prefabs get their sound component where Home and the endless scene put them.
     /// </summary>
-    public static GUIMainMenu StartToMainMenu(Action<GameObject> main = null)
+    public static GUIMainMenu StartToMainMenu()
     {
         Program.RegisterScenes();
         Engine.RegisterScene("Main", 3, () =>
@@ -36,7 +36,6 @@ public static class StoreScenes
             var managers = GameObject.Find("Managers");
             AddOffers(managers);
             AddGUICamera(managers);
-            main?.Invoke(managers);
         });
         Engine.RegisterScene("Home", 4, () =>
         {
@@ -57,10 +56,10 @@ public static class StoreScenes
     public const double StarterPackMinutes = 48 * 60;
 
     /// <summary>
-    /// Main's offer side, as the scene holds it: OfferManager with the starter pack offer, OfferBusManager with the gem
-    /// pack that is pushed as an offer ("premiumpack2": 60 gems, whose offer product "premiumpack2offer", 80 gems, the
-    /// store lists too),
-    /// and the starter pack's part coins (what its purchase popup tells).
+    /// Main's offers, as the scene holds them: OfferManager with the starter pack's offer, OfferBusManager with the gem
+    /// pack pushed as an offer ("premiumpack2", 60 gems; its offer product "premiumpack2offer", 80 gems, listed in the
+    /// store too). And the catalogue's inspector values the offer screens read: the packs' offer ids ("" where there is
+    /// none, as the inspector leaves a string) and the starter pack's part coins (its purchase popup tells them).
     /// </summary>
     static void AddOffers(GameObject managers)
     {
@@ -69,24 +68,23 @@ public static class StoreScenes
         Engine.SetField(managers.AddComponent<OfferBusManager>(), "m_iapOfferPacks", new[] { "premiumpack2" });
 
         var inventory = managers.GetComponent<BusInventory>();
-        foreach (var pack in (BusPackCoinsProduct[])typeof(BusInventory).GetField("m_packCoinsIAP", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(inventory))
-            if (pack.offerId == null) Engine.SetField(pack, "m_offerId", "");
-        var field = typeof(BusInventory).GetField("m_premiumCoinsIAP", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var packs = ((BusPremiumCoinsPackProduct[])field.GetValue(inventory)).ToList();
-        if (!packs.Any(p => p.id == "premiumpack2offer"))
+        var gemPacks = Products<BusPremiumCoinsPackProduct>(inventory, "m_premiumCoinsIAP").ToList();
+        if (!gemPacks.Any(p => p.id == "premiumpack2offer"))
         {
-            packs.Add(new BusPremiumCoinsPackProduct("premiumpack2offer", "premiumpack2offer", "", 0, UnityEngine.Purchasing.ProductType.Consumable,
+            gemPacks.Add(new BusPremiumCoinsPackProduct("premiumpack2offer", "premiumpack2offer", "", 0, UnityEngine.Purchasing.ProductType.Consumable,
                 new AlbeTix.Store.IAPIdProvider("premiumpack2offer", "premiumpack2offer", null, null, null)) { quantityCoins = 80 });
-            Engine.SetField(packs.Single(p => p.id == "premiumpack2"), "m_offerId", "premiumpack2offer");
-            Engine.SetField(inventory, "m_premiumCoinsIAP", packs.ToArray());
+            Engine.SetField(gemPacks.Single(p => p.id == "premiumpack2"), "m_offerId", "premiumpack2offer");
+            Engine.SetField(inventory, "m_premiumCoinsIAP", gemPacks.ToArray());
         }
-        foreach (var pack in packs)
-            if (pack.offerId == null) Engine.SetField(pack, "m_offerId", "");
-        var starter = ((BusStarterPackProduct[])typeof(BusInventory).GetField("m_starterPacksIAP", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(inventory)).Single(p => p.id == "starterpack1");
+        foreach (var pack in gemPacks.Concat(Products<BusPackCoinsProduct>(inventory, "m_packCoinsIAP")).Where(p => p.offerId == null))
+            Engine.SetField(pack, "m_offerId", "");
+        var starter = Products<BusStarterPackProduct>(inventory, "m_starterPacksIAP").Single(p => p.id == "starterpack1");
         if (starter.GetCurrency(CurrencyType.pantCoin) == null)
             Engine.SetField(starter, "m_currencies", starter.currencies.Append(new BusStarterPackProduct.Currency { type = CurrencyType.pantCoin, value = 1 }).ToArray());
     }
+
+    static T[] Products<T>(BusInventory inventory, string field) =>
+        (T[])typeof(BusInventory).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(inventory);
 
     /// <summary>The camera the menu canvas is drawn with ("GUI Camera", orthographic, one unit a pixel), which the scratch ticket maps touches with.</summary>
     static void AddGUICamera(GameObject managers)
@@ -177,8 +175,9 @@ public static class StoreScenes
     // ---------------------------------------------------------------- screens
 
     /// <summary>
-    /// GUIConsumableStore: two snap carousels (consumables, upgrades), one card per consumable and per upgrade with its
-    /// buy and information buttons, the centre marker the cards compare with, the buttons that stop the first scroll.
+    /// GUIConsumableStore: two snap carousels, the consumables (hoverboard, start boost, the prize ticket's card with buy
+    /// and open) and the upgrades (magnet, jetpack: level marks, price, max-level panel), each card with its buy and
+    /// information buttons; the centre marker the cards compare with, the buttons that stop the first scroll.
     /// </summary>
     public static GameObject ConsumableStore() => Engine.CreatePrefab("GUIConsumableStore", go =>
     {
@@ -187,26 +186,12 @@ public static class StoreScenes
         var consumables = Carousel(go, "Consumables");
         foreach (var type in new[] { ConsumableType.Board, ConsumableType.StartBoost })
         {
-            var card = Child(consumables.content.gameObject, "Card" + type);
-            Animation(card, "showInformation", "hideInformation");
-            var button = card.AddComponent<ButtonStoreConsumables>();
-            Engine.SetField(button, "m_ScreenOfCenter", centre);
-            Engine.SetField(button, "m_consumableType", type);
-            Engine.SetField(button, "m_textQuantity", Text(card, "Quantity"));
-            Engine.SetField(button, "m_textPrice", Text(card, "Price"));
-            Engine.SetField(button, "m_buttonInformation", Button(card, "BtnInformation", button.ButtonInformationOnClick).gameObject);
-            Button(card, "BtnBuy", button.ButtonBuyOnClick);
+            var button = Card<ButtonStoreConsumables>(consumables, centre, type);
+            Button(button.gameObject, "BtnBuy", button.ButtonBuyOnClick);
         }
-        var ticketCard = Child(consumables.content.gameObject, "CardPrizeTicket");
-        Animation(ticketCard, "showInformation", "hideInformation");
-        var ticketButton = ticketCard.AddComponent<ButtonStoreTicket>();
-        Engine.SetField(ticketButton, "m_ScreenOfCenter", centre);
-        Engine.SetField(ticketButton, "m_consumableType", ConsumableType.PrizeTicket);
-        Engine.SetField(ticketButton, "m_textQuantity", Text(ticketCard, "Quantity"));
-        Engine.SetField(ticketButton, "m_textPrice", Text(ticketCard, "Price"));
-        Engine.SetField(ticketButton, "m_buttonInformation", Button(ticketCard, "BtnInformation", ticketButton.ButtonInformationOnClick).gameObject);
-        Engine.SetField(ticketButton, "m_buyButton", Button(ticketCard, "BtnBuy", ticketButton.ButtonBuyOnClick).gameObject);
-        Engine.SetField(ticketButton, "m_openButton", Button(ticketCard, "BtnOpen", ticketButton.OpenButtonOnClick).gameObject);
+        var ticket = Card<ButtonStoreTicket>(consumables, centre, ConsumableType.PrizeTicket);
+        Engine.SetField(ticket, "m_buyButton", Button(ticket.gameObject, "BtnBuy", ticket.ButtonBuyOnClick).gameObject);
+        Engine.SetField(ticket, "m_openButton", Button(ticket.gameObject, "BtnOpen", ticket.OpenButtonOnClick).gameObject);
         var upgrades = Carousel(go, "Upgrades");
         foreach (var type in new[] { PowerUpUpgradeType.MagnetTime, PowerUpUpgradeType.JetpackTime })
         {
@@ -230,6 +215,20 @@ public static class StoreScenes
         Engine.SetField(store, "m_UpgradeAutoCancelDragButton", Inactive(Button(go, "BtnCancelUpgradeScroll", store.CancelUpgradeAutoDrag).gameObject));
         Button(go, "BtnBack", store.OnCancel);
     });
+
+    /// <summary>A consumable's card in the carousel ("Card&lt;type&gt;"): its quantity and price, its information button and animation.</summary>
+    static T Card<T>(ScrollRect carousel, Transform centre, ConsumableType type) where T : ButtonStoreConsumables
+    {
+        var card = Child(carousel.content.gameObject, "Card" + type);
+        Animation(card, "showInformation", "hideInformation");
+        var button = card.AddComponent<T>();
+        Engine.SetField(button, "m_ScreenOfCenter", centre);
+        Engine.SetField(button, "m_consumableType", type);
+        Engine.SetField(button, "m_textQuantity", Text(card, "Quantity"));
+        Engine.SetField(button, "m_textPrice", Text(card, "Price"));
+        Engine.SetField(button, "m_buttonInformation", Button(card, "BtnInformation", button.ButtonInformationOnClick).gameObject);
+        return button;
+    }
 
     /// <summary>NoCoinsGUI: one GUINoCoins panel per ConstGUI.NoCoins index (coins, gems, both, premium), each with its free-coins and store buttons.</summary>
     public static GameObject NoCoins() => Engine.CreatePrefab("NoCoinsGUI", go =>

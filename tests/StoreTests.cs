@@ -51,6 +51,32 @@ public class StoreTests : GameTest
     }
 
     /// <summary>
+    /// The magnet upgrade at level 4 of 5 (price 500 × 4 × 1.5 per level × 1.5 remote = 4500): bought, it reaches its
+    /// last level and its card shows the completed panel instead of the price and buy button; without the coins, the
+    /// no-coins popup and no level.
+    /// </summary>
+    [Theory]
+    [InlineData(4500, 5)]
+    [InlineData(4499, 4)]
+    public void UpgradeToItsLastLevel(float coins, int level)
+    {
+        StartToMainMenu();
+        Inventory.GetUpgradeProduct(PowerUpUpgradeType.MagnetTime).Give(4);
+        Coins = coins;
+        HomeScenes.Press("BtnConsumableShop");
+        var magnet = RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop).transform.Find("Upgrades/Viewport/Content/CardMagnetTime");
+        Assert.Equal("4500", magnet.Find("Price").GetComponent<Text>().text);
+
+        Press(magnet, "BtnBuy");
+
+        Assert.Equal(level, Inventory.GetUpgradeProduct(PowerUpUpgradeType.MagnetTime).currentLevel);
+        Assert.Equal(level == 5, magnet.Find("PanelComplete").gameObject.activeSelf);
+        Assert.Equal(level != 5, magnet.Find("BtnBuy").gameObject.activeSelf);
+        if (level == 5) Assert.Equal(0, Coins);
+        else RunToScreen<NoCoinsGUI>(ConstGUI.noCoins);
+    }
+
+    /// <summary>
     /// The customizer store opens on the character panel with the selected character marked; choosing another one
     /// makes it the inventory's selected character (broadcast once), choosing it again changes nothing, and the choice
     /// is there after a reload.

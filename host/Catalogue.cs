@@ -53,14 +53,14 @@ public static class Catalogue
         Engine.SetField(inventory, "m_premiumProducts", new[] { boardsPack });
 
         Engine.SetField(inventory, "m_packCoinsIAP", new[] { ("coinspack1", 5000), ("coinspack2", 15000), ("coinspack3", 40000) }
-            .Select(p => new BusPackCoinsProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)) { quantityCoins = p.Item2 }).ToArray());
+            .Select(p => Pack(new BusPackCoinsProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)), p.Item2)).ToArray());
         Engine.SetField(inventory, "m_starterPacksIAP", new[]
         {
-            StarterPack("starterpack1", 10000, 30, ("csmBoard", 3), ("csmStartBoost", 3)),
-            StarterPack("onetimeofferpack", 20000, 60, ("csmBoard", 5), ("csmPrizeTicket", 3)),
+            StarterPack("starterpack1", 10000, 30, 1, ("csmBoard", 3), ("csmStartBoost", 3)),
+            StarterPack("onetimeofferpack", 20000, 60, 0, ("csmBoard", 5), ("csmPrizeTicket", 3)),
         });
         Engine.SetField(inventory, "m_premiumCoinsIAP", new[] { ("premiumpack1", 20), ("premiumpack2", 60), ("premiumpack3", 150) }
-            .Select(p => new BusPremiumCoinsPackProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)) { quantityCoins = p.Item2 }).ToArray());
+            .Select(p => Pack(new BusPremiumCoinsPackProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)), p.Item2)).ToArray());
 
         var premiumCoinMultiplier = new BusIAPProduct("premiumCoinMultiplier", "Premium coin multiplier", "", 0, ProductType.NonConsumable, Ids("premiumcoinmultiplier"));
         Engine.SetField(premiumCoinMultiplier, "m_hours", 72f);
@@ -109,9 +109,45 @@ public static class Catalogue
         }
     }
 
+    /// <summary>The outfit slots and their resource folders (CharacterCustomization loads the parts from them).</summary>
+    public static readonly (CustomizationPart slot, string folder)[] OutfitSlots =
+        { (CustomizationPart.H, "Head"), (CustomizationPart.C, "Chest"), (CustomizationPart.L, "Legs"), (CustomizationPart.B, "Boots") };
+
+    /// <summary>
+    /// The outfit parts and themed sets of the catalogue under Resources, as the project ships them: a part at
+    /// "Customization/&lt;slot folder&gt;/&lt;id&gt;" is a cloth attachment that replaces the other parts of its slot on the
+    /// armature; a set at "Customization/Sets/&lt;set&gt;" is its SetController.
+    /// </summary>
+    public static void RegisterOutfits()
+    {
+        for (int s = 0; s < OutfitSlots.Length; s++)
+            for (int n = 0; n < 3; n++)
+            {
+                string id = OutfitSlots[s].slot + n.ToString("000");
+                int mask = 1 << s;
+                Engine.RegisterResource("Customization/" + OutfitSlots[s].folder + "/" + id, Engine.CreatePrefab(id, go =>
+                {
+                    var part = go.AddComponent<BR.Attachment.ClothCharacterAttachment>();
+                    part.attachmentId = id;
+                    Engine.SetField(part, "m_replaceBitmask", mask);
+                    Engine.SetField(part, "m_destroyOnDettach", true);
+                }));
+            }
+        foreach (var set in new[] { CharacterCustomizationSet.Loro, CharacterCustomizationSet.Ninja })
+            Engine.RegisterResource("Customization/Sets/" + set, Engine.CreatePrefab(set + "Set", go => go.AddComponent<SetController>().setType = set));
+    }
+
     static BusPriceDefinition[] Price(CurrencyType currency, float price) => new[] { new BusPriceDefinition(currency, price) };
 
     static IAPIdProvider Ids(string storeId) => new IAPIdProvider(storeId, storeId, null, null, null);
+
+    /// <summary>A pack of that many coins (or gems) with no discounted offer: the inspector leaves its offer id "".</summary>
+    static T Pack<T>(T pack, int coins) where T : BusPackCoinsProduct
+    {
+        pack.quantityCoins = coins;
+        Engine.SetField(pack, "m_offerId", "");
+        return pack;
+    }
 
     /// <summary>
     /// One slot's parts, ids "&lt;slot&gt;NNN" as CharacterCustomization builds them: 000 the base part every
@@ -139,14 +175,16 @@ public static class Catalogue
         };
     }
 
-    static BusStarterPackProduct StarterPack(string id, float coins, float gems, params (string id, float quantity)[] products)
+    /// <summary>A starter pack: coins, gems, part coins (pants; its purchase popup tells them, where it has any) and products.</summary>
+    static BusStarterPackProduct StarterPack(string id, float coins, float gems, float pants, params (string id, float quantity)[] products)
     {
         var pack = new BusStarterPackProduct(id, id, "", 0, ProductType.Consumable, Ids(id));
         Engine.SetField(pack, "m_currencies", new[]
         {
             new BusStarterPackProduct.Currency { type = CurrencyType.virtualCoin, value = coins },
             new BusStarterPackProduct.Currency { type = CurrencyType.premiumCoin, value = gems },
-        });
+            new BusStarterPackProduct.Currency { type = CurrencyType.pantCoin, value = pants },
+        }.Where(c => c.value > 0).ToArray());
         Engine.SetField(pack, "m_products", products.Select(p => new BusStarterPackProduct.Product { productId = p.id, value = p.quantity }).ToArray());
         return pack;
     }

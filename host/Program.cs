@@ -45,18 +45,20 @@ public static class Program
     /// <summary>True while GUIManager has the main menu on its stack (it opens in the frame after it is put there).</summary>
     public static bool MainMenuOnStack() => GUIManager.instance != null && GUIManager.instance.guiStack.Contains(ConstGUI.mainMenu);
 
-    /// <summary>The scenes of the build settings as Unity would load them (the boot flow, Home, the scenes the menu leads to), and the level assets.</summary>
+    /// <summary>The scenes of the build settings as Unity would load them (the boot flow, Home, the scenes the menu leads to), and the level and outfit assets.</summary>
     public static void RegisterScenes()
     {
         DefineLayers();
         Catalogue.RegisterLevels();
+        Catalogue.RegisterOutfits();
         Engine.RegisterScene("sceneZero", 0, BuildBootScene);
         Engine.RegisterScene("sceneAds", 1, () => { });
         Engine.RegisterScene("testAds", 2, () => { });
         Engine.RegisterScene("Main", 3, Scenes.BuildMainScene);
         Engine.RegisterScene("Home", 4, Scenes.BuildHomeScene);
-        Engine.RegisterScene(Scenes.Endless, 5, () => { });
-        Engine.RegisterScene(Scenes.Missions, 6, () => { });
+        // Of the game scenes, the PrefabManager (the runs themselves are built by the gameplay tests).
+        Engine.RegisterScene(Scenes.Endless, 5, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
+        Engine.RegisterScene(Scenes.Missions, 6, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
         Engine.RegisterScene(Scenes.MultiplayerLobby, 7, () => { });
         Engine.RegisterScene(Scenes.MultiplayerOffline, 8, () => { });
         Engine.RegisterScene(Scenes.MiniGame, 9, () => { });
@@ -72,18 +74,21 @@ public static class Program
     }
 
     /// <summary>
-    /// Scene 0: the boot objects. Those that call DontDestroyOnLoad carry their object across loads; the remote config
-    /// manager sits on an object of its own and goes with the scene (Main brings its own).
+    /// Scene 0: the boot objects and GameInit, which runs the boot chain. Those that call DontDestroyOnLoad carry their
+    /// object across loads; the remote config manager sits on an object of its own and goes with the scene (Main brings
+    /// its own).
     /// </summary>
-    public static void BuildBootScene()
-    {
-        var ads = new GameObject("BxAds");
-        ads.AddComponent<BxAds>();
-        ads.AddComponent<BxRemoteConfig>();
-        ads.AddComponent<NativeMessageReceiver>();
+    public static void BuildBootScene() => AddBootObjects().AddComponent<GameInit>();
 
-        var remoteConfig = new GameObject("FirebaseRemoteConfig");
-        Engine.SetField(remoteConfig.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
+    /// <summary>
+    /// The boot scene's objects but GameInit: the "BxAds" object, Firebase remote config and the "GameInit" object
+    /// (returned) with the scene director, the game manager (the game scene of each mode), the main-thread dispatcher,
+    /// the language set-up and the saved-data settings.
+    /// </summary>
+    public static GameObject AddBootObjects()
+    {
+        AddAdsObject();
+        AddFirebaseRemoteConfig();
 
         var boot = new GameObject("GameInit");
         boot.AddComponent<SceneDirector>();
@@ -100,6 +105,30 @@ public static class Program
             "PlayLevelCount", "PlayMultiplayerCount", "CurrentGameMode", "LastSelectedLevel", "LastCompletedTutorialPhase",
             "LastCompletedSkateParkTutorialPhase", "nickname", "instalationDate", "MissionsLoseCount", "MissionsWinCount",
             "EndlessSecondsCount", "numberPickupCollected", "multiplayerEndCount", "multiplayerStartedCount", "HighScore" });
-        boot.AddComponent<GameInit>();
+        return boot;
+    }
+
+    /// <summary>
+    /// The "BxAds" object, named as the native side calls it back: ads, the native remote config, the native message
+    /// receiver, and the plugin's analytics and language; the Crashlytics starter.
+    /// </summary>
+    public static GameObject AddAdsObject()
+    {
+        var ads = new GameObject("BxAds");
+        ads.AddComponent<BxAds>();
+        ads.AddComponent<BxRemoteConfig>();
+        ads.AddComponent<NativeMessageReceiver>();
+        ads.AddComponent<BxAnalytics>();
+        ads.AddComponent<BxLanguageNative>();
+        ads.AddComponent<FirebaseCrashlyticsManager>();
+        return ads;
+    }
+
+    /// <summary>Firebase remote config on an object of its own, fetching (not simulating) as a release build does.</summary>
+    public static FirebaseRemoteConfigManager AddFirebaseRemoteConfig()
+    {
+        var manager = new GameObject("FirebaseRemoteConfig").AddComponent<FirebaseRemoteConfigManager>();
+        Engine.SetField(manager, "m_SimulateFetch", false);
+        return manager;
     }
 }

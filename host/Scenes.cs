@@ -22,17 +22,17 @@ public static class Scenes
     /// <summary>Scene 3 "Main": the managers (they keep themselves across loads), its remote config and the load screen.</summary>
     public static void BuildMainScene()
     {
-        var remoteConfig = new GameObject("FirebaseRemoteConfig");
-        Engine.SetField(remoteConfig.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
+        Program.AddFirebaseRemoteConfig();
         var managers = BuildManagers();
         BuildLoadScreen(managers.transform.Find("Analytics").gameObject);
     }
 
     /// <summary>
-    /// The "Managers" object of Main: store, sound, analytics, social, sets, cross-promotion and the GUIManager canvas
-    /// with every screen prefab. BusInventory and SoundManager keep it across loads (DontDestroyOnLoad).
+    /// The "Managers" object of Main: store, sound, analytics, social, sets, offers and push popups, cross-promotion,
+    /// the GUIManager canvas with every screen prefab and the camera it is drawn with. BusInventory and SoundManager
+    /// keep it across loads (DontDestroyOnLoad). screens: the GUIManager's UIDataBase (by default every screen prefab).
     /// </summary>
-    public static GameObject BuildManagers()
+    public static GameObject BuildManagers(UIDataBase screens = null)
     {
         var managers = new GameObject("Managers");
         Catalogue.AddBusInventory(managers);
@@ -40,6 +40,10 @@ public static class Scenes
         managers.AddComponent<AnalyticsEventSender>();
         managers.AddComponent<SocialManager>();
         managers.AddComponent<SetManager>();
+        // The starter pack's offer runs 48 h once its popup has started it.
+        Engine.SetField(managers.AddComponent<OfferManager>(), "m_offers", new List<OfferManager.Offer> { new OfferManager.Offer { id = "starterpack1", duration = 48 * 60 } });
+        managers.AddComponent<OfferBusManager>();
+        managers.AddComponent<PushManager>();
 
         var crossPromotion = managers.AddComponent<CrossPromotionManager>();
         Engine.SetField(crossPromotion, "m_AdType", AdType.Interstitial);
@@ -60,7 +64,18 @@ public static class Scenes
         content.transform.SetParent(canvas.transform);
         var guiManager = canvas.AddComponent<GUIManager>();
         Engine.SetField(guiManager, "m_content", content.GetComponent<RectTransform>());
-        Engine.SetField(guiManager, "m_guiDataBase", Screens.CreateDataBase());
+        Engine.SetField(guiManager, "m_guiDataBase", screens ?? Screens.CreateDataBase());
+
+        // The camera the canvas is drawn with (orthographic, one unit a pixel); the scratch cards map touches with it.
+        var guiCamera = new GameObject("GUI Camera");
+        guiCamera.transform.SetParent(managers.transform);
+        guiCamera.transform.position = new Vector3(0f, 0f, -100f);
+        var camera = guiCamera.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = Screen.height / 2f;
+        var uiCanvas = canvas.GetComponent<Canvas>();
+        uiCanvas.renderMode = RenderMode.ScreenSpaceCamera;
+        uiCanvas.worldCamera = camera;
         return managers;
     }
 
@@ -118,14 +133,13 @@ public static class Scenes
     }
 
     /// <summary>
-    /// "Home": the menu scene. The menu screens come from the GUIManager's UIDataBase; the scene holds its own managers
-    /// (notifications, pushes) and the PrefabManager the screens take the character previews from.
+    /// "Home": the menu scene. The menu screens come from the GUIManager's UIDataBase; the scene holds its own manager
+    /// (notifications) and the PrefabManager the screens take the character previews from.
     /// </summary>
     public static void BuildHomeScene()
     {
         var home = new GameObject("HomeManagers");
         home.AddComponent<NotificationScheduler>();
-        home.AddComponent<PushManager>();
         AddPrefabManager(home);
     }
 
@@ -150,8 +164,9 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A character prefab: BusRushCharacter with its body (rigidbody), motor (capsule), shadow, armature (animator), outfit
-    /// (CharacterCustomization, parts from Resources "Customization/...") and set (SetCustomization).
+    /// A character prefab: BusRushCharacter with its body (rigidbody), motor (capsule), shadow, armature (animator and the
+    /// character's sounds, SoundCharacter, which the sets swap sounds on), outfit (CharacterCustomization, parts from
+    /// Resources "Customization/...") and set (SetCustomization).
     /// </summary>
     public static GameObject CharacterPrefab(CharacterType type) => Engine.CreatePrefab(type.ToString(), go =>
     {
@@ -175,6 +190,9 @@ public static class Scenes
         armature.transform.SetParent(go.transform, false);
         armature.AddComponent<Animator>();
         Engine.SetField(character, "m_armature", armature.AddComponent<CharacterArmature>());
+        var sound = armature.AddComponent<BR2.Sound.SoundCharacter>();
+        Engine.SetField(sound, "m_defaultSoundDatabase", Engine.CreateAsset<SoundDataBase>(db => db.data = new List<SoundData>()));
+        Engine.SetField(character, "m_soundCharacter", sound);
         var outfit = new GameObject("Customization");
         outfit.transform.SetParent(go.transform, false);
         Engine.SetField(character, "m_customization", outfit.AddComponent<CharacterCustomization>());

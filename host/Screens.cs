@@ -15,9 +15,7 @@ using UnityEngine.UI;
 public static class Screens
 {
     /// <summary>The UIDataBase of the GUIManager: every screen prefab below, registered at "UI/&lt;name&gt;" by its ConstGUI id.</summary>
-    public static UIDataBase CreateDataBase()
-    {
-        var screens = new List<(int id, GameObject prefab)>
+    public static UIDataBase CreateDataBase() => CreateDataBase(new List<(int id, GameObject prefab)>
         {
             (ConstGUI.mainMenu, MainMenu()),
             (ConstGUI.popupGeneric, PopupGeneric()),
@@ -27,13 +25,17 @@ public static class Screens
             (ConstGUI.levelsMenu, LevelsMenu()),
             (ConstGUI.selectLevel, SelectLevel()),
             (ConstGUI.multiplayerHome, MultiplayerHome()),
-        };
+        });
+
+    /// <summary>A UIDataBase of those screen prefabs (each registered at "UI/&lt;name&gt;" by its ConstGUI id); it becomes DataBase.</summary>
+    public static UIDataBase CreateDataBase(IEnumerable<(int id, GameObject prefab)> screens)
+    {
         DataBase = Engine.CreateAsset<UIDataBase>(db => db.data = new List<UIData>());
         foreach (var (id, prefab) in screens) Register(id, prefab);
         return DataBase;
     }
 
-    /// <summary>The UIDataBase the Main scene's GUIManager was last given (null before Main loads).</summary>
+    /// <summary>The UIDataBase a GUIManager was last given (null before Main loads).</summary>
     public static UIDataBase DataBase { get; private set; }
 
     /// <summary>Puts a screen prefab in that database under id (at "UI/&lt;name&gt;"); it wins over an earlier one with that id.</summary>
@@ -318,22 +320,23 @@ public static class Screens
     }
 
     /// <summary>A text with its language component (the id is set by the screen).</summary>
-    static Language.Components.StringTMSettings Label(GameObject parent, string name)
+    public static Language.Components.StringTMSettings Label(GameObject parent, string name)
     {
         var go = Child(parent, name);
         go.AddComponent<TMPro.TextMeshProUGUI>();
         return go.AddComponent<Language.Components.StringTMSettings>();
     }
 
-    /// <summary>A button (with its image) whose onClick the inspector points at call.</summary>
-    static Button Button(GameObject parent, string name, UnityAction call)
+    /// <summary>A button (with its image) whose onClick the inspector points at call (none where call is null).</summary>
+    public static Button Button(GameObject parent, string name, UnityAction call)
     {
         var go = Child(parent, name);
         go.AddComponent<Image>();
         var button = go.AddComponent<Button>();
-        Engine.AddPersistentListener(button.onClick, call);
+        if (call != null) Engine.AddPersistentListener(button.onClick, call);
         return button;
     }
 
-    static GameObject Child(GameObject parent, string name) => Scenes.Child(parent, name);
+    /// <summary>A UI child object (with its RectTransform) of parent.</summary>
+    public static GameObject Child(GameObject parent, string name) => Scenes.Child(parent, name);
 }

@@ -4,7 +4,6 @@
 // other version's overlay (RaltaBex.DebugManager with its FPS settings popup).
 using System;
 using System.Linq;
-using BR.Attachment;
 using BR.UI;
 using DebugUtils;
 using Language.Components;
@@ -14,6 +13,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Screens;
 
 public static class DebugToolsScenes
 {
@@ -202,16 +202,10 @@ public static class DebugToolsScenes
 
 	/// <summary>
 	/// "AvatarTest", the scene the overlay's customization button loads: CustomizationTest with Roy and Darryl (Roy shown
-	/// first), and the outfit parts of the catalogue under Resources.
+	/// first); the outfit parts are the catalogue's (host/).
 	/// </summary>
 	public static void RegisterAvatarTestScene()
 	{
-		foreach (var (slot, folder) in new[] { (CustomizationPart.H, "Head"), (CustomizationPart.C, "Chest"), (CustomizationPart.L, "Legs"), (CustomizationPart.B, "Boots") })
-			for (int n = 0; n < 3; n++)
-			{
-				string id = slot + n.ToString("000");
-				Engine.RegisterResource("Customization/" + folder + "/" + id, Engine.CreatePrefab(id, go => go.AddComponent<ClothCharacterAttachment>().attachmentId = id));
-			}
 		var roy = Scenes.CharacterPrefab(CharacterType.Roy);
 		var darryl = Scenes.CharacterPrefab(CharacterType.Darryl);
 		Engine.RegisterScene("AvatarTest", 10, () =>
@@ -387,11 +381,4 @@ public static class DebugToolsScenes
 
 	/// <summary>The label of a button (a child text).</summary>
 	static Text Label(GameObject button) => Child(button, "Text").AddComponent<Text>();
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
 }

@@ -10,14 +10,6 @@ using static DebugToolsScenes;
 
 public class DebugToolsTests : GameTest
 {
-	/// <summary>The language is static game state that outlives the engine: a test that switched it leaves the start's one.</summary>
-	public override void Dispose()
-	{
-		if (Language.LanguageSettings.initialized && Language.LanguageSettings.currentLanguage != Language.SystemLanguage.English)
-			Language.LanguageSettings.SetLanguage(Language.SystemLanguage.English, false);
-		base.Dispose();
-	}
-
 	static string LogText() => OverlayPart("DebugBase/Log").GetComponent<Text>().text;
 
 	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, n.time / (24 * 60 * 60 * 1000))).OrderBy(n => n.Item2).ToArray();

@@ -9,7 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a clean engine (fresh persistentDataPath, no objects, no scenes), no Messenger
-/// listeners left by an earlier test, FilePlayerPrefs back to its defaults and no settings file.
+/// listeners left by an earlier test, FilePlayerPrefs back to its defaults and no settings file, Configuration's
+/// values read again from them, and the game's other static state as a new launch finds it (NewLaunch).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -18,12 +19,31 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
         Engine.EchoLogToConsole = false;
         Engine.Reset();
-        ((IDictionary)typeof(Messenger).GetField("s_listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        ((IDictionary)Static(typeof(Messenger), "s_listeners").GetValue(null)).Clear();
         FilePlayerPrefs.FileName = "data.dat";
         FilePlayerPrefs.IsEncryptData = false;
         FilePlayerPrefs.AutoSaveData = false;
         FilePlayerPrefs.ResetFilePrefs();
+        foreach (PlayerPrefsEntry entry in (IEnumerable)Static(typeof(Configuration), "m_entriesToSave").GetValue(null)) entry.RetrieveValue();
+        NewLaunch();
     }
+
+    /// <summary>
+    /// The static state a new start of the app begins without (the engine's and the saved data are the test's): the
+    /// language manager and its strings, the rate prompt's once-per-session flag, the notification adapter, the
+    /// multiplayer session.
+    /// </summary>
+    protected static void NewLaunch()
+    {
+        Static(typeof(Language.LanguageSettings), "languageManager").SetValue(null, null);
+        Static(typeof(Language.LanguageSettings), "languageDAO").SetValue(null, null);
+        Static(typeof(Language.LanguageSettings), "isInitialized").SetValue(null, false);
+        Static(typeof(BR.UI.GUIRate), "rateShowedThisSession").SetValue(null, false);
+        Static(typeof(NotificationsAdapter), "s_instance").SetValue(null, null);
+        BR.Multiplayer.MultiplayerSessionManager.currentSession = null;
+    }
+
+    static FieldInfo Static(Type type, string field) => type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
 
     public virtual void Dispose()
     {

@@ -16,73 +16,25 @@ using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Screens;
 
 public static class GameplayScenes
 {
 	public const int CharacterLayer = 8, FloorLayer = 9, ObstacleLayer = 10, UI3DLayer = 11;
 	public const float StreetLength = 120f, LaneDistance = 3f, BaseSpeed = 10f;
 
-	/// <summary>The project's layers (its tag manager).</summary>
-	public static void DefineLayers()
-	{
-		Engine.DefineLayer(CharacterLayer, "Character");
-		Engine.DefineLayer(FloorLayer, "Floor");
-		Engine.DefineLayer(ObstacleLayer, "Obstacle");
-		Engine.DefineLayer(UI3DLayer, "UI3D");
-	}
-
 	/// <summary>
-	/// What lives before a game scene loads: the boot objects (ads, remote config, GameManager with the mode scenes) and
-	/// Main's managers (store, sound, sets, the GUIManager with the screens of a run). Runs a frame so their Start runs.
+	/// What lives before a game scene loads: the boot objects and Main's managers (host/: ads, remote config, GameManager
+	/// with the mode scenes; store, sound, sets, push popups), the GUIManager with the screens of a run. Runs a frame so
+	/// their Start runs.
 	/// </summary>
 	public static void BuildManagers(params string[] levelsMap)
 	{
-		DefineLayers();
-		Engine.Build(() =>
-		{
-			var ads = new GameObject("BxAds");
-			ads.AddComponent<BxAds>();
-			ads.AddComponent<BxRemoteConfig>();
-			ads.AddComponent<NativeMessageReceiver>();
-			var language = new GameObject("Language");
-			language.AddComponent<BxNativeLanguage>();
-			language.AddComponent<Language.InitializeLanguage>();
-			var remoteConfig = new GameObject("FirebaseRemoteConfig");
-			Engine.SetField(remoteConfig.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
-			var boot = new GameObject("GameInit");
-			JsonUtility.FromJsonOverwrite("{\"m_modes\":[{\"mode\":0,\"scene\":\"Endless\"},{\"mode\":1,\"scene\":\"Missions\"}]}",
-				boot.AddComponent<GameManager>());
-		});
+		Program.DefineLayers();
+		Engine.Build(Program.AddBootObjects);
 		// As the boot does, Main comes once both remote configs are fetched.
 		Engine.RunUntil(() => BxRemoteConfig.instance.Fetched && FirebaseRemoteConfigManager.Instance.Fetched, 5f);
-		Engine.Build(() =>
-		{
-			var managers = new GameObject("Managers");
-			Catalogue.AddBusInventory(managers);
-			Scenes.AddSoundManager(managers);
-			managers.AddComponent<SetManager>();
-			managers.AddComponent<AnalyticsEventSender>();
-			managers.AddComponent<PushManager>();
-			managers.AddComponent<BR.GPGS.SocialManager>();
-
-			var canvas = new GameObject("Canvas", typeof(RectTransform));
-			canvas.transform.SetParent(managers.transform);
-			canvas.AddComponent<Canvas>();
-			var content = new GameObject("Content", typeof(RectTransform));
-			content.transform.SetParent(canvas.transform);
-			// The canvas renders through its camera (the scratch cards find it by name).
-			var camera = new GameObject("GUI Camera").AddComponent<Camera>();
-			camera.transform.SetParent(managers.transform);
-			camera.transform.position = new Vector3(0f, 0f, -10f);
-			camera.orthographic = true;
-			camera.orthographicSize = Screen.height / 2f;
-			var uiCanvas = canvas.GetComponent<Canvas>();
-			uiCanvas.renderMode = RenderMode.ScreenSpaceCamera;
-			uiCanvas.worldCamera = camera;
-			var guiManager = canvas.AddComponent<GUIManager>();
-			Engine.SetField(guiManager, "m_content", content.GetComponent<RectTransform>());
-			Engine.SetField(guiManager, "m_guiDataBase", GameplayScreens.CreateDataBase(levelsMap));
-		});
+		Engine.Build(() => Scenes.BuildManagers(GameplayScreens.CreateDataBase(levelsMap)));
 		Engine.Frame();
 	}
 
@@ -696,17 +648,7 @@ public static class GameplayScreens
 			(ConstGUI.gameoverMissions, GameOverMissions()),
 			(ConstGUI.pauseMissions, PauseMissions()),
 		};
-		return Engine.CreateAsset<UIDataBase>(db =>
-		{
-			db.data = new List<UIData>();
-			foreach (var (id, prefab) in screens)
-			{
-				Engine.RegisterResource("UI/" + prefab.name, prefab);
-				var data = new UIData { id = id };
-				Engine.SetField(data, "m_ui", new Asset("UI/" + prefab.name));
-				db.data.Add(data);
-			}
-		});
+		return Screens.CreateDataBase(screens);
 	}
 
 	/// <summary>GUIInGameEndless: best distance, pause and start-boost buttons, the boost's jetpack and counter.</summary>
@@ -731,8 +673,8 @@ public static class GameplayScreens
 		go.AddComponent<RectTransform>();
 		var station = go.AddComponent<GUIBusStation>();
 		Animated(go, "ShowGiftBusStation", "TicketSelected");
-		Engine.SetField(station, "m_textTitle", TextTM(go, "Title"));
-		Engine.SetField(station, "m_textDescription", TextTM(go, "Description"));
+		Engine.SetField(station, "m_textTitle", Label(go, "Title"));
+		Engine.SetField(station, "m_textDescription", Label(go, "Description"));
 		Engine.SetField(station, "m_cameraRender", Engine.CreatePrefab("CameraRenderGift", r =>
 		{
 			Animated(Child(r, "Pivot"), "RotatePivot");
@@ -902,8 +844,8 @@ public static class GameplayScreens
 	{
 		var select = go.AddComponent<GUISelectLevel>();
 		Engine.SetField(select, "m_progressController", Progress(go));
-		Engine.SetField(select, "m_titleString", TextTM(go, "Title"));
-		Engine.SetField(select, "m_descriptionString", TextTM(go, "Description"));
+		Engine.SetField(select, "m_titleString", Label(go, "Title"));
+		Engine.SetField(select, "m_descriptionString", Label(go, "Description"));
 		Button(go, "BtnContinue", select.ContinueButtonOnClick);
 		Button(go, "BtnClose", select.CloseButtonOnClick);
 	});
@@ -931,19 +873,19 @@ public static class GameplayScreens
 		Button(go, "BtnRestart", over.RestartButtonOnClick);
 		Engine.SetField(over, "m_shareButton", Button(go, "BtnShare", over.ShareButtonOnClick).gameObject);
 		Engine.SetField(over, "m_shareScreenBtn", Button(go, "BtnShareScreen", over.ShareScreenOnClick).gameObject);
-		Engine.SetField(over, "m_titleString", TextTM(go, "Title"));
-		Engine.SetField(over, "m_descriptionString", TextTM(go, "Description"));
+		Engine.SetField(over, "m_titleString", Label(go, "Title"));
+		Engine.SetField(over, "m_descriptionString", Label(go, "Description"));
 	});
 
-	/// <summary>GUIPauseMissions: toggles, the level's progress and texts, resume, restart and home.</summary>
+	/// <summary>GUIPauseMissions: the sound and music toggles wired to its handlers, the level's progress and texts, resume,
+	/// restart and home.</summary>
 	public static GameObject PauseMissions() => Engine.CreatePrefab("GUIPauseMissions", go =>
 	{
 		var pause = go.AddComponent<GUIPauseMissions>();
-		Engine.SetField(pause, "m_sfx", Child(go, "ToggleSfx").AddComponent<Toggle>());
-		Engine.SetField(pause, "m_music", Child(go, "ToggleMusic").AddComponent<Toggle>());
+		SoundToggles(go, pause, pause.OnToggleSFX, pause.OnToggleMusic);
 		Engine.SetField(pause, "m_levelProgress", LevelProgress(go));
-		Engine.SetField(pause, "m_titleString", TextTM(go, "Title"));
-		Engine.SetField(pause, "m_descriptionString", TextTM(go, "Description"));
+		Engine.SetField(pause, "m_titleString", Label(go, "Title"));
+		Engine.SetField(pause, "m_descriptionString", Label(go, "Description"));
 		Button(go, "BtnResume", pause.Resume);
 		Button(go, "BtnRestart", pause.Restart);
 		Button(go, "BtnHome", pause.Home);
@@ -957,14 +899,14 @@ public static class GameplayScreens
 		var endless = Child(go, "Endless");
 		var reviveEndless = endless.AddComponent<GUIReviveEndless>();
 		RevivePanel(endless, reviveEndless);
-		Engine.SetField(reviveEndless, "m_descriptionMetersText", TextTM(endless, "Description"));
+		Engine.SetField(reviveEndless, "m_descriptionMetersText", Label(endless, "Description"));
 		Engine.SetField(reviveEndless, "m_highScoreTexts", Child(endless, "HighScoreTexts"));
 		Engine.SetField(reviveEndless, "m_noHighScoreTexts", Child(endless, "NoHighScoreTexts"));
 		var missions = Child(go, "Missions");
 		var reviveMissions = missions.AddComponent<GUIReviveMissions>();
 		RevivePanel(missions, reviveMissions);
 		Engine.SetField(reviveMissions, "m_levelProgress", LevelProgress(missions));
-		Engine.SetField(reviveMissions, "m_descriptionText", TextTM(missions, "Description"));
+		Engine.SetField(reviveMissions, "m_descriptionText", Label(missions, "Description"));
 	});
 
 	static void RevivePanel(GameObject panel, AGUIRevive revive)
@@ -1011,12 +953,11 @@ public static class GameplayScreens
 		Button(go, "BtnContinue", high.ContinueButtonOnClick);
 	});
 
-	/// <summary>GUIPauseEndless: sound and music toggles, resume, restart and home.</summary>
+	/// <summary>GUIPauseEndless: the sound and music toggles wired to its handlers, resume, restart and home.</summary>
 	public static GameObject PauseEndless() => Engine.CreatePrefab("GUIPauseEndless", go =>
 	{
 		var pause = go.AddComponent<GUIPauseEndless>();
-		Engine.SetField(pause, "m_sfx", Child(go, "ToggleSfx").AddComponent<Toggle>());
-		Engine.SetField(pause, "m_music", Child(go, "ToggleMusic").AddComponent<Toggle>());
+		SoundToggles(go, pause, pause.OnToggleSFX, pause.OnToggleMusic);
 		Button(go, "BtnResume", pause.Resume);
 		Button(go, "BtnRestart", pause.Restart);
 		Button(go, "BtnHome", pause.Home);
@@ -1048,7 +989,7 @@ public static class GameplayScreens
 			var big = Button(panel, "BtnStoreBig", noCoins.ButtonStoreOnClick).gameObject;
 			Child(big, "Label").AddComponent<Language.Components.StringLanguageSettings>();
 			Engine.SetField(noCoins, "m_buttonStoreBig", big);
-			Engine.SetField(noCoins, "description", TextTM(panel, "Description"));
+			Engine.SetField(noCoins, "description", Label(panel, "Description"));
 			Engine.SetField(noCoins, "premiumCoins", name != "NoCoins");
 			Button(panel, "BtnClose", noCoins.ButtonCloseOnClick);
 		}
@@ -1068,8 +1009,8 @@ public static class GameplayScreens
 		{
 			var panel = Child(go, name);
 			var accept = panel.AddComponent<GUIAcceptInfo>();
-			if (name == "AcceptWithTitle") Engine.SetField(accept, "m_titleText", TextTM(panel, "Title"));
-			Engine.SetField(accept, "m_descriptionText", TextTM(panel, "Description"));
+			if (name == "AcceptWithTitle") Engine.SetField(accept, "m_titleText", Label(panel, "Title"));
+			Engine.SetField(accept, "m_descriptionText", Label(panel, "Description"));
 			Button(panel, "BtnAccept", accept.AcceptButtonOnClick);
 		}
 	});
@@ -1084,11 +1025,17 @@ public static class GameplayScreens
 		return progress;
 	}
 
-	static Language.Components.StringTMSettings TextTM(GameObject parent, string name)
+	/// <summary>A pause screen's sound and music toggles (m_sfx, m_music), their onValueChanged wired to its handlers.</summary>
+	static void SoundToggles(GameObject go, Component pause, UnityAction<bool> sfx, UnityAction<bool> music)
 	{
-		var go = Child(parent, name);
-		go.AddComponent<TMPro.TextMeshProUGUI>();
-		return go.AddComponent<Language.Components.StringTMSettings>();
+		foreach (var (name, field, call) in new[] { ("ToggleSfx", "m_sfx", sfx), ("ToggleMusic", "m_music", music) })
+		{
+			var toggleObject = Child(go, name);
+			toggleObject.AddComponent<Image>();
+			var toggle = toggleObject.AddComponent<Toggle>();
+			Engine.AddPersistentListener(toggle.onValueChanged, call);
+			Engine.SetField(pause, field, toggle);
+		}
 	}
 
 	/// <summary>A legacy Animation holding clips of those names (half a second each), the first its default clip.</summary>
@@ -1124,20 +1071,4 @@ public static class GameplayScreens
 		if (!condition) throw new InvalidOperationException(message);
 	}
 
-	/// <summary>A button whose onClick the inspector points at call.</summary>
-	static Button Button(GameObject parent, string name, UnityAction call)
-	{
-		var go = Child(parent, name);
-		go.AddComponent<Image>();
-		var button = go.AddComponent<Button>();
-		Engine.AddPersistentListener(button.onClick, call);
-		return button;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
 }

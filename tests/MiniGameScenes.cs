@@ -17,6 +17,7 @@ using MiniGameManager = BusRush.MiniGame.GameManager;
 using MiniSoundManager = BusRush.MiniGame.SoundManager;
 using SnakeDirection = BusRush.MiniGame.Direction;
 using SnakeCollectable = BusRush.MiniGame.CollectableType;
+using static Screens;
 
 public static class MiniGameScenes
 {
@@ -270,13 +271,6 @@ public static class MiniGameScenes
 		Engine.CreateAsset<SerializablePrefabList>(l => l.objectList = prefabs.ToList());
 
 	static AnimationCurve Linear() => new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
 
 	/// <summary>A button whose onClick the inspector points at call.</summary>
 	static Button Button(GameObject parent, string name, UnityEngine.Events.UnityAction call)

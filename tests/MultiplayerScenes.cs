@@ -26,8 +26,8 @@ using Object = UnityEngine.Object;
 
 public static class MultiplayerScenes
 {
-    public const string ServerOffline = "Multiplayer Server Offline";
-    public const string Lobby = "Multiplayer Lobby";
+    public const string ServerOffline = Scenes.MultiplayerOffline;
+    public const string Lobby = Scenes.MultiplayerLobby;
     public const string Map = "Multiplayer City";
     public const float StreetLength = 300f;
 
@@ -47,16 +47,14 @@ public static class MultiplayerScenes
     // ------------------------------------------------------------------ the app
 
     /// <summary>
-    /// The objects that outlive scene loads (the boot and main scenes leave them): ads and remote config, the game
-    /// manager with the screens' canvas, the network and the prefab catalogue under it, the inventory and the sound
-    /// manager. pickupStock gives the multiplayer pickups' stock in enum order (Mine, Bubble, Bazooka, SpeedBoost,
-    /// UltimateOrb).
+    /// The objects that outlive scene loads (the boot and main scenes leave them): the boot's (host/: ads, remote configs,
+    /// the game manager) with the screens' canvas, the network and the prefab catalogue on or under its GameInit object,
+    /// the inventory and the sound manager. pickupStock gives the multiplayer pickups' stock in enum order (Mine, Bubble,
+    /// Bazooka, SpeedBoost, UltimateOrb).
     /// </summary>
     public static void BuildApp(float[] pickupStock, float pickupBoxes = 0f, float coins = 0f)
     {
         Errors.Clear();
-        // A fresh launch has no multiplayer session yet.
-        MultiplayerSessionManager.currentSession = null;
         Application.logMessageReceived += (message, stack, type) =>
         {
             if (type == LogType.Exception) Errors.Add(message + "\n" + stack);
@@ -64,15 +62,7 @@ public static class MultiplayerScenes
         RegisterAssets();
         Engine.Build(() =>
         {
-            var ads = new GameObject("BxAds");
-            ads.AddComponent<BxAds>();
-            ads.AddComponent<BxRemoteConfig>();
-            ads.AddComponent<NativeMessageReceiver>();
-
-            var app = new GameObject("GameManager");
-            app.AddComponent<GameManager>();
-            app.AddComponent<BxNativeLanguage>();
-            app.AddComponent<Language.InitializeLanguage>();
+            var app = Program.AddBootObjects();
             app.AddComponent<AnalyticsEventSender>();
             app.AddComponent<NotificationScheduler>();
             Engine.SetField(app.AddComponent<UNetwork>(), "m_topology", new HostTopology(new ConnectionConfig(), 8));
@@ -107,21 +97,15 @@ public static class MultiplayerScenes
 
     /// <summary>
     /// The main menu's multiplayer button with its lock (grey material and colour while locked, lights and an animation
-    /// when it opens), the Firebase remote config it reads, and the mission levels (the third one with the given best
-    /// progress, 1 = complete).
+    /// when it opens), once the boot's Firebase remote config (BuildApp) that it reads is fetched, and the mission levels
+    /// (the third one with the given best progress, 1 = complete).
     /// </summary>
     public static MultiplayerButtonLock BuildButtonLock(float level2Progress)
     {
         Catalogue.RegisterLevels();
         string levelId = Resources.Load<Level>("Levels/City1/Level2").levelId;
         FilePlayerPrefs.SetFloat("LevelData_" + levelId + "_Progress", level2Progress);
-        var firebase = Engine.Build(() =>
-        {
-            var remote = new GameObject("FirebaseRemoteConfig").AddComponent<FirebaseRemoteConfigManager>();
-            Engine.SetField(remote, "m_SimulateFetch", false);
-            return remote;
-        });
-        Assert(Engine.RunUntil(() => firebase.Fetched, 2f), "firebase remote config");
+        Assert(Engine.RunUntil(() => FirebaseRemoteConfigManager.Instance.Fetched, 2f), "firebase remote config");
         return Engine.Build(() =>
         {
             var button = new GameObject("ButtonMultiplayer", typeof(RectTransform));

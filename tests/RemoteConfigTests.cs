@@ -14,15 +14,8 @@ public class RemoteConfigTests : GameTest
         });
     }
 
-    static BxRemoteConfig BootNative()
-    {
-        return Engine.Build(() =>
-        {
-            var ads = new GameObject("BxAds");
-            ads.AddComponent<BxAds>();
-            return ads.AddComponent<BxRemoteConfig>();
-        });
-    }
+    /// <summary>The boot's "BxAds" object (host/), whose BxRemoteConfig reads the native plugin's properties.</summary>
+    static BxRemoteConfig BootNative() => Engine.Build(() => Program.AddAdsObject().GetComponent<BxRemoteConfig>());
 
     [Fact]
     public void J3_RemoteConfig()

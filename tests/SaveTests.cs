@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using AlbeTix;
 using UnityEngine;
 using Xunit;
 
@@ -62,9 +61,7 @@ public class SaveTests : GameTest
         BootPrefs(false);
         Engine.Build(() =>
         {
-            var ads = new GameObject("BxAds");
-            ads.AddComponent<BxAds>();
-            ads.AddComponent<BxRemoteConfig>();
+            Program.AddAdsObject();
             return new GameObject("GameManager").AddComponent<GameManager>();
         });
         Engine.Frame();

@@ -22,22 +22,17 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
+using static Screens;
 
 public static class ServicesScenes
 {
 	/// <summary>
-	/// The boot scene's "BxAds" object (ads, native remote config, the native message receiver), once the native
-	/// remote-config request has completed (GameInit waits for it).
+	/// The boot scene's "BxAds" object (host/: ads, native remote config, the native message receiver, the plugin's
+	/// analytics and language), once the native remote-config request has completed (GameInit waits for it).
 	/// </summary>
 	public static BxAds BootAds()
 	{
-		var ads = Engine.Build(() =>
-		{
-			var go = new GameObject("BxAds");
-			go.AddComponent<BxRemoteConfig>();
-			go.AddComponent<NativeMessageReceiver>();
-			return go.AddComponent<BxAds>();
-		});
+		var ads = Engine.Build(() => Program.AddAdsObject().GetComponent<BxAds>());
 		if (!Engine.RunUntil(() => BxRemoteConfig.instance.Fetched, 1f))
 			throw new InvalidOperationException("The native remote config was not fetched.");
 		return ads;
@@ -47,38 +42,24 @@ public static class ServicesScenes
 	public static void BootRemoteConfigs()
 	{
 		BootAds();
-		Engine.Build(() => Engine.SetField(new GameObject("FirebaseRemoteConfig").AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false));
+		Engine.Build(Program.AddFirebaseRemoteConfig);
 		if (!Engine.RunUntil(() => FirebaseRemoteConfigManager.Instance.Fetched, 5f))
 			throw new InvalidOperationException("Firebase remote config was not fetched.");
 	}
 
-	/// <summary>
-	/// The program's boot (host/) up to the open main menu, with the AlbeTix components the "BxAds" object also carries
-	/// (analytics, language) and the Crashlytics starter.
-	/// </summary>
+	/// <summary>The program's boot (host/) up to the open main menu.</summary>
 	public static void BootToMainMenu()
 	{
-		Program.RegisterScenes();
-		Engine.RegisterScene("sceneZero", 0, () =>
-		{
-			Program.BuildBootScene();
-			var ads = GameObject.Find("BxAds");
-			ads.AddComponent<BxAnalytics>();
-			ads.AddComponent<BxLanguageNative>();
-			ads.AddComponent<FirebaseCrashlyticsManager>();
-		});
-		Engine.LoadSceneNow(0);
-		if (!Program.RunToMainMenu(60f))
+		if (!Program.StartToMainMenu(60f))
 			throw new InvalidOperationException("The main menu did not open.");
 	}
 
-	/// <summary>The analytics objects on their own: sender, listener, the native analytics bridge (with BxAds).</summary>
+	/// <summary>The analytics objects on their own: sender, listener, the native analytics bridge (on BxAds).</summary>
 	public static void BuildAnalytics()
 	{
 		BootAds();
 		Engine.Build(() =>
 		{
-			GameObject.Find("BxAds").AddComponent<BxAnalytics>();
 			var go = new GameObject("Analytics");
 			go.AddComponent<AnalyticsEventSender>();
 			go.AddComponent<AnalyticsListener>();
@@ -238,8 +219,8 @@ public static class ServicesScenes
 
 	/// <summary>
 	/// The Main scene's cross-promotion objects: the manager (interstitial views, with its interstitial and
-	/// load-screen prefabs), the ads proxy, the click analytics and the analytics sender; the language component of
-	/// the ads object.
+	/// load-screen prefabs), the ads proxy, the click analytics and the analytics sender (after BootAds: the ads
+	/// object's language component).
 	/// </summary>
 	public static CrossPromotionManager BuildCrossPromotion()
 	{
@@ -247,7 +228,6 @@ public static class ServicesScenes
 		var loadScreen = DoubleViewPrefab();
 		return Engine.Build(() =>
 		{
-			GameObject.Find("BxAds").AddComponent<BxLanguageNative>();
 			var go = new GameObject("CrossPromotion");
 			go.AddComponent<AnalyticsEventSender>();
 			var manager = go.AddComponent<CrossPromotionManager>();
@@ -308,13 +288,6 @@ public static class ServicesScenes
 			Engine.SetField(view, "m_DoubleSettings", games);
 		});
 		return view;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 
 	/// <summary>

@@ -1,63 +1,30 @@
 // Builders for the settings, language, rate and notification tests (J25–J28): the boot objects and Main-scene
 // managers those screens reach (the managers from host/: Scenes, Catalogue, Screens), and the screen prefabs
-// (GUIConfig, GUILanguageSelect, GUIRate, the pause screens) with their serialized references and their buttons
-// wired as the inspector wires them.
+// (GUIConfig, GUILanguageSelect, GUIRate; the pause screens are GameplayScreens') with their serialized references
+// and their buttons wired as the inspector wires them.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AlbeTix;
-using BR;
 using BR.Facebook;
 using BR.GPGS;
 using BR.UI;
-using Bus.DAO;
-using DAO;
 using Language;
 using Language.Components;
 using TMPro;
 using UI;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
+using static Screens;
 
 public static class SettingsScenes
 {
 	/// <summary>
-	/// The static state a new start of the app begins without (the engine's and the saved data are the test's):
-	/// the language manager and its strings, the rate prompt's once-per-session flag, the notification adapter.
-	/// </summary>
-	public static void NewLaunch()
-	{
-		SetStatic(typeof(LanguageSettings), "languageManager", null);
-		SetStatic(typeof(LanguageSettings), "languageDAO", null);
-		SetStatic(typeof(LanguageSettings), "isInitialized", false);
-		SetStatic(typeof(GUIRate), "rateShowedThisSession", false);
-		SetStatic(typeof(NotificationsAdapter), "s_instance", null);
-	}
-
-	static void SetStatic(Type type, string field, object value)
-	{
-		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-	}
-
-	/// <summary>
-	/// The boot scene's objects these screens read: "BxAds" (native remote config), Firebase remote config, the native
-	/// language and InitializeLanguage; returns once both remote configs are fetched.
+	/// The boot scene's objects but GameInit (host/; these screens read the remote configs and the language); returns
+	/// once both remote configs are fetched.
 	/// </summary>
 	public static void Boot()
 	{
-		Engine.Build(() =>
-		{
-			var ads = new GameObject("BxAds");
-			ads.AddComponent<BxAds>();
-			ads.AddComponent<BxRemoteConfig>();
-			ads.AddComponent<NativeMessageReceiver>();
-			var boot = new GameObject("GameInit");
-			boot.AddComponent<BxNativeLanguage>();
-			boot.AddComponent<InitializeLanguage>();
-			Engine.SetField(boot.AddComponent<FirebaseRemoteConfigManager>(), "m_SimulateFetch", false);
-		});
+		Engine.Build(Program.AddBootObjects);
 		if (!Engine.RunUntil(() => BxRemoteConfig.instance.Fetched && FirebaseRemoteConfigManager.Instance.Fetched, 5f))
 			throw new InvalidOperationException("The remote configs were not fetched.");
 	}
@@ -83,22 +50,10 @@ public static class SettingsScenes
 			var content = Child(canvas, "Content");
 			var gui = canvas.AddComponent<GUIManager>();
 			Engine.SetField(gui, "m_content", content.GetComponent<RectTransform>());
-			Engine.SetField(gui, "m_guiDataBase", DataBase(all));
+			Engine.SetField(gui, "m_guiDataBase", Screens.CreateDataBase(all));
 			return gui;
 		});
 	}
-
-	static UIDataBase DataBase((int id, GameObject prefab)[] screens) => Engine.CreateAsset<UIDataBase>(db =>
-	{
-		db.data = new List<UIData>();
-		foreach (var (id, prefab) in screens)
-		{
-			Engine.RegisterResource("UI/" + prefab.name, prefab);
-			var data = new UIData { id = id };
-			Engine.SetField(data, "m_ui", new Asset("UI/" + prefab.name));
-			db.data.Add(data);
-		}
-	});
 
 	/// <summary>Opens a screen in place of those shown (ReplaceUI) and runs the frames of its transition.</summary>
 	public static T Open<T>(int id) where T : GUIBase
@@ -221,34 +176,6 @@ public static class SettingsScenes
 		return panel;
 	}
 
-	/// <summary>GUIPauseEndless: the sound and music toggles wired to its handlers, resume.</summary>
-	public static GameObject PauseEndless() => Engine.CreatePrefab("GUIPauseEndless", go =>
-	{
-		var pause = go.AddComponent<GUIPauseEndless>();
-		var sfx = Toggle(go, "ToggleSfx");
-		var music = Toggle(go, "ToggleMusic");
-		Engine.AddPersistentListener(sfx.onValueChanged, pause.OnToggleSFX);
-		Engine.AddPersistentListener(music.onValueChanged, pause.OnToggleMusic);
-		Engine.SetField(pause, "m_sfx", sfx);
-		Engine.SetField(pause, "m_music", music);
-		Button(go, "BtnResume", pause.Resume);
-	});
-
-	/// <summary>GUIPauseMissions: the sound and music toggles wired to its handlers, the level texts, resume.</summary>
-	public static GameObject PauseMissions() => Engine.CreatePrefab("GUIPauseMissions", go =>
-	{
-		var pause = go.AddComponent<GUIPauseMissions>();
-		var sfx = Toggle(go, "ToggleSfx");
-		var music = Toggle(go, "ToggleMusic");
-		Engine.AddPersistentListener(sfx.onValueChanged, pause.OnToggleSFX);
-		Engine.AddPersistentListener(music.onValueChanged, pause.OnToggleMusic);
-		Engine.SetField(pause, "m_sfx", sfx);
-		Engine.SetField(pause, "m_music", music);
-		Engine.SetField(pause, "m_titleString", Label(go, "Title"));
-		Engine.SetField(pause, "m_descriptionString", Label(go, "Description"));
-		Button(go, "BtnResume", pause.Resume);
-	});
-
 	/// <summary>GUIIAPStore, as far as the notification's store popup needs it: the rewarded-ad button and remove-ads panel.</summary>
 	public static GameObject IAPStore() => Engine.CreatePrefab("GUIIAPStore", go =>
 	{
@@ -288,26 +215,10 @@ public static class SettingsScenes
 		return go.AddComponent<Toggle>();
 	}
 
-	static Button Button(GameObject parent, string name, UnityAction call)
-	{
-		var go = Child(parent, name);
-		go.AddComponent<Image>();
-		var button = go.AddComponent<Button>();
-		Engine.AddPersistentListener(button.onClick, call);
-		return button;
-	}
-
 	static Sprite Sprite(string name)
 	{
 		var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 		sprite.name = name;
 		return sprite;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 }

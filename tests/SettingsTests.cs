@@ -17,19 +17,6 @@ public class SettingsTests : GameTest
 		  "privacy_policy_urls": "{\"privacy_policy\": [{\"language\": \"default\", \"url\": \"https://policy.example/privacy\"}, {\"language\": \"spanish\", \"url\": \"https://policy.example/es/privacy\"}]}" }
 		""";
 
-	public SettingsTests()
-	{
-		NewLaunch();
-	}
-
-	/// <summary>Leaves no language, rate session or play count of these tests to the next test.</summary>
-	public override void Dispose()
-	{
-		NewLaunch();
-		Configuration.playCount = 0;
-		base.Dispose();
-	}
-
 	static Toggle Toggle(Component screen, string name) => screen.GetComponentsInChildren<Toggle>(true).First(t => t.name == name);
 
 	// ------------------------------------------------------------------ J25 settings
@@ -41,7 +28,7 @@ public class SettingsTests : GameTest
 		FilePlayerPrefs.SetInt("musicEnabled", 0);
 		BxAdsNativePlugin.ConsentAccepted = true;
 		Boot();
-		Managers((ConstGUI.config, Config()), (ConstGUI.pauseEndless, PauseEndless()));
+		Managers((ConstGUI.config, Config()), (ConstGUI.pauseEndless, GameplayScreens.PauseEndless()));
 		var config = Open<GUIConfig>(ConstGUI.config);
 
 		// The saved switches: music off, sound on.
@@ -147,7 +134,7 @@ public class SettingsTests : GameTest
 	public void The_sound_manager_reads_back_the_switches_the_missions_pause_saved()
 	{
 		Boot();
-		var gui = Managers((ConstGUI.pauseMissions, PauseMissions()));
+		var gui = Managers((ConstGUI.pauseMissions, GameplayScreens.PauseMissions()));
 		var pause = Open<GUIPauseMissions>(ConstGUI.pauseMissions);
 		Assert.True(Toggle(pause, "ToggleSfx").isOn);
 		Toggle(pause, "ToggleSfx").isOn = false;

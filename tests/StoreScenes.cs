@@ -19,12 +19,13 @@ using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Xunit;
+using static Screens;
 
 public static class StoreScenes
 {
     /// <summary>
     /// Boots from scene 0 to the open main menu, with the store screens registered in Main's GUIManager database and
-    /// Main's offer objects; the character prefabs get their sound component where Home and the endless scene put them.
+    /// the gem pack offer in Main's catalogue.
     /// </summary>
     public static GUIMainMenu StartToMainMenu()
     {
@@ -33,68 +34,28 @@ public static class StoreScenes
         {
             Scenes.BuildMainScene();
             RegisterScreens();
-            var managers = GameObject.Find("Managers");
-            AddOffers(managers);
-            AddGUICamera(managers);
-        });
-        Engine.RegisterScene("Home", 4, () =>
-        {
-            Scenes.BuildHomeScene();
-            AddCharacterSounds();
-        });
-        Engine.RegisterScene(Scenes.Endless, 5, () =>
-        {
-            Scenes.AddPrefabManager(new GameObject("PrefabManager"));
-            AddCharacterSounds();
+            AddGemPackOffer(GameObject.Find("Managers"));
         });
         Engine.LoadSceneNow(0);
         Assert.True(Program.RunToMainMenu());
         return Assert.IsType<GUIMainMenu>(GUIManager.instance.currentGUI);
     }
 
-    /// <summary>Minutes the starter pack offer runs once its popup has started it (OfferManager's offer list).</summary>
-    public const double StarterPackMinutes = 48 * 60;
-
     /// <summary>
-    /// Main's offers, as the scene holds them: OfferManager with the starter pack's offer, OfferBusManager with the gem
-    /// pack pushed as an offer ("premiumpack2", 60 gems; its offer product "premiumpack2offer", 80 gems, listed in the
-    /// store too). And the catalogue's inspector values the offer screens read: the packs' offer ids ("" where there is
-    /// none, as the inspector leaves a string) and the starter pack's part coins (its purchase popup tells them).
+    /// A gem pack pushed as an offer (OfferBusManager): "premiumpack2" (60 gems) with its offer product
+    /// "premiumpack2offer" (80 gems), listed in the store too.
     /// </summary>
-    static void AddOffers(GameObject managers)
+    static void AddGemPackOffer(GameObject managers)
     {
-        var offers = managers.AddComponent<OfferManager>();
-        Engine.SetField(offers, "m_offers", new List<OfferManager.Offer> { new OfferManager.Offer { id = "starterpack1", duration = StarterPackMinutes } });
-        Engine.SetField(managers.AddComponent<OfferBusManager>(), "m_iapOfferPacks", new[] { "premiumpack2" });
-
+        Engine.SetField(managers.GetComponent<OfferBusManager>(), "m_iapOfferPacks", new[] { "premiumpack2" });
         var inventory = managers.GetComponent<BusInventory>();
-        var gemPacks = Products<BusPremiumCoinsPackProduct>(inventory, "m_premiumCoinsIAP").ToList();
-        if (!gemPacks.Any(p => p.id == "premiumpack2offer"))
-        {
-            gemPacks.Add(new BusPremiumCoinsPackProduct("premiumpack2offer", "premiumpack2offer", "", 0, UnityEngine.Purchasing.ProductType.Consumable,
-                new AlbeTix.Store.IAPIdProvider("premiumpack2offer", "premiumpack2offer", null, null, null)) { quantityCoins = 80 });
-            Engine.SetField(gemPacks.Single(p => p.id == "premiumpack2"), "m_offerId", "premiumpack2offer");
-            Engine.SetField(inventory, "m_premiumCoinsIAP", gemPacks.ToArray());
-        }
-        foreach (var pack in gemPacks.Concat(Products<BusPackCoinsProduct>(inventory, "m_packCoinsIAP")).Where(p => p.offerId == null))
-            Engine.SetField(pack, "m_offerId", "");
-        var starter = Products<BusStarterPackProduct>(inventory, "m_starterPacksIAP").Single(p => p.id == "starterpack1");
-        if (starter.GetCurrency(CurrencyType.pantCoin) == null)
-            Engine.SetField(starter, "m_currencies", starter.currencies.Append(new BusStarterPackProduct.Currency { type = CurrencyType.pantCoin, value = 1 }).ToArray());
-    }
-
-    static T[] Products<T>(BusInventory inventory, string field) =>
-        (T[])typeof(BusInventory).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(inventory);
-
-    /// <summary>The camera the menu canvas is drawn with ("GUI Camera", orthographic, one unit a pixel), which the scratch ticket maps touches with.</summary>
-    static void AddGUICamera(GameObject managers)
-    {
-        var go = new GameObject("GUI Camera");
-        go.transform.SetParent(managers.transform);
-        go.transform.position = new Vector3(0f, 0f, -100f);
-        var camera = go.AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = Screen.height / 2f;
+        var field = typeof(BusInventory).GetField("m_premiumCoinsIAP", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var gemPacks = (BusPremiumCoinsPackProduct[])field.GetValue(inventory);
+        var offer = new BusPremiumCoinsPackProduct("premiumpack2offer", "premiumpack2offer", "", 0, UnityEngine.Purchasing.ProductType.Consumable,
+            new AlbeTix.Store.IAPIdProvider("premiumpack2offer", "premiumpack2offer", null, null, null)) { quantityCoins = 80 };
+        Engine.SetField(offer, "m_offerId", "");
+        Engine.SetField(gemPacks.Single(p => p.id == "premiumpack2"), "m_offerId", "premiumpack2offer");
+        field.SetValue(inventory, gemPacks.Append(offer).ToArray());
     }
 
     /// <summary>The store screens, by their ConstGUI ids.</summary>
@@ -110,8 +71,6 @@ public static class StoreScenes
         Screens.Register(ConstGUI.ticketRandom, TicketRandom());
         Screens.Register(ConstGUI.dailyGift, DailyGift());
         Screens.Register(ConstGUI.mainMenu, MainMenuWithTicket());
-        RegisterParts();
-        RegisterSets();
     }
 
     public static BusInventory Inventory => BusInventory.Instance;
@@ -264,58 +223,6 @@ public static class StoreScenes
         Button(starter.gameObject, "BtnAccept", starter.OnCancel);
     });
 
-    /// <summary>The outfit slots' resource folders (CharacterCustomization) and the part ids of the catalogue.</summary>
-    static readonly (CustomizationPart slot, string folder)[] Slots =
-        { (CustomizationPart.H, "Head"), (CustomizationPart.C, "Chest"), (CustomizationPart.L, "Legs"), (CustomizationPart.B, "Boots") };
-
-    /// <summary>
-    /// The outfit parts under Resources, as the project ships them: "Customization/&lt;slot folder&gt;/&lt;id&gt;", a cloth
-    /// attachment that replaces the other parts of its slot on the armature.
-    /// </summary>
-    static void RegisterParts()
-    {
-        for (int s = 0; s < Slots.Length; s++)
-            for (int n = 0; n < 3; n++)
-            {
-                string id = Slots[s].slot + n.ToString("000");
-                int mask = 1 << s;
-                Engine.RegisterResource("Customization/" + Slots[s].folder + "/" + id, Engine.CreatePrefab(id, go =>
-                {
-                    var part = go.AddComponent<BR.Attachment.ClothCharacterAttachment>();
-                    part.attachmentId = id;
-                    Engine.SetField(part, "m_replaceBitmask", mask);
-                    Engine.SetField(part, "m_destroyOnDettach", true);
-                }));
-            }
-    }
-
-    /// <summary>The themed sets under Resources ("Customization/Sets/&lt;set&gt;"): a SetController per set of the catalogue.</summary>
-    static void RegisterSets()
-    {
-        foreach (var set in new[] { CharacterCustomizationSet.Loro, CharacterCustomizationSet.Ninja })
-            Engine.RegisterResource("Customization/Sets/" + set, Engine.CreatePrefab(set + "Set", go =>
-                go.AddComponent<SetController>().setType = set));
-    }
-
-    /// <summary>
-    /// The character prefabs' sound component (SoundCharacter with its default database), which the sets swap sounds
-    /// on; the Home scene's PrefabManager has put the prefabs at Resources "Characters/&lt;type&gt;".
-    /// </summary>
-    static void AddCharacterSounds()
-    {
-        foreach (CharacterType type in Enum.GetValues(typeof(CharacterType)))
-        {
-            var character = Resources.Load<BusRushCharacter>("Characters/" + type);
-            if (character == null || character.soundCharacter != null) continue;
-            Engine.CreatePrefab("Sounds" + type, _ =>
-            {
-                var sound = character.gameObject.AddComponent<BR2.Sound.SoundCharacter>();
-                Engine.SetField(sound, "m_defaultSoundDatabase", Engine.CreateAsset<Bus.DAO.SoundDataBase>(db => db.data = new List<Bus.DAO.SoundData>()));
-                Engine.SetField(character, "m_soundCharacter", sound);
-            });
-        }
-    }
-
     /// <summary>
     /// GUIStoreCustom: its panels in ConstGUI.CustomizerStore order (characters, boards, boots, hats, shirts, pants,
     /// sets; inactive until shown), a tab animator per panel and the back button.
@@ -372,7 +279,7 @@ public static class StoreScenes
 
             var buy = Child(go, "BuyCustomSet").AddComponent<GUIBuyCustomSet>();
             Engine.SetField(buy, "m_itemsIcons", Icons(buy.gameObject, Enum.GetNames(typeof(CurrencyType))));
-            Engine.SetField(buy, "m_objsToShowPart", Slots.Select(slot =>
+            Engine.SetField(buy, "m_objsToShowPart", Catalogue.OutfitSlots.Select(slot =>
             {
                 var part = Child(buy.gameObject, "Part" + slot.slot);
                 return new GUIBuyCustomSet.SerializableObjShowPart { customizationPart = slot.slot, partIcon = part.AddComponent<Image>(),
@@ -390,7 +297,7 @@ public static class StoreScenes
             var equip = Child(go, "EquipCustomSet").AddComponent<GUIEquipCustomSet>();
             Engine.SetField(equip, "m_characterCamera", camera);
             Engine.SetField(equip, "m_itemsIcons", Icons(equip.gameObject, Enum.GetNames(typeof(CurrencyType))));
-            Engine.SetField(equip, "m_objsToShowPart", Slots.Select(slot => new GUIEquipCustomSet.SerializableObjShowPart
+            Engine.SetField(equip, "m_objsToShowPart", Catalogue.OutfitSlots.Select(slot => new GUIEquipCustomSet.SerializableObjShowPart
                 { customizationPart = slot.slot, partIcon = Child(equip.gameObject, "Part" + slot.slot).AddComponent<Image>() }).ToArray());
             Engine.SetField(equip, "m_titleText", Label(equip.gameObject, "Title"));
             equip.equipButton = Button(equip.gameObject, "BtnEquip", equip.EquipCustomSetButtonOnClick).gameObject;
@@ -398,7 +305,7 @@ public static class StoreScenes
 
             var loro = Child(go, "BuyLoroSet").AddComponent<GUIBuyLoroSet>();
             Engine.SetField(loro, "m_itemsIcons", Icons(loro.gameObject, Enum.GetNames(typeof(CurrencyType))));
-            Engine.SetField(loro, "m_objsToShowPart", Slots.Select(slot =>
+            Engine.SetField(loro, "m_objsToShowPart", Catalogue.OutfitSlots.Select(slot =>
             {
                 var part = Child(loro.gameObject, "Part" + slot.slot);
                 return new GUIBuyLoroSet.SerializableObjShowPart { customizationPart = slot.slot, partIcon = part.AddComponent<Image>(),
@@ -820,13 +727,6 @@ public static class StoreScenes
         return scroll;
     }
 
-    internal static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     internal static GameObject Inactive(GameObject go)
     {
         go.SetActive(false);
@@ -834,24 +734,6 @@ public static class StoreScenes
     }
 
     internal static Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
-
-    /// <summary>A text with its language component (the id is set by the screen).</summary>
-    internal static StringTMSettings Label(GameObject parent, string name)
-    {
-        var go = Child(parent, name);
-        go.AddComponent<TextMeshProUGUI>();
-        return go.AddComponent<StringTMSettings>();
-    }
-
-    /// <summary>A button (with its image) whose onClick the inspector points at call.</summary>
-    internal static Button Button(GameObject parent, string name, UnityAction call)
-    {
-        var go = Child(parent, name);
-        go.AddComponent<Image>();
-        var button = go.AddComponent<Button>();
-        if (call != null) Engine.AddPersistentListener(button.onClick, call);
-        return button;
-    }
 
     /// <summary>An Animation with clips of those names (half a second each).</summary>
     internal static Animation Animation(GameObject go, params string[] clips)

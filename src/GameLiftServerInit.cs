@@ -3,7 +3,6 @@ using UnityEngine;
 using BR.Multiplayer;
 using PrinoNex.UNet;
 
-using GameLiftServerSDK;
 using System.IO;
 using System;
 using System.Threading;

@@ -1,6 +1,5 @@
 using System;
 using UI;
-using I2.Loc;
 using Language;
 using AlbeTix;
 using AlbeTix.Store;

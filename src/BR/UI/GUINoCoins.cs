@@ -1,4 +1,3 @@
-using SimpleScrollSnap;
 using AlbeTix;
 using Language;
 using Language.Components;

@@ -1,5 +1,4 @@
 using BR.Store;
-using I2.Loc;
 using UI;
 using UnityEngine;
 using System;

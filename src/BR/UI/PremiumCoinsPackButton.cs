@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UI;
-using I2.Loc;
 using Language;
 using AlbeTix;
 using AlbeTix.Store;

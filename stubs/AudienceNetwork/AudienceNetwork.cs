@@ -119,21 +119,20 @@ namespace AudienceNetwork
         public void Dispose() { m_disposed = true; m_loaded = false; }
     }
 
-    public class InterstitialAd : IDisposable
+    /// <summary>What the interstitial and the rewarded video share: load through the stand-in's fill switch, show, dispose.</summary>
+    public abstract class FullScreenAd : IDisposable
     {
         int m_generation;
         bool m_disposed, m_loaded;
 
-        public InterstitialAd(string placementId) { PlacementId = placementId; }
+        protected FullScreenAd(string placementId) { PlacementId = placementId; }
 
         public string PlacementId { get; private set; }
         public GameObject RegisteredGameObject { get; private set; }
 
-        public Action InterstitialAdDidLoad { get; set; }
-        public Action<string> InterstitialAdDidFailWithError { get; set; }
-        public Action InterstitialAdWillLogImpression { get; set; }
-        public Action interstitialAdDidClose { get; set; }
-        public Action interstitialAdActivityDestroyed { get; set; }
+        protected abstract void Loaded();
+        protected abstract void Failed(string error);
+        protected abstract void LoggedImpression();
 
         public void Register(GameObject gameObject) { RegisteredGameObject = gameObject; }
 
@@ -144,18 +143,17 @@ namespace AudienceNetwork
             m_generation++;
             m_loaded = false;
             AudienceNetworkStandIn.Load(PlacementId, () => m_generation, () => m_disposed,
-                () => { m_loaded = true; InterstitialAdDidLoad?.Invoke(); },
-                error => InterstitialAdDidFailWithError?.Invoke(error));
+                () => { m_loaded = true; Loaded(); }, Failed);
             return true;
         }
 
-        /// <summary>Shows a loaded ad: it logs its impression in the next frame and stays shown until the test closes it.</summary>
+        /// <summary>Shows a loaded ad: it logs its impression in the next frame and stays shown until the test completes or closes it.</summary>
         public bool Show()
         {
             if (!IsValid()) return false;
             m_loaded = false;
             AudienceNetworkStandIn.Shown = this;
-            Engine.NextFrame(() => InterstitialAdWillLogImpression?.Invoke());
+            Engine.NextFrame(LoggedImpression);
             return true;
         }
 
@@ -167,20 +165,26 @@ namespace AudienceNetwork
         }
     }
 
-    public class RewardedVideoAd : IDisposable
+    public class InterstitialAd : FullScreenAd
     {
-        int m_generation;
-        bool m_disposed, m_loaded;
+        public InterstitialAd(string placementId) : base(placementId) { }
 
-        public RewardedVideoAd(string placementId, RewardData rewardData = null)
-        {
-            PlacementId = placementId;
-            RewardData = rewardData;
-        }
+        public Action InterstitialAdDidLoad { get; set; }
+        public Action<string> InterstitialAdDidFailWithError { get; set; }
+        public Action InterstitialAdWillLogImpression { get; set; }
+        public Action interstitialAdDidClose { get; set; }
+        public Action interstitialAdActivityDestroyed { get; set; }
 
-        public string PlacementId { get; private set; }
+        protected override void Loaded() { InterstitialAdDidLoad?.Invoke(); }
+        protected override void Failed(string error) { InterstitialAdDidFailWithError?.Invoke(error); }
+        protected override void LoggedImpression() { InterstitialAdWillLogImpression?.Invoke(); }
+    }
+
+    public class RewardedVideoAd : FullScreenAd
+    {
+        public RewardedVideoAd(string placementId, RewardData rewardData = null) : base(placementId) { RewardData = rewardData; }
+
         public RewardData RewardData { get; private set; }
-        public GameObject RegisteredGameObject { get; private set; }
 
         public Action RewardedVideoAdDidLoad { get; set; }
         public Action<string> RewardedVideoAdDidFailWithError { get; set; }
@@ -188,36 +192,9 @@ namespace AudienceNetwork
         public Action RewardedVideoAdComplete { get; set; }
         public Action RewardedVideoAdDidClose { get; set; }
 
-        public void Register(GameObject gameObject) { RegisteredGameObject = gameObject; }
-
-        public bool IsValid() { return m_loaded && !m_disposed; }
-
-        public bool LoadAd()
-        {
-            m_generation++;
-            m_loaded = false;
-            AudienceNetworkStandIn.Load(PlacementId, () => m_generation, () => m_disposed,
-                () => { m_loaded = true; RewardedVideoAdDidLoad?.Invoke(); },
-                error => RewardedVideoAdDidFailWithError?.Invoke(error));
-            return true;
-        }
-
-        /// <summary>Shows a loaded video: it logs its impression in the next frame and stays shown until the test completes or closes it.</summary>
-        public bool Show()
-        {
-            if (!IsValid()) return false;
-            m_loaded = false;
-            AudienceNetworkStandIn.Shown = this;
-            Engine.NextFrame(() => RewardedVideoAdWillLogImpression?.Invoke());
-            return true;
-        }
-
-        public void Dispose()
-        {
-            m_disposed = true;
-            m_loaded = false;
-            if (AudienceNetworkStandIn.Shown == this) AudienceNetworkStandIn.Shown = null;
-        }
+        protected override void Loaded() { RewardedVideoAdDidLoad?.Invoke(); }
+        protected override void Failed(string error) { RewardedVideoAdDidFailWithError?.Invoke(error); }
+        protected override void LoggedImpression() { RewardedVideoAdWillLogImpression?.Invoke(); }
     }
 }
 

@@ -114,7 +114,7 @@ public static class GameplayScenes
 	}
 
 	/// <summary>
-	/// The skate park bonus: its setting (rules, bonus spawner with one spawn list, speed curve, skate animator and sound
+	/// The skate park bonus: its setting (rules, bonus spawner with one spawn list and the tutorial's, speed curve, skate animator and sound
 	/// databases) and the spring on the street that sends the runner there. The stage's street ends in the finish line,
 	/// whose chest holds the coins given.
 	/// </summary>
@@ -159,7 +159,12 @@ public static class GameplayScenes
 			{
 				var spawner = s.AddComponent<BonusSpawner>();
 				Engine.SetField(spawner, "m_spawnLists", new List<BonusSpawnList> { spawnList });
-				Engine.SetField(spawner, "m_TutorialSpawnScript", spawnList);
+				Engine.SetField(spawner, "m_TutorialSpawnScript", Engine.CreatePrefab("SkateParkTutorialList", t =>
+				{
+					var list = t.AddComponent<BonusSpawnList>();
+					Engine.SetField(list, "m_streets", new List<StreetController> { stageStreet });
+					Engine.SetField(list, "m_obstacles", new List<ObstacleModule> { SkateParkTutorialPoints(), finish });
+				}).GetComponent<BonusSpawnList>());
 			}).GetComponent<BonusSpawner>());
 			Engine.SetField(bonus, "m_BonusRules", Engine.CreatePrefab("SkateParkRules", r => r.AddComponent<SkateParkBonusRules>()).GetComponent<SkateParkBonusRules>());
 			bonus.m_speedCurve = new AnimationCurve(new Keyframe(0f, 12f), new Keyframe(1000f, 12f));
@@ -173,6 +178,18 @@ public static class GameplayScenes
 			Engine.SetField(go.AddComponent<BonusStateSpring>(), "m_BonusSetting", setting);
 		}).GetComponent<BonusStateSpring>();
 	}
+
+	/// <summary>The skate park tutorial's street: a point every 8 m for each step, JumpStep1 to Completed.</summary>
+	static ObstacleModule SkateParkTutorialPoints() => Engine.CreatePrefab("TutorialPoints", go =>
+	{
+		go.AddComponent<ObstacleModule>();
+		for (var phase = SkateParkTutorialPhase.JumpStep1; phase <= SkateParkTutorialPhase.Completed; phase++)
+		{
+			var point = Child(go, phase.ToString());
+			Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 8f * ((int)phase + 1)));
+			Engine.SetField(point.AddComponent<SkateParkTutorialPoint>(), "m_TutorialPhase", phase);
+		}
+	}).GetComponent<ObstacleModule>();
 
 	/// <summary>The objects of the missions scene (its builder when a screen loads it): MissionGameRules load the level chosen.</summary>
 	public static MissionGameRules CreateMissionsScene()

@@ -537,4 +537,63 @@ public class GameplayTests : GameTest
         Assert.Null(character.GetComponentInChildren<Board>());
         Assert.Empty(GameplayScenes.Exceptions());
     }
+
+    [Fact]
+    public void J8_SkateParkTutorial()
+    {
+        FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
+        FilePlayerPrefs.SetString("next_daily_gift_datetime", System.DateTime.Now.Ticks.ToString());
+        GameplayScenes.BuildManagers();
+        var rules = Engine.Build(() => GameplayScenes.CreateEndlessScene(true));
+        GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
+        Engine.RunFor(1f);
+        var character = rules.character;
+        GameplayScenes.Touch(character, Object.Instantiate(GameplayScenes.SkateParkSpringPrefab(300)));
+        var bonus = (SkateParkBonusRules)rules.bonusRules;
+        var tutorial = Object.FindObjectOfType<GUITutorialSkatePark>();
+        Assert.NotNull(tutorial);
+        Engine.RunFor(8f);
+        Assert.Equal(ReadControls.InputFlag.None, ReadControls.InputCheck);
+
+        // Each step starts when the runner passes its point (the test moves the body as the engine's physics would):
+        // time stops, only the taught swipe opens, and that swipe completes the step and lets time run again.
+        var steps = new (ReadControls.InputFlag flag, System.Action swipe)[]
+        {
+            (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp), (ReadControls.InputFlag.Down, GameplayScenes.SwipeDown),
+            (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp), (ReadControls.InputFlag.Down, GameplayScenes.SwipeDown),
+            (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp), (ReadControls.InputFlag.Right, GameplayScenes.SwipeRight),
+            (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp), (ReadControls.InputFlag.Left, GameplayScenes.SwipeLeft),
+            (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp), (ReadControls.InputFlag.Up, GameplayScenes.SwipeUp),
+            (ReadControls.InputFlag.Right, GameplayScenes.SwipeRight),
+        };
+        var completed = new List<SkateParkTutorialPhase>();
+        Messenger.AddListener<SkateParkTutorialPhase>((uint)BusEvent.TutorialEvents.SkateParkPhaseCompleted, completed.Add);
+        var points = Object.FindObjectsOfType<SkateParkTutorialPoint>().OrderBy(p => p.transform.position.z).ToList();
+        for (int i = 0; i < steps.Length; i++)
+        {
+            var phase = (SkateParkTutorialPhase)i;
+            character.transform.position = points[i].transform.position + Vector3.forward * 0.5f;
+            Assert.True(Engine.RunUntil(() => ReadControls.InputCheck == steps[i].flag && Time.timeScale == 0f, 2f), phase.ToString());
+            Assert.True(tutorial.transform.Find("Step" + (i + 1)).gameObject.activeSelf);
+            Assert.Equal(phase, Configuration.lastCompletedSkateParkTutorialPhase);
+            steps[i].swipe();
+            Assert.Equal(phase, completed.Last());
+            Assert.Equal(ReadControls.InputFlag.None, ReadControls.InputCheck);
+            Assert.True(Engine.RunUntil(() => Time.timeScale == 1f, 2f));
+        }
+
+        // The last point ends the tutorial: every input opens, the pause button comes back, the overlay closes; the phase
+        // is saved with the settings.
+        character.transform.position = points.Last().transform.position + Vector3.forward * 0.5f;
+        Engine.Frame();
+        Assert.Equal(SkateParkTutorialPhase.Completed, bonus.tutorialPhase);
+        Assert.True(ReadControls.InputCheck.HasFlag(ReadControls.InputFlag.Left | ReadControls.InputFlag.Up));
+        Assert.True(GameplayScreens.Find("BtnPause").activeSelf);
+        Engine.RunFor(3f);
+        Assert.True(tutorial == null);
+        Engine.ApplicationPause(true);
+        FilePlayerPrefs.ResetFilePrefs();
+        Assert.Equal((int)SkateParkTutorialPhase.Completed, FilePlayerPrefs.GetInt("LastCompletedSkateParkTutorialPhase"));
+        Assert.Empty(GameplayScenes.Exceptions());
+    }
 }

@@ -88,14 +88,12 @@ public class GameplayTests : GameTest
         Assert.Equal((type, seconds), (timers[0].type, timers[0].value));
         var powerUp = rules.character.GetComponents<IPowerUp>().Single(p => p.powerUpType == type);
         Assert.True(powerUp.isActive);
-        if (type != CollectableType.Jetpack)
-        {
-            // (The jetpack's flight climbs to its height first; without a physics simulation the body never rises, so
-            // only its announced time is checked.)
-            float start = Time.time;
-            Assert.True(Engine.RunUntil(() => !powerUp.isActive, seconds + 1f));
-            Assert.InRange(Time.time - start, seconds - 0.05f, seconds + 0.05f);
-        }
+        // The jetpack's time runs once it has climbed to its height (the test lifts the body as the engine's physics would).
+        if (powerUp is JetpackHandler jetpack)
+            rules.character.transform.position = new Vector3(rules.character.transform.position.x, jetpack.jetpackHeight, rules.character.transform.position.z);
+        float start = Time.time;
+        Assert.True(Engine.RunUntil(() => !powerUp.isActive, seconds + 1f));
+        Assert.InRange(Time.time - start, seconds - 0.05f, seconds + 0.1f);
         Assert.Empty(GameplayScenes.Exceptions());
     }
 

@@ -503,16 +503,23 @@ public class GameplayTests : GameTest
         Assert.Empty(GameplayScenes.Exceptions());
     }
 
-    [Fact]
-    public void J8_SkateParkBonus()
+    /// <summary>An endless run, basic tutorial done, in a scene that holds the skate park bonus's objects.</summary>
+    static EndlessGameRules StartSkateParkSceneRun()
     {
-        FilePlayerPrefs.SetInt("LastCompletedSkateParkTutorialPhase", (int)SkateParkTutorialPhase.Completed);
         FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
         FilePlayerPrefs.SetString("next_daily_gift_datetime", System.DateTime.Now.Ticks.ToString());
         GameplayScenes.BuildManagers();
         var rules = Engine.Build(() => GameplayScenes.CreateEndlessScene(true));
         GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
         Engine.RunFor(1f);
+        return rules;
+    }
+
+    [Fact]
+    public void J8_SkateParkBonus()
+    {
+        FilePlayerPrefs.SetInt("LastCompletedSkateParkTutorialPhase", (int)SkateParkTutorialPhase.Completed);
+        var rules = StartSkateParkSceneRun();
         var character = rules.character;
         var spring = Object.Instantiate(GameplayScenes.SkateParkSpringPrefab(300));
 
@@ -539,12 +546,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void J8_SkateParkTutorial()
     {
-        FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
-        FilePlayerPrefs.SetString("next_daily_gift_datetime", System.DateTime.Now.Ticks.ToString());
-        GameplayScenes.BuildManagers();
-        var rules = Engine.Build(() => GameplayScenes.CreateEndlessScene(true));
-        GUIManager.instance.ReplaceUI(ConstGUI.ingameEndless);
-        Engine.RunFor(1f);
+        var rules = StartSkateParkSceneRun();
         var character = rules.character;
         GameplayScenes.Touch(character, Object.Instantiate(GameplayScenes.SkateParkSpringPrefab(300)));
         var bonus = (SkateParkBonusRules)rules.bonusRules;

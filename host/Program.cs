@@ -53,15 +53,16 @@ public static class Program
         Catalogue.RegisterOutfits();
         Engine.RegisterScene("sceneZero", 0, BuildBootScene);
         Engine.RegisterScene("sceneAds", 1, () => { });
-        Engine.RegisterScene("testAds", 2, () => { });
         Engine.RegisterScene("Main", 3, Scenes.BuildMainScene);
         Engine.RegisterScene("Home", 4, Scenes.BuildHomeScene);
-        // Of the game scenes, the PrefabManager (the runs themselves are built by the gameplay tests).
-        Engine.RegisterScene(Scenes.Endless, 5, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
-        Engine.RegisterScene(Scenes.Missions, 6, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
-        Engine.RegisterScene(Scenes.MultiplayerLobby, 7, () => { });
-        Engine.RegisterScene(Scenes.MultiplayerOffline, 8, () => { });
-        Engine.RegisterScene(Scenes.MiniGame, 9, () => { });
+        // "Endless" (5), "Missions" (6) and what a run loads.
+        GameScenes.Register();
+        // "Multiplayer Lobby" (7), "Multiplayer Server Offline" (8) and the race map.
+        RaceScenes.Register();
+        // "MiniGame" (9).
+        MiniGameScene.Register();
+        // "testAds" (2) and the debug overlay's "AvatarTest".
+        DebugScenes.Register();
     }
 
     /// <summary>The project's layers that the code names (its tag manager).</summary>
@@ -76,9 +77,13 @@ public static class Program
     /// <summary>
     /// Scene 0: the boot objects and GameInit, which runs the boot chain. Those that call DontDestroyOnLoad carry their
     /// object across loads; the remote config manager sits on an object of its own and goes with the scene (Main brings
-    /// its own).
+    /// its own). A debug build's boot scene also holds the debug overlay.
     /// </summary>
-    public static void BuildBootScene() => AddBootObjects().AddComponent<GameInit>();
+    public static void BuildBootScene()
+    {
+        AddBootObjects().AddComponent<GameInit>();
+        if (Debug.isDebugBuild) DebugScenes.AddOverlay();
+    }
 
     /// <summary>
     /// The boot scene's objects but GameInit: the "BxAds" object, Firebase remote config and the "GameInit" object

@@ -2,6 +2,7 @@
 // the load screen) and "Home" (the menu scene), as their scene files hold them, plus the scenes the main menu's
 // buttons lead to.
 using System.Collections.Generic;
+using System.Linq;
 using AlbeTix.CrossPromotion;
 using BR;
 using BR.GPGS;
@@ -38,12 +39,16 @@ public static class Scenes
         Catalogue.AddBusInventory(managers);
         AddSoundManager(managers);
         managers.AddComponent<AnalyticsEventSender>();
-        managers.AddComponent<SocialManager>();
+        Engine.SetField(managers.AddComponent<SocialManager>(), "m_cloud", true);
         managers.AddComponent<SetManager>();
         // The starter pack's offer runs 48 h once its popup has started it.
         Engine.SetField(managers.AddComponent<OfferManager>(), "m_offers", new List<OfferManager.Offer> { new OfferManager.Offer { id = "starterpack1", duration = 48 * 60 } });
         managers.AddComponent<OfferBusManager>();
         managers.AddComponent<PushManager>();
+        // Outlives the load of a game scene: the menu that opens over it schedules the notifications.
+        managers.AddComponent<NotificationScheduler>();
+        // The network the multiplayer session runs on.
+        Engine.SetField(managers.AddComponent<PrinoNex.UNet.UNetwork>(), "m_topology", new UnityEngine.Networking.HostTopology(new UnityEngine.Networking.ConnectionConfig(), 8));
 
         var crossPromotion = managers.AddComponent<CrossPromotionManager>();
         Engine.SetField(crossPromotion, "m_AdType", AdType.Interstitial);
@@ -133,17 +138,15 @@ public static class Scenes
     }
 
     /// <summary>
-    /// "Home": the menu scene. The menu screens come from the GUIManager's UIDataBase; the scene holds its own manager
-    /// (notifications) and the PrefabManager the screens take the character previews from.
+    /// "Home": the menu scene. The menu screens come from the GUIManager's UIDataBase; the scene holds the PrefabManager
+    /// the screens take the character previews from.
     /// </summary>
-    public static void BuildHomeScene()
-    {
-        var home = new GameObject("HomeManagers");
-        home.AddComponent<NotificationScheduler>();
-        AddPrefabManager(home);
-    }
+    public static void BuildHomeScene() => AddPrefabManager(new GameObject("HomeManagers"));
 
-    /// <summary>A PrefabManager whose character database holds the character prefabs (Resources "Characters/&lt;type&gt;").</summary>
+    /// <summary>
+    /// A PrefabManager whose character database holds the character prefabs (Resources "Characters/&lt;type&gt;") and whose
+    /// board database holds a board of each type (Resources "Boards/&lt;type&gt;").
+    /// </summary>
     public static PrefabManager AddPrefabManager(GameObject go)
     {
         var prefabs = go.AddComponent<PrefabManager>();
@@ -159,44 +162,95 @@ public static class Scenes
                 db.data.Add(data);
             }
         }));
-        Engine.SetField(prefabs, "m_boardDataBase", Engine.CreateAsset<BoardDataBase>(db => db.data = new List<BoardData>()));
+        Engine.SetField(prefabs, "m_boardDataBase", Engine.CreateAsset<BoardDataBase>(db =>
+        {
+            db.data = new List<BoardData>();
+            foreach (BoardType type in System.Enum.GetValues(typeof(BoardType)))
+            {
+                if (type == BoardType.Max) continue;
+                Engine.RegisterResource("Boards/" + type, BoardPrefab(type));
+                var data = new BoardData { id = (int)type };
+                Engine.SetField(data, "m_board", new Asset("Boards/" + type));
+                Engine.SetField(data, "m_boardIcon", new Asset("Boards/Icons/" + type));
+                db.data.Add(data);
+            }
+        }));
         return prefabs;
     }
 
     /// <summary>
-    /// A character prefab: BusRushCharacter with its body (rigidbody), motor (capsule), shadow, armature (animator and the
-    /// character's sounds, SoundCharacter, which the sets swap sounds on), outfit (CharacterCustomization, parts from
-    /// Resources "Customization/...") and set (SetCustomization).
+    /// A character prefab (tagged "Player", on the "Character" layer): BusRushCharacter with its body (kinematic rigidbody),
+    /// motor (capsule, grounded on the "Floor" layer), touch input (tagged "Input": a balance section swaps it for its
+    /// own), shadow, armature (animator with its parameter names, the character's sounds, SoundCharacter, which the sets
+    /// swap sounds on), outfit (CharacterCustomization, parts from Resources "Customization/...") and set (SetCustomization).
     /// </summary>
     public static GameObject CharacterPrefab(CharacterType type) => Engine.CreatePrefab(type.ToString(), go =>
     {
+        go.tag = "Player";
+        go.layer = LayerMask.NameToLayer("Character");
         var character = go.AddComponent<BusRushCharacter>();
         Engine.SetField(character, "m_characterType", type);
         var body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
         var motorObject = new GameObject("Motor");
         motorObject.transform.SetParent(go.transform, false);
-        motorObject.AddComponent<CapsuleCollider>();
+        motorObject.tag = "Player";
+        motorObject.layer = go.layer;
+        var capsule = motorObject.AddComponent<CapsuleCollider>();
+        capsule.height = 2f;
+        capsule.radius = 0.5f;
+        capsule.center = Vector3.up;
         var motor = motorObject.AddComponent<KinematicRigidbodyCharacterMotor>();
         motor.rigidbody = body;
         Engine.SetField(motor, "m_basePivot", go.transform);
+        Engine.SetField(motor, "m_groundCollisionMask", (LayerMask)(1 << LayerMask.NameToLayer("Floor")));
+        Engine.SetField(motor, "m_defaultGravityScale", 2f);
+        Engine.SetField(motor, "m_laneSwitchVelocity", 15f);
         Engine.SetField(character, "m_motor", motor);
+        var input = new GameObject("TouchInput");
+        input.transform.SetParent(go.transform, false);
+        input.tag = "Input";
+        input.AddComponent<CharacterInput>();
         var shadow = new GameObject("Shadow");
         shadow.transform.SetParent(go.transform, false);
         Engine.SetField(shadow.AddComponent<CharacterShadow>(), "m_pivot", go.transform);
         var shadowQuad = new GameObject("Quad");
         shadowQuad.transform.SetParent(shadow.transform, false);
         shadowQuad.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-        var armature = new GameObject("Armature");
-        armature.transform.SetParent(go.transform, false);
-        armature.AddComponent<Animator>();
-        Engine.SetField(character, "m_armature", armature.AddComponent<CharacterArmature>());
-        var sound = armature.AddComponent<BR2.Sound.SoundCharacter>();
+        var armatureObject = new GameObject("Armature");
+        armatureObject.transform.SetParent(go.transform, false);
+        armatureObject.AddComponent<Animator>();
+        var armature = armatureObject.AddComponent<CharacterArmature>();
+        // The animator's parameter names (each "…Property" field names its parameter).
+        foreach (var field in typeof(CharacterArmature).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Where(f => f.FieldType == typeof(string) && f.Name.EndsWith("Property")))
+            field.SetValue(armature, field.Name.Substring(0, field.Name.Length - "Property".Length));
+        Engine.SetField(character, "m_armature", armature);
+        var sound = armatureObject.AddComponent<BR2.Sound.SoundCharacter>();
         Engine.SetField(sound, "m_defaultSoundDatabase", Engine.CreateAsset<SoundDataBase>(db => db.data = new List<SoundData>()));
         Engine.SetField(character, "m_soundCharacter", sound);
         var outfit = new GameObject("Customization");
         outfit.transform.SetParent(go.transform, false);
-        Engine.SetField(character, "m_customization", outfit.AddComponent<CharacterCustomization>());
+        var customization = outfit.AddComponent<CharacterCustomization>();
+        Engine.SetField(customization, "m_currentPlayerCustomizationSettings", "H000C000L000B000");
+        Engine.SetField(character, "m_customization", customization);
         Engine.SetField(character, "m_customizationSet", outfit.AddComponent<SetCustomization>());
+    });
+
+    /// <summary>
+    /// A board prefab (Resources "Boards/&lt;type&gt;"): the attachment the character wears under its feet (its bones from
+    /// the "Armature"), the Board of that type with its two audio sources.
+    /// </summary>
+    public static GameObject BoardPrefab(BoardType type) => Engine.CreatePrefab(type.ToString(), go =>
+    {
+        var attachment = go.AddComponent<BR.Attachment.CharacterAttachment>();
+        var root = go.AddComponent<BR.Attachment.GenericBoneRootProvider>();
+        root.boneRootName = "Armature";
+        attachment.boneRootProvider = root;
+        var board = go.AddComponent<Board>();
+        Engine.SetField(board, "m_boardType", type);
+        Engine.SetField(board, "m_EnableAudioSource", go.AddComponent<AudioSource>());
+        Engine.SetField(board, "m_LoopAudioSource", go.AddComponent<AudioSource>());
     });
 
     internal static GameObject Child(GameObject parent, string name)

@@ -14,18 +14,18 @@ using UnityEngine.UI;
 
 public static class Screens
 {
-    /// <summary>The UIDataBase of the GUIManager: every screen prefab below, registered at "UI/&lt;name&gt;" by its ConstGUI id.</summary>
-    public static UIDataBase CreateDataBase() => CreateDataBase(new List<(int id, GameObject prefab)>
+    /// <summary>The UIDataBase of the GUIManager: every screen prefab of the game (below and in the *Screens files), registered at "UI/&lt;name&gt;" by its ConstGUI id.</summary>
+    public static UIDataBase CreateDataBase() => CreateDataBase(All().Concat(GameScreens.All()).Concat(StoreScreens.All())
+        .Concat(SettingsScreens.All()).Concat(ServicesScreens.All()).Concat(MultiplayerScreens.All()));
+
+    /// <summary>The menu's screens and those every part opens: main menu, generic popups, loading screen, orientation notice.</summary>
+    static IEnumerable<(int id, GameObject prefab)> All() => new List<(int id, GameObject prefab)>
         {
             (ConstGUI.mainMenu, MainMenu()),
             (ConstGUI.popupGeneric, PopupGeneric()),
             (ConstGUI.loadingIngame, LoadingIngame()),
             (ConstGUI.changeOrientation, ChangeOrientation()),
-            (ConstGUI.ingameEndless, InGameEndless()),
-            (ConstGUI.levelsMenu, LevelsMenu()),
-            (ConstGUI.selectLevel, SelectLevel()),
-            (ConstGUI.multiplayerHome, MultiplayerHome()),
-        });
+        };
 
     /// <summary>A UIDataBase of those screen prefabs (each registered at "UI/&lt;name&gt;" by its ConstGUI id); it becomes DataBase.</summary>
     public static UIDataBase CreateDataBase(IEnumerable<(int id, GameObject prefab)> screens)
@@ -148,170 +148,8 @@ public static class Screens
         Engine.SetField(screen, "m_landscapeLeftIcon", landscape);
     });
 
-    /// <summary>GUIInGameEndless: pause and start-boost buttons, the boost counter, the jetpack the boost hands out, the high score.</summary>
-    public static GameObject InGameEndless()
-    {
-        var jetpack = Engine.CreatePrefab("Jetpack", go =>
-            Engine.SetField(go.AddComponent<Collectable>(), "m_collectableEventId", (uint)(ID)BusEvent.CollectableEvents.Jetpack));
-        return Engine.CreatePrefab("GUIInGameEndless", go =>
-        {
-            var hud = go.AddComponent<GUIInGameEndless>();
-            Engine.SetField(hud, "m_PauseButton", Button(go, "BtnPause", hud.PauseButtonOnClick).gameObject);
-            var boost = Button(go, "BtnStartBoost", hud.StartBoostButtonOnClick);
-            Engine.SetField(hud, "m_startBoostButton", boost.gameObject);
-            Engine.SetField(hud, "m_imageCounter", Child(boost.gameObject, "Counter").AddComponent<Image>());
-            Engine.SetField(hud, "m_jetpackPrefab", jetpack.GetComponent<Collectable>());
-            Engine.SetField(hud, "m_lastHighScoreText", Child(go, "HighScore").AddComponent<Text>());
-            Engine.SetField(hud, "m_distancePanelAnimation", Child(go, "DistancePanel").AddComponent<Animation>());
-        });
-    }
-
-    /// <summary>
-    /// GUILevelsMenu: the level map, a scroll view whose content holds one ButtonLevelSL per level of city 1 (stars,
-    /// padlock, number), and the current-level indicator.
-    /// </summary>
-    public static GameObject LevelsMenu()
-    {
-        var indicator = Engine.CreatePrefab("CurrentLevelIndicator", go => Animation(go, "AnimActiveLevelIndicator", "AnimIdleLevelIndicator"));
-        return Engine.CreatePrefab("GUILevelsMenu", go =>
-        {
-            var menu = go.AddComponent<GUILevelsMenu>();
-            var scroll = Child(go, "Scroll");
-            scroll.AddComponent<Image>();
-            var scrollRect = scroll.AddComponent<ScrollRect>();
-            var viewport = Child(scroll, "Viewport");
-            var content = Child(viewport, "Content");
-            scrollRect.content = content.GetComponent<RectTransform>();
-            var mover = scroll.AddComponent<ScrollMoveToItem>();
-            Engine.SetField(mover, "m_transformContainerButton", content.GetComponent<RectTransform>());
-            Engine.SetField(mover, "m_scrollRect", scrollRect);
-            Engine.SetField(mover, "m_easeMovement", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
-            var currentLevel = go.AddComponent<CurrentLevelIndicator>();
-            Engine.SetField(currentLevel, "m_animIndicatorNormal", indicator.GetComponent<Animation>());
-            Engine.SetField(currentLevel, "m_animIndicatorFacebook", indicator.GetComponent<Animation>());
-            Engine.SetField(menu, "m_scrollMoveToItem", mover);
-            Engine.SetField(menu, "m_currentLevelIndicator", currentLevel);
-            Engine.SetField(menu, "m_contentButtons", content.transform);
-            for (int i = 0; i < Catalogue.LevelCount; i++)
-            {
-                var button = Child(content, "Level" + i);
-                button.transform.localPosition = new Vector3(0f, 200f * i, 0f);
-                var image = button.AddComponent<Image>();
-                button.AddComponent<Button>();
-                var level = button.AddComponent<ButtonLevelSL>();
-                Engine.SetField(level, "m_idLevel", "City1\\Level" + i);
-                Engine.SetField(level, "m_image", image);
-                var stars = Child(button, "Stars");
-                var starsController = stars.AddComponent<StarsController>();
-                Engine.SetField(starsController, "m_animationStars", new[] { 1, 2, 3 }.Select(n => Animation(Child(stars, "Star" + n))).ToArray());
-                Engine.SetField(level, "m_starsController", starsController);
-                Engine.SetField(level, "m_goBgStars", Child(button, "BgStars"));
-                var padlock = Child(button, "Lock");
-                Engine.SetField(level, "m_goLock", padlock);
-                Engine.SetField(level, "m_animationIconLock", Animation(padlock, "AnimationPressPadlockLock"));
-                Engine.SetField(level, "lvlNumber", Child(button, "Number"));
-                Engine.SetField(level, "lvlPanel", Child(button, "Panel"));
-            }
-        });
-    }
-
-    /// <summary>
-    /// GUIMultiplayerHome: the pickup items (an icon per multiplayer consumable), the three pickup slots, the preview
-    /// camera rig, the nickname and free-boxes texts, the quick-match and random-pickups buttons, and its feedback hints.
-    /// </summary>
-    public static GameObject MultiplayerHome()
-    {
-        var rig = Engine.CreatePrefab("CameraMultiplayer", go =>
-        {
-            Child(go, "Pivot");
-            Child(go, "Camera").AddComponent<Camera>();
-        });
-        return Engine.CreatePrefab("GUIMultiplayerHome", go =>
-        {
-            var home = go.AddComponent<GUIMultiplayerHome>();
-            var feedback = go.AddComponent<BR.FeedbackHomeMultiplayer>();
-            Engine.SetField(feedback, "m_PhaseCondition", new BR.FeedbackHomeMultiplayer.PhaseConditions[0]);
-            Engine.SetField(home, "m_feedbackHome", feedback);
-
-            var icons = go.AddComponent<ItemsIDforUI>();
-            var types = new[] { MultiplayerConsumableType.Mine, MultiplayerConsumableType.Bubble, MultiplayerConsumableType.Bazooka,
-                MultiplayerConsumableType.SpeedBoost, MultiplayerConsumableType.UltimateOrb };
-            Engine.SetField(icons, "m_listIds", types.Select(t => t.ToString()).ToList());
-            Engine.SetField(icons, "m_listObjects", types.Select(t => (UnityEngine.Object)Resources.Load<Sprite>("UI/Pickups/" + t)).ToList());
-            Engine.SetField(home, "m_pickupsIconsUI", icons);
-
-            var items = Child(go, "Items");
-            var item = Child(items, "ItemBase");
-            item.AddComponent<Image>();
-            var itemButton = item.AddComponent<BR.UI.Multiplayer.GUIButtonItemMultiplayer>();
-            Engine.SetField(itemButton, "m_numberAvailable", Child(item, "Number").AddComponent<Text>());
-            Engine.SetField(itemButton, "m_imageItemSelected", Child(item, "Icon").AddComponent<Image>());
-            item.SetActive(false);
-            Engine.SetField(home, "m_itemBase", itemButton);
-            Engine.SetField(home, "m_transformContent", items.GetComponent<RectTransform>());
-            Engine.SetField(home, "m_animationAddItems", Animation(items, "HideItemAvailable", "ShowItemAvailable"));
-            var drag = Child(go, "DragButton").AddComponent<Image>();
-            drag.gameObject.SetActive(false);
-            Engine.SetField(home, "m_dragButton", drag);
-
-            Engine.SetField(home, "m_pickupButtons", new[] { 0, 1, 2 }.Select(i =>
-            {
-                var slot = Child(go, "PickupSlot" + i);
-                slot.AddComponent<Image>();
-                var pickup = slot.AddComponent<BR.UI.Multiplayer.GUIButtonPickup>();
-                Engine.SetField(pickup, "m_indexSlot", i);
-                Engine.SetField(pickup, "m_pickupIconSelected", Child(slot, "Icon").AddComponent<Image>());
-                Engine.SetField(pickup, "m_bgSelect", Child(slot, "Selected").AddComponent<Image>());
-                return pickup;
-            }).ToArray());
-
-            Engine.SetField(home, "m_goCamera", rig);
-            Engine.SetField(home, "m_shadowMaterial", new Material(Shader.Find("Unlit/Transparent")));
-            Engine.SetField(home, "m_greyScaleMaterial", new Material(Shader.Find("UI/Grayscale")));
-            Engine.SetField(home, "m_colorDisable", new Color(0.5f, 0.5f, 0.5f, 1f));
-            var freeBoxes = Child(go, "PickupsFree");
-            Engine.SetField(home, "m_pickupsFreePanel", freeBoxes);
-            Engine.SetField(home, "m_pickupsFreeQuantityText", Child(freeBoxes, "Quantity").AddComponent<Text>());
-            Engine.SetField(home, "m_userNameText", Child(go, "UserName").AddComponent<Text>());
-            var random = Child(go, "BtnRandomPickups").AddComponent<Image>();
-            var quickMatch = Child(go, "BtnQuickMatch").AddComponent<Image>();
-            Engine.SetField(home, "m_randomPuckupButtonToDisable", new List<Graphic> { random });
-            Engine.SetField(home, "m_colorRandomPickupButtonToDisable", new List<Graphic> { random });
-            Engine.SetField(home, "m_quickMatchToDisable", new List<Graphic> { quickMatch });
-            Engine.SetField(home, "m_colorQuickMatchButtonToDisable", new List<Graphic> { quickMatch });
-        });
-    }
-
-    /// <summary>GUISelectLevel: the level's title and objective, its star progress (slider and stars), continue and close.</summary>
-    public static GameObject SelectLevel() => Engine.CreatePrefab("GUISelectLevel", go =>
-    {
-        var popup = go.AddComponent<GUISelectLevel>();
-        Engine.SetField(popup, "m_titleString", Label(go, "Title"));
-        Engine.SetField(popup, "m_descriptionString", Label(go, "Description"));
-        Engine.SetField(popup, "m_progressController", ProgressBar(go));
-        Button(go, "BtnContinue", popup.ContinueButtonOnClick);
-        Button(go, "BtnClose", popup.CloseButtonOnClick);
-    });
-
-    /// <summary>A star progress bar: a 0..3 slider with its three points and three stars.</summary>
-    static ProgressController ProgressBar(GameObject parent)
-    {
-        var go = Child(parent, "Progress");
-        var slider = Child(go, "Slider").AddComponent<Slider>();
-        slider.maxValue = 3f;
-        var sliderController = slider.gameObject.AddComponent<SliderController>();
-        Engine.SetField(sliderController, "m_slider", slider);
-        Engine.SetField(sliderController, "m_pointsAnimated", new[] { 1, 2, 3 }.Select(i => Animation(Child(slider.gameObject, "Point" + i)).gameObject).ToArray());
-        var stars = Child(go, "Stars").AddComponent<StarsController>();
-        Engine.SetField(stars, "m_animationStars", new[] { 1, 2, 3 }.Select(i => Animation(Child(stars.gameObject, "Star" + i))).ToArray());
-        var progress = go.AddComponent<ProgressController>();
-        Engine.SetField(progress, "m_sliderController", sliderController);
-        Engine.SetField(progress, "m_starsController", stars);
-        return progress;
-    }
-
     /// <summary>An Animation with clips of those names (half a second each).</summary>
-    static Animation Animation(GameObject go, params string[] clips)
+    public static Animation Animation(GameObject go, params string[] clips)
     {
         var animation = go.AddComponent<Animation>();
         foreach (var name in clips) animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);

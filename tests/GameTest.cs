@@ -50,6 +50,10 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
     }
 
+    /// <summary>The game's scripts threw nothing (the engine logs what a script throws as a line starting with "Exception").</summary>
+    protected static void AssertNoExceptions() =>
+        Xunit.Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+
     /// <summary>Writes the remote-config settings file that the stand-ins serve.</summary>
     protected static void RemoteSettings(string json)
     {

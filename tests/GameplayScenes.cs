@@ -98,17 +98,6 @@ public static class GameplayScenes
 			t.CreateTrack<Cinemachine.Timeline.CinemachineTrack>(null, "Cameras").CreateClip<Cinemachine.Timeline.CinemachineShot>());
 		Child(cutscene, "CM vcam PositionFinalCamera");
 
-		prefabs.boardDataBase.data.Add(Data<BoardData>((int)BoardType.SkateBoard, "m_board", "Boards/SkateBoard", Engine.CreatePrefab("SkateBoard", go =>
-		{
-			var attachment = go.AddComponent<CharacterAttachment>();
-			var root = go.AddComponent<GenericBoneRootProvider>();
-			root.boneRootName = "Armature";
-			attachment.boneRootProvider = root;
-			var board = go.AddComponent<Board>();
-			Engine.SetField(board, "m_boardType", BoardType.SkateBoard);
-			Engine.SetField(board, "m_EnableAudioSource", go.AddComponent<AudioSource>());
-			Engine.SetField(board, "m_LoopAudioSource", go.AddComponent<AudioSource>());
-		}).GetComponent<Board>()));
 		foreach (var name in new[] { "SkateBoardChispas", "TrailSkateBoard" })
 			Engine.RegisterResource("ParticlesSystem/" + name, Engine.CreatePrefab(name, go => go.AddComponent<ParticleSystem>()));
 	}
@@ -297,11 +286,7 @@ public static class GameplayScenes
 	/// <summary>The prefab catalogue of a scene (the menu scene holds one too, for the characters it shows).</summary>
 	public static PrefabManager CreatePrefabManager()
 	{
-		var prefabs = new GameObject("PrefabManager").AddComponent<PrefabManager>();
-		Engine.SetField(prefabs, "m_characterDataBase", Engine.CreateAsset<CharacterDataBase>(db =>
-			db.data = new List<CharacterData> { Data<CharacterData>((int)CharacterType.Roy, "m_character", "Characters/Roy", CharacterPrefab()) }));
-		Engine.SetField(prefabs, "m_boardDataBase", Engine.CreateAsset<BoardDataBase>(db =>
-			db.data = new List<BoardData> { Data<BoardData>((int)BoardType.DefaultBoard, "m_board", "Boards/DefaultBoard", BoardPrefab()) }));
+		var prefabs = Scenes.AddPrefabManager(new GameObject("PrefabManager"));
 		Engine.SetField(prefabs, "m_serializedStreets", new List<StreetController>());
 		Engine.SetField(prefabs, "m_selializedPowerUp", new List<PowerUp>());
 		return prefabs;
@@ -353,58 +338,6 @@ public static class GameplayScenes
 	/// The character prefab: rigidbody on the root (the motor's pivot), the kinematic motor with its capsule on a child
 	/// (both tagged "Player"), the armature (animator with its parameter names, customization) and the set customization.
 	/// </summary>
-	public static BusRushCharacter CharacterPrefab() => Engine.CreatePrefab("Roy", go =>
-	{
-		go.tag = "Player";
-		go.layer = CharacterLayer;
-		var body = go.AddComponent<Rigidbody>();
-		body.isKinematic = true;
-		var motorGo = Child(go, "Motor");
-		motorGo.tag = "Player";
-		motorGo.layer = CharacterLayer;
-		var capsule = motorGo.AddComponent<CapsuleCollider>();
-		capsule.height = 2f;
-		capsule.radius = 0.5f;
-		capsule.center = Vector3.up;
-		var motor = motorGo.AddComponent<KinematicRigidbodyCharacterMotor>();
-		Engine.SetField(motor, "m_rigidbody", body);
-		Engine.SetField(motor, "m_basePivot", go.transform);
-		Engine.SetField(motor, "m_groundCollisionMask", (LayerMask)(1 << FloorLayer));
-		Engine.SetField(motor, "m_defaultGravityScale", 2f);
-		Engine.SetField(motor, "m_laneSwitchVelocity", 15f);
-
-		// The touch input, tagged "Input" (a balance section swaps it for its own input).
-		var input = Child(go, "TouchInput");
-		input.tag = "Input";
-		input.AddComponent<CharacterInput>();
-
-		var armatureGo = Child(go, "Armature");
-		armatureGo.AddComponent<Animator>();
-		var armature = armatureGo.AddComponent<CharacterArmature>();
-		foreach (var field in typeof(CharacterArmature).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Where(f => f.FieldType == typeof(string) && f.Name.EndsWith("Property")))
-			field.SetValue(armature, field.Name.Replace("Property", ""));
-		var customization = armatureGo.AddComponent<CharacterCustomization>();
-
-		var character = go.AddComponent<BusRushCharacter>();
-		Engine.SetField(character, "m_characterType", CharacterType.Roy);
-		Engine.SetField(character, "m_motor", motor);
-		Engine.SetField(character, "m_armature", armature);
-		Engine.SetField(character, "m_customization", customization);
-		Engine.SetField(character, "m_customizationSet", Child(go, "Set").AddComponent<SetCustomization>());
-		var sound = go.AddComponent<BR2.Sound.SoundCharacter>();
-		Engine.SetField(sound, "m_defaultSoundDatabase", Engine.CreateAsset<SoundDataBase>(db => db.data = new List<SoundData>()));
-		Engine.SetField(character, "m_soundCharacter", sound);
-	}).GetComponent<BusRushCharacter>();
-
-	static Board BoardPrefab() => Engine.CreatePrefab("DefaultBoard", go =>
-	{
-		go.AddComponent<CharacterAttachment>();
-		var board = go.AddComponent<Board>();
-		Engine.SetField(board, "m_EnableAudioSource", go.AddComponent<AudioSource>());
-		Engine.SetField(board, "m_LoopAudioSource", go.AddComponent<AudioSource>());
-	}).GetComponent<Board>();
-
 	/// <summary>A straight street: its curve along +z, a floor collider the width of the three lanes.</summary>
 	public static StreetController StreetPrefab(string id = "Street") => Engine.CreatePrefab(id, go =>
 	{

@@ -221,83 +221,11 @@ public static class MultiplayerScenes
 
     static void BuildPrefabManager(Transform parent)
     {
-        var characterData = new List<CharacterData>();
-        foreach (var type in Characters)
-        {
-            string path = "Characters/" + type;
-            Engine.RegisterResource(path, Character(type));
-            var data = new CharacterData { id = (int)type };
-            Engine.SetField(data, "m_character", new Asset(path));
-            Engine.SetField(data, "m_characterIcon", new Asset(""));
-            characterData.Add(data);
-        }
-        var prefabs = Child(parent, "PrefabManager").AddComponent<PrefabManager>();
-        Engine.SetField(prefabs, "m_characterDataBase", Engine.CreateAsset<CharacterDataBase>(db => db.data = characterData));
-        // One board model serves every board type (a speed boost puts the racer's board under it).
-        Engine.RegisterResource("Boards/Board", Engine.CreatePrefab("Board", go =>
-        {
-            go.AddComponent<BR.Attachment.CharacterAttachment>();
-            var board = go.AddComponent<Board>();
-            Engine.SetField(board, "m_EnableAudioSource", Sound(go.transform));
-            Engine.SetField(board, "m_LoopAudioSource", Sound(go.transform));
-        }));
-        var boardData = new List<BoardData>();
-        foreach (BoardType type in Enum.GetValues(typeof(BoardType)))
-        {
-            var data = new BoardData { id = (int)type };
-            Engine.SetField(data, "m_board", new Asset("Boards/Board"));
-            Engine.SetField(data, "m_boardIcon", new Asset(""));
-            boardData.Add(data);
-        }
-        Engine.SetField(prefabs, "m_boardDataBase", Engine.CreateAsset<BoardDataBase>(db => db.data = boardData));
+        var prefabs = Scenes.AddPrefabManager(Child(parent, "PrefabManager"));
         Engine.SetField(prefabs, "m_serializedMultiplayerPickups", new List<MultiplayerPickup>
         {
             BananaPrefab(), BubblePrefab(), RocketPrefab(), SpeedBoostPrefab(), UltimateOrbPrefab(),
         });
-    }
-
-    /// <summary>
-    /// A racer as its prefab holds it: the character with its body, the motor (with the collider tagged "Player") on a
-    /// child, the armature with its animator, the customization and the shadow.
-    /// </summary>
-    static BusRushCharacter Character(CharacterType type)
-    {
-        var prefab = Engine.CreatePrefab("Character" + type, go =>
-        {
-            var body = go.AddComponent<Rigidbody>();
-            var character = go.AddComponent<BusRushCharacter>();
-
-            var motorGo = Child(go.transform, "Motor");
-            motorGo.tag = "Player";
-            var motor = motorGo.AddComponent<KinematicRigidbodyCharacterMotor>();
-            Engine.SetField(motor, "m_rigidbody", body);
-            Engine.SetField(motor, "m_basePivot", go.transform);
-            Engine.SetField(motor, "m_laneSwitchVelocity", 10f);
-            Engine.SetField(motor, "m_defaultGravityScale", 2f);
-
-            var armatureGo = Child(go.transform, "Armature", typeof(Animator));
-            var armature = armatureGo.AddComponent<CharacterArmature>();
-            foreach (var property in new[] { "forwardVelocityProperty", "strafeVelocityProperty", "strafeVelocityNormalizedProperty",
-                         "verticalVelocityProperty", "verticalPoseProperty", "groundedProperty", "crashProperty", "introTypeProperty",
-                         "animationIdProperty", "laneSwitchProperty", "gameOverProperty", "sideCrashProperty", "forwardCrashProperty",
-                         "balanceTiltProperty", "balanceProperty", "doubleRewardProperty", "doubleRewardStartProperty",
-                         "missionCompletedProperty", "jetpackStateProperty", "stunnedProperty", "multiplayerPositionProperty",
-                         "jumpSkateProperty", "EnterRampProperty", "CurrentLaneProperty", "LastLaneProperty", "skateFistProperty",
-                         "FistIdProperty", "CustomJumpProperty", "SkateIntroProperty" })
-                Engine.SetField(armature, property, property.Replace("Property", ""));
-
-            var customization = Child(go.transform, "Customization").AddComponent<CharacterCustomization>();
-            Engine.SetField(customization, "m_currentPlayerCustomizationSettings", "H000C000L000B000");
-
-            var shadow = Child(go.transform, "Shadow").AddComponent<CharacterShadow>();
-            Child(shadow.transform, "Quad", typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(s_material);
-
-            Engine.SetField(character, "m_characterType", type);
-            Engine.SetField(character, "m_motor", motor);
-            Engine.SetField(character, "m_armature", armature);
-            Engine.SetField(character, "m_customization", customization);
-        });
-        return prefab.GetComponent<BusRushCharacter>();
     }
 
     static T PickupPrefab<T>(string name, MultiplayerConsumableType type, Action<GameObject, T> build = null) where T : MultiplayerPickup

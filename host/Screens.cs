@@ -49,7 +49,8 @@ public static class Screens
 
     /// <summary>
     /// GUIMainMenu: the mode buttons (named as GUIMainMenuButtonsTest and the analytics know them), ordered and gated by
-    /// GUIMainMenuButtonsTest, the multiplayer button with its MultiplayerButtonLock, the shop and settings buttons.
+    /// GUIMainMenuButtonsTest, the multiplayer button with its MultiplayerButtonLock, the shop and settings buttons, the
+    /// prize-ticket button (MainMenuTicketButton).
     /// </summary>
     public static GameObject MainMenu() => Engine.CreatePrefab("GUIMainMenu", go =>
     {
@@ -80,6 +81,18 @@ public static class Screens
         Button(go, "BtnConsumableShop", menu.ButtonConsumableShopOnClick);
         Button(go, "BtnCustomShop", menu.ButtonShopCustomOnClick);
         Button(go, "BtnConfig", menu.ButtonConfigOnClick);
+
+        // The prize-ticket button: its counter, animator (in, out, AddTicket) and the new-tickets text.
+        var ticketButton = Button(go, "BtnTicket", null);
+        var ticket = ticketButton.gameObject.AddComponent<MainMenuTicketButton>();
+        var animator = ticketButton.gameObject.AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController
+            { animationClips = new[] { "in", "out", "AddTicket" }.Select(n => new AnimationClip { name = n, length = 0.5f }).ToArray() };
+        Engine.SetField(ticket, "m_QuantityText", Child(ticketButton.gameObject, "Quantity").AddComponent<TMPro.TextMeshProUGUI>());
+        Engine.SetField(ticket, "m_NewTicketText", Label(ticketButton.gameObject, "NewTickets"));
+        Engine.SetField(ticket, "m_Animators", new[] { animator });
+        Engine.SetField(ticket, "m_AddTicketText", Child(ticketButton.gameObject, "AddTicket"));
+        Engine.AddPersistentListener(ticketButton.onClick, ticket.TicketButtonOnClick);
     });
 
     /// <summary>

@@ -17,14 +17,35 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Engine.EchoLogToConsole = false;
+        CleanStart(false);
+    }
+
+    /// <summary>
+    /// A new launch of the app on this device, as a player makes it: the app goes to the background (the game saves what
+    /// it saves then) and is killed there, then starts again from scene 0 to the open main menu with the same saved data
+    /// (persistentDataPath) and remote settings.
+    /// </summary>
+    protected static void Relaunch()
+    {
+        Engine.ApplicationPause(true);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Application.persistentDataPath);
+        CleanStart(true);
+        Xunit.Assert.True(Program.StartToMainMenu());
+    }
+
+    /// <summary>The engine and the game's static state as a new process finds them; savedData: the saved file stays to be read.</summary>
+    static void CleanStart(bool savedData)
+    {
         Engine.Reset();
         ((IDictionary)Static(typeof(Messenger), "s_listeners").GetValue(null)).Clear();
         FilePlayerPrefs.FileName = "data.dat";
         FilePlayerPrefs.IsEncryptData = false;
         FilePlayerPrefs.AutoSaveData = false;
         FilePlayerPrefs.ResetFilePrefs();
-        foreach (PlayerPrefsEntry entry in (IEnumerable)Static(typeof(Configuration), "m_entriesToSave").GetValue(null)) entry.RetrieveValue();
+        if (savedData) Static(typeof(Configuration), "m_loaded").SetValue(null, false);
+        else foreach (PlayerPrefsEntry entry in (IEnumerable)Static(typeof(Configuration), "m_entriesToSave").GetValue(null)) entry.RetrieveValue();
         NewLaunch();
     }
 
@@ -48,6 +69,7 @@ public abstract class GameTest : IDisposable
     public virtual void Dispose()
     {
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
     }
 
     /// <summary>The game's scripts threw nothing (the engine logs what a script throws as a line starting with "Exception").</summary>

@@ -85,12 +85,31 @@ public static class Catalogue
     public const int LevelCount = 10;
 
     /// <summary>
-    /// Registers the mission level prefabs at "Levels/City1/Level&lt;n&gt;" (level number n + 1, id "A00&lt;n + 1&gt;",
-    /// stars at 10, 20 and 30 of a plain objective counter), as the project ships them under Resources.
+    /// The levels map in order: the level ids ButtonLevelSL loads ("City1/Level&lt;n&gt;") and, after levels 2 and 6, a bus
+    /// station ("BusStation&lt;n&gt;", Resources "BusStations/&lt;id&gt;").
+    /// </summary>
+    public static readonly string[] LevelsMap = Enumerable.Range(0, LevelCount)
+        .SelectMany(i => i == 1 || i == 5 ? new[] { "City1/Level" + i, "BusStation" + (i / 4 + 1) } : new[] { "City1/Level" + i }).ToArray();
+
+    /// <summary>
+    /// Registers the mission level prefabs at "Levels/City1/Level&lt;n&gt;" (level number n + 1, id "A00&lt;n + 1&gt;") and the
+    /// bus stations of the map, as the project ships them under Resources. A level's objective is to collect coins (an
+    /// ObjectiveCounter that the coin event feeds through its MessageSubscriber); level n gives its stars at n, 2n and
+    /// 3n coins.
     /// </summary>
     public static void RegisterLevels()
     {
-        var objective = Engine.CreatePrefab("Objective", go => Engine.SetField(go.AddComponent<ObjectiveCounter>(), "m_description", "level_objective_coins"));
+        var coins = Engine.CreatePrefab("CollectCoins", go =>
+        {
+            var counter = go.AddComponent<ObjectiveCounter>();
+            Engine.SetField(counter, "m_description", "levelobjective_coins_lbl");
+            var subscriber = go.AddComponent<MessageSubscriber>();
+            Engine.SetField(subscriber, "m_targetComponent", counter);
+            Engine.SetField(subscriber, "m_targetGameObject", go);
+            Engine.SetField(subscriber, "m_methodToCallName", "AddOne");
+            Engine.SetField(subscriber, "m_paramTypes", new[] { typeof(Collectable).ToString() });
+            subscriber.m_eventId = (uint)BusEvent.CollectableEvents.Coin;
+        }).GetComponent<ObjectiveCounter>();
         for (int i = 0; i < LevelCount; i++)
         {
             int number = i + 1;
@@ -100,13 +119,42 @@ public static class Catalogue
                 Engine.SetField(level, "m_levelNumber", number);
                 Engine.SetField(level, "m_levelName", "Level " + number);
                 Engine.SetField(level, "m_levelId", "A" + number.ToString("000"));
-                Engine.SetField(level, "m_firstStarQuantity", 10);
-                Engine.SetField(level, "m_secondStarQuantity", 20);
-                Engine.SetField(level, "m_thirdStarQuantity", 30);
-                Engine.SetField(level, "m_minToComplete", 10);
-                Engine.SetField(level, "m_objectiveCounter", objective.GetComponent<ObjectiveCounter>());
+                Engine.SetField(level, "m_firstStarQuantity", number);
+                Engine.SetField(level, "m_secondStarQuantity", 2 * number);
+                Engine.SetField(level, "m_thirdStarQuantity", 3 * number);
+                Engine.SetField(level, "m_minToComplete", number);
+                Engine.SetField(level, "m_objectiveCounter", coins);
             }));
         }
+        foreach (var id in LevelsMap.Where(id => id.StartsWith("BusStation"))) RegisterBusStation(id, 500);
+    }
+
+    /// <summary>A bus station prefab (Resources "BusStations/&lt;id&gt;") whose one prize is that many coins.</summary>
+    static void RegisterBusStation(string id, int coins)
+    {
+        var prize = Engine.CreatePrefab("PrizeCoins", go =>
+        {
+            var busPrize = go.AddComponent<BusPrize>();
+            Engine.SetField(busPrize, "m_storeId", CurrencyType.virtualCoin.ToString());
+            Engine.SetField(busPrize, "m_quantity", coins);
+            Engine.SetField(busPrize, "m_description", "busstation_prize_coins_lbl");
+            Engine.SetField(busPrize, "m_scaleLocal", Vector3.one);
+            Engine.SetField(busPrize, "m_gObject", Engine.CreatePrefab("CoinsModel"));
+        });
+        Engine.RegisterResource("BusStations/" + id, Engine.CreatePrefab(id, go =>
+        {
+            var station = go.AddComponent<BusStation>();
+            Engine.SetField(station, "m_busStationId", id);
+            Engine.SetField(station, "m_busStationNumber", int.Parse(id.Substring("BusStation".Length)));
+            Engine.SetField(station, "m_busStationName", "busstation_" + id + "_lbl");
+            var prizes = new RandomGameObjectGetter();
+            var element = new RandomGameObjectGetter.GameObjectChanceElement();
+            Engine.SetField(element, "m_gameObject", prize);
+            Engine.SetField(element, "m_chance", 1f);
+            Engine.SetField(prizes, "m_elements", new List<RandomGameObjectGetter.GameObjectChanceElement> { element });
+            Engine.SetField(prizes, "m_globalChance", 1f);
+            Engine.SetField(station, "m_prizes", prizes);
+        }));
     }
 
     /// <summary>The outfit slots and their resource folders (CharacterCustomization loads the parts from them).</summary>

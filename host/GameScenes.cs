@@ -1,13 +1,359 @@
 // The game scenes of the endless and missions modes ("Endless", "Missions"), as their scene files hold them, and the
-// prefabs and resources a run loads.
+// prefabs and resources a run loads: streets, obstacle modules, spawn scripts, coins, power-up pickups, balance
+// sections, the skate park bonus (its spring, setting, rules with their cutscene, camera rig and skybox), effects.
+using System.Collections.Generic;
+using System.Linq;
+using BR;
+using BR.Attachment;
+using BR.Store;
+using BR.UI;
+using Bus.DAO;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
-    /// <summary>Registers the game scenes of the endless and missions modes.</summary>
+    /// <summary>A street's length, the distance between lanes and the runner's speed at the start.</summary>
+    public const float StreetLength = 120f, LaneDistance = 3f, BaseSpeed = 10f;
+
+    /// <summary>The power-up pickups the spawn points lay (PrefabManager's power-ups).</summary>
+    public static readonly PowerUpType[] PowerUps =
+        { PowerUpType.Magnet, PowerUpType.Boots, PowerUpType.Jetpack, PowerUpType.CoinMultiplier };
+
+    /// <summary>
+    /// Registers the game scenes of the endless (build index 5) and missions (6) modes and what a run loads through
+    /// Resources: the default spawn script, the effects and the skate park's particles.
+    /// </summary>
     public static void Register()
     {
-        Engine.RegisterScene(Scenes.Endless, 5, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
-        Engine.RegisterScene(Scenes.Missions, 6, () => Scenes.AddPrefabManager(new GameObject("PrefabManager")));
+        RegisterEffects();
+        var street = StreetPrefab();
+        // The default spawn script lays a street with a barrier after five coins, then one with the skate park spring.
+        Engine.RegisterResource("SpawnScripts/Default/Barriers", SpawnScriptPrefab("Barriers", new[] { street },
+            new[] { ObstacleModulePrefab("Barrier", 0, 40f, 5), SkateParkSpringModule() }));
+        var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new ObstacleModule[0]));
+        var powerUps = PowerUps.Select(PowerUpPrefab).ToList();
+        Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps));
+        Engine.RegisterScene(Scenes.Missions, 6, () => BuildGameScene<MissionGameRules>(spawner, powerUps));
+    }
+
+    /// <summary>
+    /// A game scene: the rules of its mode with GameStarter (which starts the run on its Start), ReadControls,
+    /// PathController, the PrefabManager, CoinSpawnerManager, LeaderboardManager, GlobalPool, the camera rig and the
+    /// skybox the skate park bonus drives.
+    /// </summary>
+    static void BuildGameScene<T>(Spawner spawner, List<PowerUp> powerUps) where T : OfflineGameRules
+    {
+        new GameObject("PathController").AddComponent<PathController>();
+        var prefabs = Scenes.AddPrefabManager(new GameObject("PrefabManager"));
+        Engine.SetField(prefabs, "m_serializedStreets", new List<StreetController>());
+        Engine.SetField(prefabs, "m_selializedPowerUp", powerUps);
+        var coins = new GameObject("CoinSpawnerManager").AddComponent<CoinSpawnerManager>();
+        Engine.SetField(coins, "coinPrefab", CoinPrefab(false));
+        Engine.SetField(coins, "premiumCoinPrefab", CoinPrefab(true));
+        new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();
+        new GameObject("GlobalPool").AddComponent<GlobalPool>();
+        var rules = new GameObject("GameRules");
+        SetRulesFields(rules.AddComponent<T>(), prefabs, spawner);
+        rules.AddComponent<GameStarter>();
+        new GameObject("ReadControls").AddComponent<ReadControls>();
+        AddCameraRig();
+    }
+
+    /// <summary>The rules' inspector values: speeds, power-up base times and their per-level times, boards.</summary>
+    static void SetRulesFields(OfflineGameRules rules, PrefabManager prefabs, Spawner spawner)
+    {
+        Engine.SetField(rules, "m_prefabList", prefabs);
+        Engine.SetField(rules, "m_baseSpeed", BaseSpeed);
+        Engine.SetField(rules, "m_baseJumpSpeed", 12f);
+        Engine.SetField(rules, "m_SpawnerPrefab", spawner);
+        Engine.SetField(rules, "m_characterSpeedCurve", SpeedCurve());
+        foreach (var (field, value) in PowerUpTimes) Engine.SetField(rules, field, value);
+        Engine.SetField(rules, "m_jetpackUpSpeed", 10f);
+        Engine.SetField(rules, "m_jetpackVelocityMultiplier", 1.5f);
+        Engine.SetField(rules, "m_jetpackHeight", 5f);
+        Engine.SetField(rules, "m_magnetRadius", 6f);
+        Engine.SetField(rules, "m_bootsJumpForce", 18f);
+        Engine.SetField(rules, "m_boardDestroyRadius", 5f);
+        Engine.SetField(rules, "m_projectileTime", 3f);
+    }
+
+    /// <summary>The runner's speed by distance (the rules' inspector curve): 10 at the start, 20 at 10 km.</summary>
+    public static AnimationCurve SpeedCurve() => new AnimationCurve(new Keyframe(0f, BaseSpeed), new Keyframe(10000f, BaseSpeed * 2));
+
+    /// <summary>Base and per-level times of the power-ups (the rules' inspector values).</summary>
+    public static readonly (string field, float value)[] PowerUpTimes =
+    {
+        ("m_jetpackBaseTime", 6f), ("m_jetpackTimePerLevel", 1f),
+        ("m_magnetDuration", 8f), ("m_magnetTimePerLevel", 2f),
+        ("m_coinMultiplierTime", 9f), ("m_coinMultiplierTimePerLevel", 1.5f),
+        ("m_bootsDuration", 7f), ("m_bootsTimePerLevel", 0.5f),
+        ("m_boardTime", 10f), ("m_boardTimePerLevel", 2f),
+        ("m_SuperboardTime", 12f), ("m_SuperboardTimePerLevel", 3f),
+    };
+
+    /// <summary>
+    /// The camera rig (CameraController with its five configurations, the main camera, the shake manager) and the
+    /// skybox controller with its default and skate park sets.
+    /// </summary>
+    static void AddCameraRig()
+    {
+        RenderSettings.skybox = new Material(Shader.Find("Skybox/Custom"));
+        var rig = new GameObject("CameraRig");
+        rig.AddComponent<CameraShakeManager>();
+        var mainCamera = Child(rig, "Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+        var cameraController = rig.AddComponent<CameraController>();
+        Engine.SetField(cameraController, "m_floorLayers", (LayerMask)(1 << LayerMask.NameToLayer("Floor")));
+        Engine.SetField(cameraController, "m_cameraConfigurations", Enumerable.Range(0, 5).Select(i => new CameraConfiguration
+        {
+            m_targetOffset = new Vector3(0f, 3f, i == 4 ? -12f : -5f), m_targetFoV = 60f, m_sideThreshold = 1f,
+            m_ceilThreshold = 4f,
+        }).ToArray());
+
+        var skybox = new GameObject("Skybox").AddComponent<SkyboxLightingController>();
+        Engine.SetField(skybox, "m_SkyboxCustomSet", Enumerable.Range(0, 2).Select(i =>
+        {
+            var set = new SkyboxLightingController.SkyboxCustomSet();
+            set.lightingConfigurations = new[] { new LightingConfiguration { m_transitionDuration = 0.5f, m_fogColor = Color.gray } };
+            return set;
+        }).ToArray());
+    }
+
+    // ------------------------------------------------------------------ streets, modules, spawn scripts
+
+    /// <summary>A straight street: its curve along +z, a floor collider the width of the three lanes.</summary>
+    public static StreetController StreetPrefab(string id = "Street") => Engine.CreatePrefab(id, go =>
+    {
+        var street = go.AddComponent<StreetController>();
+        Engine.SetField(street, "m_streetId", id);
+        Engine.SetField(street, "m_streetLength", StreetLength);
+        Engine.SetField(street, "m_laneDistance", LaneDistance);
+        var curve = go.AddComponent<BezierCurve>();
+        curve.points = new[] { Vector3.zero, new Vector3(0, 0, StreetLength / 3), new Vector3(0, 0, StreetLength * 2 / 3), new Vector3(0, 0, StreetLength) };
+        Engine.SetField(street, "m_pathCurve", curve);
+        var floor = Child(go, "Floor");
+        floor.layer = LayerMask.NameToLayer("Floor");
+        var box = floor.AddComponent<BoxCollider>();
+        box.size = new Vector3(LaneDistance * 3, 1f, StreetLength);
+        box.center = new Vector3(0, -0.5f, StreetLength / 2);
+    }).GetComponent<StreetController>();
+
+    /// <summary>An obstacle module with one obstacle (a box on the obstacle layer) at the lane and distance given, and a line of coins before it.</summary>
+    public static ObstacleModule ObstacleModulePrefab(string id, int lane, float distance, int coins = 0) => Engine.CreatePrefab(id, go =>
+    {
+        var module = go.AddComponent<ObstacleModule>();
+        Engine.SetField(module, "m_obstacleModuleId", id);
+        var obstacle = Child(go, "Barrier");
+        obstacle.layer = LayerMask.NameToLayer("Obstacle");
+        var controller = obstacle.AddComponent<ObstacleController>();
+        Engine.SetField(controller, "m_modulePosition", new Vector3(lane * LaneDistance, 0f, distance));
+        var box = obstacle.AddComponent<BoxCollider>();
+        box.size = new Vector3(2f, 2f, 1f);
+        box.center = Vector3.up;
+        if (coins > 0)
+        {
+            // A line of coins in the same lane, ending 10 m before the obstacle, one every 2 m.
+            var line = Child(go, "Coins");
+            Engine.SetField(line.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(lane * LaneDistance, 0f, distance - 10f - coins * 2f));
+            var spawner = line.AddComponent<CoinSpawnerFlat>();
+            Engine.SetField(spawner, "m_spawnOnStart", true);
+            Engine.SetField(spawner, "m_pathPositions", new List<CoinPathNode> { new CoinPathNode { distance = coins * 2f, lanePos = 0f, startHeight = 1f, endHeight = 1f } });
+        }
+    }).GetComponent<ObstacleModule>();
+
+    /// <summary>A spawn script laying the streets and obstacle modules given, in order.</summary>
+    public static SpawnScript SpawnScriptPrefab(string name, StreetController[] streets, ObstacleModule[] obstacles)
+        => Engine.CreatePrefab(name, go =>
+        {
+            var script = go.AddComponent<SpawnScript>();
+            Engine.SetField(script, "m_streets", streets.Select(s => new SpawnScript.StreetEntry { street = s }).ToList());
+            Engine.SetField(script, "m_obstacles", obstacles.Select(o => new SpawnScript.ObstacleEntry { obstacle = o }).ToList());
+            Engine.SetField(script, "m_inOrder", true);
+        }).GetComponent<SpawnScript>();
+
+    /// <summary>The endless spawner prefab (both modes use it): it loads "SpawnScripts/Default", a new player gets the tutorial script.</summary>
+    static EndlessSpawner EndlessSpawnerPrefab(SpawnScript tutorial) => Engine.CreatePrefab("EndlessSpawner", go =>
+        Engine.SetField(go.AddComponent<EndlessSpawner>(), "m_tutorialSpawnScript", tutorial)).GetComponent<EndlessSpawner>();
+
+    /// <summary>A balance section of a street: its trigger (BalanceStart) and the balance input it hands the runner.</summary>
+    public static BalanceStart BalanceSectionPrefab() => Engine.CreatePrefab("BalanceSection", go =>
+    {
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(LaneDistance, 2f, 30f);
+        go.AddComponent<BalanceStart>().balanceInput = Engine.CreatePrefab("BalanceInput", i => i.AddComponent<CharacterBalanceInput>());
+    }).GetComponent<BalanceStart>();
+
+    // ------------------------------------------------------------------ coins, pickups, effects
+
+    /// <summary>A pooled coin (trigger collider, renderer, animator).</summary>
+    static GameObject CoinPrefab(bool premium) => Engine.CreatePrefab(premium ? "PremiumCoin" : "Coin", go =>
+    {
+        var collider = go.AddComponent<SphereCollider>();
+        collider.isTrigger = true;
+        var collectable = go.AddComponent<Collectable>();
+        collectable.collectableEventId = BusEvent.CollectableEvents.Coin;
+        var coin = go.AddComponent<Coin>();
+        go.tag = "Coin";
+        Engine.SetField(coin, "m_isPremium", premium);
+        Engine.SetField(coin, "m_renderers", new Renderer[] { go.AddComponent<MeshRenderer>() });
+        Engine.SetField(coin, "m_collider", collider);
+        Engine.SetField(coin, "m_animator", go.AddComponent<Animator>());
+        go.AddComponent<PoolObject>();
+    });
+
+    /// <summary>
+    /// A power-up pickup (trigger collider, its PowerUp type, the collectable that broadcasts its event): jetpack,
+    /// magnet and boots carry the attachment the character wears; the coin multiplier carries its factor (2).
+    /// </summary>
+    public static PowerUp PowerUpPrefab(PowerUpType type) => Engine.CreatePrefab(type.ToString(), go =>
+    {
+        go.AddComponent<SphereCollider>().isTrigger = true;
+        Engine.SetField(go.AddComponent<PowerUp>(), "m_powerUpType", type);
+        Collectable collectable;
+        if (type == PowerUpType.CoinMultiplier)
+        {
+            collectable = go.AddComponent<Collectable>();
+            go.AddComponent<CoinMultiplier>();
+        }
+        else
+        {
+            var attachable = go.AddComponent<AttachableCollectable>();
+            var provider = go.AddComponent<SimpleAttachmentPrefabProvider>();
+            Engine.SetField(provider, "m_prefab", Engine.CreatePrefab(type + "Attachment", a => a.AddComponent<CharacterAttachment>()).GetComponent<CharacterAttachment>());
+            attachable.attachmentPrefabProvider = provider;
+            collectable = attachable;
+        }
+        collectable.collectableEventId = EventOf(type);
+    }).GetComponent<PowerUp>();
+
+    static ID EventOf(PowerUpType type)
+    {
+        switch (type)
+        {
+            case PowerUpType.Jetpack: return BusEvent.CollectableEvents.Jetpack;
+            case PowerUpType.Magnet: return BusEvent.CollectableEvents.Magnet;
+            case PowerUpType.Boots: return BusEvent.CollectableEvents.Boots;
+            default: return BusEvent.CollectableEvents.CoinMultiplier;
+        }
+    }
+
+    /// <summary>The effect prefabs a run loads from Resources ("Effects/…") and the skate park's particles ("ParticlesSystem/…").</summary>
+    static void RegisterEffects()
+    {
+        foreach (var name in new[] { "CoinGrabGlow", "CoinGrabSparkles", "PowerGetRubi", "SmokeCurtain" })
+            Engine.RegisterResource("Effects/" + name, Engine.CreatePrefab(name, go => go.AddComponent<ParticleSystem>()));
+        Engine.RegisterResource("Effects/PowerupGrabEffect", Engine.CreatePrefab("PowerupGrabEffect", go =>
+        {
+            go.AddComponent<ParticleSystem>();
+            go.AddComponent<PowerupGrabEffect>();
+        }));
+        foreach (var name in new[] { "SkateBoardChispas", "TrailSkateBoard" })
+            Engine.RegisterResource("ParticlesSystem/" + name, Engine.CreatePrefab(name, go => go.AddComponent<ParticleSystem>()));
+    }
+
+    // ------------------------------------------------------------------ the skate park bonus
+
+    /// <summary>An obstacle module holding the skate park spring 60 m into its street, in the centre lane.</summary>
+    static ObstacleModule SkateParkSpringModule() => Engine.CreatePrefab("SkateParkSpring", go =>
+    {
+        Engine.SetField(go.AddComponent<ObstacleModule>(), "m_obstacleModuleId", "SkateParkSpring");
+        var spring = Child(go, "BonusSpring");
+        Engine.SetField(spring.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 60f));
+        spring.AddComponent<BoxCollider>().isTrigger = true;
+        Engine.SetField(spring.AddComponent<BonusStateSpring>(), "m_BonusSetting", SkateParkSetting(300));
+    }).GetComponent<ObstacleModule>();
+
+    /// <summary>
+    /// The skate park bonus's setting: its rules (holding the cutscene each bonus plays: a PlayableDirector beside the
+    /// end camera it moves), the bonus spawner with one spawn list and the tutorial's, speed curve, skate animator and
+    /// sound databases. The stage's street ends in the finish line, whose chest holds the coins given.
+    /// </summary>
+    static SkateParkBonusSetting SkateParkSetting(int chestCoins)
+    {
+        var stageStreet = StreetPrefab("SkateParkStreet");
+        var finish = Engine.CreatePrefab("FinishLine", go =>
+        {
+            go.AddComponent<ObstacleModule>();
+            var line = Child(go, "Line");
+            Engine.SetField(line.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 80f));
+            var trigger = line.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(LaneDistance * 3, 4f, 2f);
+            var finishLine = line.AddComponent<SkateparkFinishLine>();
+            var box = Child(line, "BonusBox");
+            box.AddComponent<Animator>();
+            Engine.SetField(finishLine, "m_bonusBox", box);
+            Engine.SetField(finishLine, "m_prizesData", new List<PrizesChances>
+            {
+                new PrizesChances { m_percentage = 1f, m_prizes = new List<BoxPrizes> { new BoxPrizes { m_type = PrizeType.VirtualCoin, m_amount = chestCoins } } },
+            });
+            var prize = Child(box, "Prize");
+            Engine.SetField(finishLine, "m_objectPrizes", new List<GUIPrizeObjects>
+            {
+                new GUIPrizeObjects { elemSprite = prize.AddComponent<SpriteRenderer>(), elemText = Child(prize, "Amount").AddComponent<TextMesh>() },
+            });
+            Engine.SetField(finishLine, "m_openBoxAnim", "OpenBox");
+            Engine.SetField(finishLine, "m_fadeInAnim", "FadeIn");
+            Engine.SetField(finishLine, "m_idleAnim", "Idle");
+        }).GetComponent<ObstacleModule>();
+        var spawnList = Engine.CreatePrefab("SkateParkList", go =>
+        {
+            var list = go.AddComponent<BonusSpawnList>();
+            Engine.SetField(list, "m_streets", new List<StreetController> { stageStreet });
+            Engine.SetField(list, "m_obstacles", new List<ObstacleModule> { finish });
+        }).GetComponent<BonusSpawnList>();
+        return Engine.CreatePrefab("SkateParkBonus", go =>
+        {
+            var bonus = go.AddComponent<SkateParkBonusSetting>();
+            Engine.SetField(bonus, "m_Spawner", Engine.CreatePrefab("BonusSpawner", s =>
+            {
+                var spawner = s.AddComponent<BonusSpawner>();
+                Engine.SetField(spawner, "m_spawnLists", new List<BonusSpawnList> { spawnList });
+                Engine.SetField(spawner, "m_TutorialSpawnScript", Engine.CreatePrefab("SkateParkTutorialList", t =>
+                {
+                    var list = t.AddComponent<BonusSpawnList>();
+                    Engine.SetField(list, "m_streets", new List<StreetController> { stageStreet });
+                    Engine.SetField(list, "m_obstacles", new List<ObstacleModule> { SkateParkTutorialPoints(), finish });
+                }).GetComponent<BonusSpawnList>());
+            }).GetComponent<BonusSpawner>());
+            Engine.SetField(bonus, "m_BonusRules", Engine.CreatePrefab("SkateParkRules", r =>
+            {
+                r.AddComponent<SkateParkBonusRules>();
+                var cutscene = Child(r, "SkateParkCutscene");
+                var director = Child(cutscene, "Director").AddComponent<UnityEngine.Playables.PlayableDirector>();
+                director.playOnAwake = false;
+                director.extrapolationMode = UnityEngine.Playables.DirectorWrapMode.None;
+                // The cutscene: one camera shot (5 s).
+                director.playableAsset = Engine.CreateAsset<UnityEngine.Timeline.TimelineAsset>(t =>
+                    t.CreateTrack<Cinemachine.Timeline.CinemachineTrack>(null, "Cameras").CreateClip<Cinemachine.Timeline.CinemachineShot>());
+                Child(cutscene, "CM vcam PositionFinalCamera");
+            }).GetComponent<SkateParkBonusRules>());
+            bonus.m_speedCurve = new AnimationCurve(new Keyframe(0f, 12f), new Keyframe(1000f, 12f));
+            Engine.SetField(bonus, "m_PlayerAnimator", new RuntimeAnimatorController { name = "SkateParkAnimator" });
+            Engine.SetField(bonus, "m_PlayerSoundDataBase", Engine.CreateAsset<SoundDataBase>(db => db.data = new List<SoundData>()));
+            Engine.SetField(bonus, "m_MusicDataBase", Engine.CreateAsset<SoundDataBase>(db => db.data = new List<SoundData>()));
+        }).GetComponent<SkateParkBonusSetting>();
+    }
+
+    /// <summary>The skate park tutorial's street: a point every 8 m for each step, JumpStep1 to Completed.</summary>
+    static ObstacleModule SkateParkTutorialPoints() => Engine.CreatePrefab("TutorialPoints", go =>
+    {
+        go.AddComponent<ObstacleModule>();
+        for (var phase = SkateParkTutorialPhase.JumpStep1; phase <= SkateParkTutorialPhase.Completed; phase++)
+        {
+            var point = Child(go, phase.ToString());
+            Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 8f * ((int)phase + 1)));
+            Engine.SetField(point.AddComponent<SkateParkTutorialPoint>(), "m_TutorialPhase", phase);
+        }
+    }).GetComponent<ObstacleModule>();
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
     }
 }

@@ -28,9 +28,10 @@ public static class GameScenes
     {
         RegisterEffects();
         var street = StreetPrefab();
-        // The default spawn script lays a street with a barrier after five coins, then one with the skate park spring.
+        // The default spawn script lays two streets with a barrier after five coins, then one with the skate park spring.
+        var barrier = ObstacleModulePrefab("Barrier", 0, 40f, 5);
         Engine.RegisterResource("SpawnScripts/Default/Barriers", SpawnScriptPrefab("Barriers", new[] { street },
-            new[] { ObstacleModulePrefab("Barrier", 0, 40f, 5), SkateParkSpringModule() }));
+            new[] { barrier, barrier, SkateParkSpringModule() }));
         var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new ObstacleModule[0]));
         var powerUps = PowerUps.Select(PowerUpPrefab).ToList();
         Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps));

@@ -106,7 +106,10 @@ public static class RunInput
 /// <summary>A player's presses on the screens.</summary>
 public static class ScreenInput
 {
-    /// <summary>The player presses the button of that name on the screen on top, once its screen (or panel) takes input.</summary>
+    /// <summary>
+    /// The player presses the button of that name on the screen on top, once its screen (or panel) takes input and a
+    /// frame has passed (the screen's transition is over).
+    /// </summary>
     public static void Press(string button)
     {
         Button found = null;
@@ -116,6 +119,7 @@ public static class ScreenInput
             found = gui == null ? null : gui.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == button);
             return found != null && found.GetComponentInParent<GUIBase>().inputActive;
         }, 5f), "no button " + button + " taking input on " + GUIManager.instance.currentGUI);
+        Engine.Frame();
         found.onClick.Invoke();
     }
 

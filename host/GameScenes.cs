@@ -32,7 +32,7 @@ public static class GameScenes
         var barrier = ObstacleModulePrefab("Barrier", 0, 40f, 5);
         Engine.RegisterResource("SpawnScripts/Default/Barriers", SpawnScriptPrefab("Barriers", new[] { street },
             new[] { barrier, barrier, SkateParkSpringModule() }));
-        var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new ObstacleModule[0]));
+        var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new[] { BasicTutorialPoints() }));
         var powerUps = PowerUps.Select(PowerUpPrefab).ToList();
         Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps));
         Engine.RegisterScene(Scenes.Missions, 6, () => BuildGameScene<MissionGameRules>(spawner, powerUps));
@@ -177,6 +177,22 @@ public static class GameScenes
     /// <summary>The endless spawner prefab (both modes use it): it loads "SpawnScripts/Default", a new player gets the tutorial script.</summary>
     static EndlessSpawner EndlessSpawnerPrefab(SpawnScript tutorial) => Engine.CreatePrefab("EndlessSpawner", go =>
         Engine.SetField(go.AddComponent<EndlessSpawner>(), "m_tutorialSpawnScript", tutorial)).GetComponent<EndlessSpawner>();
+
+    /// <summary>
+    /// The basic tutorial's street: a point every 15 m for each phase, Crouch to Board, and the MovementTutorial point
+    /// at 95 m.
+    /// </summary>
+    static ObstacleModule BasicTutorialPoints() => Engine.CreatePrefab("BasicTutorialPoints", go =>
+    {
+        go.AddComponent<ObstacleModule>();
+        for (var phase = TutorialPhase.Crouch; phase <= TutorialPhase.MovementTutorial; phase++)
+        {
+            var point = Child(go, phase.ToString());
+            float distance = phase == TutorialPhase.MovementTutorial ? 95f : 15f * ((int)phase + 1);
+            Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, distance));
+            Engine.SetField(point.AddComponent<BasicTutorialPoint>(), "m_TutorialPhase", phase);
+        }
+    }).GetComponent<ObstacleModule>();
 
     /// <summary>A balance section of a street: its trigger (BalanceStart) and the balance input it hands the runner.</summary>
     public static BalanceStart BalanceSectionPrefab() => Engine.CreatePrefab("BalanceSection", go =>

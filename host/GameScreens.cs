@@ -22,6 +22,8 @@ public static class GameScreens
             (ConstGUI.pauseEndless, PauseEndless()),
             (ConstGUI.basicTutorialIngame, TutorialEndless()),
             (ConstGUI.skateParkTutorial, TutorialSkatePark()),
+            (ConstGUI.tutorialPopUpLvls, TutorialPopUp(true)),
+            (ConstGUI.tutorialPopUpMP, TutorialPopUp(false)),
             (ConstGUI.levelsMenu, LevelsMenu()),
             (ConstGUI.busStation, BusStation()),
             (ConstGUI.selectLevel, SelectLevel()),
@@ -175,6 +177,14 @@ public static class GameScreens
         var tutorial = go.AddComponent<GUITutorialSkatePark>();
         Engine.SetField(tutorial, "m_timeWaitToClose", 2f);
         Engine.SetField(tutorial, "m_GUITutorialPhase", Enumerable.Range(1, 12).Select(i => Page(go, "Step" + i)).ToArray());
+    });
+
+    /// <summary>The popup that hands a new player over, once the basic tutorial is done, to the levels map (levels) or the multiplayer home.</summary>
+    public static GameObject TutorialPopUp(bool levels) => Engine.CreatePrefab(levels ? "TutorialPopUpLvls" : "TutorialPopUpMP", go =>
+    {
+        var popup = go.AddComponent<TutorialPopupControl>();
+        Engine.SetField(popup, "m_loadLevels", levels);
+        Button(go, "BtnAccept", popup.AcceptButtonOnClick);
     });
 
     /// <summary>A tutorial page, hidden until its phase shows it.</summary>

@@ -285,6 +285,68 @@ public class GameplayTests : GameTest
         AssertNoExceptions();
     }
 
+    /// <summary>The basic tutorial phase saved last (read back from the saved file).</summary>
+    static TutorialPhase SavedTutorialPhase()
+    {
+        FilePlayerPrefs.ResetFilePrefs();
+        return (TutorialPhase)FilePlayerPrefs.GetInt("LastCompletedTutorialPhase");
+    }
+
+    [Fact]
+    public void J9_BasicTutorial()
+    {
+        // A new player presses the missions button: the basic tutorial comes first, in a run of the tutorial's streets.
+        HomeScenes.StartToMainMenu();
+        HomeScenes.Press("BtnModeLevels");
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameEndless && EndlessGameRules.current != null
+            && EndlessGameRules.current.character != null, 20f));
+        var character = EndlessGameRules.current.character;
+        Engine.RunFor(1f);
+        var tutorial = Object.FindObjectOfType<GUITutorialEndless>();
+        Assert.NotNull(tutorial);
+        Assert.False(ScreenInput.Find("BtnStartBoost").activeSelf);
+        var completed = new List<TutorialPhase>();
+        Messenger.AddListener<TutorialPhase>((uint)BusEvent.TutorialEvents.BasicPhaseCompleted, completed.Add);
+
+        // Each phase starts as the runner passes its point (the test moves the body as the engine's physics would) and
+        // shows its page; the move it teaches completes it, and the phase is saved.
+        var points = Object.FindObjectsOfType<BasicTutorialPoint>().OrderBy(p => p.transform.position.z).Take(6).ToList();
+        var moves = new (TutorialPhase phase, System.Action move)[]
+        {
+            (TutorialPhase.Crouch, SwipeDown), (TutorialPhase.Jump, SwipeUp), (TutorialPhase.MoveLeft, SwipeLeft),
+            (TutorialPhase.MoveRight, SwipeRight), (TutorialPhase.Board, () => { Tap(); Tap(); }),
+        };
+        for (int i = 0; i < moves.Length; i++)
+        {
+            character.transform.position = points[i].transform.position + Vector3.forward * 0.5f;
+            Engine.Frames(2);
+            Assert.True(tutorial.transform.Find(moves[i].phase.ToString()).gameObject.activeSelf, moves[i].phase.ToString());
+            if (i == 0)
+            {
+                // A move the phase does not teach completes nothing.
+                SwipeUp();
+                Engine.RunFor(1f);
+                Assert.Empty(completed);
+            }
+            moves[i].move();
+            Assert.Equal(moves[i].phase, completed.Last());
+            Assert.Equal(moves[i].phase, SavedTutorialPhase());
+            Engine.RunFor(1f);
+        }
+        Assert.True(character.isBoardEquipped);
+        Assert.True(tutorial.transform.Find("Done").gameObject.activeSelf);
+
+        // The last point ends the movement tutorial: it is saved, and the player is handed over to the mode chosen, the
+        // levels map.
+        character.transform.position = points[5].transform.position + Vector3.forward * 0.5f;
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is TutorialPopupControl, 5f));
+        Assert.Equal(TutorialPhase.MovementTutorial, SavedTutorialPhase());
+        ScreenInput.Press("BtnAccept");
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUILevelsMenu
+            && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Home", 10f));
+        AssertNoExceptions();
+    }
+
     [Fact]
     public void J10_PauseResumeAbort()
     {

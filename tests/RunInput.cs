@@ -50,10 +50,12 @@ public static class RunInput
     public static void Holds(CurrencyType currency, float stock) =>
         FilePlayerPrefs.SetString("StoreCurrency_" + currency, "{\"Stock\":\"" + stock + "\"}");
 
-    /// <summary>A swipe as the touch screen reports it: pressed at from, moved, released at to (one frame each).</summary>
+    /// <summary>A swipe as the touch screen reports it: pressed at from, moved to to, released there (one frame each).</summary>
     public static void Swipe(Vector2 from, Vector2 to)
     {
         Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = from });
+        Engine.Frame();
+        Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = to });
         Engine.Frame();
         Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = to });
         Engine.Frame();

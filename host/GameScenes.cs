@@ -18,7 +18,7 @@ public static class GameScenes
 
     /// <summary>The power-up pickups the spawn points lay (PrefabManager's power-ups).</summary>
     public static readonly PowerUpType[] PowerUps =
-        { PowerUpType.Magnet, PowerUpType.Boots, PowerUpType.Jetpack, PowerUpType.CoinMultiplier };
+        { PowerUpType.Magnet, PowerUpType.Boots, PowerUpType.Jetpack, PowerUpType.CoinMultiplier, PowerUpType.DistanceMultiplier };
 
     /// <summary>
     /// Registers the game scenes of the endless (build index 5) and missions (6) modes and what a run loads through
@@ -223,7 +223,7 @@ public static class GameScenes
 
     /// <summary>
     /// A power-up pickup (trigger collider, its PowerUp type, the collectable that broadcasts its event): jetpack,
-    /// magnet and boots carry the attachment the character wears; the coin multiplier carries its factor (2).
+    /// magnet and boots carry the attachment the character wears; the coin and distance multipliers carry their factor (2).
     /// </summary>
     public static PowerUp PowerUpPrefab(PowerUpType type) => Engine.CreatePrefab(type.ToString(), go =>
     {
@@ -234,6 +234,11 @@ public static class GameScenes
         {
             collectable = go.AddComponent<Collectable>();
             go.AddComponent<CoinMultiplier>();
+        }
+        else if (type == PowerUpType.DistanceMultiplier)
+        {
+            collectable = go.AddComponent<Collectable>();
+            Engine.SetField(go.AddComponent<DistanceMultiplier>(), "m_multiplierValue", 2f);
         }
         else
         {
@@ -253,6 +258,7 @@ public static class GameScenes
             case PowerUpType.Jetpack: return BusEvent.CollectableEvents.Jetpack;
             case PowerUpType.Magnet: return BusEvent.CollectableEvents.Magnet;
             case PowerUpType.Boots: return BusEvent.CollectableEvents.Boots;
+            case PowerUpType.DistanceMultiplier: return BusEvent.CollectableEvents.DistanceMultiplier;
             default: return BusEvent.CollectableEvents.CoinMultiplier;
         }
     }

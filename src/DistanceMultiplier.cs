@@ -1,12 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Plain holder for a distance multiplier, set from code; it starts at 0.
+/// Plain holder for a distance multiplier, set in the inspector.
 /// </summary>
 public class DistanceMultiplier : MonoBehaviour
 {
     #region Private Variables
 
+    [SerializeField]
     float m_multiplierValue;
 
     #endregion

@@ -71,29 +71,55 @@ public class GameplayTests : GameTest
     static PowerUp PlacePowerUp(OfflineGameRules rules, PowerUpType type) =>
         Object.Instantiate(rules.prefabList.GetPowerUp(type), rules.character.transform.position, Quaternion.identity);
 
-    [Theory]
-    [InlineData(PowerUpType.Magnet, "upgMagnetTime", 3, 14f)]
-    [InlineData(PowerUpType.Boots, "upgBootsTime", 2, 8f)]
-    [InlineData(PowerUpType.CoinMultiplier, "upgMultiplierTime", 4, 15f)]
-    [InlineData(PowerUpType.Jetpack, "upgJetpackTime", 2, 8f)]
-    public void J5_PowerUps(PowerUpType type, string upgrade, int stock, float seconds)
+    [Fact]
+    public void J5_PowerUps()
     {
-        // The player bought that many levels of the power-up's upgrade: its time is the base time plus a step per level.
-        Owns(upgrade, stock);
+        // The player bought levels of the power-up upgrades: each lasts its base time plus a step per level.
+        Owns("upgMagnetTime", 3);
+        Owns("upgBootsTime", 2);
+        Owns("upgMultiplierTime", 4);
+        Owns("upgJetpackTime", 2);
         var rules = StartEndlessRun();
+        var character = rules.character;
         var timers = RecordTimers();
-        Touch(rules.character, PlacePowerUp(rules, type));
 
-        var powerUp = rules.character.GetComponents<IPowerUp>().Single(p => p.powerUpType == timers[0].type);
+        // The magnet, boots and coin multiplier pickups, as the runner touches each: the time announced, and it runs out.
+        foreach (var (type, seconds) in new[] { (PowerUpType.Magnet, 14f), (PowerUpType.Boots, 8f), (PowerUpType.CoinMultiplier, 15f) })
+        {
+            timers.Clear();
+            Touch(character, PlacePowerUp(rules, type));
+            RunsOut(character, timers, seconds);
+        }
+
+        // The distance multiplier: for its 10 s the distance counts double, then single again.
+        float counted = rules.distanceValue, run = character.currentDistance;
+        Touch(character, PlacePowerUp(rules, PowerUpType.DistanceMultiplier));
+        Engine.RunFor(9.5f);
+        Assert.InRange(rules.distanceValue - counted, 2f * (character.currentDistance - run) - 1f, 2f * (character.currentDistance - run) + 1f);
+        Engine.RunFor(1f);
+        counted = rules.distanceValue;
+        run = character.currentDistance;
+        Engine.RunFor(2f);
+        Assert.InRange(rules.distanceValue - counted, character.currentDistance - run - 1f, character.currentDistance - run + 1f);
+
+        // The jetpack: its time runs once it has climbed to its height (the test lifts the body as the engine's
+        // physics would).
+        timers.Clear();
+        Touch(character, PlacePowerUp(rules, PowerUpType.Jetpack));
+        character.transform.position = new Vector3(character.transform.position.x, character.GetComponent<JetpackHandler>().jetpackHeight, character.transform.position.z);
+        RunsOut(character, timers, 8f);
+        AssertNoExceptions();
+    }
+
+    /// <summary>The power-up the runner just picked up announced that time, is active and runs out after it.</summary>
+    static void RunsOut(BusRushCharacter character, List<(CollectableType type, float value)> timers, float seconds)
+    {
+        var powerUp = character.GetComponents<IPowerUp>().Single(p => p.powerUpType == timers[0].type);
         Assert.Equal(seconds, timers[0].value);
         Assert.True(powerUp.isActive);
-        // The jetpack's time runs once it has climbed to its height (the test lifts the body as the engine's physics would).
-        if (powerUp is JetpackHandler jetpack)
-            rules.character.transform.position = new Vector3(rules.character.transform.position.x, jetpack.jetpackHeight, rules.character.transform.position.z);
         float start = Time.time;
-        Assert.True(Engine.RunUntil(() => !powerUp.isActive, seconds + 1f));
+        Assert.True(Engine.RunUntil(() => !powerUp.isActive, seconds + 1f), timers[0].type.ToString());
         Assert.InRange(Time.time - start, seconds - 0.05f, seconds + 0.1f);
-        AssertNoExceptions();
     }
 
     [Fact]

@@ -187,6 +187,8 @@ namespace BR
 			m_character.gameObject.AddComponent<CoinMultiplierHandler>().Initialize(
 				m_coinMultiplierTime + m_coinMultiplierTimePerLevel * BusInventory.Instance.GetUpgradeProduct(PowerUpUpgradeType.MultiplierTime).stock
 			);
+			// The distance multiplier has no upgrade; it lasts the handler's own 10 seconds.
+			m_character.gameObject.AddComponent<DistanceMultiplierHandler>().Initialize(10f);
 
 			m_character.gameObject.AddComponent<SpringHandler>();
 			// The projectile handler gets the upgrade product itself rather than a computed

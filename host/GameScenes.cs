@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BR;
 using BR.Attachment;
-using BR.Store;
-using BR.UI;
 using Bus.DAO;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class GameScenes
 {

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using BR.UI;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

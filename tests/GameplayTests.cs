@@ -624,20 +624,21 @@ public class GameplayTests : GameTest
         AssertNoExceptions();
     }
 
-    [Theory]
-    [InlineData(3, 0.6f, 0)]
-    [InlineData(5, 1f, 1)]
-    [InlineData(15, 2.5f, 2)]
-    public void A_level_gives_stars_by_its_thresholds(int quantity, float progress, int stars)
+    [Fact]
+    public void Remote_star_thresholds_are_sorted_and_progress_runs_between_them()
     {
-        // The remote config sets the first level's thresholds, in any order: 5, 10 and 20.
-        RemoteSettings("{\"level_stars_A001\": \"10;5;20\"}");
-        HomeScenes.StartToMainMenu();
-        var level = Object.Instantiate(Level.Load("City1/Level0"));
-        level.GetComponentInChildren<ObjectiveCounter>().AddQuantity(quantity);
+        // The remote config sets the first level's thresholds, in any order: 2, 4 and 6 coins.
+        RemoteSettings("{\"sets_try_popup_levels_probability\": -1, \"level_stars_A001\": \"6;2;4\"}");
+        OpenLevelsMenu();
+        ScreenInput.Press("BtnContinue");
+        Assert.True(Engine.RunUntil(() => MissionGameRules.current != null && MissionGameRules.current.character != null
+            && GUIManager.instance.currentGUI is GUIInGameMissions, 15f));
+        var rules = MissionGameRules.current;
+        foreach (var coin in RunInput.Coins().Take(3)) Touch(rules.character, coin);
 
-        Assert.Equal(progress, level.progress, 3);
-        Assert.Equal(stars, level.GetNumberStars());
+        // Three coins: the first star (2) and half the way to the second (4).
+        Assert.Equal(1.5f, rules.currentLevel.progress, 3);
+        Assert.Equal(1, rules.currentLevel.GetNumberStars());
     }
 
     [Fact]

@@ -70,9 +70,11 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// The stand-in store (NOT Unity API). State lives for the test (cleared by Engine.Reset), like the account on a real
-    /// store: paid non-consumables and subscriptions keep their receipts at the next initialization, and purchases the
-    /// game left Pending are delivered again then. Nothing is paid unless a test calls PayNext.
+    /// The stand-in store (NOT Unity API). State lives for the device, like the account on a real store: paid
+    /// non-consumables and subscriptions keep their receipts at the next initialization, and purchases the game left
+    /// Pending are delivered again then, also after the app is started again on the same saved data (Engine.Reset
+    /// with the same persistentDataPath); a new persistentDataPath (a new test) starts with a new account. Nothing is
+    /// paid unless a test calls PayNext.
     /// </summary>
     public static class StandInStore
     {
@@ -84,16 +86,23 @@ namespace UnityEngine.Purchasing
         static readonly List<Product> s_pending = new List<Product>();
         static Controller s_controller;
         static int s_transactions;
+        static string s_device;
 
-        static StandInStore() { Engine.Resetting += Reset; }
+        static StandInStore()
+        {
+            s_device = Application.persistentDataPath;
+            Engine.Resetting += Reset;
+        }
 
         static void Reset()
         {
+            s_controller = null;
+            if (s_device == Application.persistentDataPath) return;
+            s_device = Application.persistentDataPath;
             s_payments.Clear();
             s_listings.Clear();
             s_owned.Clear();
             s_pending.Clear();
-            s_controller = null;
             s_transactions = 0;
         }
 

@@ -37,7 +37,7 @@ public static class Catalogue
         {
             new BusConsumableProduct("csmStartBoost", "Start boost", "", 0, Price(CurrencyType.virtualCoin, 2000), Stack, ConsumableType.StartBoost),
             new BusConsumableProduct("csmBoard", "Hoverboard", "", 3, Price(CurrencyType.virtualCoin, 300), Stack, ConsumableType.Board),
-            new BusConsumableProduct("csmPrizeTicket", "Prize ticket", "", 0, Price(CurrencyType.premiumCoin, 5), Stack, ConsumableType.PrizeTicket),
+            new BusConsumableProduct("csmPrizeTicket", "Prize ticket", "", 0, Price(CurrencyType.virtualCoin, 1000), Stack, ConsumableType.PrizeTicket),
             new BusConsumableProduct("csmPickupBox", "Pickup box", "", 0, Price(CurrencyType.virtualCoin, 500), Stack, ConsumableType.PickupBox),
         });
         Engine.SetField(inventory, "m_multiplayerConsumables", System.Enum.GetValues(typeof(MultiplayerConsumableType)).Cast<MultiplayerConsumableType>()
@@ -59,8 +59,11 @@ public static class Catalogue
             StarterPack("starterpack1", 10000, 30, 1, ("csmBoard", 3), ("csmStartBoost", 3)),
             StarterPack("onetimeofferpack", 20000, 60, 0, ("csmBoard", 5), ("csmPrizeTicket", 3)),
         });
-        Engine.SetField(inventory, "m_premiumCoinsIAP", new[] { ("premiumpack1", 20), ("premiumpack2", 60), ("premiumpack3", 150) }
-            .Select(p => Pack(new BusPremiumCoinsPackProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)), p.Item2)).ToArray());
+        // The second gem pack has a discounted offer (its own product, 80 gems for the price of 60) that the push popups offer.
+        var gemPacks = new[] { ("premiumpack1", 20), ("premiumpack2", 60), ("premiumpack3", 150), ("premiumpack2offer", 80) }
+            .Select(p => Pack(new BusPremiumCoinsPackProduct(p.Item1, p.Item1, "", 0, ProductType.Consumable, Ids(p.Item1)), p.Item2)).ToArray();
+        Engine.SetField(gemPacks[1], "m_offerId", "premiumpack2offer");
+        Engine.SetField(inventory, "m_premiumCoinsIAP", gemPacks);
 
         var premiumCoinMultiplier = new BusIAPProduct("premiumCoinMultiplier", "Premium coin multiplier", "", 0, ProductType.NonConsumable, Ids("premiumcoinmultiplier"));
         Engine.SetField(premiumCoinMultiplier, "m_hours", 72f);
@@ -141,7 +144,7 @@ public static class Catalogue
 
     static IAPIdProvider Ids(string storeId) => new IAPIdProvider(storeId, storeId, null, null, null);
 
-    /// <summary>A pack of that many coins (or gems) with no discounted offer: the inspector leaves its offer id "".</summary>
+    /// <summary>A pack of that many coins (or gems), by default with no discounted offer: the inspector leaves its offer id "".</summary>
     static T Pack<T>(T pack, int coins) where T : BusPackCoinsProduct
     {
         pack.quantityCoins = coins;

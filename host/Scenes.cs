@@ -43,7 +43,8 @@ public static class Scenes
         managers.AddComponent<SetManager>();
         // The starter pack's offer runs 48 h once its popup has started it.
         Engine.SetField(managers.AddComponent<OfferManager>(), "m_offers", new List<OfferManager.Offer> { new OfferManager.Offer { id = "starterpack1", duration = 48 * 60 } });
-        managers.AddComponent<OfferBusManager>();
+        // The packs the push popups offer at a discount (each has its offer product in the catalogue).
+        Engine.SetField(managers.AddComponent<OfferBusManager>(), "m_iapOfferPacks", new[] { "premiumpack2" });
         managers.AddComponent<PushManager>();
         // Outlives the load of a game scene: the menu that opens over it schedules the notifications.
         managers.AddComponent<NotificationScheduler>();

@@ -235,11 +235,11 @@ public class DebugToolsTests : GameTest
 	[Fact]
 	public void The_push_ignoring_the_server_shows_the_default_order()
 	{
-		RemoteSettings("{ \"push_order\": \"coinspack\" }");
+		RemoteSettings("{ \"push_order\": \"coinspack\", \"iap_offer_packs\": \"\" }");
 		StartWithOverlay();
 		Press("BtnDebug");
 
-		// The server's order has only the coins pack, and no coins pack is on offer: nothing is pushed.
+		// The server's order has only the coins pack, and the server offers no coins pack: nothing is pushed.
 		Press("BtnForcePush");
 		Engine.Frames(2);
 		Assert.Equal(ConstGUI.mainMenu, GUIManager.instance.currentGUIId);

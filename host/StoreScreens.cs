@@ -134,7 +134,8 @@ public static class StoreScreens
 
     /// <summary>
     /// GUIStoreCustom: its panels in ConstGUI.CustomizerStore order (characters, boards, boots, hats, shirts, pants,
-    /// sets; inactive until shown), a tab animator per panel and the back button.
+    /// sets; inactive until shown), a tab per panel ("Tab&lt;index&gt;": its button shows the panel, its animator) and the
+    /// back button.
     /// </summary>
     public static GameObject CustomizerStore()
     {
@@ -143,7 +144,13 @@ public static class StoreScreens
         return Engine.CreatePrefab("GUIStoreCustom", go =>
         {
             var store = go.AddComponent<GUIStoreCustom>();
-            Engine.SetField(store, "m_animatorButtons", Enumerable.Range(0, 7).Select(i => Child(go, "Tab" + i).AddComponent<Animator>()).ToArray());
+            // A tab per panel: its animator, and its button that shows that panel.
+            Engine.SetField(store, "m_animatorButtons", Enumerable.Range(0, 7).Select(i =>
+            {
+                var tab = Button(go, "Tab" + i, null);
+                Engine.AddPersistentListener(tab.onClick, store.ShowSubGui, i);
+                return tab.gameObject.AddComponent<Animator>();
+            }).ToArray());
 
             var selection = Inactive(Child(go, "CharacterSelection")).AddComponent<GUICharacterSelection>();
             Engine.SetField(selection, "m_characterDataBase", characters);

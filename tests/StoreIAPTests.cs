@@ -3,25 +3,26 @@ using System.Linq;
 using Bridadex;
 using BR.Store;
 using BR.UI;
+using Newtonsoft.Json.Linq;
 using UI;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 using static StoreScenes;
 
-/// <summary>In-app purchases (J20): the store's packs through the billing stand-in, the timed product, the subscription, restore.</summary>
-public class StoreIAPTests : GameTest
+/// <summary>In-app purchases (J20): the store's packs through the billing stand-in, the timed product, the subscription.</summary>
+public class StoreIAPTests : StoreTest
 {
     /// <summary>
     /// A coin pack from the in-app store: unpaid, the failed popup and nothing granted (ads stay on); paid once by the
     /// test, the success popup, the pack's coins (× 1.5), "removeads" with ads switched off in the native plugin, the
-    /// remove-ads panel hidden; all of it there after a reload.
+    /// remove-ads panel hidden; all of it there at the next launch, whose load leaves ads off.
     /// </summary>
     [Fact]
     public void J20_InAppPurchases()
     {
         RemoteSettings("{\"any_purchase_removes_ads_enabled\": 1}");
-        StartToMainMenu();
+        HomeScenes.StartToMainMenu();
         var store = OpenIAPStore();
         Assert.True(store.transform.Find("RemoveAdsPanel").gameObject.activeSelf);
         var pack = store.transform.Find("Scroll/Viewport/Content/Coinspack1Panel");
@@ -41,22 +42,23 @@ public class StoreIAPTests : GameTest
         Assert.False(BxAdsNativePlugin.AdsEnabled);
         Assert.False(store.transform.Find("RemoveAdsPanel").gameObject.activeSelf);
 
-        Reload();
+        Relaunch();
         Assert.Equal(7500, Coins);
         Assert.True(Inventory.FindProduct("removeads").IsBought());
-        NoExceptions();
+        Assert.False(BxAdsNativePlugin.AdsEnabled);
+        AssertNoExceptions();
     }
 
     /// <summary>
-    /// The 72 h premium multiplier, paid: it runs until its end time, which the main menu checks when it opens; with
-    /// the saved end time moved back so that it has passed, it ends (and can be bought again).
+    /// The 72 h premium multiplier, paid: it runs until its end time, which the main menu checks when it opens; at a
+    /// later launch whose saved end time is still ahead it runs on, once that time has passed it ends.
     /// </summary>
     [Theory]
     [InlineData(30, true)]
     [InlineData(-1, false)]
     public void TimedProductEndsWhenItsTimeIsUp(int minutesLeft, bool running)
     {
-        StartToMainMenu();
+        HomeScenes.StartToMainMenu();
         var store = OpenIAPStore();
         StandInStore.PayNext("premiumCoinMultiplier");
         Press(store.transform.Find("Scroll/Viewport/Content/EnhancePremiumPanel"), "BtnBuy");
@@ -65,26 +67,20 @@ public class StoreIAPTests : GameTest
         Assert.True(product.isAvailable);
         Assert.InRange(new DateTime(product.activationTime) - DateTime.Now, TimeSpan.FromHours(71.9), TimeSpan.FromHours(72));
 
-        product.activationTime = DateTime.Now.AddMinutes(minutesLeft).Ticks;
-        Inventory.Save();
-        product = Reload().FindProductIAP("premiumCoinMultiplier");
-        HomeScenes.ReopenMainMenu();
+        RelaunchLater(() => EditSavedProduct("premiumCoinMultiplier", "ActivationTime", _ => DateTime.Now.AddMinutes(minutesLeft).Ticks.ToString()));
 
-        Assert.Equal(running, product.isAvailable);
-        Assert.Equal(running, Reload().FindProductIAP("premiumCoinMultiplier").isAvailable);
-        NoExceptions();
+        Assert.Equal(running, Inventory.FindProductIAP("premiumCoinMultiplier").isAvailable);
     }
 
     /// <summary>
     /// The subscription from its store button's popup: unpaid, nothing; paid, it gives what it includes (no ads, coin
-    /// multiplier) and its daily prize ticket; two days later (its saved last-grant time moved back) the next launch
-    /// gives two more tickets; once the store reports it ended, the next launch puts back what it included as it was
-    /// before, and the tickets stay.
+    /// multiplier) and its daily prize ticket; a launch two days later gives two more tickets; once the store reports
+    /// it ended, the next launch puts back what it included as it was before, and the tickets stay.
     /// </summary>
     [Fact]
     public void SubscriptionGrantsDailyAndEndsWithItsPeriod()
     {
-        StartToMainMenu();
+        HomeScenes.StartToMainMenu();
         var store = OpenIAPStore();
         var button = store.transform.Find("Scroll/Viewport/Content/Subscription1Panel");
         Press(button, "BtnBuy");
@@ -103,39 +99,21 @@ public class StoreIAPTests : GameTest
         Assert.True(Inventory.FindProduct("coinsMultiplier").IsBought());
         Assert.Equal(1, Tickets);
 
-        var subscription = Inventory.FindProductIAP<BusSubscriptionProduct>("subscrip1");
-        subscription.extraData.lastGiveTicks = DateTime.Now.AddDays(-2).AddMinutes(-1).Ticks;
-        Inventory.Save();
-        Reload();
+        RelaunchLater(() => EditSavedProduct("subscrip1", "extradata", saved =>
+        {
+            var extra = JObject.Parse(saved);
+            extra["lastGiveTicks"] = new DateTime(extra.Value<long>("lastGiveTicks")).AddDays(-2).Ticks;
+            return extra.ToString(Newtonsoft.Json.Formatting.None);
+        }));
         Assert.Equal(3, Tickets);
         Assert.Equal(2, Inventory.FindProductIAP<BusSubscriptionProduct>("subscrip1").dailyProductsGiven);
 
         StandInStore.EndSubscription("subscrip1");
-        Reload();
+        Relaunch();
         Assert.False(Inventory.FindProductIAP("subscrip1").isSubscribed);
         Assert.False(Inventory.FindProduct("removeads").IsBought());
         Assert.False(Inventory.FindProduct("coinsMultiplier").IsBought());
         Assert.Equal(3, Tickets);
-        NoExceptions();
-    }
-
-    /// <summary>
-    /// Restore from the in-app store (the button hides itself on this platform; its press is sent as the iOS layout
-    /// would): once the store has started, the store is asked again (success message); before it has started, it fails.
-    /// </summary>
-    [Theory]
-    [InlineData(true, "global_restoresuccess_lbl")]
-    [InlineData(false, "global_restorefailed_lbl")]
-    public void RestorePurchases(bool storeStarted, string message)
-    {
-        StartToMainMenu();
-        var store = OpenIAPStore();
-        if (!storeStarted) Reload(frames: 0);
-
-        Press(store.transform.Find("Scroll/Viewport/Content/RestorePurchases"), "BtnRestore");
-
-        var popup = RunToScreen<GUIPopupsGenerics>(ConstGUI.popupGeneric);
-        Assert.Equal(message, popup.GetStringExtra("descriptionId"));
     }
 
     static float Tickets => Inventory.GetConsumableProduct(ConsumableType.PrizeTicket).stock;

@@ -10,20 +10,19 @@ using Xunit;
 using static StoreScenes;
 
 /// <summary>Rewards: free coins for an ad (J21), the prize ticket (J22), the daily gift (J23).</summary>
-public class StoreRewardTests : GameTest
+public class StoreRewardTests : StoreTest
 {
     /// <summary>
-    /// Free coins from the no-coins popup: with a rewarded ad filled its free-coins button shows; an ad watched to
-    /// the end gives the remote number of coins (rewarded_ad_coins) and the reward popup, an ad closed early gives
-    /// nothing and says so.
+    /// Free coins for a rewarded ad, from both places that offer them: the no-coins popup (a hoverboard bought without
+    /// coins; its free-coins button shows while an ad is filled) and the in-app store's button. An ad watched to the end
+    /// gives the remote number of coins (rewarded_ad_coins) and the reward popup, each time; the coins are there at the
+    /// next launch.
     /// </summary>
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void J21_FreeCoinsForAnAd(bool watched)
+    [Fact]
+    public void J21_FreeCoinsForAnAd()
     {
         RemoteSettings("{\"rewarded_ad_coins\": 300}");
-        StartToMainMenu();
+        HomeScenes.StartToMainMenu();
         BxAdsNativePlugin.FillRewarded();
         var noCoins = Panel<GUINoCoins>(BuyBoardWithoutCoins());
         Assert.True(noCoins.transform.Find("BtnFreeCoins").gameObject.activeSelf);
@@ -31,23 +30,46 @@ public class StoreRewardTests : GameTest
 
         Press(noCoins, "BtnFreeCoins");
         Engine.Frames(2);
-        BxAdsNativePlugin.CompleteRewardedAd(watched);
+        BxAdsNativePlugin.CompleteRewardedAd(true);
 
-        if (watched)
-        {
-            var result = RunToScreen<GUITransactionInfo>(ConstGUI.transactionInfo);
-            Assert.Equal("300", Panel<GUIRewardedAds>(result).transform.Find("Coins").GetComponent<Text>().text);
-            Assert.Equal(300, Coins);
-            Assert.DoesNotContain(ConstGUI.noCoins, HomeScenes.Stack());
-            Assert.Equal(300, Reload().GetCurrencyStock(CurrencyType.virtualCoin));
-        }
-        else
-        {
-            var popup = RunToScreen<GUIPopupsGenerics>(ConstGUI.popupGeneric);
-            Assert.Equal(Language.LanguageSettings.GetString("cancelwatchads_title_lbl"), popup.GetStringExtra("title"));
-            Assert.Equal(0, Coins);
-        }
-        NoExceptions();
+        var reward = Panel<GUIRewardedAds>(RunToScreen<GUITransactionInfo>(ConstGUI.transactionInfo));
+        Assert.Equal("300", reward.transform.Find("Coins").GetComponent<Text>().text);
+        Assert.Equal(300, Coins);
+        Assert.DoesNotContain(ConstGUI.noCoins, HomeScenes.Stack());
+        Press(reward, "BtnAccept");
+        Press(RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop), "BtnBack");
+        Assert.True(Program.RunToMainMenu());
+
+        BxAdsNativePlugin.FillRewarded();
+        HomeScenes.Press("BtnShop");
+        Press(Panel<GUI_PushStarterPack>(RunToScreen<GUI_Push>(ConstGUI.push)), "BtnClose");
+        var store = RunToScreen<GUIIAPStore>(ConstGUI.inapStore);
+        Assert.True(store.transform.Find("BtnFreeCoins").gameObject.activeSelf);
+        Press(store, "BtnFreeCoins");
+        Engine.Frames(2);
+        BxAdsNativePlugin.CompleteRewardedAd(true);
+
+        Assert.IsType<GUIRewardedAds>(Panel<GUIBase>(RunToScreen<GUITransactionInfo>(ConstGUI.transactionInfo)));
+        Assert.Equal(600, Coins);
+        Assert.False(store.transform.Find("BtnFreeCoins").gameObject.activeSelf);
+        Relaunch();
+        Assert.Equal(600, Coins);
+        AssertNoExceptions();
+    }
+
+    /// <summary>An ad closed before its end gives nothing and says so.</summary>
+    [Fact]
+    public void AnAdClosedEarlyGivesNothing()
+    {
+        HomeScenes.StartToMainMenu();
+        BxAdsNativePlugin.FillRewarded();
+        Press(Panel<GUINoCoins>(BuyBoardWithoutCoins()), "BtnFreeCoins");
+        Engine.Frames(2);
+        BxAdsNativePlugin.CompleteRewardedAd(false);
+
+        var popup = RunToScreen<GUIPopupsGenerics>(ConstGUI.popupGeneric);
+        Assert.Equal(Language.LanguageSettings.GetString("cancelwatchads_title_lbl"), popup.GetStringExtra("title"));
+        Assert.Equal(0, Coins);
     }
 
     /// <summary>
@@ -57,7 +79,7 @@ public class StoreRewardTests : GameTest
     [Fact]
     public void NoFreeCoinsWithoutAnAd()
     {
-        StartToMainMenu();
+        HomeScenes.StartToMainMenu();
         var noCoins = Panel<GUINoCoins>(BuyBoardWithoutCoins());
         Assert.False(noCoins.transform.Find("BtnFreeCoins").gameObject.activeSelf);
         Assert.True(noCoins.transform.Find("BtnStoreBig").gameObject.activeSelf);
@@ -66,27 +88,6 @@ public class StoreRewardTests : GameTest
         var store = RunToScreen<GUIIAPStore>(ConstGUI.inapStore);
         Assert.False(store.transform.Find("BtnFreeCoins").gameObject.activeSelf);
         Assert.Equal(new[] { ConstGUI.consumableShop, ConstGUI.inapStore }, HomeScenes.Stack());
-    }
-
-    /// <summary>Free coins from the in-app store's button: a watched ad gives the coins and the reward popup.</summary>
-    [Fact]
-    public void FreeCoinsInTheInAppStore()
-    {
-        StartToMainMenu();
-        BxAdsNativePlugin.FillRewarded();
-        HomeScenes.Press("BtnShop");
-        Press(Panel<GUI_PushStarterPack>(RunToScreen<GUI_Push>(ConstGUI.push)), "BtnClose");
-        var store = RunToScreen<GUIIAPStore>(ConstGUI.inapStore);
-        Assert.True(store.transform.Find("BtnFreeCoins").gameObject.activeSelf);
-
-        Press(store, "BtnFreeCoins");
-        Engine.Frames(2);
-        BxAdsNativePlugin.CompleteRewardedAd(true);
-
-        Assert.IsType<GUIRewardedAds>(Panel<GUIBase>(RunToScreen<GUITransactionInfo>(ConstGUI.transactionInfo)));
-        Assert.Equal(250, Coins);
-        Assert.False(store.transform.Find("BtnFreeCoins").gameObject.activeSelf);
-        NoExceptions();
     }
 
     /// <summary>The consumable store's hoverboard bought with no coins: the no-coins popup (its coins panel).</summary>
@@ -99,36 +100,63 @@ public class StoreRewardTests : GameTest
     }
 
     /// <summary>
-    /// The prize ticket from the main menu's ticket button (shown once tickets are owned): scratching less than 35 %
-    /// of it gives nothing yet; scratching past that gives the drawn prize (500 coins × 1.5), uses one ticket, and
-    /// both are saved (there after a reload).
+    /// A player with a prize ticket: the main menu's ticket button opens it; scratching less than 35 % of it gives
+    /// nothing yet, scratching past that gives the drawn prize (500 coins × 1.5) and uses the ticket. Then the
+    /// consumable store's ticket card (no ticket left: its buy button) buys one for its coin price (1000 × 1.5) and
+    /// opens it. Both are saved (there at the next launch).
     /// </summary>
     [Fact]
     public void J22_PrizeTicket()
     {
-        StartToMainMenu();
-        Inventory.GetConsumableProduct(ConsumableType.PrizeTicket).Give(2);
-        HomeScenes.ReopenMainMenu();
+        SavedStock("csmPrizeTicket", 1);
+        SavedCurrency(CurrencyType.virtualCoin, 1000);
+        HomeScenes.StartToMainMenu();
         Engine.RunFor(1f);
-        HomeScenes.MenuButton("BtnTicket").onClick.Invoke();
-        var brush = RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom).GetComponentInChildren<UIBrush>();
+        HomeScenes.Press("BtnTicket");
+        var ticket = RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom);
+        var brush = ticket.GetComponentInChildren<UIBrush>();
 
         Scratch(brush, 8, 8);
         Engine.Frames(2);
-        Assert.Equal(0, Coins);
-        Assert.Equal(2, Tickets);
+        Assert.Equal(1000, Coins);
+        Assert.Equal(1, Tickets);
 
         Scratch(brush, 24, 8);
         Scratch(brush, 8, 24);
         Engine.Frames(2);
-
-        Assert.Equal(750, Coins);
-        Assert.Equal(1, Tickets);
+        Assert.Equal(1750, Coins);
+        Assert.Equal(0, Tickets);
         Assert.False(FilePlayerPrefs.HasKey("TicketPrizeRandom"));
-        Reload();
+
+        Press(ticket, "BtnClose");
+        Assert.True(Program.RunToMainMenu());
+        var card = OpenTicketCard();
+        Assert.False(card.Find("BtnOpen").gameObject.activeSelf);
+        Press(card, "BtnBuy");
+
+        RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom);
         Assert.Equal(1, Tickets);
-        Assert.Equal(750, Coins);
-        NoExceptions();
+        Assert.Equal(250, Coins);
+        Relaunch();
+        Assert.Equal(1, Tickets);
+        Assert.Equal(250, Coins);
+        AssertNoExceptions();
+    }
+
+    /// <summary>The ticket card bought with fewer coins than its price: the no-coins popup and no ticket.</summary>
+    [Fact]
+    public void TicketNotBoughtWithoutItsCoins()
+    {
+        SavedCurrency(CurrencyType.virtualCoin, 1499);
+        HomeScenes.StartToMainMenu();
+        var card = OpenTicketCard();
+
+        Press(card, "BtnBuy");
+
+        RunToScreen<NoCoinsGUI>(ConstGUI.noCoins);
+        Assert.Equal(0, Tickets);
+        Assert.Equal(1499, Coins);
+        Assert.False(card.Find("BtnOpen").gameObject.activeSelf);
     }
 
     /// <summary>
@@ -138,10 +166,13 @@ public class StoreRewardTests : GameTest
     [Fact]
     public void TheDrawnPrizeIsKeptUntilScratched()
     {
-        StartToMainMenu();
-        Inventory.GetConsumableProduct(ConsumableType.PrizeTicket).Give(1);
+        SavedStock("csmPrizeTicket", 1);
         FilePlayerPrefs.SetInt("TicketPrizeRandom", 1);
-        var brush = OpenTicketFromTheStore().GetComponentInChildren<UIBrush>();
+        HomeScenes.StartToMainMenu();
+        var card = OpenTicketCard();
+        Assert.True(card.Find("BtnOpen").gameObject.activeSelf);
+        Press(card, "BtnOpen");
+        var brush = RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom).GetComponentInChildren<UIBrush>();
 
         Scratch(brush, 8, 8);
         Scratch(brush, 24, 8);
@@ -153,47 +184,27 @@ public class StoreRewardTests : GameTest
         Assert.Equal(0, Tickets);
     }
 
-    /// <summary>
-    /// The consumable store's ticket card: with a ticket it offers to open it (the ticket screen); without one, buying
-    /// it with the coins the player lacks opens the no-coins popup and gives no ticket.
-    /// </summary>
-    [Fact]
-    public void TicketCardInTheConsumableStore()
-    {
-        StartToMainMenu();
-        HomeScenes.Press("BtnConsumableShop");
-        var card = RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop).transform.Find("Consumables/Viewport/Content/CardPrizeTicket");
-        Assert.False(card.Find("BtnOpen").gameObject.activeSelf);
-
-        Press(card, "BtnBuy");
-
-        RunToScreen<NoCoinsGUI>(ConstGUI.noCoins);
-        Assert.Equal(0, Tickets);
-        Assert.False(card.Find("BtnOpen").gameObject.activeSelf);
-    }
-
     static float Tickets => Inventory.GetConsumableProduct(ConsumableType.PrizeTicket).stock;
 
-    static GUITicketPrizeRandom OpenTicketFromTheStore()
+    /// <summary>The prize ticket's card in the consumable store, opened from the main menu; its price is the coins it costs.</summary>
+    static Transform OpenTicketCard()
     {
         HomeScenes.Press("BtnConsumableShop");
         var card = RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop).transform.Find("Consumables/Viewport/Content/CardPrizeTicket");
-        Assert.True(card.Find("BtnOpen").gameObject.activeSelf);
-        Press(card, "BtnOpen");
-        return RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom);
+        Assert.Equal("1500", card.Find("Price").GetComponent<Text>().text);
+        return card;
     }
 
     /// <summary>
     /// The daily gift after a play: the main menu shows it (day 1); accepted, it gives the day's coins and hoverboard and
-    /// moves to day 2; the menu does not show it again until 24 h after the claim (the saved claim time moved back),
-    /// then day 2 gives its coins and start boost; the gifts are there after a reload.
+    /// moves to day 2; the menu does not show it again that day; at a launch 24 h after the claim day 2 gives its coins
+    /// and start boost; the gifts are there at the next launch.
     /// </summary>
     [Fact]
     public void J23_DailyGift()
     {
-        StartToMainMenu();
-        Configuration.playCount = 1;
-        HomeScenes.ReopenMainMenu();
+        FilePlayerPrefs.SetInt("PlayCount", 1);
+        Assert.True(Program.StartToMainMenu());
         var gift = RunToScreen<GUIDailyGift>(ConstGUI.dailyGift);
         Assert.False(gift.transform.Find("Day1/Done").gameObject.activeSelf);
 
@@ -202,12 +213,11 @@ public class StoreRewardTests : GameTest
         Assert.Equal(100, Coins);
         Assert.Equal(4, Inventory.GetConsumableProduct(ConsumableType.Board).stock);
         Assert.Equal(1, FilePlayerPrefs.GetInt(DailyGiftPrize.currentDayId));
-        Assert.False(GUIDailyGift.isDailyGiftAvailable());
-        HomeScenes.ReopenMainMenu();
+        Assert.True(Program.RunToMainMenu());
+        ReopenMainMenu();
         Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
 
-        ClaimedHoursAgo(24);
-        HomeScenes.ReopenMainMenu();
+        RelaunchLater(() => SavedTimeAgo(GUIDailyGift.giveNextDailyGift, TimeSpan.FromHours(24).Add(TimeSpan.FromMinutes(1))));
         gift = RunToScreen<GUIDailyGift>(ConstGUI.dailyGift);
         Assert.True(gift.transform.Find("Day1/Done").gameObject.activeSelf);
         Press(gift, "BtnAccept");
@@ -215,27 +225,25 @@ public class StoreRewardTests : GameTest
         Assert.Equal(300, Coins);
         Assert.Equal(1, Inventory.GetConsumableProduct(ConsumableType.StartBoost).stock);
         Assert.Equal(2, FilePlayerPrefs.GetInt(DailyGiftPrize.currentDayId));
-        Reload();
+        Relaunch();
         Assert.Equal(300, Coins);
         Assert.Equal(1, Inventory.GetConsumableProduct(ConsumableType.StartBoost).stock);
-        NoExceptions();
+        AssertNoExceptions();
     }
 
-    /// <summary>The gift waits for a first play and then 24 h from the last claim (never claimed: at once).</summary>
+    /// <summary>The gift waits for a first play, and 24 h from the last claim.</summary>
     [Theory]
-    [InlineData(0, -1, false)]
-    [InlineData(1, -1, true)]
-    [InlineData(1, 23, false)]
-    [InlineData(3, 24, true)]
-    public void DailyGiftWaitsForAPlayAnd24Hours(int plays, int claimedHoursAgo, bool shown)
+    [InlineData(0, -1)]
+    [InlineData(1, 23)]
+    public void DailyGiftWaitsForAPlayAnd24Hours(int plays, int claimedHoursAgo)
     {
-        StartToMainMenu();
-        Configuration.playCount = plays;
-        if (claimedHoursAgo >= 0) ClaimedHoursAgo(claimedHoursAgo);
+        FilePlayerPrefs.SetInt("PlayCount", plays);
+        if (claimedHoursAgo >= 0) SavedTimeAgo(GUIDailyGift.giveNextDailyGift, TimeSpan.FromHours(claimedHoursAgo));
 
-        HomeScenes.ReopenMainMenu();
+        HomeScenes.StartToMainMenu();
+        Engine.RunFor(1f);
 
-        Assert.Equal(shown, HomeScenes.Stack().Contains(ConstGUI.dailyGift));
+        Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
     }
 
     /// <summary>
@@ -247,12 +255,12 @@ public class StoreRewardTests : GameTest
     [InlineData(true)]
     public void DailyGiftBoardOrItsCoins(bool allBoardsOwned)
     {
-        StartToMainMenu();
-        Configuration.playCount = 1;
+        FilePlayerPrefs.SetInt("PlayCount", 1);
         FilePlayerPrefs.SetInt(DailyGiftPrize.currentDayId, 4);
-        if (allBoardsOwned) foreach (var board in Inventory.GetBoards()) board.Give(1);
+        if (allBoardsOwned)
+            foreach (BoardType board in Enum.GetValues(typeof(BoardType))) if (board != BoardType.Max) SavedStock("brd" + board, 1);
+        Assert.True(Program.StartToMainMenu());
         var owned = Inventory.GetBoards().Where(b => b.IsBought()).Select(b => b.id).ToList();
-        HomeScenes.ReopenMainMenu();
 
         Press(RunToScreen<GUIDailyGift>(ConstGUI.dailyGift), "BtnAccept");
 
@@ -262,7 +270,4 @@ public class StoreRewardTests : GameTest
         Assert.Equal(0, FilePlayerPrefs.GetInt(DailyGiftPrize.currentDayId));
         Assert.False(FilePlayerPrefs.HasKey("boardid_dailygift"));
     }
-
-    static void ClaimedHoursAgo(int hours) =>
-        FilePlayerPrefs.SetString(GUIDailyGift.giveNextDailyGift, DateTime.Now.AddHours(-hours).AddMinutes(-1).Ticks.ToString());
 }

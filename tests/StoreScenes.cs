@@ -1,97 +1,39 @@
-// Builders for the store, customisation and reward tests (J16–J24): the start up to the main menu with the store
-// screens in the GUIManager's database (the managers and the catalogue from host/), a reload of the inventory as a new
-// launch does it, and the screen prefabs (consumable store, no-coins popup, purchase results, customizer store, sets,
-// in-app store, offers, prize ticket, daily gift) with their serialized references and their buttons wired as the
-// inspector wires them.
+// Input helpers of the store, customisation and reward tests (J16–J24): saved store state a player could have (set
+// before the start), a later launch on saved data that time has moved on, the presses on the screens' own buttons, the
+// scratch of a ticket, and the accessors the asserts read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using BR.Store;
 using BR.UI;
-using BR.GUI;
-using BR.Utils;
-using Language.Components;
-using TMPro;
+using Newtonsoft.Json;
 using UI;
 using UnityEngine;
-using UnityEngine.Events;
-using Object = UnityEngine.Object;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Xunit;
-using static Screens;
 
 public static class StoreScenes
 {
-    /// <summary>
-    /// Boots from scene 0 to the open main menu, with the store screens registered in Main's GUIManager database and
-    /// the gem pack offer in Main's catalogue.
-    /// </summary>
-    public static GUIMainMenu StartToMainMenu()
-    {
-        Program.RegisterScenes();
-        Engine.RegisterScene("Main", 3, () =>
-        {
-            Scenes.BuildMainScene();
-            AddGemPackOffer(GameObject.Find("Managers"));
-        });
-        Engine.LoadSceneNow(0);
-        Assert.True(Program.RunToMainMenu());
-        return Assert.IsType<GUIMainMenu>(GUIManager.instance.currentGUI);
-    }
-
-    /// <summary>
-    /// A gem pack pushed as an offer (OfferBusManager): "premiumpack2" (60 gems) with its offer product
-    /// "premiumpack2offer" (80 gems), listed in the store too.
-    /// </summary>
-    static void AddGemPackOffer(GameObject managers)
-    {
-        Engine.SetField(managers.GetComponent<OfferBusManager>(), "m_iapOfferPacks", new[] { "premiumpack2" });
-        var inventory = managers.GetComponent<BusInventory>();
-        var field = typeof(BusInventory).GetField("m_premiumCoinsIAP", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var gemPacks = (BusPremiumCoinsPackProduct[])field.GetValue(inventory);
-        var offer = new BusPremiumCoinsPackProduct("premiumpack2offer", "premiumpack2offer", "", 0, UnityEngine.Purchasing.ProductType.Consumable,
-            new AlbeTix.Store.IAPIdProvider("premiumpack2offer", "premiumpack2offer", null, null, null)) { quantityCoins = 80 };
-        Engine.SetField(offer, "m_offerId", "");
-        Engine.SetField(gemPacks.Single(p => p.id == "premiumpack2"), "m_offerId", "premiumpack2offer");
-        field.SetValue(inventory, gemPacks.Append(offer).ToArray());
-    }
-
     public static BusInventory Inventory => BusInventory.Instance;
 
-    public static float Coins
-    {
-        get => Inventory.GetCurrencyStock(CurrencyType.virtualCoin);
-        set => Inventory.SetCurrencyStock(CurrencyType.virtualCoin, value);
-    }
+    public static float Coins => Inventory.GetCurrencyStock(CurrencyType.virtualCoin);
 
-    public static float Gems
-    {
-        get => Inventory.GetCurrencyStock(CurrencyType.premiumCoin);
-        set => Inventory.SetCurrencyStock(CurrencyType.premiumCoin, value);
-    }
+    public static float Gems => Inventory.GetCurrencyStock(CurrencyType.premiumCoin);
 
-    /// <summary>
-    /// A new launch of the store: the app goes to the background (the game saves what it saves then) and is killed
-    /// there (the old inventory goes without running any more code), the saved file is read again
-    /// (FilePlayerPrefs.ResetFilePrefs) and a new BusInventory with the catalogue starts: its Start in the first
-    /// frame (it loads the saved state and asks the store to start), the store's answer in the next.
-    /// </summary>
-    public static BusInventory Reload(int frames = 2)
-    {
-        var old = Inventory;
-        Engine.ApplicationPause(true);
-        typeof(BusInventory).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        UnityEngine.Object.DestroyImmediate(old);
-        FilePlayerPrefs.ResetFilePrefs();
-        var inventory = Engine.Build(() => Catalogue.AddBusInventory(new GameObject("Store")));
-        Engine.Frames(frames);
-        Assert.Same(inventory, BusInventory.Instance);
-        return inventory;
-    }
+    /// <summary>Saved state (before the start): the player holds that many of the currency, as the store saves it.</summary>
+    public static void SavedCurrency(CurrencyType currency, float stock) =>
+        FilePlayerPrefs.SetString("StoreCurrency_" + currency, JsonConvert.SerializeObject(new Dictionary<string, string> { { "Stock", stock.ToString() } }));
 
-    /// <summary>No script threw (the engine logs what a script throws as "Exception: ...").</summary>
-    public static void NoExceptions() => Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception") || l.StartsWith("Assert"));
+    /// <summary>Saved state (before the start): the player owns that many of the product (the level of an upgrade), as the store saves it.</summary>
+    public static void SavedStock(string productId, float stock) => EditSavedProduct(productId, "Stock", _ => stock.ToString());
+
+    /// <summary>Changes one value of a product as the store saved it (edit: from the saved value, null if none; the other values stay).</summary>
+    public static void EditSavedProduct(string productId, string key, Func<string, string> edit)
+    {
+        var values = JsonConvert.DeserializeObject<Dictionary<string, string>>(FilePlayerPrefs.GetString("StoreProduct_" + productId, "{}"));
+        values[key] = edit(values.TryGetValue(key, out var value) ? value : null);
+        FilePlayerPrefs.SetString("StoreProduct_" + productId, JsonConvert.SerializeObject(values));
+    }
 
     /// <summary>The screen GUIManager shows on top, once the frames of its opening have run.</summary>
     public static GUIBase Top => GUIManager.instance.currentGUI;
@@ -116,6 +58,18 @@ public static class StoreScenes
     public static void Press(Component screen, string name) => ButtonOf(screen, name).onClick.Invoke();
 
     /// <summary>
+    /// The player goes from the main menu to the consumable store and back: the main menu opens again, and what it
+    /// shows on opening sees the state now.
+    /// </summary>
+    public static void ReopenMainMenu()
+    {
+        HomeScenes.Press("BtnConsumableShop");
+        Press(RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop), "BtnBack");
+        Assert.True(Program.RunToMainMenu());
+        Engine.Frames(3);
+    }
+
+    /// <summary>
     /// A finger drawn over the ticket's scratch area at its local pixel (x, y): the screen point where the GUI camera
     /// shows it, sent as the drag the area's event trigger passes to UIBrush.OnDrag.
     /// </summary>
@@ -126,4 +80,26 @@ public static class StoreScenes
         var screen = brush.camera.WorldToScreenPoint(brush.transform.TransformPoint(new Vector3(x, y, 0f)));
         brush.OnDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen });
     }
+}
+
+/// <summary>Base of the store tests: a later launch, after time has passed for the saved data.</summary>
+public abstract class StoreTest : GameTest
+{
+    /// <summary>
+    /// A launch some time later: the app goes to the background and is killed there; while it is not running, time
+    /// passes for its saved data (passed: changes what the saved data holds then, e.g. a saved time moved back by the
+    /// hours gone by); then the app starts again from scene 0 to the main menu on that data (Relaunch).
+    /// </summary>
+    protected static void RelaunchLater(Action passed)
+    {
+        Engine.ApplicationPause(true);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Application.persistentDataPath);
+        Engine.Reset();
+        passed();
+        FilePlayerPrefs.Save();
+        Relaunch();
+    }
+
+    /// <summary>A saved time (ticks as text, as the game keeps them) moved back so that it was that long ago.</summary>
+    protected static void SavedTimeAgo(string key, TimeSpan ago) => FilePlayerPrefs.SetString(key, (DateTime.Now - ago).Ticks.ToString());
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using BR;
 using BR.Store;
 using BR.UI;
 using UI;
@@ -253,8 +254,8 @@ public class StoreTests : StoreTest
 
     /// <summary>
     /// Try a set for one run: at the third endless play the menu offers the set not bought yet (Roy's Loro set; Darryl's
-    /// is owned); trying it makes the next run's runner wear it, and only that run: the run after wears the saved
-    /// outfit, and the set's parts are still not the player's.
+    /// is owned); tried, the run the game starts has its runner wear it, and only that run: restarted from the pause
+    /// screen, the next run's runner wears the saved outfit, and the set's parts are still not the player's.
     /// </summary>
     [Fact]
     public void TrySetForOneRun()
@@ -265,19 +266,29 @@ public class StoreTests : StoreTest
         HomeScenes.StartToMainMenu();
 
         HomeScenes.Press("BtnModeEndless");
-        var trySet = Panel<GUITrySet>(RunToScreen<GUISets>(ConstGUI.sets));
-        Press(trySet, "BtnTry");
+        Press(Panel<GUITrySet>(RunToScreen<GUISets>(ConstGUI.sets)), "BtnTry");
 
-        Assert.Equal(CharacterCustomizationSet.Loro, SetManager.Instance.GetNextTrySet());
-        Assert.Equal(CharacterType.Roy, SetManager.Instance.GetNextTryCharacter());
-        Assert.True(HomeScenes.RunToScene(Scenes.Endless));
-        var tryRun = SetManager.Instance.GetCurrentCharacter();
-        var nextRun = SetManager.Instance.GetCurrentCharacter();
+        var tryRun = RunToRun(null);
         Assert.Equal("H001C001L001B001", tryRun.customization.currentPlayerCustomizationSettings);
         Assert.Equal(CharacterCustomizationSet.Loro, tryRun.setCustomization.currentSetType);
+        // The runner runs a moment (the run's opening is over), then the player pauses and restarts.
+        Engine.RunFor(1f);
+        ScreenInput.Press("BtnPause");
+        ScreenInput.Press("BtnRestart");
+        var nextRun = RunToRun(tryRun);
+        Assert.Equal(CharacterType.Roy, nextRun.characterType);
         Assert.Equal("H000C000L000B000", nextRun.customization.currentPlayerCustomizationSettings);
         Assert.Equal(CharacterCustomizationSet.None, nextRun.setCustomization.currentSetType);
         Assert.False(Inventory.FindProduct("H001").IsBought());
         AssertNoExceptions();
+    }
+
+    /// <summary>Runs frames until an endless run other than the last one has its runner and its in-game screen taking input; its runner.</summary>
+    static BusRushCharacter RunToRun(BusRushCharacter last)
+    {
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameEndless && GUIManager.instance.currentGUI.inputActive
+            && EndlessGameRules.current != null && EndlessGameRules.current.character != null && EndlessGameRules.current.character != last, 20f),
+            "no endless run; on top: " + GUIManager.instance.currentGUI);
+        return EndlessGameRules.current.character;
     }
 }

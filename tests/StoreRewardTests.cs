@@ -108,8 +108,8 @@ public class StoreRewardTests : StoreTest
     [Fact]
     public void J22_PrizeTicket()
     {
-        SavedStock("csmPrizeTicket", 1);
-        SavedCurrency(CurrencyType.virtualCoin, 1000);
+        RunInput.Owns("csmPrizeTicket", 1);
+        RunInput.Holds(CurrencyType.virtualCoin, 1000);
         HomeScenes.StartToMainMenu();
         Engine.RunFor(1f);
         HomeScenes.Press("BtnTicket");
@@ -147,7 +147,7 @@ public class StoreRewardTests : StoreTest
     [Fact]
     public void TicketNotBoughtWithoutItsCoins()
     {
-        SavedCurrency(CurrencyType.virtualCoin, 1499);
+        RunInput.Holds(CurrencyType.virtualCoin, 1499);
         HomeScenes.StartToMainMenu();
         var card = OpenTicketCard();
 
@@ -166,7 +166,7 @@ public class StoreRewardTests : StoreTest
     [Fact]
     public void TheDrawnPrizeIsKeptUntilScratched()
     {
-        SavedStock("csmPrizeTicket", 1);
+        RunInput.Owns("csmPrizeTicket", 1);
         FilePlayerPrefs.SetInt("TicketPrizeRandom", 1);
         HomeScenes.StartToMainMenu();
         var card = OpenTicketCard();
@@ -258,7 +258,7 @@ public class StoreRewardTests : StoreTest
         FilePlayerPrefs.SetInt("PlayCount", 1);
         FilePlayerPrefs.SetInt(DailyGiftPrize.currentDayId, 4);
         if (allBoardsOwned)
-            foreach (BoardType board in Enum.GetValues(typeof(BoardType))) if (board != BoardType.Max) SavedStock("brd" + board, 1);
+            foreach (BoardType board in Enum.GetValues(typeof(BoardType))) if (board != BoardType.Max) RunInput.Owns("brd" + board, 1);
         Assert.True(Program.StartToMainMenu());
         var owned = Inventory.GetBoards().Where(b => b.IsBought()).Select(b => b.id).ToList();
 

@@ -1,6 +1,6 @@
-// Input helpers of the store, customisation and reward tests (J16–J24): saved store state a player could have (set
-// before the start), a later launch on saved data that time has moved on, the presses on the screens' own buttons, the
-// scratch of a ticket, and the accessors the asserts read.
+// Input helpers of the store, customisation and reward tests (J16–J24): a later launch on saved data that time has
+// moved on (a saved value changed as the passing time would), the presses on the screens' own buttons, the scratch of a
+// ticket, and the accessors the asserts read. Saved stock and coins before the start: RunInput.Owns/Holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,13 +19,6 @@ public static class StoreScenes
     public static float Coins => Inventory.GetCurrencyStock(CurrencyType.virtualCoin);
 
     public static float Gems => Inventory.GetCurrencyStock(CurrencyType.premiumCoin);
-
-    /// <summary>Saved state (before the start): the player holds that many of the currency, as the store saves it.</summary>
-    public static void SavedCurrency(CurrencyType currency, float stock) =>
-        FilePlayerPrefs.SetString("StoreCurrency_" + currency, JsonConvert.SerializeObject(new Dictionary<string, string> { { "Stock", stock.ToString() } }));
-
-    /// <summary>Saved state (before the start): the player owns that many of the product (the level of an upgrade), as the store saves it.</summary>
-    public static void SavedStock(string productId, float stock) => EditSavedProduct(productId, "Stock", _ => stock.ToString());
 
     /// <summary>Changes one value of a product as the store saved it (edit: from the saved value, null if none; the other values stay).</summary>
     public static void EditSavedProduct(string productId, string key, Func<string, string> edit)

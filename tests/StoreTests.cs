@@ -19,7 +19,7 @@ public class StoreTests : StoreTest
     public void J16_UpgradesAndConsumables()
     {
         RemoteSettings("{\"price_upgMagnetTime\": \"500;1000;1500;2000;2500\"}");
-        SavedCurrency(CurrencyType.virtualCoin, 1000);
+        RunInput.Holds(CurrencyType.virtualCoin, 1000);
         HomeScenes.StartToMainMenu();
         HomeScenes.Press("BtnConsumableShop");
         var store = RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop);
@@ -58,8 +58,8 @@ public class StoreTests : StoreTest
     [Fact]
     public void UpgradeToItsLastLevel()
     {
-        SavedStock("upgMagnetTime", 4);
-        SavedCurrency(CurrencyType.virtualCoin, 4500);
+        RunInput.Owns("upgMagnetTime", 4);
+        RunInput.Holds(CurrencyType.virtualCoin, 4500);
         HomeScenes.StartToMainMenu();
         HomeScenes.Press("BtnConsumableShop");
         var magnet = RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop).transform.Find("Upgrades/Viewport/Content/CardMagnetTime");
@@ -115,7 +115,7 @@ public class StoreTests : StoreTest
     [Fact]
     public void J18_Customisation()
     {
-        SavedCurrency(CurrencyType.virtualCoin, 5000);
+        RunInput.Holds(CurrencyType.virtualCoin, 5000);
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.hatCustom);
         var hats = Panel<GUIHatCustom>(store);
@@ -176,7 +176,7 @@ public class StoreTests : StoreTest
     [Fact]
     public void J19_ThemedSets()
     {
-        SavedCurrency(CurrencyType.virtualCoin, 20000);
+        RunInput.Holds(CurrencyType.virtualCoin, 20000);
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.characterSelection);
         ButtonOf(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect").onClick.Invoke();
@@ -214,7 +214,7 @@ public class StoreTests : StoreTest
     [Fact]
     public void SetNotBoughtWithoutTheCoinsForAllItsParts()
     {
-        SavedCurrency(CurrencyType.virtualCoin, 17999);
+        RunInput.Holds(CurrencyType.virtualCoin, 17999);
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.characterSelection);
         ButtonOf(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect").onClick.Invoke();
@@ -262,7 +262,7 @@ public class StoreTests : StoreTest
     {
         FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
         FilePlayerPrefs.SetInt("EndlessPlaysCount", 2);
-        foreach (var id in NinjaParts) SavedStock(id, 1);
+        foreach (var id in NinjaParts) RunInput.Owns(id, 1);
         HomeScenes.StartToMainMenu();
 
         HomeScenes.Press("BtnModeEndless");

@@ -197,8 +197,8 @@ public static class MultiplayerScreens
     });
 
     /// <summary>
-    /// GUIErrorMultiplayers: its panels by ConstGUI.Error index: pickups not selected (equip at random, close), connection
-    /// error (its message, accept), pickups insufficient (open or buy a box, close).
+    /// GUIErrorMultiplayers: its panels by ConstGUI.Error index (hidden until the popup shows one): pickups not selected
+    /// (equip at random, close), connection error (its message, accept), pickups insufficient (open or buy a box, close).
     /// </summary>
     public static GameObject Error() => Engine.CreatePrefab("GUIErrorMultiplayers", go =>
     {
@@ -212,6 +212,7 @@ public static class MultiplayerScreens
         var insufficient = Child(go, "PickupInsufficient").AddComponent<GUIErrorPickupInsufficient>();
         Engine.SetField(insufficient, "m_buttonText", Label(Button(insufficient.gameObject, "BtnBox", insufficient.OnClick).gameObject, "Label"));
         Button(insufficient.gameObject, "BtnClose", insufficient.OnCancel);
+        foreach (Transform panel in go.transform) panel.gameObject.SetActive(false);
     });
 
     /// <summary>

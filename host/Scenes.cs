@@ -47,11 +47,14 @@ public static class Scenes
         managers.AddComponent<PushManager>();
         // Outlives the load of a game scene: the menu that opens over it schedules the notifications.
         managers.AddComponent<NotificationScheduler>();
+        managers.AddComponent<FirebaseCloudMessagingManager>();
         // The network the multiplayer session runs on.
         Engine.SetField(managers.AddComponent<PrinoNex.UNet.UNetwork>(), "m_topology", new UnityEngine.Networking.HostTopology(new UnityEngine.Networking.ConnectionConfig(), 8));
 
         var crossPromotion = managers.AddComponent<CrossPromotionManager>();
         Engine.SetField(crossPromotion, "m_AdType", AdType.Interstitial);
+        Engine.SetField(crossPromotion, "m_AdPrefabs", ServicesScreens.CrossPromotionViews());
+        Engine.SetField(crossPromotion, "m_InfoPanel", ServicesScreens.CrossPromotionInfoPanel());
         Engine.SetField(managers.AddComponent<BxAdsCrossPromotionProxy>(), "m_CrossPromotionManager", crossPromotion);
         Engine.SetField(managers.AddComponent<CrossPromotionAnalytics>(), "m_CrossPromotionManager", crossPromotion);
 

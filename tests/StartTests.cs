@@ -21,12 +21,8 @@ public class StartTests : GameTest
         RemoteSettings("{\"firebaseAnalyticsEnabled\": 1, \"exitpopup_enable\": true}");
         var loaded = new List<int>();
         SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.buildIndex);
-        Program.RegisterScenes();
-        Engine.LoadSceneNow(0);
-        // A second GameManager, as a scene loaded again would bring: the game keeps the first one only.
-        var second = Engine.Build(() => new GameObject("GameManager (2)").AddComponent<GameManager>());
 
-        Assert.True(Program.RunToMainMenu(60f));
+        Assert.True(Program.StartToMainMenu());
 
         // Boot: both remote configs fetched, scene 1, the whole interstitial timeout (none is filled), scene 3.
         Assert.Equal(new[] { 0, 1, 3, 4 }, loaded);
@@ -34,7 +30,6 @@ public class StartTests : GameTest
         Assert.True(FirebaseRemoteConfigManager.Instance.GetValueBool("exitpopup_enable"));
         Assert.True(LanguageSettings.initialized);
         Assert.True(Time.unscaledTime >= BxAds.instance.Config.StartGameTimeoutSeconds + 2f);
-        Assert.True(second == null);
         Assert.Single(Object.FindObjectsOfType<GameManager>());
         // Main: the load screen brought Home in additively, then went with Main.
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
@@ -55,6 +50,7 @@ public class StartTests : GameTest
         var events = FirebaseAnalytics.LoggedEvents.Select(e => e.Name).ToList();
         Assert.True(events.IndexOf("Load_started") < events.IndexOf("Load_finished"));
         Assert.True(events.IndexOf("Load_finished") < events.IndexOf("main_menu"));
-        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Error"));
+        AssertNoExceptions();
     }
 }

@@ -40,6 +40,8 @@ public static class Scenes
         AddSoundManager(managers);
         managers.AddComponent<AnalyticsEventSender>();
         Engine.SetField(managers.AddComponent<SocialManager>(), "m_cloud", true);
+        ServicesScreens.AddAchievements(managers);
+        managers.AddComponent<BR.Facebook.BusFacebookManager>();
         managers.AddComponent<SetManager>();
         // The starter pack's offer runs 48 h once its popup has started it.
         Engine.SetField(managers.AddComponent<OfferManager>(), "m_offers", new List<OfferManager.Offer> { new OfferManager.Offer { id = "starterpack1", duration = 48 * 60 } });

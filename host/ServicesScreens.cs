@@ -1,9 +1,10 @@
 // The screens of the services (sharing, Facebook) and the cross-promotion views: prefabs with their serialized
 // references (buttons wired as the inspector wires them), in the GUIManager's UIDataBase by ConstGUI id; the views are
-// the cross-promotion manager's prefabs.
+// the cross-promotion manager's prefabs. Also the achievements Main's managers hold.
 using System.Collections.Generic;
 using AlbeTix.CrossPromotion;
 using BR.UI;
+using Bus.Achievement;
 using Language.Components;
 using TMPro;
 using UI;
@@ -146,8 +147,9 @@ public static class ServicesScreens
     public static GameObject CrossPromotionInfoPanel() => Engine.CreatePrefab("CrossPromotionInfoPanel", go => go.AddComponent<RectTransform>());
 
     /// <summary>
-    /// InterstitialCPView: one layout per screen orientation (size Small), each with a portrait and a landscape panel
-    /// holding the icon and the install, close and information buttons (the view wires them to the ad it shows).
+    /// InterstitialCPView: one layout per screen orientation (size Small, inactive until the view picks one), each with a
+    /// portrait and a landscape panel holding the icon and the install, close and information buttons (the view wires
+    /// them to the ad it shows).
     /// </summary>
     static InterstitialCPView InterstitialView()
     {
@@ -168,6 +170,7 @@ public static class ServicesScreens
                         Button(panel, button, null);
                 }
                 settings.Add(new InterstitialCPView.ModeSetting { orientation = orientation, uiGo = layout.transform, sizeType = InterstitialMode.Small });
+                layout.SetActive(false);
             }
             Engine.SetField(view, "m_InterstitialSetting", settings);
         });
@@ -201,5 +204,37 @@ public static class ServicesScreens
             Engine.SetField(view, "m_DoubleSettings", games);
         });
         return view;
+    }
+
+    /// <summary>
+    /// The achievements of the game's console (ids "achievement_&lt;name&gt;") under an "Achievements" child of go, with
+    /// their AchievementManager: any product bought with coins, the tenth level completed (incremental), a race won.
+    /// </summary>
+    public static AchievementManager AddAchievements(GameObject go)
+    {
+        var achievements = new GameObject("Achievements");
+        achievements.transform.SetParent(go.transform);
+        var manager = achievements.AddComponent<AchievementManager>();
+        var list = new List<Achievement>
+        {
+            Achievement<BuyAnyProductNoIAPAchievement>(achievements, "buy_any_product", false),
+            Achievement<LevelCompleteAchievement>(achievements, "complete_level_10", true),
+            Achievement<MultiplayerWonAchievement>(achievements, "win_race", false),
+        };
+        Engine.SetField(list[1], "m_level", 10);
+        Engine.SetField(manager, "m_achievements", list);
+        return manager;
+    }
+
+    static T Achievement<T>(GameObject parent, string id, bool incremental) where T : Achievement
+    {
+        var go = new GameObject(id);
+        go.transform.SetParent(parent.transform);
+        var achievement = go.AddComponent<T>();
+        Engine.SetField(achievement, "m_achievementId", id);
+        Engine.SetField(achievement, "m_isIncremental", incremental);
+        var platformId = typeof(Achievement).GetField("_platformId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(achievement);
+        Engine.SetField(platformId, "androidId", "achievement_" + id);
+        return achievement;
     }
 }

@@ -52,7 +52,7 @@ public class MultiplayerButtonLock : MonoBehaviour
         Level level = Level.Load(@"City1/Level" + (m_LevelToUnlock - 1).ToString());
         if (m_IsLockCloud)
         {
-            if (Configuration.playMultiplayerCount > 0 || level.maxProgress >= 1f)
+            if (Configuration.playMultiplayerCount > 0 || (level != null && level.maxProgress >= 1f))
             {
                 // "false;1" is stored locally so the button stays unlocked on later launches.
                 FilePlayerPrefs.SetString("multiplayer_lock_condition_local", "false;1");

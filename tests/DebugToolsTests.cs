@@ -199,13 +199,14 @@ public class DebugToolsTests : GameTest
 		Assert.Equal(new[] { "achievements", "leaderboard" }, GooglePlayGames.PlayGamesStandIn.ShownUIs);
 	}
 
+	/// <summary>Main's Facebook manager keeps Facebook off (J37), so the tools' login is refused even where the SDK would let the player in; each button closes the overlay.</summary>
 	[Fact]
-	public void The_facebook_buttons_log_in_send_the_score_and_log_out_closing_the_overlay()
+	public void The_facebook_buttons_are_refused_while_facebook_is_off_and_close_the_overlay()
 	{
 		StartWithOverlay();
 		var facebook = Singleton<Facebook.FacebookManagerBase<BR.Facebook.BusUserData>>.Instance;
+		Facebook.Unity.FacebookStandIn.LoginSucceeds = true;
 
-		// Cancelled: not logged in; the overlay closes all the same.
 		Press("BtnDebug");
 		Press("BtnFacebookLogin");
 		Engine.Frames(2);
@@ -213,17 +214,10 @@ public class DebugToolsTests : GameTest
 		Assert.False(OverlayPart("DebugBase/PanelContent").activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 
-		Facebook.Unity.FacebookStandIn.LoginSucceeds = true;
-		Press("BtnDebug");
-		Press("BtnFacebookLogin");
-		Engine.Frames(2);
-		Assert.True(facebook.isPlayerLogged);
-		Assert.Equal(Facebook.Unity.FacebookStandIn.UserId, facebook.userLocalId);
-
 		Press("BtnDebug");
 		Press("BtnFacebookScore");
 		Engine.Frames(3);
-		Assert.Contains(Facebook.Unity.FacebookStandIn.ApiCalls, c => c.Query == "/me/scores" && c.Method == Facebook.Unity.HttpMethod.POST);
+		Assert.Empty(Facebook.Unity.FacebookStandIn.ApiCalls);
 
 		Press("BtnDebug");
 		Press("BtnFacebookLogout");

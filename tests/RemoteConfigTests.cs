@@ -10,7 +10,7 @@ public class RemoteConfigTests : GameTest
     [Fact]
     public void J3_RemoteConfig()
     {
-        RemoteSettings("{ \"multiplayer_enabled\": true, \"rate_show_popup\": 5, \"rewarded_ad_coins\": 40 }");
+        RemoteSettings("{ \"multiplayer_enabled\": true, \"rate_show_popup\": 5, \"rate_game_quantity_to_show\": 40 }");
 
         HomeScenes.StartToMainMenu();
 
@@ -19,7 +19,7 @@ public class RemoteConfigTests : GameTest
         Assert.True(native.Fetched);
         Assert.True(firebase.GetValueBool("multiplayer_enabled"));
         Assert.Equal(5, firebase.GetValueLong("rate_show_popup"));
-        Assert.Equal(40, native.GetIntProperty("rewarded_ad_coins", 25));
+        Assert.Equal(40, native.GetIntProperty("rate_game_quantity_to_show", 4));
         Assert.Equal("MS2;COW", firebase.GetValueString("games_in_double_ad"));
         Assert.Equal(1.5, firebase.GetValueDouble("product_price_multiplier"), 3);
         Assert.Equal(25, native.GetIntProperty("revive_premuimcoin_price", 25));

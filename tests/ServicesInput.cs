@@ -24,11 +24,11 @@ public static class ServicesInput
 		return Assert.IsAssignableFrom<T>(GUIManager.instance.currentGUI);
 	}
 
-	/// <summary>Presses the button named name under root (as a tap does) and runs the frames that follow.</summary>
+	/// <summary>Presses the shown button named name under root (as a tap does) and runs the frames that follow.</summary>
 	public static void Press(Component root, string name)
 	{
-		var button = root.GetComponentsInChildren<Button>(true).First(b => b.name == name);
-		Assert.True(button.gameObject.activeInHierarchy, name + " is hidden");
+		var button = root.GetComponentsInChildren<Button>(false).FirstOrDefault(b => b.name == name);
+		Assert.True(button != null, "no shown button " + name + " under " + root.name);
 		button.onClick.Invoke();
 		Engine.Frames(3);
 	}
@@ -47,6 +47,38 @@ public static class ServicesInput
 
 	/// <summary>The toggle named name under root.</summary>
 	public static Toggle Toggle(Component root, string name) => root.GetComponentsInChildren<Toggle>(true).First(t => t.name == name);
+
+	/// <summary>From the main menu, the shop: the in-app store, once the welcome offer that opens over it is closed.</summary>
+	public static BR.UI.GUIIAPStore OpenInAppStore()
+	{
+		HomeScenes.Press("BtnShop");
+		Press(Top<BR.UI.GUI_Push>(ConstGUI.push), "BtnClose");
+		return Top<BR.UI.GUIIAPStore>(ConstGUI.inapStore);
+	}
+
+	/// <summary>
+	/// Coins as a player gets them: the first coin pack of the in-app store, paid (the billing stand-in's PayNext); back
+	/// at the main menu after the purchase popup.
+	/// </summary>
+	public static void BuyCoinPack()
+	{
+		var store = OpenInAppStore();
+		UnityEngine.Purchasing.StandInStore.PayNext("coinspack1");
+		Press(store.transform.Find("Scroll/Viewport/Content/Coinspack1Panel"), "BtnBuy");
+		Press(Top<GUIBase>(ConstGUI.transactionInfo), "BtnAccept");
+		Press(Top<GUIBase>(ConstGUI.inapStore), "BtnClose");
+		Top<GUIBase>(ConstGUI.mainMenu);
+	}
+
+	/// <summary>The consumable store's hoverboard, bought with coins; back at the main menu.</summary>
+	public static void BuyHoverboard()
+	{
+		HomeScenes.Press("BtnConsumableShop");
+		var store = Top<GUIBase>(ConstGUI.consumableShop);
+		Press(store.transform.Find("Consumables/Viewport/Content/CardBoard"), "BtnBuy");
+		Press(store, "BtnBack");
+		Top<GUIBase>(ConstGUI.mainMenu);
+	}
 
 	/// <summary>The panel that shows of a screen made of panels.</summary>
 	public static string ShownPanel(GUIBase screen) =>

@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plugin's platform (GooglePlayGames): sign-in fails unless a test sets
-// PlayGamesStandIn.SignInSucceeds; achievements, scores and saved games are kept in memory; answers come in the next
-// frame of the player loop.
+// PlayGamesStandIn.SignInSucceeds; achievements, scores and saved games are kept in memory; the saved-game picker picks
+// only the slot a test names (PlayGamesStandIn.PickSavedGame); answers come in the next frame of the player loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +31,9 @@ namespace GooglePlayGames
         /// <summary>Saved-game slots by file name.</summary>
         public static readonly Dictionary<string, SavedGameSlot> SavedGames = new Dictionary<string, SavedGameSlot>();
 
+        /// <summary>The slot the player picks in the next saved-game picker (null: the player closes it). Used up by that picker.</summary>
+        public static string PickSavedGame;
+
         static PlayGamesStandIn()
         {
             Engine.Resetting += () =>
@@ -42,6 +45,7 @@ namespace GooglePlayGames
                 Scores.Clear();
                 ShownUIs.Clear();
                 SavedGames.Clear();
+                PickSavedGame = null;
                 PlayGamesPlatform.ResetState();
             };
         }

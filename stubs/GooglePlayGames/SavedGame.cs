@@ -151,12 +151,24 @@ namespace GooglePlayGames.BasicApi.SavedGame
             });
         }
 
-        /// <summary>No player picks anything here: the picker answers UserClosedUI (AuthenticationError when nobody is signed in).</summary>
+        /// <summary>
+        /// The picker answers SavedGameSelected with the slot a test named in PlayGamesStandIn.PickSavedGame (when it
+        /// exists), else UserClosedUI; AuthenticationError when nobody is signed in.
+        /// </summary>
         public void ShowSelectSavedGameUI(string uiTitle, uint maxDisplayedSavedGames, bool showCreateSaveUI, bool showDeleteSaveUI,
             Action<SelectUIStatus, ISavedGameMetadata> callback)
         {
             PlayGamesStandIn.ShownUIs.Add("select-saved-game");
-            Engine.NextFrame(() => callback(SignedIn ? SelectUIStatus.UserClosedUI : SelectUIStatus.AuthenticationError, null));
+            string pick = PlayGamesStandIn.PickSavedGame;
+            PlayGamesStandIn.PickSavedGame = null;
+            Engine.NextFrame(() =>
+            {
+                SavedGameSlot slot;
+                if (!SignedIn) callback(SelectUIStatus.AuthenticationError, null);
+                else if (pick != null && PlayGamesStandIn.SavedGames.TryGetValue(pick, out slot))
+                    callback(SelectUIStatus.SavedGameSelected, new StandInSavedGameMetadata(pick, slot, false));
+                else callback(SelectUIStatus.UserClosedUI, null);
+            });
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,

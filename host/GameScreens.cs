@@ -101,7 +101,7 @@ public static class GameScreens
         Engine.SetField(counter, "m_nameAnimationShowNumber", "ShowNumber");
     });
 
-    /// <summary>GUIGameOverEndless: the run's coins, the character pivot, double-coins panel, share, home and restart.</summary>
+    /// <summary>GUIGameOverEndless: the run's coins, the character pivot, double-coins panel, share, screenshot share, home and restart.</summary>
     public static GameObject GameOverEndless() => Engine.CreatePrefab("GUIGameOverEndless", go =>
     {
         var over = go.AddComponent<GUIGameOverEndless>();
@@ -113,6 +113,7 @@ public static class GameScreens
         Engine.SetField(over, "nameAnimationDisableInstant", "DoubleCoinsDisableInstant");
         Button(doubleCoins, "BtnDoubleCoins", over.DoubleCoinsButtonOnClick);
         Engine.SetField(over, "m_shareButton", Button(go, "BtnShare", over.ShareButtonOnClick).gameObject);
+        Button(go, "BtnShareScreen", over.ShareScreenshotOnClick);
         Button(go, "BtnHome", over.HomeButtonOnClick);
         Button(go, "BtnRestart", over.RestartButtonOnClick);
     });

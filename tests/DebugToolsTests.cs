@@ -334,7 +334,7 @@ public class DebugToolsTests : GameTest
 		Press("BtnDebug");
 		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 3f));
 		FilePlayerPrefs.ResetFilePrefs();
-		Assert.Equal(3f, new LevelData("level1").progress);
+		Assert.Equal(3f, new LevelData(level.levelId).progress);
 		Assert.Empty(Exceptions());
 	}
 

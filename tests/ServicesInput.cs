@@ -80,6 +80,31 @@ public static class ServicesInput
 		Top<GUIBase>(ConstGUI.mainMenu);
 	}
 
+	/// <summary>
+	/// The endless run ends: the runner runs into the nearest barrier, nobody pays the revive, the new record is shown
+	/// and continued; returns the game-over screen.
+	/// </summary>
+	public static BR.UI.GUIGameOverEndless LoseRun(BR.EndlessGameRules rules)
+	{
+		Assert.True(Engine.RunUntil(() => rules.character.motor.isGrounded, 1f));
+		Engine.RunFor(1f);
+		RunInput.Hit(rules.character, RunInput.Barrier());
+		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is BR.UI.GUIHighScore, 10f), "no record shown");
+		ScreenInput.Press("BtnContinue");
+		return Top<BR.UI.GUIGameOverEndless>(ConstGUI.gameoverEndless);
+	}
+
+	/// <summary>Saved state: the player claimed today's daily gift (no gift popup after a run).</summary>
+	public static void GiftClaimedToday() =>
+		FilePlayerPrefs.SetString("next_daily_gift_datetime", DateTime.Now.Ticks.ToString());
+
+	/// <summary>In a run, the pause button: the pause screen on top.</summary>
+	public static GUIBase Pause()
+	{
+		ScreenInput.Press("BtnPause");
+		return Top<GUIBase>(ConstGUI.pauseEndless);
+	}
+
 	/// <summary>The panel that shows of a screen made of panels.</summary>
 	public static string ShownPanel(GUIBase screen) =>
 		screen.GetComponentsInChildren<GUIBase>(false).First(p => p != screen).name;

@@ -280,6 +280,58 @@ public class ServicesTests : GameTest
 		AssertNoExceptions();
 	}
 
+	// ------------------------------------------------------------------ J38 screenshot sharing
+
+	/// <summary>
+	/// An endless run's game over: the screenshot button opens the share screen on its endless stage (the runner on the
+	/// stage's pivot, the stage camera rendering to the screen), the board button puts the board under the runner; share
+	/// takes the picture at the camera's next render, writes it as a PNG and shows it in the picture popup (no Facebook
+	/// button); its share hands the file to the native share sheet with the run's distance, and coming back from the
+	/// sheet returns to the game over.
+	/// </summary>
+	[Fact]
+	public void J38_ScreenshotSharing()
+	{
+		RemoteSettings("{\"firebaseAnalyticsEnabled\": 1}");
+		GiftClaimedToday();
+		var rules = RunInput.StartEndlessRun();
+		LoseRun(rules);
+		int distance = (int)rules.character.currentDistance;
+
+		ScreenInput.Press("BtnShareScreen");
+		var share = Top<GUI_ShareScreen>(ConstGUI.shareScreenshot);
+		Assert.Equal("ShareEndless", ShownPanel(share));
+		var stage = Object.FindObjectOfType<CameraShare>();
+		var runner = stage.transform.parent.Find("Pivot").GetComponentInChildren<BusRushCharacter>();
+		Assert.Equal(LayerMask.NameToLayer("UI3D"), runner.gameObject.layer);
+		Assert.Same(stage.CameraRender.targetTexture, share.transform.Find("ShareEndless/Render").GetComponent<RawImage>().texture);
+		Assert.True(BxAdsNativePlugin.InGame);
+		Press(share, "BtnBoard");
+		Assert.NotNull(stage.transform.parent.GetComponentInChildren<BR.Attachment.CharacterAttachment>());
+
+		Press(share, "BtnShare");
+		Assert.Equal(ConstGUI.shareScreenshot, GUIManager.instance.currentGUIId);
+		// The engine renders the stage's camera (the stand-in draws nothing on its own).
+		stage.CameraRender.Render();
+		var popup = Top<GUI_imageSave>(ConstGUI.shareImage);
+		string path = System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png");
+		var png = System.IO.File.ReadAllBytes(path);
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
+		Assert.Equal(Screen.width, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+		Assert.False(popup.transform.Find("BtnFacebookShare").gameObject.activeSelf);
+
+		Press(popup, "BtnShare");
+		var shared = Assert.Single(NativeShare.Shared);
+		Assert.Equal((path, "image/png"), (shared.FilePath, shared.MimeType));
+		Assert.Contains(distance.ToString(), shared.Body);
+		Assert.Equal(0L, FirebaseAnalytics.LoggedEvents.Single(e => e.Name == "share").Parameters["mode"]);
+
+		Engine.ApplicationPause(true);
+		Engine.ApplicationPause(false);
+		Top<GUIGameOverEndless>(ConstGUI.gameoverEndless);
+		AssertNoExceptions();
+	}
+
 	// ------------------------------------------------------------------ J39 menu experiments
 
 	static string[] Order(Transform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name).ToArray();

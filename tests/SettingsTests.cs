@@ -165,7 +165,7 @@ public class SettingsTests : GameTest
 	static void Played(int games)
 	{
 		FilePlayerPrefs.SetInt("PlayCount", games);
-		FilePlayerPrefs.SetString("next_daily_gift_datetime", DateTime.Now.Ticks.ToString());
+		GiftClaimedToday();
 	}
 
 	/// <summary>

@@ -31,8 +31,9 @@ namespace UnityEngine
                 Update = Find(t, "Update", none),
                 LateUpdate = Find(t, "LateUpdate", none),
                 FixedUpdate = Find(t, "FixedUpdate", none),
-                OnApplicationPause = Find(t, "OnApplicationPause", b),
-                OnApplicationFocus = Find(t, "OnApplicationFocus", b),
+                // As Unity calls them, a script may leave the message's parameter out.
+                OnApplicationPause = Find(t, "OnApplicationPause", b) ?? Find(t, "OnApplicationPause", none),
+                OnApplicationFocus = Find(t, "OnApplicationFocus", b) ?? Find(t, "OnApplicationFocus", none),
                 OnApplicationQuit = Find(t, "OnApplicationQuit", none),
             };
         }
@@ -58,6 +59,7 @@ namespace UnityEngine
         public static object Call(object target, MethodInfo m, params object[] args)
         {
             if (m == null) return null;
+            if (args.Length > 0 && m.GetParameters().Length == 0) args = Array.Empty<object>();
             try
             {
                 return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);

@@ -98,9 +98,10 @@ public static class ServicesInput
 	public static void GiftClaimedToday() =>
 		FilePlayerPrefs.SetString("next_daily_gift_datetime", DateTime.Now.Ticks.ToString());
 
-	/// <summary>In a run, the pause button: the pause screen on top.</summary>
+	/// <summary>A second into a run (once the screens have settled), the pause button: the pause screen on top.</summary>
 	public static GUIBase Pause()
 	{
+		Engine.RunFor(1f);
 		ScreenInput.Press("BtnPause");
 		return Top<GUIBase>(ConstGUI.pauseEndless);
 	}

@@ -24,18 +24,26 @@ public class ServicesTests : GameTest
 	// ------------------------------------------------------------------ J33 ads
 
 	/// <summary>
-	/// The start asks for the load ad and, at the menu, puts the banner on top; the in-app store's free coins play a
-	/// rewarded ad: the player comes back from it without a native answer and is paid a second later; the back key on
-	/// the menu plays the exit ad and quits once it closes.
+	/// The start asks for the load ad; in a run the banner is off; leaving the run (pause → home) plays the interstitial
+	/// and goes home once the native side says it closed; the menu puts the banner on top; the in-app store's free coins
+	/// play a rewarded ad: the player comes back from it without a native answer and is paid a second later; the back
+	/// key on the menu plays the exit ad and quits once it closes.
 	/// </summary>
 	[Fact]
 	public void J33_Ads()
 	{
 		RemoteSettings("{\"rewarded_ad_coins\": 250}");
-		HomeScenes.StartToMainMenu();
+		GiftClaimedToday();
+		RunInput.StartEndlessRun();
 		Assert.Contains("OnLoaded", BxAdsNativePlugin.Calls);
-		Assert.Equal(BxBanner.TOP_CENTER, BxAdsNativePlugin.BannerPosition);
+		Assert.True(BxAdsNativePlugin.InGame);
+
+		Press(Pause(), "BtnHome");
+		Assert.Equal("OnWin", BxAdsNativePlugin.Calls.Last());
+		Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
+		Engine.Frames(3);
 		Assert.False(BxAdsNativePlugin.InGame);
+		Assert.Equal(BxBanner.TOP_CENTER, BxAdsNativePlugin.BannerPosition);
 
 		BxAdsNativePlugin.FillRewarded();
 		var store = OpenInAppStore();
@@ -186,10 +194,11 @@ public class ServicesTests : GameTest
 	const string CloudSlot = "Bus_Rush_Save_State";
 
 	/// <summary>
-	/// Signed in by the load on a first launch: the settings screen shows it; its achievements and leaderboard buttons
-	/// open the platform's screens; the first purchase with coins unlocks the achievement. The player saves to the cloud
-	/// from the settings; on a later launch, after the progress changed, the cloud load (the platform's picker, the slot
-	/// picked, confirmed) brings the saved progress back.
+	/// Signed in by the load on a first launch: a first endless run's record goes to the leaderboard; back home, the
+	/// first purchase with coins unlocks the achievement; the settings screen shows the player signed in, its achievements
+	/// and leaderboard buttons open the platform's screens. The player saves to the cloud from the settings; on a later
+	/// launch, after the progress changed, the cloud load (the platform's picker, the slot picked, confirmed) brings the
+	/// saved progress back.
 	/// </summary>
 	[Fact]
 	public void J36_PlayGames()
@@ -197,9 +206,15 @@ public class ServicesTests : GameTest
 		PlayGamesStandIn.SignInSucceeds = true;
 		var achievement = PlayGamesStandIn.DefineAchievement("achievement_buy_any_product");
 		FilePlayerPrefs.SetString("nickname", "Rider");
-		FilePlayerPrefs.SetFloat("HighScore", 1234.5f);
-		HomeScenes.StartToMainMenu();
+		GiftClaimedToday();
+		var rules = RunInput.StartEndlessRun();
 		Assert.True(SocialManager.Instance.authenticated);
+		LoseRun(rules);
+		float highScore = FilePlayerPrefs.GetFloat("HighScore", 0f);
+		Assert.Equal(new KeyValuePair<string, long>("YOUR_LEADERBOARD_ID", (long)highScore), Assert.Single(PlayGamesStandIn.Scores));
+		ScreenInput.Press("BtnHome");
+		Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
+		Engine.Frames(3);
 
 		var unlocked = new List<Achievement>();
 		Messenger.AddListener<Achievement>((uint)BusEvent.SocialEvents.achievementUnlock, unlocked.Add);
@@ -244,7 +259,7 @@ public class ServicesTests : GameTest
 		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI.transform.Find("AcceptNoTitle").gameObject.activeSelf, 1f));
 
 		Assert.Equal("Rider", FilePlayerPrefs.GetString("nickname", ""));
-		Assert.Equal(1234.5f, FilePlayerPrefs.GetFloat("HighScore", 0f));
+		Assert.Equal(highScore, FilePlayerPrefs.GetFloat("HighScore", 0f));
 		Assert.Equal(coins, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
 		AssertNoExceptions();
 	}

@@ -29,10 +29,11 @@ public class SettingsTests : GameTest
 	// ------------------------------------------------------------------ J25 settings
 
 	/// <summary>
-	/// The settings screen from the menu: the saved switches (music off), switched by the player and read back by the next
-	/// launch; the store and privacy links of the remote config; sharing the game; the Google button signs in once the
-	/// platform lets the player in, and shows the last cloud save; the consent button asks first, "No" keeps the consent,
-	/// "Yes" revokes it, signs out, clears the nickname and stops analytics.
+	/// The sound switches: saved music off, the pause screen of a run shows them and the player mutes the sound effects
+	/// there; back home (pause → home), the settings screen shows the same and the player turns the music on; the next
+	/// launch reads them back. The settings screen's store and privacy links of the remote config; sharing the game; the
+	/// Google button signs in once the platform lets the player in, and shows the last cloud save; the consent button
+	/// asks first, "No" keeps the consent, "Yes" revokes it, signs out, clears the nickname and stops analytics.
 	/// </summary>
 	[Fact]
 	public void J25_Settings()
@@ -40,16 +41,23 @@ public class SettingsTests : GameTest
 		RemoteSettings(Links);
 		FilePlayerPrefs.SetInt("musicEnabled", 0);
 		FilePlayerPrefs.SetString("nickname", "Runner");
+		GiftClaimedToday();
 		BxAdsNativePlugin.ConsentAccepted = true;
-		HomeScenes.StartToMainMenu();
+		RunInput.StartEndlessRun();
+		var pause = Pause();
+		Assert.False(Toggle(pause, "ToggleMusic").isOn);
+		Assert.True(Toggle(pause, "ToggleSfx").isOn);
+		Toggle(pause, "ToggleSfx").isOn = false;
+		Assert.False(SoundManager.Instance.sfxEnabled);
+		Press(pause, "BtnHome");
+		Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
+		Engine.Frames(3);
 		PlayGamesStandIn.SavedGames["Bus_Rush_Save_State"] = new GooglePlayGames.BasicApi.SavedGame.SavedGameSlot { LastModifiedTimestamp = new DateTime(2024, 3, 7) };
 		var config = OpenSettings();
 
 		Assert.False(Toggle(config, "ToggleMusic").isOn);
-		Assert.True(Toggle(config, "ToggleSfx").isOn);
-		Toggle(config, "ToggleSfx").isOn = false;
+		Assert.False(Toggle(config, "ToggleSfx").isOn);
 		Toggle(config, "ToggleMusic").isOn = true;
-		Assert.False(SoundManager.Instance.sfxEnabled);
 		Assert.True(SoundManager.Instance.musicEnabled);
 
 		Press(config, "BtnRate");
@@ -237,20 +245,20 @@ public class SettingsTests : GameTest
 	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, n.time / Day)).OrderBy(n => n.Item2).ToArray();
 
 	/// <summary>
-	/// The start schedules the inactivity reminder (3 days); a claimed daily gift adds tomorrow's reminder; a token from
-	/// cloud messaging reaches the game.
+	/// The start schedules the inactivity reminder (3 days); after a first run (pause → home) the menu offers the daily
+	/// gift, whose claim adds tomorrow's reminder; a token from cloud messaging reaches the game.
 	/// </summary>
 	[Fact]
 	public void J28_Notifications()
 	{
-		FilePlayerPrefs.SetInt("PlayCount", 1);
-		Assert.True(Program.StartToMainMenu());
+		RunInput.StartEndlessRun();
 		Assert.True(BxAdsNativePlugin.NotificationsActive);
 		var inactivity = Assert.Single(BxAdsNativePlugin.Notifications);
 		Assert.Equal(("Time to run!", "We miss you! Come back and run.", 3 * Day, "icon_notification"),
 			(inactivity.title, inactivity.description, inactivity.time, inactivity.iconName));
 
-		var gift = Top<GUIDailyGift>(ConstGUI.dailyGift);
+		Press(Pause(), "BtnHome");
+		var gift = Top<GUIDailyGift>(ConstGUI.dailyGift, 10f);
 		Press(gift, "BtnAccept");
 		Assert.Equal(new[] { ("Your daily gift is waiting.", 1), ("We miss you! Come back and run.", 3) }, Scheduled());
 

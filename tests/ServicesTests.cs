@@ -24,7 +24,7 @@ public class ServicesTests : GameTest
 	// ------------------------------------------------------------------ J33 ads
 
 	/// <summary>
-	/// The start asks for the load ad; in a run the banner is off; leaving the run (pause → home) plays the interstitial
+	/// The start asks for the load ad; a run tells the ads the player is in play; leaving the run (pause → home) plays the interstitial
 	/// and goes home once the native side says it closed; the menu puts the banner on top; the in-app store's free coins
 	/// play a rewarded ad: the player comes back from it without a native answer and is paid a second later; the back
 	/// key on the menu plays the exit ad and quits once it closes.
@@ -268,8 +268,8 @@ public class ServicesTests : GameTest
 
 	/// <summary>
 	/// Facebook is not offered: Main's Facebook manager initialises the SDK and counts the session, but switches Facebook
-	/// off whatever remote config says, so no Facebook button, popup or login is reached even where the SDK would let
-	/// the player in.
+	/// off whatever remote config says. The game over's share button asks for a login, which is refused even where the
+	/// SDK would let the player in; back home no Facebook popup comes; the settings screen has no Facebook button.
 	/// </summary>
 	[Fact]
 	public void J37_Facebook()
@@ -277,21 +277,24 @@ public class ServicesTests : GameTest
 		RemoteSettings("{\"facebook_active\": 1, \"facebook_popup_mainmenu_sessions\": 1}");
 		FacebookStandIn.LoginSucceeds = true;
 		FilePlayerPrefs.SetInt("FacebookSessionCount", 4);
-		HomeScenes.StartToMainMenu();
-
+		GiftClaimedToday();
+		var rules = RunInput.StartEndlessRun();
 		Assert.True(FB.IsInitialized);
 		Assert.False(BusFacebookManager.isFacebookActive);
 		Assert.Equal(5, FilePlayerPrefs.GetInt("FacebookSessionCount", 0));
-		Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
 
-		HomeScenes.Press("BtnConfig");
-		var config = Top<GUIConfig>(ConstGUI.config);
-		Assert.False(config.transform.Find("BtnFacebook").gameObject.activeSelf);
-		var answers = new List<bool>();
-		Singleton<Facebook.FacebookManagerBase<BusUserData>>.Instance.Login(answers.Add);
-		Engine.Frames(2);
-		Assert.Equal(new[] { false }, answers);
+		LoseRun(rules);
+		ScreenInput.Press("BtnShare");
+		Engine.Frames(3);
 		Assert.False(FB.IsLoggedIn);
+		Assert.Equal(ConstGUI.gameoverEndless, GUIManager.instance.currentGUIId);
+
+		ScreenInput.Press("BtnHome");
+		Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
+		Engine.Frames(3);
+		Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
+		HomeScenes.Press("BtnConfig");
+		Assert.False(Top<GUIConfig>(ConstGUI.config).transform.Find("BtnFacebook").gameObject.activeSelf);
 		AssertNoExceptions();
 	}
 

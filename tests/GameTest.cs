@@ -51,7 +51,8 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// The static state a new start of the app begins without (the engine's and the saved data are the test's): the
-    /// language manager and its strings, the rate prompt's once-per-session flag, the notification adapter, the
+    /// language manager and its strings, the rate prompt's once-per-session flag, the remote coin amounts Configuration
+    /// keeps, the notification adapter, the
     /// multiplayer session.
     /// </summary>
     protected static void NewLaunch()
@@ -60,6 +61,8 @@ public abstract class GameTest : IDisposable
         Static(typeof(Language.LanguageSettings), "languageDAO").SetValue(null, null);
         Static(typeof(Language.LanguageSettings), "isInitialized").SetValue(null, false);
         Static(typeof(BR.UI.GUIRate), "rateShowedThisSession").SetValue(null, false);
+        Static(typeof(Configuration), "m_numberCoins").SetValue(null, Static(typeof(Configuration), "DEFAULT_NUMBER_COINS").GetValue(null));
+        Static(typeof(Configuration), "m_numberCoinsToRevive").SetValue(null, Static(typeof(Configuration), "DEFAULT_NUMBER_COINS_TO_REVIVE").GetValue(null));
         Static(typeof(NotificationsAdapter), "s_instance").SetValue(null, null);
         BR.Multiplayer.MultiplayerSessionManager.currentSession = null;
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (Unity engine): keeps parameters, layer weights and a current state per layer that the code can read; no animation playback, no state machine.
+// Stand-in for UnityEngine.Animator (Unity engine): keeps parameters, layer weights and a current state per layer that the code can read; no animation playback; the base layer follows the transitions its controller declares (none: the state changes only through Play).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -44,7 +44,11 @@ namespace UnityEngine
         public float length => m_length;
     }
 
-    /// <summary>Parameters, layers and a current state per layer; the state changes only through Play/CrossFade (no transitions run).</summary>
+    /// <summary>
+    /// Parameters, layers and a current state per layer; the state changes through Play/CrossFade and, in the base layer,
+    /// through the controller's declared transitions (read when the state is asked for: a trigger set in an earlier frame,
+    /// or the end of the state's clip in game time).
+    /// </summary>
     public class Animator : Behaviour
     {
         const string BaseLayerName = "Base Layer";
@@ -92,6 +96,7 @@ namespace UnityEngine
             public float f;
             public int i;
             public bool b;
+            public int setFrame;
         }
 
         sealed class Layer
@@ -99,6 +104,7 @@ namespace UnityEngine
             public string name;
             public float weight;
             public AnimatorStateInfo state;
+            public double enteredAt;
         }
 
         [NonSerialized] List<Param> m_params;
@@ -140,6 +146,8 @@ namespace UnityEngine
             if (names == null || names.Length == 0) names = new[] { BaseLayerName };
             for (int i = 0; i < names.Length; i++)
                 m_layers.Add(new Layer { name = names[i], weight = i == 0 ? 1f : 0f });
+            string start = m_controller != null ? m_controller.DeclaredDefaultState : null;
+            if (start != null) PlayState(start, StringToHash(start), 0, 0f);
         }
 
         static void ResetToDefault(Param p)
@@ -189,7 +197,12 @@ namespace UnityEngine
 
         /// <summary>Sets the trigger; it stays set until ResetTrigger (no transition consumes it here).</summary>
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => Find(id, AnimatorControllerParameterType.Trigger, true).b = true;
+        public void SetTrigger(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Trigger, true);
+            p.b = true;
+            p.setFrame = Time.frameCount;
+        }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) { var p = Find(id, AnimatorControllerParameterType.Trigger, false); if (p != null) p.b = false; }
 
@@ -240,6 +253,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             EnsureInit();
+            if (layerIndex == 0) FollowTransitions();
             return ValidLayer(layerIndex) ? m_layers[layerIndex].state : default;
         }
 
@@ -284,6 +298,7 @@ namespace UnityEngine
             float t = !float.IsNegativeInfinity(normalizedTime) ? normalizedTime
                 : l.state.m_shortNameHash == shortHash ? l.state.m_normalizedTime : 0f;
             var clip = FindClip(shortHash);
+            l.enteredAt = Time.s_time;
             l.state = new AnimatorStateInfo
             {
                 m_shortNameHash = shortHash,
@@ -291,6 +306,43 @@ namespace UnityEngine
                 m_normalizedTime = t,
                 m_length = clip != null ? clip.length : 1f,
             };
+        }
+
+        /// <summary>
+        /// Takes the base layer's declared transitions that are due: one whose trigger was set in an earlier frame (the
+        /// trigger is consumed), or one without a trigger once the current state's clip has played to its end.
+        /// </summary>
+        void FollowTransitions()
+        {
+            var transitions = m_controller != null ? m_controller.DeclaredTransitions : null;
+            if (transitions == null) return;
+            var layer = m_layers[0];
+            for (int taken = 0; taken < 16; taken++)
+            {
+                AnimatorTransition next = null;
+                double enteredAt = Time.s_time;
+                foreach (var t in transitions)
+                {
+                    if (t.from != null && StringToHash(t.from) != layer.state.m_shortNameHash) continue;
+                    if (t.trigger != null)
+                    {
+                        var p = Find(StringToHash(t.trigger), AnimatorControllerParameterType.Trigger, false);
+                        if (p == null || !p.b || p.setFrame >= Time.frameCount) continue;
+                        p.b = false;
+                    }
+                    else
+                    {
+                        double end = layer.enteredAt + layer.state.m_length / Mathf.Max(speed, 0.0001f);
+                        if (Time.s_time < end) continue;
+                        enteredAt = end;
+                    }
+                    next = t;
+                    break;
+                }
+                if (next == null) return;
+                PlayState(next.to, StringToHash(next.to), 0, 0f);
+                layer.enteredAt = enteredAt;
+            }
         }
 
         AnimationClip FindClip(int shortNameHash)

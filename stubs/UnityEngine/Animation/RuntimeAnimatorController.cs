@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RuntimeAnimatorController, AnimatorOverrideController and Avatar (Unity engine): the controller asset as data (clips, declared parameters and layers).
+// Stand-in for UnityEngine.RuntimeAnimatorController, AnimatorOverrideController and Avatar (Unity engine): the controller asset as data (clips, declared parameters and layers, the base layer's default state and transitions).
 namespace UnityEngine
 {
     /// <summary>
@@ -22,8 +22,27 @@ namespace UnityEngine
         /// <summary>Not Unity API: the layer names in order (none: a single "Base Layer").</summary>
         public string[] layerNames { get; set; }
 
+        /// <summary>Not Unity API: the state the base layer starts in (none: no state until Play).</summary>
+        public string defaultState { get; set; }
+
+        /// <summary>Not Unity API: the base layer's transitions, tried in order.</summary>
+        public AnimatorTransition[] transitions { get; set; }
+
         internal virtual AnimatorControllerParameter[] DeclaredParameters => parameters;
         internal virtual string[] DeclaredLayers => layerNames;
+        internal virtual string DeclaredDefaultState => defaultState;
+        internal virtual AnimatorTransition[] DeclaredTransitions => transitions;
+    }
+
+    /// <summary>
+    /// Not Unity API: a transition of a controller's base layer, from a state (null: any state) to another, taken at once
+    /// when its trigger is set (which it consumes) or, without a trigger, once the state's clip has played to its end.
+    /// </summary>
+    public class AnimatorTransition
+    {
+        public string from;
+        public string trigger;
+        public string to;
     }
 
     /// <summary>A controller that reuses another's states, parameters and layers.</summary>
@@ -47,6 +66,8 @@ namespace UnityEngine
 
         internal override AnimatorControllerParameter[] DeclaredParameters => parameters ?? runtimeAnimatorController?.DeclaredParameters;
         internal override string[] DeclaredLayers => layerNames ?? runtimeAnimatorController?.DeclaredLayers;
+        internal override string DeclaredDefaultState => defaultState ?? runtimeAnimatorController?.DeclaredDefaultState;
+        internal override AnimatorTransition[] DeclaredTransitions => transitions ?? runtimeAnimatorController?.DeclaredTransitions;
     }
 
     /// <summary>A rig description asset; only referenced.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction; runtime listeners run for real, and so do
 // persistent (inspector) calls, which a prefab or scene gets through Engine.AddPersistentListener and keeps when cloned
-// (with the event's argument, or a fixed int argument as the inspector can give).
+// (with the event's argument, or a fixed int or bool argument as the inspector can give).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -30,6 +30,8 @@ namespace UnityEngine.Events
             public string methodName;
             public bool hasIntArgument;
             public int intArgument;
+            public bool hasBoolArgument;
+            public bool boolArgument;
         }
 
         List<PersistentCall> m_persistentCalls = new List<PersistentCall>();
@@ -40,13 +42,16 @@ namespace UnityEngine.Events
         internal void AddPersistent(Object target, string methodName, int argument) =>
             m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasIntArgument = true, intArgument = argument });
 
+        internal void AddPersistent(Object target, string methodName, bool argument) =>
+            m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasBoolArgument = true, boolArgument = argument });
+
         /// <summary>Runs the inspector calls (before the runtime ones, as Unity does); a destroyed target is skipped.</summary>
         internal void InvokePersistent(params object[] args)
         {
             foreach (var call in m_persistentCalls.ToArray())
             {
                 if (!Object.IsAlive(call.target)) continue;
-                var callArgs = call.hasIntArgument ? new object[] { call.intArgument } : args;
+                var callArgs = call.hasIntArgument ? new object[] { call.intArgument } : call.hasBoolArgument ? new object[] { call.boolArgument } : args;
                 var types = Array.ConvertAll(callArgs, a => a?.GetType() ?? typeof(object));
                 var method = GetValidMethodInfo(call.target, call.methodName, types) ?? GetValidMethodInfo(call.target, call.methodName, Type.EmptyTypes);
                 if (method == null) throw new MissingMethodException(call.target.GetType().FullName, call.methodName);

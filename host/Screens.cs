@@ -130,7 +130,10 @@ public static class Screens
         Button(panel.gameObject, "BtnNo", panel.NoButtonOnClick);
     }
 
-    /// <summary>GUILoadingIngame: the 3D preview rig (a "Pivot" and its camera) it shows the running character in, and the flat material.</summary>
+    /// <summary>
+    /// GUILoadingIngame: the 3D preview rig (a "Pivot" and its camera) it shows the running character in, the flat
+    /// material, and its show and hide animation (it stays on screen while the next screen opens over it).
+    /// </summary>
     public static GameObject LoadingIngame()
     {
         var rig = Engine.CreatePrefab("CameraRender", go =>
@@ -143,12 +146,38 @@ public static class Screens
             var loading = go.AddComponent<GUILoadingIngame>();
             Engine.SetField(loading, "m_cameraRender", rig);
             Engine.SetField(loading, "m_flatMaterial", new Material(Shader.Find("Unlit/Color")));
+            TransitionAnimator(go);
         });
     }
 
-    /// <summary>GUIChangeOrientation: the portrait and landscape indicators with their labels, and its animator.</summary>
+    /// <summary>
+    /// A GUITransitionAnimator and its animator, whose controller waits in "Waiting" and plays "Show" or "Hide" (a fifth of
+    /// a second) on that trigger, then waits again.
+    /// </summary>
+    public static GUITransitionAnimator TransitionAnimator(GameObject go)
+    {
+        var transition = go.AddComponent<GUITransitionAnimator>();
+        var animator = go.AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController
+        {
+            animationClips = new[] { "Waiting", "Show", "Hide" }.Select(n => new AnimationClip { name = n, length = 0.2f }).ToArray(),
+            defaultState = "Waiting",
+            transitions = new[]
+            {
+                new AnimatorTransition { trigger = "Show", to = "Show" },
+                new AnimatorTransition { trigger = "Hide", to = "Hide" },
+                new AnimatorTransition { from = "Show", to = "Waiting" },
+                new AnimatorTransition { from = "Hide", to = "Waiting" },
+            },
+        };
+        Engine.SetField(transition, "m_animator", animator);
+        return transition;
+    }
+
+    /// <summary>GUIChangeOrientation: a UI root (its RectTransform), the portrait and landscape indicators with their labels, and its animator.</summary>
     public static GameObject ChangeOrientation() => Engine.CreatePrefab("GUIChangeOrientation", go =>
     {
+        go.AddComponent<RectTransform>();
         var screen = go.AddComponent<GUIChangeOrientation>();
         Engine.SetField(screen, "m_animator", go.AddComponent<Animator>());
         var portrait = Child(go, "Portrait");

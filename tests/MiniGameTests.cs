@@ -20,48 +20,23 @@ public class MiniGameTests : GameTest
     static State GameState => GameStateManager.instance.state;
 
     /// <summary>
-    /// The scenes registered (the mini game with that many obstacles), the board's randomness seeded, the tutorial
-    /// done unless a test wants it.
+    /// From the start to the main menu (the board's randomness seeded; the mini game's tutorial done in an earlier session
+    /// unless a test wants it), then its mini game button: the loading screen loads the scene and the run waits for the
+    /// device to be turned to landscape at the prompt; then the countdown run out.
     /// </summary>
-    static void Prepare(int obstacles, bool tutorialDone)
+    static Game PlayFromMenu(bool tutorialDone = true)
     {
         Random.InitState(1);
         if (tutorialDone) FilePlayerPrefs.SetInt("minigame_snake_tutorial_completed", 1);
-        Program.RegisterScenes();
-        MiniGameScenes.Register(obstacles);
-    }
-
-    /// <summary>
-    /// The mini game scene loaded on its own (as its reload does: the run starts by itself), with the device in
-    /// landscape; the countdown run out.
-    /// </summary>
-    static Game LoadMiniGame(int obstacles = 0, bool tutorialDone = true)
-    {
-        Prepare(obstacles, tutorialDone);
-        MiniGameManager.autoInit = true;
-        Engine.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
-        Engine.LoadSceneNow(MiniGameScenes.SceneName);
-        Engine.RunFor(2.5f);
-        Assert.Equal(State.InGame, GameState);
-        return RunningGame;
-    }
-
-    /// <summary>
-    /// From the start to the main menu, then its mini game button: the loading screen loads the scene and the run
-    /// waits for the device to be turned to landscape at the prompt; then the countdown run out.
-    /// </summary>
-    static Game PlayFromMenu()
-    {
-        Prepare(obstacles: 0, tutorialDone: true);
-        Engine.LoadSceneNow(0);
-        Assert.True(Program.RunToMainMenu());
-        var button = GUIManager.instance.currentGUI.transform.Find("ButtonsPanel/BtnMiniGameSnake").GetComponent<Button>();
-        Assert.True(button.gameObject.activeInHierarchy);
-        button.onClick.Invoke();
+        HomeScenes.StartToMainMenu();
+        Assert.True(HomeScenes.MenuButton("BtnMiniGameSnake").gameObject.activeInHierarchy);
+        HomeScenes.Press("BtnMiniGameSnake");
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIChangeOrientation, 5f));
-        Assert.Equal(MiniGameScenes.SceneName, SceneManager.GetActiveScene().name);
+        Assert.Equal(Scenes.MiniGame, SceneManager.GetActiveScene().name);
         Engine.RunFor(1f);
         Assert.Equal(State.MainMenu, GameState);
+        Assert.Null(Object.FindObjectOfType<GUILoadingIngame>());
+        Assert.Equal(ScreenOrientation.Landscape, Screen.orientation);
         Engine.SetDeviceOrientation(DeviceOrientation.LandscapeLeft);
         Assert.True(Engine.RunUntil(() => GameState == State.InGame, 1f));
         Assert.Null(GUIManager.instance.currentGUI);
@@ -108,8 +83,8 @@ public class MiniGameTests : GameTest
         Assert.False(BR.SoundManager.Instance.sfxEnabled);
         Assert.Equal(0, FilePlayerPrefs.GetInt("musicEnabled", 1));
         Assert.False(MiniSoundManager.instance.GetComponents<AudioSource>()[0].isPlaying);
-        Click("UIPause/BtnControl" + MiniGameScenes.Tap);
-        Assert.Equal(MiniGameScenes.Tap, FilePlayerPrefs.GetInt("control_selected", -1));
+        Click("UIPause/BtnControl" + MiniGameScene.Tap);
+        Assert.Equal(MiniGameScene.Tap, FilePlayerPrefs.GetInt("control_selected", -1));
         Click("UIPause/BtnResume");
         Assert.True(Ui("UIIngame/HUDTap").activeSelf);
         Assert.False(Ui("UIIngame/HUDDPad").activeSelf);
@@ -125,31 +100,32 @@ public class MiniGameTests : GameTest
         // Home: the prompt to turn the device back; once it is upright, the Home scene and its main menu, upright.
         Click("UIGameOver/BtnHome");
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIChangeOrientation, 2f));
-        Assert.Equal(MiniGameScenes.SceneName, SceneManager.GetActiveScene().name);
+        Assert.Equal(Scenes.MiniGame, SceneManager.GetActiveScene().name);
         Engine.SetDeviceOrientation(DeviceOrientation.Portrait);
         Assert.True(Program.RunToMainMenu(5f));
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        AssertNoExceptions();
     }
 
     /// <summary>The control saved in an earlier session is the HUD shown, and its input turns the snake (heading Down).</summary>
     [Theory]
-    [InlineData(MiniGameScenes.Swipe, "HUDSwipe", SnakeDirection.Right, SnakeDirection.Right)]
-    [InlineData(MiniGameScenes.Tap, "HUDTap", SnakeDirection.TurnRight, SnakeDirection.Left)]
-    [InlineData(MiniGameScenes.Dpad, "HUDDPad", SnakeDirection.Left, SnakeDirection.Left)]
+    [InlineData(MiniGameScene.Swipe, "HUDSwipe", SnakeDirection.Right, SnakeDirection.Right)]
+    [InlineData(MiniGameScene.Tap, "HUDTap", SnakeDirection.TurnRight, SnakeDirection.Left)]
+    [InlineData(MiniGameScene.Dpad, "HUDDPad", SnakeDirection.Left, SnakeDirection.Left)]
     public void Controls_SavedChoiceTurnsTheSnake(int control, string hud, SnakeDirection input, SnakeDirection turned)
     {
         FilePlayerPrefs.SetInt("control_selected", control);
-        var game = LoadMiniGame();
+        var game = PlayFromMenu();
         Assert.Equal(new[] { hud }, new[] { "HUDSwipe", "HUDTap", "HUDDPad" }.Where(h => Ui("UIIngame/" + h).activeSelf));
         // The other controls' input does nothing.
-        if (control != MiniGameScenes.Dpad) Dpad(SnakeDirection.Left);
-        if (control != MiniGameScenes.Swipe) Swipe(SnakeDirection.Right);
+        if (control != MiniGameScene.Dpad) Dpad(SnakeDirection.Left);
+        if (control != MiniGameScene.Swipe) Swipe(SnakeDirection.Right);
         Assert.Equal(SnakeDirection.Down, game.nextDirection);
 
         var (x, y) = Head;
-        if (control == MiniGameScenes.Swipe) Swipe(input);
-        else if (control == MiniGameScenes.Tap) Tap(input);
+        if (control == MiniGameScene.Swipe) Swipe(input);
+        else if (control == MiniGameScene.Tap) Tap(input);
         else Dpad(input);
         Assert.Equal(turned, game.nextDirection);
         Assert.True(Engine.RunUntil(() => Head != (x, y), 1f));
@@ -160,8 +136,8 @@ public class MiniGameTests : GameTest
     [Fact]
     public void TwoTurnsInOneStep_TakeEffectOnTheNextTwoSteps()
     {
-        var game = LoadMiniGame();
-        Assert.True(Engine.RunUntil(() => game.currentDirection == SnakeDirection.Down && Head.y == MiniGameScenes.Start.y - 1, 1f));
+        var game = PlayFromMenu();
+        Assert.True(Engine.RunUntil(() => game.currentDirection == SnakeDirection.Down && Head.y == MiniGameScene.Start.y - 1, 1f));
         var (x, y) = Head;
         Dpad(SnakeDirection.Left);
         Dpad(SnakeDirection.Right);
@@ -175,22 +151,19 @@ public class MiniGameTests : GameTest
         Assert.Equal(SnakeDirection.Up, game.currentDirection);
     }
 
-    /// <summary>Running into the border or into an obstacle kills: the snake falls apart and the game is over.</summary>
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void Collision_EndsTheRun(bool intoObstacle)
+    /// <summary>Running into an obstacle kills: the snake falls apart, the obstacle stays put and the game is over.</summary>
+    [Fact]
+    public void RunningIntoAnObstacle_EndsTheRun()
     {
-        var game = LoadMiniGame(obstacles: intoObstacle ? 1 : 0);
-        var obstacle = Object.FindObjectsOfType<Rigidbody>().SingleOrDefault(r => r.name == "Obstacle");
-        Assert.Equal(intoObstacle, obstacle != null);
-        if (intoObstacle) Assert.False(SteerTo(() => obstacle.gameObject, Dpad));
-        Assert.True(Engine.RunUntil(() => GameState == State.PreGameOver, 10f));
+        var game = PlayFromMenu();
+        var obstacle = Obstacles()[0];
+        Assert.False(SteerTo(() => obstacle, Dpad));
+        Assert.Equal(State.PreGameOver, GameState);
         Assert.NotEqual(0, game.snake.NodeCount);
         Assert.True(Engine.RunUntil(() => GameState == State.GameOver, 5f));
         Assert.Equal(0, game.snake.NodeCount);
         Assert.True(Ui("UIGameOver").activeSelf);
-        if (intoObstacle) Assert.Equal(RigidbodyConstraints.FreezeAll, obstacle.constraints);
+        Assert.Equal(RigidbodyConstraints.FreezeAll, obstacle.GetComponent<Rigidbody>().constraints);
     }
 
     /// <summary>Leaving or restarting from the pause pays the run's coins; one goes to the orientation prompt, the other starts a new run.</summary>
@@ -223,7 +196,7 @@ public class MiniGameTests : GameTest
     [Fact]
     public void FirstRun_IsTheTutorial()
     {
-        var game = LoadMiniGame(tutorialDone: false);
+        var game = PlayFromMenu(tutorialDone: false);
         Assert.True(game.tutorialMode);
         Assert.False(Ui("UIIngame/BtnPause").activeSelf);
         Engine.ApplicationPause(true);

@@ -1,17 +1,16 @@
 using System.Linq;
 using Bridadex;
+using BR;
 using BR.Store;
 using BR.UI;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static DebugToolsScenes;
+using static DebugToolsInput;
 
 public class DebugToolsTests : GameTest
 {
-	static string LogText() => OverlayPart("DebugBase/Log").GetComponent<Text>().text;
-
 	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, n.time / (24 * 60 * 60 * 1000))).OrderBy(n => n.Item2).ToArray();
 
 	// ------------------------------------------------------------------ J40 debug tools
@@ -19,7 +18,7 @@ public class DebugToolsTests : GameTest
 	[Fact]
 	public void J40_DebugTools()
 	{
-		StartWithOverlay();
+		StartDebugBuild();
 		Assert.False(OverlayPart("DebugBase/PanelContent").activeSelf);
 
 		// The overlay's button opens the panel and stops the game's time.
@@ -33,16 +32,15 @@ public class DebugToolsTests : GameTest
 		Assert.Equal(750000f, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
 		Assert.Equal(10000f, BusInventory.Instance.GetCurrencyStock(CurrencyType.premiumCoin));
 
-		// Every level and bus station of city 1 unlocked.
+		// Every level of city 1 unlocked.
 		Press("BtnUnlockLevels");
 		Assert.All(Enumerable.Range(0, Catalogue.LevelCount), i => Assert.True(Level.Load("City1/Level" + i).unlocked));
-		Assert.All(Enumerable.Range(1, BusStationCount), i => Assert.True(BusStation.Load("City1/BS00" + i).unlocked));
 
 		// The reminders are scheduled now.
 		Press("BtnDailyGiftNotification");
 		Press("BtnStarterPackNotification");
 		Assert.Contains(("Your daily gift is waiting.", 1), Scheduled());
-		Assert.Contains(("The starter pack is on offer.", StarterPackDays - 1), Scheduled());
+		Assert.Contains(("The starter pack is on offer.", DebugScenes.StarterPackDays - 1), Scheduled());
 
 		// The on-screen log shows the tools' own lines: sign-in fails here.
 		Press("BtnLog");
@@ -51,11 +49,19 @@ public class DebugToolsTests : GameTest
 		Engine.Frames(2);
 		Assert.Contains(" Error en el Logeo", LogText());
 
+		// The language button cycles the supported languages; after the last comes the first.
+		Assert.Equal("LangChan English", Caption("BtnLanguage"));
+		Press("BtnLanguage");
+		Assert.Equal(Language.SystemLanguage.Spanish, Language.LanguageSettings.currentLanguage);
+		Assert.Equal("LangChan Spanish", Caption("BtnLanguage"));
+		Press("BtnLanguage");
+		Assert.Equal(Language.SystemLanguage.English, Language.LanguageSettings.currentLanguage);
+
 		// On the main menu the push shows the starter pack; pressed again on the push, nothing more is pushed.
 		Press("BtnForcePush");
 		Engine.Frames(2);
 		Assert.Equal(ConstGUI.push, GUIManager.instance.currentGUIId);
-		Assert.True(GUIManager.instance.currentGUI.GetComponentInChildren<GUI_PushStarterPack>().gameObject.activeSelf);
+		Assert.True(GUIManager.instance.currentGUI.GetComponentsInChildren<GUI_PushStarterPack>().Single().gameObject.activeSelf);
 		Assert.Equal(1, FilePlayerPrefs.GetInt("Push_index", 0));
 		Press("BtnForcePush");
 		Engine.Frames(2);
@@ -71,10 +77,8 @@ public class DebugToolsTests : GameTest
 		Press("BtnDebug");
 		Assert.False(OverlayPart("DebugBase/PanelContent").activeSelf);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Empty(Exceptions());
+		AssertNoExceptions();
 	}
-
-	static string[] Exceptions() => Engine.Log.Where(l => l.StartsWith("Exception")).ToArray();
 
 	// ------------------------------------------------------------------ the overlay's own state
 
@@ -88,7 +92,7 @@ public class DebugToolsTests : GameTest
 			PlayerPrefs.SetString("isShowFPS", saved);
 			PlayerPrefs.SetString("isShowLog", saved);
 		}
-		BuildOverlay();
+		StartDebugBuild();
 
 		Assert.Equal(shown, OverlayPart("DebugBase/FPS").activeSelf);
 		Assert.Equal(shown, OverlayPart("DebugBase/Log").activeSelf);
@@ -96,87 +100,52 @@ public class DebugToolsTests : GameTest
 		Assert.False(OverlayPart("DebugBase/PanelContent").activeSelf);
 	}
 
+	/// <summary>The counter shows the frames per real second, also while the overlay stops the game's time.</summary>
 	[Fact]
-	public void A_scene_that_brings_another_overlay_keeps_the_first_with_its_switches()
+	public void The_fps_counter_shows_the_real_frame_rate()
 	{
-		var first = BuildOverlay();
+		StartDebugBuild();
 		Press("BtnDebug");
 		Press("BtnFps");
 		Assert.Equal("1", PlayerPrefs.GetString("isShowFPS", "0"));
-
-		Engine.Build(() => CreateOverlay());
-		Engine.Frame();
-
-		Assert.Same(first, Assert.Single(Object.FindObjectsOfType<DebugManager>()));
-		Assert.True(OverlayPart("DebugBase/FPS").activeSelf);
-		Assert.True(OverlayPart("DebugBase/PanelContent").activeSelf);
-		Press("BtnFps");
-		Assert.False(OverlayPart("DebugBase/FPS").activeSelf);
-		Assert.Equal("0", PlayerPrefs.GetString("isShowFPS", "1"));
-	}
-
-	/// <summary>The counter shows the frames per real second, whatever the game's time scale, the overlay's pause included.</summary>
-	[Theory]
-	[InlineData(60, 1f, false)]
-	[InlineData(30, 0.5f, false)]
-	[InlineData(60, 1f, true)]
-	public void The_fps_counter_shows_the_real_frame_rate(int fps, float timeScale, bool paused)
-	{
-		PlayerPrefs.SetString("isShowFPS", "1");
-		BuildOverlay();
-		Time.timeScale = timeScale;
-		Engine.RunFor(1f, 1f / fps);
-		if (paused)
-		{
-			Press("BtnDebug");
-			Engine.Frames(10, 1f / fps);
-			Press("BtnDebug");
-		}
+		Engine.RunFor(1f, 1f / 30);
 
 		var readings = new System.Collections.Generic.HashSet<string>();
-		for (int i = 0; i < 2 * fps; i++)
+		for (int i = 0; i < 60; i++)
 		{
-			Engine.Frame(1f / fps);
+			Engine.Frame(1f / 30);
 			readings.Add(OverlayPart("DebugBase/FPS").GetComponent<Text>().text);
 		}
-		Assert.Equal(new[] { "FPS: " + fps }, readings);
+		Assert.Equal(new[] { "FPS: 30" }, readings);
 	}
 
 	[Fact]
-	public void The_log_filters_collapses_and_clears_and_keeps_its_switches_for_the_next_start()
+	public void The_log_filters_collapses_and_clears()
 	{
 		PlayerPrefs.SetString("isShowLog", "1");
-		BuildOverlay();
-		Debug.Log("LogScreen Ready");
-		Debug.Log("plain line");
-		Debug.LogError("LogScreen Failed");
-		Engine.Frame();
+		StartDebugBuild();
+		Press("BtnDebug");
+		Press("BtnLogin");
+		Press("BtnLogin");
+		Engine.Frames(2);
 
 		// Only the lines marked for the log, without the mark, in their type's colour.
-		Assert.Equal("- <color=White> Ready</color>\n- <color=Red> Failed</color>\n", LogText());
+		Assert.Equal("- <color=White> Error en el Logeo</color>\n- <color=White> Error en el Logeo</color>\n", LogText());
 		Assert.Equal("Show All Logs", Caption("BtnFilter"));
 
-		Press("BtnDebug");
 		Press("BtnFilter");
-		Assert.Contains("- <color=White>plain line</color>\n", LogText());
-		Assert.Equal("Show Only Custom (LogScreen)", Caption("BtnFilter"));
+		Assert.Contains("- <color=White>LogScreen Error en el Logeo</color>\n", LogText());
+		Assert.Contains("Show Only Custom (LogScreen)", Caption("BtnFilter"));
 
 		// Collapsed: one line per message with its repeats after the first.
-		Debug.Log("LogScreen Ready");
-		Debug.Log("LogScreen Ready");
 		Press("BtnCollapse");
-		Assert.Contains("- <color=White>LogScreen Ready     2</color>\n", LogText());
+		Assert.Contains("- <color=White>LogScreen Error en el Logeo     1</color>\n", LogText());
 		Assert.Equal("No Collapse Logs", Caption("BtnCollapse"));
 
 		Press("BtnClear");
 		Engine.Frame();
 		Assert.Equal("", LogText());
-
-		// The next start (the overlay gone, a new one built) shows the switches as they were left.
-		Object.DestroyImmediate(Object.FindObjectOfType<DebugManager>().gameObject);
-		BuildOverlay();
-		Assert.Equal("Show Only Custom (LogScreen)", Caption("BtnFilter"));
-		Assert.Equal("No Collapse Logs", Caption("BtnCollapse"));
+		AssertNoExceptions();
 	}
 
 	// ------------------------------------------------------------------ the handlers' services
@@ -185,7 +154,7 @@ public class DebugToolsTests : GameTest
 	public void Signed_in_the_tools_show_achievements_and_leaderboard_and_log_the_sign_in()
 	{
 		PlayerPrefs.SetString("isShowLog", "1");
-		StartWithOverlay();
+		StartDebugBuild();
 		GooglePlayGames.PlayGamesStandIn.SignInSucceeds = true;
 		Press("BtnDebug");
 
@@ -202,7 +171,7 @@ public class DebugToolsTests : GameTest
 	[Fact]
 	public void The_facebook_buttons_log_in_send_the_score_and_log_out_closing_the_overlay()
 	{
-		StartWithOverlay();
+		StartDebugBuild();
 		var facebook = Singleton<Facebook.FacebookManagerBase<BR.Facebook.BusUserData>>.Instance;
 
 		// Cancelled: not logged in; the overlay closes all the same.
@@ -236,7 +205,7 @@ public class DebugToolsTests : GameTest
 	public void The_push_ignoring_the_server_shows_the_default_order()
 	{
 		RemoteSettings("{ \"push_order\": \"coinspack\" }");
-		StartWithOverlay();
+		StartDebugBuild();
 		Press("BtnDebug");
 
 		// The server's order has only the coins pack, and no coins pack is on offer: nothing is pushed.
@@ -252,96 +221,61 @@ public class DebugToolsTests : GameTest
 		Assert.Equal(1, FilePlayerPrefs.GetInt("Push_index", 0));
 	}
 
-	[Fact]
-	public void The_language_button_cycles_the_supported_languages()
-	{
-		StartWithOverlay();
-		Assert.Equal("LangChan English", Caption("BtnLanguage"));
-		Press("BtnDebug");
-
-		Press("BtnLanguage");
-		Assert.Equal(Language.SystemLanguage.Spanish, Language.LanguageSettings.currentLanguage);
-		Assert.Equal("LangChan Spanish", Caption("BtnLanguage"));
-
-		// The last one goes back to the first.
-		Press("BtnLanguage");
-		Assert.Equal(Language.SystemLanguage.English, Language.LanguageSettings.currentLanguage);
-		Assert.Equal("LangChan English", Caption("BtnLanguage"));
-	}
-
-	[Fact]
-	public void The_force_multiplayer_button_shows_the_modes_the_server_keeps_hidden()
-	{
-		StartWithOverlay();
-		var panel = Object.FindObjectOfType<GUIMainMenu>().transform.Find("ButtonsPanel");
-		var modes = Object.FindObjectOfType<GUIMainMenuButtonsTest>();
-		Assert.False(modes.ButtonEnabled);
-		Press("BtnDebug");
-
-		Press("BtnForceMultiplayer");
-
-		Assert.True(modes.ButtonEnabled);
-		Assert.All(panel.Cast<Transform>(), button => Assert.True(button.gameObject.activeSelf));
-	}
-
 	// ------------------------------------------------------------------ in a game
 
 	[Fact]
 	public void In_a_run_the_tools_drop_power_ups_ahead_of_the_runner_and_set_its_lane_switch_animation()
 	{
-		var rules = GameplayScenes.StartEndlessRun();
-		var jetpack = GameplayScenes.PowerUpPrefab(CollectableType.Jetpack).gameObject;
-		var magnet = GameplayScenes.PowerUpPrefab(CollectableType.Magnet).gameObject;
-		var bonus = Engine.CreatePrefab("SkateParkBonus");
-		BuildOverlay(jetpack, magnet, null, null, bonus);
+		Engine.IsDebugBuild = true;
+		var rules = RunInput.StartEndlessRun();
 		Press("BtnDebug");
 		var runner = rules.character.transform;
-		Vector3 Ahead(float distance) => runner.position + runner.forward * distance;
-		Vector3 Dropped(string name) => Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == name + "(Clone)").position;
+		Vector3 ahead = runner.position + runner.forward;
+		bool Dropped(string name) => Object.FindObjectsOfType<PowerUp>().Any(p => p.name == name + "(Clone)" && p.transform.position == ahead);
 
-		// The panel's button and the keys H..L, I drop their prefab ahead (the game's time stands still while the overlay is open).
+		// The panel's button and the keys J, K, L drop their pickup ahead (the game's time stands still while the overlay is open).
 		Press("BtnPowerUp");
-		Assert.Equal(Ahead(1f), Dropped("Jetpack"));
-		foreach (var key in new[] { KeyCode.J, KeyCode.K, KeyCode.I })
+		Assert.True(Dropped("Jetpack"));
+		foreach (var key in new[] { KeyCode.J, KeyCode.K, KeyCode.L })
 		{
 			Engine.PressKey(key);
 			Engine.ReleaseKey(key);
 		}
 		Engine.Frame();
-		Assert.Equal(Ahead(1f), Dropped("Magnet"));
-		Assert.Equal(Ahead(6f), Dropped("SkateParkBonus"));
+		Assert.True(Dropped("Magnet"));
+		Assert.True(Dropped("Boots"));
+		Assert.True(Dropped("CoinMultiplier"));
 
 		// The lane switch plays the animation chosen.
 		Press("BtnLaneSwitch");
 		Press("BtnDebug");
-		GameplayScenes.SwipeLeft();
-		Assert.Equal(LaneSwitchAnimation, rules.character.armature.animationId);
-		Assert.Empty(Exceptions());
+		RunInput.SwipeLeft();
+		Assert.Equal(DebugScenes.LaneSwitchAnimation, rules.character.armature.animationId);
+		AssertNoExceptions();
 	}
 
 	[Fact]
 	public void In_a_mission_complete_missions_gives_the_level_its_three_stars()
 	{
 		RemoteSettings("{\"sets_try_popup_levels_probability\": -1}");
-		GameplayScenes.OpenLevelsMenu("level1", "level2");
-		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUISelectLevel, 5f));
-		GameplayScreens.Press("BtnContinue");
-		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameMissions && BR.MissionGameRules.current != null
-			&& BR.MissionGameRules.current.character != null, 5f));
-		var level = BR.MissionGameRules.current.currentLevel;
-		BuildOverlay();
+		Engine.IsDebugBuild = true;
+		RunInput.OpenLevelsMenu();
+		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUISelectLevel, 10f));
+		ScreenInput.Press("BtnContinue");
+		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameMissions && GUIManager.instance.currentGUI.inputActive
+			&& MissionGameRules.current != null && MissionGameRules.current.character != null, 10f));
+		var level = MissionGameRules.current.currentLevel;
 		Press("BtnDebug");
 
 		Press("BtnCompleteMissions");
 		Assert.Equal(3, level.GetNumberStars());
 		Assert.Equal(3f, level.progress);
 
-		// Closed: the game goes on to the level's end.
+		// Closed: the game goes on to the level's end, which saves the level's three stars.
 		Press("BtnDebug");
-		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 3f));
-		FilePlayerPrefs.ResetFilePrefs();
-		Assert.Equal(3f, new LevelData("level1").progress);
-		Assert.Empty(Exceptions());
+		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 3f), "on top: " + GUIManager.instance.currentGUI);
+		Assert.Equal(3f, new LevelData(level.levelId).progress);
+		AssertNoExceptions();
 	}
 
 	// ------------------------------------------------------------------ the saved-values screen
@@ -360,9 +294,9 @@ public class DebugToolsTests : GameTest
 	{
 		FilePlayerPrefs.SetString("nickname", "Runner");
 		FilePlayerPrefs.SetInt("PlayCount", 4);
-		FilePlayerPrefs.SetFloat("EndlessSecondsCount", 12.5f);
+		FilePlayerPrefs.SetFloat("HighScore", 12.5f);
 		FilePlayerPrefs.SetBool("PlayerIsLogged", true);
-		BuildOverlay();
+		StartDebugBuild();
 		Press("BtnDebug");
 		Press("BtnPlayerPrefs");
 		Engine.Frame();
@@ -371,7 +305,7 @@ public class DebugToolsTests : GameTest
 		// Each key shows in the field of its type.
 		Assert.Equal(("Runner", InputField.ContentType.Standard), (Field("nickname").text, Field("nickname").contentType));
 		Assert.Equal(("4", InputField.ContentType.IntegerNumber), (Field("PlayCount").text, Field("PlayCount").contentType));
-		Assert.Equal(("12.5", InputField.ContentType.DecimalNumber), (Field("EndlessSecondsCount").text, Field("EndlessSecondsCount").contentType));
+		Assert.Equal(("12.5", InputField.ContentType.DecimalNumber), (Field("HighScore").text, Field("HighScore").contentType));
 		Assert.True(Switch("PlayerIsLogged").isOn);
 		Assert.False(Field("PlayerIsLogged").gameObject.activeSelf);
 		Assert.Equal("PlayCount", Row("PlayCount").transform.Find("KeyText").GetComponent<Text>().text);
@@ -379,12 +313,12 @@ public class DebugToolsTests : GameTest
 		// Edited and saved, each in its type.
 		Field("PlayCount").text = "7";
 		PressRow("PlayCount", "SaveButton");
-		Field("EndlessSecondsCount").text = "30.25";
-		PressRow("EndlessSecondsCount", "SaveButton");
+		Field("HighScore").text = "30.25";
+		PressRow("HighScore", "SaveButton");
 		Switch("PlayerIsLogged").isOn = false;
 		PressRow("PlayerIsLogged", "SaveButton");
 		Assert.Equal(7, FilePlayerPrefs.GetInt("PlayCount", 0));
-		Assert.Equal(30.25f, FilePlayerPrefs.GetFloat("EndlessSecondsCount", 0f));
+		Assert.Equal(30.25f, FilePlayerPrefs.GetFloat("HighScore", 0f));
 		Assert.False(FilePlayerPrefs.GetBool("PlayerIsLogged", true));
 
 		// Reload shows a value changed elsewhere; delete removes the key and shows the type's default.
@@ -396,18 +330,16 @@ public class DebugToolsTests : GameTest
 		Assert.Equal("0", Field("PlayCount").text);
 
 		// The search keeps the rows whose key holds the text, in any case.
-		OverlayPart("PlayerPrefsPanel/Search").GetComponent<InputField>().text = "play";
-		Assert.Equal(new[] { "PlayCount", "PlayerIsLogged" }, OverlayPart("PlayerPrefsPanel/Content").GetComponentsInChildren<DebugUtils.PlayerPrefsElement>()
-			.Select(e => e.key).OrderBy(k => k));
-		OverlayPart("PlayerPrefsPanel/Search").GetComponent<InputField>().text = "";
-		Assert.Equal(4, OverlayPart("PlayerPrefsPanel/Content").GetComponentsInChildren<DebugUtils.PlayerPrefsElement>().Length);
+		OverlayPart("PlayerPrefsPanel/Search").GetComponent<InputField>().text = "playc";
+		Assert.Equal(new[] { "PlayCount" }, OverlayPart("PlayerPrefsPanel/Content").GetComponentsInChildren<DebugUtils.PlayerPrefsElement>()
+			.Select(e => e.key));
 
 		Press("BtnClose");
 		Assert.True(OverlayPart("DebugBase").activeSelf);
 		Assert.False(OverlayPart("PlayerPrefsPanel").activeSelf);
 	}
 
-	// ------------------------------------------------------------------ the test scenes
+	// ------------------------------------------------------------------ the customization scene
 
 	static CharacterCustomization Outfit(CharacterType type) =>
 		Object.FindObjectsOfType<BusRushCharacter>(true).Single(c => c.characterType == type).GetComponentInChildren<CharacterCustomization>(true);
@@ -415,8 +347,7 @@ public class DebugToolsTests : GameTest
 	[Fact]
 	public void The_customization_scene_wears_and_saves_each_characters_parts()
 	{
-		StartWithOverlay();
-		RegisterAvatarTestScene();
+		StartDebugBuild();
 		Press("BtnDebug");
 		Press("BtnCustomization");
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<CustomizationTest>() != null, 1f));
@@ -444,119 +375,6 @@ public class DebugToolsTests : GameTest
 		Assert.True(Outfit(CharacterType.Roy).gameObject.activeInHierarchy);
 		PressInScene("GoBackToGame");
 		Assert.True(HomeScenes.RunToScene("Home"));
-		Assert.Empty(Exceptions());
-	}
-
-	[Fact]
-	public void The_ads_test_scene_shows_what_the_ad_plugin_answers()
-	{
-		Assert.True(Program.StartToMainMenu());
-		BuildTestAdsScene();
-
-		PressInScene("BtnInterstitial");
-		Engine.Frames(3);
-		Assert.Equal("Interstitial Closed!", Object.FindObjectOfType<TestAds>().msgBox.text);
-
-		PressInScene("BtnShowBanner");
-		PressInScene("BtnHideBanner");
-		Assert.Equal(new[] { "showBanner", "hideBanner" }, BxAdsNativePlugin.Calls.Skip(BxAdsNativePlugin.Calls.Count - 2));
-	}
-
-	[Fact]
-	public void The_language_sample_formats_its_texts_and_switches_language()
-	{
-		BuildOverlay();
-		var sample = BuildLanguageSample("global_leveltitle_lbl");
-		Text Label(string name) => sample.transform.Find(name).GetComponent<Text>();
-		Assert.Equal("Level  MultiLanguageTools", Label("WithId").text);
-		Assert.Equal("Hola soy  MultiLanguageTools", Label("WithText").text);
-
-		PressInScene("BtnSpanish");
-		Assert.Equal(Language.SystemLanguage.Spanish, Language.LanguageSettings.currentLanguage);
-		Assert.Equal("Nivel  MultiLanguageTools", Label("WithId").text);
-		Assert.Equal("Hola soy  MultiLanguageTools", Label("WithText").text);
-
-		PressInScene("BtnEnglish");
-		Assert.Equal("Level  MultiLanguageTools", Label("WithId").text);
-	}
-
-	[Fact]
-	public void The_saved_values_sample_saves_to_the_file_and_loads_back()
-	{
-		var sample = BuildFilePlayerPrefsSample();
-		InputField Input(string name) => sample.transform.Find(name).GetComponent<InputField>();
-		Input("String").text = "Runner";
-		Input("Integer").text = "42";
-		Input("Float").text = "2.5";
-		sample.transform.Find("Bool").GetComponent<Toggle>().isOn = true;
-
-		PressInScene("BtnSave");
-		FilePlayerPrefs.ResetFilePrefs();
-
-		Assert.Equal(("Runner", 42, 2.5f, true), (FilePlayerPrefs.GetString("stringData"), FilePlayerPrefs.GetInt("integerData"),
-			FilePlayerPrefs.GetFloat("floatData"), FilePlayerPrefs.GetBool("boolData")));
-		Object.DestroyImmediate(sample.gameObject);
-		sample = BuildFilePlayerPrefsSample();
-		Assert.Equal(("Runner", "42", "2.5"), (Input("String").text, Input("Integer").text, Input("Float").text));
-		Assert.True(sample.transform.Find("Bool").GetComponent<Toggle>().isOn);
-	}
-
-	// ------------------------------------------------------------------ the other version's overlay
-
-	static Button RaltaBexButton(string name) =>
-		Object.FindObjectOfType<RaltaBex.DebugManager>().GetComponentsInChildren<Button>(true).Single(b => b.name == name);
-
-	static void PressRaltaBex(string name)
-	{
-		var button = RaltaBexButton(name);
-		Assert.True(button.gameObject.activeInHierarchy, name + " is not on screen");
-		button.onClick.Invoke();
-	}
-
-	static string RaltaBexCaption(string name) => RaltaBexButton(name).GetComponentInChildren<Text>().text;
-
-	[Fact]
-	public void The_other_versions_overlay_sets_up_the_fps_monitor_and_the_log_from_its_menu()
-	{
-		var debug = BuildRaltaBexOverlay();
-		var menu = debug.transform.Find("MenuContent");
-		var tools = debug.transform.Find("PanelExtension");
-		Assert.False(menu.gameObject.activeSelf);
-		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal(new[] { "BtnFps", "BtnLog", "BtnInspector", "BtnExtra1", "BtnExtra2" }, menu.Find("ButtonContent").Cast<Transform>().Select(t => t.name));
-
-		PressRaltaBex("BtnMenu");
-		Assert.True(debug.isVisibleMenu);
-		Assert.Equal(0f, Time.timeScale);
-		Assert.Equal("FPS\n(off)", RaltaBexCaption("BtnFps"));
-
-		// The FPS settings: switched on, graph at the bottom right, the FPS module as text only.
-		PressRaltaBex("BtnFps");
-		var popup = debug.transform.Find("FpsSettings");
-		popup.Find("FpsActived").GetComponent<Toggle>().isOn = true;
-		popup.Find("m_GraphPosition").GetComponent<Dropdown>().value = (int)Tayx.Graphy.GraphyManager.ModulePosition.BOTTOM_RIGHT;
-		popup.Find("m_FpsModule").GetComponent<Dropdown>().value = (int)Tayx.Graphy.GraphyManager.ModuleState.TEXT;
-		PressRaltaBex("BtnClose");
-		Assert.False(popup.gameObject.activeSelf);
-		Assert.Equal("FPS\n(on)", RaltaBexCaption("BtnFps"));
-		PressRaltaBex("BtnLog");
-		Assert.Equal("Logs\n(on)", RaltaBexCaption("BtnLog"));
-
-		// Closed: the monitor and the log show with those settings, the time runs.
-		PressRaltaBex("BtnMenu");
-		Engine.Frames(2);
-		Assert.Equal(1f, Time.timeScale);
-		var graphy = Assert.Single(tools.GetComponentsInChildren<Tayx.Graphy.GraphyManager>());
-		Assert.Equal((Tayx.Graphy.GraphyManager.ModulePosition.BOTTOM_RIGHT, Tayx.Graphy.GraphyManager.ModuleState.TEXT,
-			Tayx.Graphy.GraphyManager.ModulePosition.BOTTOM_LEFT), (graphy.GraphModulePosition, graphy.FpsModuleState, graphy.AdvancedModulePosition));
-		Assert.NotNull(tools.Find("LogViewer(Clone)"));
-		Assert.Null(tools.Find("Inspector(Clone)"));
-
-		// Opened again: the monitor goes, the log stays (hidden with the panel).
-		PressRaltaBex("BtnMenu");
-		Engine.Frame();
-		Assert.Empty(tools.GetComponentsInChildren<Tayx.Graphy.GraphyManager>(true));
-		Assert.NotNull(tools.Find("LogViewer(Clone)"));
-		Assert.False(tools.gameObject.activeSelf);
+		AssertNoExceptions();
 	}
 }

@@ -21,8 +21,8 @@ public class MainMenuTests : GameTest
     public void J15_MainMenu(string button, bool tutorialDone, string scene, int screen, GameMode mode)
     {
         RemoteSettings("{\"multiplayer_enabled\": true}");
+        if (tutorialDone) TutorialDone();
         StartToMainMenu();
-        if (tutorialDone) Configuration.lastCompletedBasicTutorialPhase = TutorialPhase.Completed;
         Assert.True(MenuButton(button).gameObject.activeInHierarchy);
 
         Press(button);
@@ -34,6 +34,7 @@ public class MainMenuTests : GameTest
         Assert.Equal(mode, Configuration.currentGameMode);
         if (!tutorialDone) Assert.Equal(GameMode.Endless, Configuration.tutorialGameMode);
         Assert.Equal(scene != "Home", Bridadex.BxAdsNativePlugin.InGame);
+        AssertNoExceptions();
     }
 
     /// <summary>Before the basic tutorial is done every mode button starts the tutorial run (in the endless scene) for its mode.</summary>
@@ -67,8 +68,8 @@ public class MainMenuTests : GameTest
             CompleteLevel(3);
             FilePlayerPrefs.SetBool("multiplayer_unlock_pushed", true); // the unlock notice came in an earlier session
         }
+        TutorialDone();
         StartToMainMenu();
-        Configuration.lastCompletedBasicTutorialPhase = TutorialPhase.Completed;
 
         Press("BtnModeMultiplayer");
         Engine.Frames(3);
@@ -89,26 +90,28 @@ public class MainMenuTests : GameTest
 
     /// <summary>
     /// At most one popup per opening, in its order: with the multiplayer unlock notice due, neither the daily gift nor
-    /// the rate prompt that are also due is shown (the rate is not even considered); the notice shows once.
+    /// the rate prompt that are also due is shown (the rate is not even considered); the notice shows once, so the next
+    /// start shows the daily gift.
     /// </summary>
     [Fact]
     public void OnePopupInItsOrder()
     {
         RemoteSettings("{\"multiplayer_enabled\": true, \"multiplayer_lock_condition\": \"true;1\", \"rate_show_popup\": 1}");
-        StartToMainMenu();
         CompleteLevel(1);
-        Configuration.playCount = 5;
-        Assert.True(GUIDailyGift.isDailyGiftAvailable());
-        int logged = Engine.Log.Count;
+        FilePlayerPrefs.SetInt("PlayCount", 5);
 
-        ReopenMainMenu();
+        Assert.True(Program.StartToMainMenu());
 
         Assert.Equal(new[] { ConstGUI.mainMenu, ConstGUI.popupGeneric }, Stack());
         Assert.Equal("multiplayer_unlocked_lbl", GUIManager.instance.currentGUI.GetStringExtra("descriptionId"));
-        Assert.True(FilePlayerPrefs.GetBool("multiplayer_unlock_pushed", false));
-        Assert.Equal(4, FilePlayerPrefs.GetInt("GUINextShowRate", -1)); // set on the first opening; a rate check now would move it on
-        Assert.DoesNotContain(Engine.Log.Skip(logged), l => l.StartsWith("Exception"));
+        Assert.False(FilePlayerPrefs.HasKey("GUINextShowRate"));
+        Relaunch();
+        Assert.Equal(new[] { ConstGUI.mainMenu, ConstGUI.dailyGift }, Stack());
+        AssertNoExceptions();
     }
+
+    /// <summary>The basic tutorial done in an earlier session.</summary>
+    static void TutorialDone() => FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
 
     /// <summary>Level n of city 1 done with one star, saved as the game saves it.</summary>
     static void CompleteLevel(int number)

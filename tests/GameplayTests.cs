@@ -40,7 +40,8 @@ public class GameplayTests : GameTest
         SideHit(character, Barrier());
         Assert.Equal(0, character.currentLane);
         Assert.False(character.isDead);
-        Engine.Frame();
+        // One crash a physics step: the next step clears the guard.
+        Engine.RunFor(Time.fixedDeltaTime);
         Hit(character, Barrier());
         Assert.True(character.isDead);
         float distance = rules.distanceValue;
@@ -208,7 +209,7 @@ public class GameplayTests : GameTest
         Assert.Equal(GameScenes.SpeedCurve().Evaluate(character.currentDistance) * 0.75f, character.currentSpeed, 3);
         SwipeRight();
         SideHit(character, Barrier());
-        Engine.Frame();
+        Engine.RunFor(Time.fixedDeltaTime);
         SideHit(character, Barrier());
         Assert.False(character.isDead);
 

@@ -89,10 +89,10 @@ public static class Catalogue
 
     /// <summary>
     /// The levels map in order: the level ids ButtonLevelSL loads ("City1/Level&lt;n&gt;") and, after levels 2 and 6, a bus
-    /// station ("BusStation&lt;n&gt;", Resources "BusStations/&lt;id&gt;").
+    /// station of city 1 ("City1/BS00&lt;n&gt;", Resources "BusStations/City1/BS00&lt;n&gt;", where the debug tools count them).
     /// </summary>
     public static readonly string[] LevelsMap = Enumerable.Range(0, LevelCount)
-        .SelectMany(i => i == 1 || i == 5 ? new[] { "City1/Level" + i, "BusStation" + (i / 4 + 1) } : new[] { "City1/Level" + i }).ToArray();
+        .SelectMany(i => i == 1 || i == 5 ? new[] { "City1/Level" + i, "City1/BS" + (i / 4 + 1).ToString("000") } : new[] { "City1/Level" + i }).ToArray();
 
     /// <summary>
     /// Registers the mission level prefabs at "Levels/City1/Level&lt;n&gt;" (level number n + 1, id "A00&lt;n + 1&gt;") and the
@@ -129,12 +129,13 @@ public static class Catalogue
                 Engine.SetField(level, "m_objectiveCounter", coins);
             }));
         }
-        foreach (var id in LevelsMap.Where(id => id.StartsWith("BusStation"))) RegisterBusStation(id, 500);
+        foreach (var id in LevelsMap.Where(id => id.StartsWith("City1/BS"))) RegisterBusStation(id, 500);
     }
 
-    /// <summary>A bus station prefab (Resources "BusStations/&lt;id&gt;") whose one prize is that many coins.</summary>
-    static void RegisterBusStation(string id, int coins)
+    /// <summary>A bus station prefab (Resources "BusStations/&lt;path&gt;", id its last part) whose one prize is that many coins.</summary>
+    static void RegisterBusStation(string path, int coins)
     {
+        string id = path.Substring(path.LastIndexOf('/') + 1);
         var prize = Engine.CreatePrefab("PrizeCoins", go =>
         {
             var busPrize = go.AddComponent<BusPrize>();
@@ -144,11 +145,11 @@ public static class Catalogue
             Engine.SetField(busPrize, "m_scaleLocal", Vector3.one);
             Engine.SetField(busPrize, "m_gObject", Engine.CreatePrefab("CoinsModel"));
         });
-        Engine.RegisterResource("BusStations/" + id, Engine.CreatePrefab(id, go =>
+        Engine.RegisterResource("BusStations/" + path, Engine.CreatePrefab(id, go =>
         {
             var station = go.AddComponent<BusStation>();
             Engine.SetField(station, "m_busStationId", id);
-            Engine.SetField(station, "m_busStationNumber", int.Parse(id.Substring("BusStation".Length)));
+            Engine.SetField(station, "m_busStationNumber", int.Parse(id.Substring("BS".Length)));
             Engine.SetField(station, "m_busStationName", "busstation_" + id + "_lbl");
             var prizes = new RandomGameObjectGetter();
             var element = new RandomGameObjectGetter.GameObjectChanceElement();

@@ -80,6 +80,7 @@ public static class DebugScenes
         Engine.SetField(debug, "m_PowerUpObj1", GameScenes.PowerUpPrefab(PowerUpType.Magnet).gameObject);
         Engine.SetField(debug, "m_PowerUpObj2", GameScenes.PowerUpPrefab(PowerUpType.Boots).gameObject);
         Engine.SetField(debug, "m_PowerUpObj3", GameScenes.PowerUpPrefab(PowerUpType.CoinMultiplier).gameObject);
+        Engine.SetField(debug, "m_SkaterParkBonus", GameScenes.SkateParkSpringPrefab());
 
         var panel = Scenes.Child(root, "PlayerPrefsPanel");
         Engine.SetField(debug, "m_playerPrefsPanel", panel);

@@ -282,9 +282,18 @@ public static class GameScenes
         Engine.SetField(go.AddComponent<ObstacleModule>(), "m_obstacleModuleId", "SkateParkSpring");
         var spring = Child(go, "BonusSpring");
         Engine.SetField(spring.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 60f));
+        AddSkateParkSpring(spring);
+    }).GetComponent<ObstacleModule>();
+
+    /// <summary>The skate park spring on its own (the debug overlay drops one ahead of the runner).</summary>
+    public static GameObject SkateParkSpringPrefab() => Engine.CreatePrefab("BonusSpring", AddSkateParkSpring);
+
+    /// <summary>The spring's trigger and the bonus it sends the runner to.</summary>
+    static void AddSkateParkSpring(GameObject spring)
+    {
         spring.AddComponent<BoxCollider>().isTrigger = true;
         Engine.SetField(spring.AddComponent<BonusStateSpring>(), "m_BonusSetting", SkateParkSetting(300));
-    }).GetComponent<ObstacleModule>();
+    }
 
     /// <summary>
     /// The skate park bonus's setting: its rules (holding the cutscene each bonus plays: a PlayableDirector beside the

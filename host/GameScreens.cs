@@ -229,7 +229,7 @@ public static class GameScreens
                 button.transform.localPosition = new Vector3(0f, 200f * i, 0f);
                 button.AddComponent<Image>();
                 var uiButton = button.AddComponent<Button>();
-                if (id.StartsWith("BusStation")) StationButton(button, id, uiButton);
+                if (id.StartsWith("City1/BS")) StationButton(button, id, uiButton);
                 else LevelButton(button, id);
             }
         });

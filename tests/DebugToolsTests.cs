@@ -32,9 +32,10 @@ public class DebugToolsTests : GameTest
 		Assert.Equal(750000f, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
 		Assert.Equal(10000f, BusInventory.Instance.GetCurrencyStock(CurrencyType.premiumCoin));
 
-		// Every level of city 1 unlocked.
+		// Every level and bus station of city 1 unlocked.
 		Press("BtnUnlockLevels");
 		Assert.All(Enumerable.Range(0, Catalogue.LevelCount), i => Assert.True(Level.Load("City1/Level" + i).unlocked));
+		Assert.True(new BusStationData("BS001", true).unlocked && new BusStationData("BS002", true).unlocked);
 
 		// The reminders are scheduled now.
 		Press("BtnDailyGiftNotification");
@@ -239,6 +240,8 @@ public class DebugToolsTests : GameTest
 		Assert.True(Dropped("Magnet"));
 		Assert.True(Dropped("Boots"));
 		Assert.True(Dropped("CoinMultiplier"));
+		Press("BtnSkatePark");
+		Assert.Contains(Object.FindObjectsOfType<BonusStateSpring>(), s => s.name == "BonusSpring(Clone)" && s.transform.position == runner.position + runner.forward * 6f);
 
 		// The lane switch plays the animation chosen.
 		Press("BtnLaneSwitch");

@@ -656,7 +656,7 @@ public class GameplayTests : GameTest
 
         // The map unlocks the station and opens it.
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIBusStation, 10f));
-        Assert.True(new BusStationData("BusStation1", true).unlocked);
+        Assert.True(new BusStationData("BS001", true).unlocked);
 
         // The player picks the second ticket and scratches it: the prize is given once.
         ScreenInput.Press("Ticket2");
@@ -665,7 +665,7 @@ public class GameplayTests : GameTest
         ScreenInput.Scratch(card);
         Engine.Frame();
         Assert.Equal(500f, Coins(CurrencyType.virtualCoin));
-        Assert.True(new BusStationData("BusStation1", true).claimed);
+        Assert.True(new BusStationData("BS001", true).claimed);
         Engine.RunFor(1f);
         ScreenInput.Press("BtnClose");
 

@@ -16,14 +16,6 @@ public static class HomeScenes
         return Assert.IsType<GUIMainMenu>(GUIManager.instance.currentGUI);
     }
 
-    /// <summary>Opens the main menu again, as the game does on coming back home, so that its OpenGUI sees the state now.</summary>
-    public static void ReopenMainMenu()
-    {
-        GUIManager.instance.ReplaceUI(ConstGUI.mainMenu);
-        Engine.Frames(3);
-        Assert.True(Program.RunToMainMenu());
-    }
-
     /// <summary>The main menu's button of that name, as the player sees it.</summary>
     public static Button MenuButton(string name) =>
         Object.FindObjectOfType<GUIMainMenu>().GetComponentsInChildren<Button>(true).Single(b => b.name == name);

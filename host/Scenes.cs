@@ -151,7 +151,7 @@ public static class Scenes
 
     /// <summary>
     /// A PrefabManager whose character database holds the character prefabs (Resources "Characters/&lt;type&gt;") and whose
-    /// board database holds a board of each type (Resources "Boards/&lt;type&gt;").
+    /// board database holds a board of each type (BoardDataBase).
     /// </summary>
     public static PrefabManager AddPrefabManager(GameObject go)
     {
@@ -168,21 +168,28 @@ public static class Scenes
                 db.data.Add(data);
             }
         }));
-        Engine.SetField(prefabs, "m_boardDataBase", Engine.CreateAsset<BoardDataBase>(db =>
-        {
-            db.data = new List<BoardData>();
-            foreach (BoardType type in System.Enum.GetValues(typeof(BoardType)))
-            {
-                if (type == BoardType.Max) continue;
-                Engine.RegisterResource("Boards/" + type, BoardPrefab(type));
-                var data = new BoardData { id = (int)type };
-                Engine.SetField(data, "m_board", new Asset("Boards/" + type));
-                Engine.SetField(data, "m_boardIcon", new Asset("Boards/Icons/" + type));
-                db.data.Add(data);
-            }
-        }));
+        Engine.SetField(prefabs, "m_boardDataBase", BoardDataBase());
         return prefabs;
     }
+
+    /// <summary>
+    /// The board database (the PrefabManager's and the store's board panel's): a board of each type (Resources
+    /// "Boards/&lt;type&gt;") and its icon (Resources "Boards/Icons/&lt;type&gt;", a plain prefab: the art is not here).
+    /// </summary>
+    public static BoardDataBase BoardDataBase() => Engine.CreateAsset<BoardDataBase>(db =>
+    {
+        db.data = new List<BoardData>();
+        foreach (BoardType type in System.Enum.GetValues(typeof(BoardType)))
+        {
+            if (type == BoardType.Max) continue;
+            Engine.RegisterResource("Boards/" + type, BoardPrefab(type));
+            Engine.RegisterResource("Boards/Icons/" + type, Engine.CreatePrefab(type + "Icon"));
+            var data = new BoardData { id = (int)type };
+            Engine.SetField(data, "m_board", new Asset("Boards/" + type));
+            Engine.SetField(data, "m_boardIcon", new Asset("Boards/Icons/" + type));
+            db.data.Add(data);
+        }
+    });
 
     /// <summary>
     /// A character prefab (tagged "Player", on the "Character" layer): BusRushCharacter with its body (kinematic rigidbody),

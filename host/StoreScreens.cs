@@ -141,6 +141,7 @@ public static class StoreScreens
     {
         var camera = PreviewCamera("CameraCustom");
         var characters = CharacterDataBase();
+        var boardData = Scenes.BoardDataBase();
         return Engine.CreatePrefab("GUIStoreCustom", go =>
         {
             var store = go.AddComponent<GUIStoreCustom>();
@@ -162,7 +163,12 @@ public static class StoreScreens
             Engine.SetField(selection, "m_uiObjectRotator", Child(selection.gameObject, "Rotator").AddComponent<UIObjectRotator>());
 
             var boards = Inactive(Child(go, "BoardSelection")).AddComponent<GUIBoardSelection>();
-            Engine.SetField(boards, "m_boardDataBase", Engine.CreateAsset<Bus.DAO.BoardDataBase>(db => db.data = new List<Bus.DAO.BoardData>()));
+            Engine.SetField(boards, "m_boardDataBase", boardData);
+            Engine.SetField(boards, "m_buttonBasic", BoardButton(boards.gameObject));
+            Engine.SetField(boards, "m_goCamera", camera);
+            Engine.SetField(boards, "m_shadowMaterial", new Material(Shader.Find("Unlit/Transparent")));
+            Engine.SetField(boards, "m_horizontal", Pages(Carousel(boards.gameObject, "Carousel"), boards.ItemShown));
+            Engine.SetField(boards, "m_uiObjectRotator", Child(boards.gameObject, "Rotator").AddComponent<UIObjectRotator>());
 
             PartsPanel<GUIBootsCustom>(go, "BootsCustom", camera);
             PartsPanel<GUIHatCustom>(go, "HatCustom", camera);
@@ -254,15 +260,31 @@ public static class StoreScreens
         Engine.SetField(panel, "m_uiObjectRotator", Child(panel.gameObject, "Rotator").AddComponent<UIObjectRotator>());
     }
 
-    /// <summary>
-    /// The inactive button template a panel clones per product (ButtonStoreCustomSprite): buy, buy with the second
-    /// currency, select, free, selected mark, gift button, free display, price tag with its currency icon.
-    /// </summary>
+    /// <summary>The inactive button template a panel clones per product, its icon an image (ButtonStoreCustomSprite).</summary>
     static ButtonStoreCustomSprite PartButton(GameObject panel)
     {
+        var button = StoreButton<ButtonStoreCustomSprite>(panel);
+        Engine.SetField(button, "m_iconSprite", button.transform.Find("Icon").gameObject.AddComponent<Image>());
+        return button;
+    }
+
+    /// <summary>The inactive button template of the board panel (ButtonStoreCustomGO): the board's icon object goes under its "Icon".</summary>
+    static ButtonStoreCustomGO BoardButton(GameObject panel)
+    {
+        var button = StoreButton<ButtonStoreCustomGO>(panel);
+        Engine.SetField(button, "m_iconPivot", button.transform.Find("Icon"));
+        return button;
+    }
+
+    /// <summary>
+    /// The inactive button template a panel clones per product (a ButtonStoreCustomBase): its icon, buy, buy with the
+    /// second currency, select, free, selected mark, gift button, free display, price tag with its currency icon.
+    /// </summary>
+    static T StoreButton<T>(GameObject panel) where T : Component
+    {
         var go = Inactive(Child(panel, "ButtonBasic"));
-        var button = go.AddComponent<ButtonStoreCustomSprite>();
-        Engine.SetField(button, "m_iconSprite", Child(go, "Icon").AddComponent<Image>());
+        var button = go.AddComponent<T>();
+        Child(go, "Icon");
         Engine.SetField(button, "m_buttonBuy", Button(go, "BtnBuy", null));
         Engine.SetField(button, "m_buyButtonSecondary", Button(go, "BtnBuySecondary", null));
         Engine.SetField(button, "m_buttonSelect", Button(go, "BtnSelect", null));

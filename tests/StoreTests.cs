@@ -103,6 +103,34 @@ public class StoreTests : StoreTest
         AssertNoExceptions();
     }
 
+    /// <summary>
+    /// J6's board choice: with a second board owned (Tron), the customizer store's board tab shows a page per board, the
+    /// default board chosen; a tap on Tron's page turns the carousel to it and the preview rides it; chosen, it is the
+    /// inventory's selected board, and still at the next launch.
+    /// </summary>
+    [Fact]
+    public void BoardChoice()
+    {
+        RunInput.Owns("brdTron", 1);
+        HomeScenes.StartToMainMenu();
+        var panel = RunToPanel<GUIBoardSelection>(OpenCustomizerStore(ConstGUI.CustomizerStore.boardSelection));
+        var buttons = panel.GetComponentsInChildren<ButtonStoreCustomGO>(true).Where(b => b.gameObject.activeSelf).ToList();
+        Assert.Equal(Inventory.GetBoards().Count, buttons.Count);
+        Assert.True(buttons.Single(b => b.id == "brdDefaultBoard").transform.Find("Selected").gameObject.activeSelf);
+        var tron = buttons.Single(b => b.id == "brdTron");
+
+        tron.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        Engine.Frames(3);
+        Assert.Equal(BoardType.Tron, Object.FindObjectsOfType<Board>().Single().boardType);
+        ButtonOf(tron, "BtnSelect").onClick.Invoke();
+
+        Assert.Equal(BoardType.Tron, Inventory.selectedBoard);
+        Assert.True(tron.transform.Find("Selected").gameObject.activeSelf);
+        Relaunch();
+        Assert.Equal(BoardType.Tron, Inventory.selectedBoard);
+        AssertNoExceptions();
+    }
+
     static ButtonStoreCustomSprite CharacterButton(GUIBase panel, string id) =>
         panel.GetComponentsInChildren<ButtonStoreCustomSprite>(true).Single(b => b.id == id && b.gameObject.activeSelf);
 

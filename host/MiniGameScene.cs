@@ -202,7 +202,7 @@ public static class MiniGameScene
 
     /// <summary>
     /// The prefab tables: three food characters, an obstacle, the moving ticket and the flying coin, the three random
-    /// collectables and seven effects.
+    /// collectables, the power-ups by Game's index (ice, lightning, bomb) and the seven effects by Game's index.
     /// </summary>
     static void AddPrefabList()
     {
@@ -220,9 +220,30 @@ public static class MiniGameScene
         Engine.SetField(list, "_coins", new List<GameObject> { ticket, coin });
         Engine.SetField(list, "m_collectable", new[] { SnakeCollectable.premiumCoin, SnakeCollectable.board, SnakeCollectable.pickupBox }
             .Select(t => Engine.CreatePrefab("Collectable" + t, go => go.AddComponent<CollectableRandom>().collectableType = t)).ToList());
-        Engine.SetField(list, "_consumableList", Prefabs());
-        Engine.SetField(list, "_effectList", Prefabs(Enumerable.Range(0, 7).Select(i => Engine.CreatePrefab("Effect" + i)).ToArray()));
+        Engine.SetField(list, "_consumableList", Prefabs(Engine.CreatePrefab("Ice"), Engine.CreatePrefab("Lightning"), BombPrefab()));
+        Engine.SetField(list, "_effectList", Prefabs(new[] { "Explosion", "LightningStrike", "BombHit", "Snow", "Spawn", "Arrow" }
+            .Select(name => Engine.CreatePrefab(name)).Append(FloatingTextPrefab()).ToArray()));
     }
+
+    /// <summary>The bomb: its BombController (no warning sprites) and the model's Animator, whose speed the fuse sets.</summary>
+    static GameObject BombPrefab() => Engine.CreatePrefab("Bomb", go =>
+    {
+        Engine.SetField(go.AddComponent<BombController>(), "spriteTransforms", new Transform[0]);
+        var model = new GameObject("Model");
+        model.transform.SetParent(go.transform, false);
+        model.AddComponent<Animator>();
+    });
+
+    /// <summary>Effect 6, the floating text (Game's "$1" over a node the lightning takes): TextFadeEffect lifts and fades its text mesh.</summary>
+    static GameObject FloatingTextPrefab() => Engine.CreatePrefab("FloatingText", go =>
+    {
+        var text = new GameObject("Text");
+        text.transform.SetParent(go.transform, false);
+        text.AddComponent<MeshRenderer>();
+        var fade = go.AddComponent<TextFadeEffect>();
+        Engine.SetField(fade, "textMeshes", new[] { text.AddComponent<TextMesh>() });
+        Engine.SetField(fade, "textTransform", text.transform);
+    });
 
     /// <summary>
     /// A mini game character: CharacterController, kinematic Rigidbody and SoundList on the root; the pivot (child 0,

@@ -31,6 +31,9 @@ public static class SnakeDriver
 
     public static CollectableRandom Collectable() => Object.FindObjectOfType<CollectableRandom>();
 
+    /// <summary>The power-up (Game's consumable: ice, lightning or bomb) on the board, if any.</summary>
+    public static GameObject Consumable() => new[] { "Ice", "Lightning", "Bomb" }.Select(n => GameObject.Find(n + "(Clone)")).FirstOrDefault(go => go != null);
+
     /// <summary>The obstacles on the board.</summary>
     public static GameObject[] Obstacles() => Object.FindObjectsOfType<Rigidbody>().Where(r => r.name == "Obstacle").Select(r => r.gameObject).ToArray();
 

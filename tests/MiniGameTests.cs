@@ -24,9 +24,9 @@ public class MiniGameTests : GameTest
     /// unless a test wants it), then its mini game button: the loading screen loads the scene and the run waits for the
     /// device to be turned to landscape at the prompt; then the countdown run out.
     /// </summary>
-    static Game PlayFromMenu(bool tutorialDone = true)
+    static Game PlayFromMenu(bool tutorialDone = true, int seed = 1)
     {
-        Random.InitState(1);
+        Random.InitState(seed);
         if (tutorialDone) FilePlayerPrefs.SetInt("minigame_snake_tutorial_completed", 1);
         HomeScenes.StartToMainMenu();
         Assert.True(HomeScenes.MenuButton("BtnMiniGameSnake").gameObject.activeInHierarchy);
@@ -105,6 +105,30 @@ public class MiniGameTests : GameTest
         Assert.True(Program.RunToMainMenu(5f));
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// A food pays a power-up charge and the next tick of the spawn clock puts one on the board (this seed rolls the
+    /// lightning; no ice while the snake is slow). Steered onto, it takes the tail node, and "$1" rises where that stood.
+    /// </summary>
+    [Fact]
+    public void PowerUp_LightningTakesTheTail()
+    {
+        var game = PlayFromMenu(seed: 11);
+        Assert.True(SteerTo(Food, Dpad));
+        Assert.Null(Consumable());
+        Assert.True(SteerTo(() => Collectable()?.gameObject, Dpad));
+        Assert.True(Engine.RunUntil(() => Consumable() != null, 1f));
+        var lightning = Consumable();
+        Assert.Equal("Lightning(Clone)", lightning?.name);
+        var tail = game.snake.GetNode(3).gameObject;
+        Assert.True(SteerTo(Consumable, Dpad));
+        Assert.Equal(3, game.snake.NodeCount);
+        Assert.DoesNotContain(game.snake.GetNodes(), n => n.gameObject == tail);
+        Engine.RunFor(1.2f);
+        Assert.True(lightning == null && tail == null);
+        Assert.Equal("$1", Object.FindObjectOfType<TextFadeEffect>().GetComponentInChildren<TextMesh>().text);
         AssertNoExceptions();
     }
 

@@ -120,7 +120,7 @@ public class ServicesTests : GameTest
 		Assert.Equal("https://play.google.com/store/apps/details?id=com.example.car", Engine.OpenedUrls.Last());
 		Assert.Equal("Game CAR", FirebaseAnalytics.LoggedEvents.Single(e => e.Name == "bx_splash_clicked").Parameters["game_clicked"]);
 		Assert.True(RunUntilAnswered(() => server.Requests.Any(r => r.StartsWith("/event"))));
-		Assert.EndsWith("&type=LoadScreen", server.Requests.Last());
+		Assert.EndsWith("&type=LoadScreen", server.Requests.Last(r => r.StartsWith("/event")));
 
 		Assert.True(RunUntilAnswered(Program.MainMenuOnStack, 2000));
 		Engine.Frames(3);
@@ -132,9 +132,10 @@ public class ServicesTests : GameTest
 		Assert.Equal(StoreOne, Engine.OpenedUrls.Last());
 		Assert.False(CrossPromotionManager.Instance.ExistAdsShown());
 		Assert.True(RunUntilAnswered(() => server.Requests.Count(r => r.StartsWith("/event")) == 2));
-		Assert.Contains("/event?originpkg=" + Application.identifier + "&destpkg=com.example.one&icon=300x500.png&crossmode=0&", server.Requests.Last());
-		Assert.Contains("&exp=2&", server.Requests.Last());
-		Assert.EndsWith("&type=is", server.Requests.Last());
+		string clicked = server.Requests.Last(r => r.StartsWith("/event"));
+		Assert.Contains("/event?originpkg=" + Application.identifier + "&destpkg=com.example.one&icon=300x500.png&crossmode=0&", clicked);
+		Assert.Contains("&exp=2&", clicked);
+		Assert.EndsWith("&type=is", clicked);
 		AssertNoExceptions();
 	}
 

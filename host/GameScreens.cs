@@ -309,14 +309,6 @@ public static class GameScreens
         Button(go, "BtnClose", station.ButtonCloseOnClick);
     });
 
-    static Texture2D Texture(int width, int height, Color color)
-    {
-        var texture = new Texture2D(width, height);
-        texture.SetPixels(Enumerable.Repeat(color, width * height).ToArray());
-        texture.Apply();
-        return texture;
-    }
-
     /// <summary>GUISelectLevel: the level's best stars, its title and objective, continue and close.</summary>
     public static GameObject SelectLevel() => Engine.CreatePrefab("GUISelectLevel", go =>
     {

@@ -359,12 +359,4 @@ public static class MultiplayerScreens
         rect.anchoredPosition = position;
         rect.sizeDelta = size;
     }
-
-    static GameObject Inactive(GameObject go)
-    {
-        go.SetActive(false);
-        return go;
-    }
-
-    static Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
 }

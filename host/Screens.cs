@@ -199,6 +199,25 @@ public static class Screens
         return animation;
     }
 
+    /// <summary>A texture of width × height pixels of one colour.</summary>
+    public static Texture2D Texture(int width, int height, Color color)
+    {
+        var texture = new Texture2D(width, height);
+        texture.SetPixels(Enumerable.Repeat(color, width * height).ToArray());
+        texture.Apply();
+        return texture;
+    }
+
+    /// <summary>The object, made inactive (as the prefab holds it until the code shows it).</summary>
+    public static GameObject Inactive(GameObject go)
+    {
+        go.SetActive(false);
+        return go;
+    }
+
+    /// <summary>A uGUI Text child of that name.</summary>
+    public static Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
+
     /// <summary>A text with its language component (the id is set by the screen).</summary>
     public static Language.Components.StringTMSettings Label(GameObject parent, string name)
     {

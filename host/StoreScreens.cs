@@ -494,9 +494,9 @@ public static class StoreScreens
             rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, TicketSize);
             area.AddComponent<Image>();
             var brush = area.AddComponent<UIBrush>();
-            Engine.SetField(brush, "m_texturePaint", Filled(TicketSize, Color.white));
+            Engine.SetField(brush, "m_texturePaint", Texture(TicketSize, TicketSize, Color.white));
             Engine.SetField(brush, "m_shaderBrush", Shader.Find("UI/ScratchMask"));
-            Engine.SetField(brush, "m_textureBrush", Filled(BrushSize, new Color(0f, 0f, 0f, 0f)));
+            Engine.SetField(brush, "m_textureBrush", Texture(BrushSize, BrushSize, new Color(0f, 0f, 0f, 0f)));
             Engine.SetField(brush, "m_nameCameraRender", "GUI Camera");
             Engine.SetField(brush, "m_brushSize", 1f);
             Engine.SetField(ticket, "m_brushTicket", brush);
@@ -601,15 +601,6 @@ public static class StoreScreens
         });
     }
 
-    /// <summary>A texture of size × size pixels of one colour.</summary>
-    static Texture2D Filled(int size, Color color)
-    {
-        var texture = new Texture2D(size, size);
-        texture.SetPixels(Enumerable.Repeat(color, size * size).ToArray());
-        texture.Apply();
-        return texture;
-    }
-
     // ---------------------------------------------------------------- parts
 
     /// <summary>A horizontal snap carousel (ScrollRect with its viewport and content); its pages are the content's children.</summary>
@@ -629,22 +620,5 @@ public static class StoreScreens
         var viewport = Child(go, "Viewport");
         scroll.content = (RectTransform)Child(viewport, "Content").transform;
         return scroll;
-    }
-
-    internal static GameObject Inactive(GameObject go)
-    {
-        go.SetActive(false);
-        return go;
-    }
-
-    internal static Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<Text>();
-
-    /// <summary>An Animation with clips of those names (half a second each).</summary>
-    internal static Animation Animation(GameObject go, params string[] clips)
-    {
-        var animation = go.AddComponent<Animation>();
-        foreach (var name in clips) animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
-        if (clips.Length > 0) animation.clip = animation.GetClip(clips[0]);
-        return animation;
     }
 }

@@ -259,10 +259,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>After Update: null, WaitForSeconds, custom instructions, finished async operations.</summary>
+        /// <summary>A new frame: what waits for the update phase from now on resumes in the next frame's, as in Unity.</summary>
+        public static void BeginFrame() => s_updatePhase++;
+
+        /// <summary>After Update: null, WaitForSeconds, custom instructions, finished async operations (of earlier frames).</summary>
         public static void RunUpdatePhase()
         {
-            s_updatePhase++;
             foreach (var co in s_running.ToArray())
             {
                 if (co.m_done || co.m_stamp >= s_updatePhase) continue;

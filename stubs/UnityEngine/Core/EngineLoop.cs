@@ -158,6 +158,7 @@ namespace UnityEngine
             try
             {
                 Time.BeginFrame(dt);
+                CoroutineScheduler.BeginFrame();
                 RunStarts();
                 int maxSteps = (int)Math.Ceiling(Time.maximumDeltaTime / Time.fixedDeltaTime) + 1;
                 for (int i = 0; i < maxSteps && Time.BeginFixedStep(); i++)

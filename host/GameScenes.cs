@@ -15,7 +15,13 @@ public static class GameScenes
 
     /// <summary>The power-up pickups the spawn points lay (PrefabManager's power-ups).</summary>
     public static readonly PowerUpType[] PowerUps =
-        { PowerUpType.Magnet, PowerUpType.Boots, PowerUpType.Jetpack, PowerUpType.CoinMultiplier, PowerUpType.DistanceMultiplier };
+    {
+        PowerUpType.Magnet, PowerUpType.Boots, PowerUpType.Jetpack, PowerUpType.CoinMultiplier, PowerUpType.DistanceMultiplier,
+        PowerUpType.PowerPunch, PowerUpType.SuperBoard,
+    };
+
+    /// <summary>The lane and distance of a module's power-up spawn point (the right lane, 80 m into the street).</summary>
+    public static readonly Vector3 PowerUpPoint = new Vector3(LaneDistance, 0f, 80f);
 
     /// <summary>
     /// Registers the game scenes of the endless (build index 5) and missions (6) modes and what a run loads through
@@ -25,10 +31,12 @@ public static class GameScenes
     {
         RegisterEffects();
         var street = StreetPrefab();
-        // The default spawn script lays two streets with a barrier after five coins, then one with the skate park spring.
+        // The default spawn script lays, in turn, a street with a barrier in the middle lane after five coins, one with a
+        // balance beam and one with the skate park spring in the left lane, the barrier again and one with a spring in the
+        // right lane; each street has its power-up spawn point in the right lane.
         var barrier = ObstacleModulePrefab("Barrier", 0, 40f, 5);
         Engine.RegisterResource("SpawnScripts/Default/Barriers", SpawnScriptPrefab("Barriers", new[] { street },
-            new[] { barrier, barrier, SkateParkSpringModule() }));
+            new[] { barrier, BalanceModule(), SkateParkSpringModule(), barrier, SpringModule() }));
         var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new[] { BasicTutorialPoints() }));
         var powerUps = PowerUps.Select(PowerUpPrefab).ToList();
         Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps));
@@ -51,6 +59,7 @@ public static class GameScenes
         Engine.SetField(coins, "premiumCoinPrefab", CoinPrefab(true));
         new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();
         new GameObject("GlobalPool").AddComponent<GlobalPool>();
+        Engine.SetField(new GameObject("CrashEffect").AddComponent<CrashEffect>(), "particlesList", new List<ParticleSystem>());
         var rules = new GameObject("GameRules");
         SetRulesFields(rules.AddComponent<T>(), prefabs, spawner);
         rules.AddComponent<GameStarter>();
@@ -122,20 +131,20 @@ public static class GameScenes
     // ------------------------------------------------------------------ streets, modules, spawn scripts
 
     /// <summary>A straight street: its curve along +z, a floor collider the width of the three lanes.</summary>
-    public static StreetController StreetPrefab(string id = "Street") => Engine.CreatePrefab(id, go =>
+    public static StreetController StreetPrefab(string id = "Street", float length = StreetLength) => Engine.CreatePrefab(id, go =>
     {
         var street = go.AddComponent<StreetController>();
         Engine.SetField(street, "m_streetId", id);
-        Engine.SetField(street, "m_streetLength", StreetLength);
+        Engine.SetField(street, "m_streetLength", length);
         Engine.SetField(street, "m_laneDistance", LaneDistance);
         var curve = go.AddComponent<BezierCurve>();
-        curve.points = new[] { Vector3.zero, new Vector3(0, 0, StreetLength / 3), new Vector3(0, 0, StreetLength * 2 / 3), new Vector3(0, 0, StreetLength) };
+        curve.points = new[] { Vector3.zero, new Vector3(0, 0, length / 3), new Vector3(0, 0, length * 2 / 3), new Vector3(0, 0, length) };
         Engine.SetField(street, "m_pathCurve", curve);
         var floor = Child(go, "Floor");
         floor.layer = LayerMask.NameToLayer("Floor");
         var box = floor.AddComponent<BoxCollider>();
-        box.size = new Vector3(LaneDistance * 3, 1f, StreetLength);
-        box.center = new Vector3(0, -0.5f, StreetLength / 2);
+        box.size = new Vector3(LaneDistance * 3, 1f, length);
+        box.center = new Vector3(0, -0.5f, length / 2);
     }).GetComponent<StreetController>();
 
     /// <summary>An obstacle module with one obstacle (a box on the obstacle layer) at the lane and distance given, and a line of coins before it.</summary>
@@ -159,6 +168,39 @@ public static class GameScenes
             Engine.SetField(spawner, "m_spawnOnStart", true);
             Engine.SetField(spawner, "m_pathPositions", new List<CoinPathNode> { new CoinPathNode { distance = coins * 2f, lanePos = 0f, startHeight = 1f, endHeight = 1f } });
         }
+        AddPowerUpPoint(go);
+    }).GetComponent<ObstacleModule>();
+
+    /// <summary>A module's power-up spawn point: every power-up of the run's prefab list, equally likely.</summary>
+    static void AddPowerUpPoint(GameObject module)
+    {
+        var point = Child(module, "PowerUpSpawnPoint");
+        Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", PowerUpPoint);
+        var probability = new PowerUpProbability();
+        foreach (var type in PowerUps) probability.probabitySetting.Add(new PowerUpProbability.PowerUpSetting { powerUpType = type, active = true });
+        Engine.SetField(point.AddComponent<PowerUpSpawnPoint>(), "m_PowerUpProbability", probability);
+    }
+
+    /// <summary>A module with a balance beam in the left lane, from 45 to 75 m into the street.</summary>
+    static ObstacleModule BalanceModule() => Engine.CreatePrefab("BalanceBeam", go =>
+    {
+        Engine.SetField(go.AddComponent<ObstacleModule>(), "m_obstacleModuleId", "BalanceBeam");
+        var beam = Child(go, "BalanceSection");
+        Engine.SetField(beam.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(-LaneDistance, 0f, 60f));
+        AddBalanceSection(beam);
+        AddPowerUpPoint(go);
+    }).GetComponent<ObstacleModule>();
+
+    /// <summary>A module with a spring in the right lane 100 m into the street (it throws the runner forward, high up).</summary>
+    static ObstacleModule SpringModule() => Engine.CreatePrefab("Spring", go =>
+    {
+        Engine.SetField(go.AddComponent<ObstacleModule>(), "m_obstacleModuleId", "Spring");
+        var spring = Child(go, "Spring");
+        Engine.SetField(spring.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(LaneDistance, 0f, 100f));
+        spring.AddComponent<BoxCollider>().isTrigger = true;
+        spring.AddComponent<Collectable>().collectableEventId = BusEvent.CollectableEvents.Spring;
+        spring.AddComponent<Spring>();
+        AddPowerUpPoint(go);
     }).GetComponent<ObstacleModule>();
 
     /// <summary>A spawn script laying the streets and obstacle modules given, in order.</summary>
@@ -191,14 +233,15 @@ public static class GameScenes
         }
     }).GetComponent<ObstacleModule>();
 
-    /// <summary>A balance section of a street: its trigger (BalanceStart) and the balance input it hands the runner.</summary>
-    public static BalanceStart BalanceSectionPrefab() => Engine.CreatePrefab("BalanceSection", go =>
+    /// <summary>A balance section of a street: its trigger (BalanceStart, a lane wide, 30 m long) and the balance input it hands the runner.</summary>
+    static void AddBalanceSection(GameObject go)
     {
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.size = new Vector3(LaneDistance, 2f, 30f);
+        box.center = Vector3.up;
         go.AddComponent<BalanceStart>().balanceInput = Engine.CreatePrefab("BalanceInput", i => i.AddComponent<CharacterBalanceInput>());
-    }).GetComponent<BalanceStart>();
+    }
 
     // ------------------------------------------------------------------ coins, pickups, effects
 
@@ -220,7 +263,8 @@ public static class GameScenes
 
     /// <summary>
     /// A power-up pickup (trigger collider, its PowerUp type, the collectable that broadcasts its event): jetpack,
-    /// magnet and boots carry the attachment the character wears; the coin and distance multipliers carry their factor (2).
+    /// magnet and boots carry the attachment the character wears; the coin and distance multipliers carry their factor (2);
+    /// the boomerang (PowerPunch) carries its projectile.
     /// </summary>
     public static PowerUp PowerUpPrefab(PowerUpType type) => Engine.CreatePrefab(type.ToString(), go =>
     {
@@ -237,6 +281,13 @@ public static class GameScenes
             collectable = go.AddComponent<Collectable>();
             Engine.SetField(go.AddComponent<DistanceMultiplier>(), "m_multiplierValue", 2f);
         }
+        else if (type == PowerUpType.PowerPunch)
+        {
+            var punch = go.AddComponent<NonAttachableCollectable>();
+            punch.Prefab = BoomerangPrefab();
+            collectable = punch;
+        }
+        else if (type == PowerUpType.SuperBoard) collectable = go.AddComponent<Collectable>();
         else
         {
             var attachable = go.AddComponent<AttachableCollectable>();
@@ -256,9 +307,36 @@ public static class GameScenes
             case PowerUpType.Magnet: return BusEvent.CollectableEvents.Magnet;
             case PowerUpType.Boots: return BusEvent.CollectableEvents.Boots;
             case PowerUpType.DistanceMultiplier: return BusEvent.CollectableEvents.DistanceMultiplier;
+            case PowerUpType.PowerPunch: return BusEvent.CollectableEvents.PowerPunch;
+            case PowerUpType.SuperBoard: return BusEvent.CollectableEvents.SuperBoard;
             default: return BusEvent.CollectableEvents.CoinMultiplier;
         }
     }
+
+    /// <summary>
+    /// The boomerang's projectile: a body that flies at twice the runner's speed, 3 m up (no gravity), spinning, with a
+    /// trigger reaching down to the street; its hit sound and the coins it leaves where it breaks an obstacle.
+    /// </summary>
+    static GameObject BoomerangPrefab() => Engine.CreatePrefab("Boomerang", go =>
+    {
+        go.AddComponent<Rigidbody>().useGravity = false;
+        var trigger = go.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        trigger.size = new Vector3(2f, 6f, 1f);
+        var movement = go.AddComponent<BoomerangMovement>();
+        Engine.SetField(movement, "m_velocity", 2f);
+        Engine.SetField(movement, "m_rotateFactor", new Vector3(0f, 360f, 0f));
+        Engine.SetField(movement, "m_boomerangObject", Child(go, "Model"));
+        Engine.SetField(movement, "m_audioSourceHitObtacles", Child(go, "SoundHitObstacles").AddComponent<AudioSource>());
+        Engine.SetField(movement, "coinSpawner", Engine.CreatePrefab("BoomerangCoins", c =>
+        {
+            c.AddComponent<ObstacleController>();
+            var coins = c.AddComponent<CoinSpawnerFlatBoomerang>();
+            Engine.SetField(coins, "m_spawnOnStart", true);
+            Engine.SetField(coins, "m_spawnTime", 0.1f);
+            Engine.SetField(coins, "m_pathPositions", new List<CoinPathNode> { new CoinPathNode { distance = 10f, startHeight = 1f, endHeight = 1f } });
+        }).GetComponent<CoinSpawnerFlatBoomerang>());
+    });
 
     /// <summary>The effect prefabs a run loads from Resources ("Effects/…") and the skate park's particles ("ParticlesSystem/…").</summary>
     static void RegisterEffects()
@@ -276,13 +354,14 @@ public static class GameScenes
 
     // ------------------------------------------------------------------ the skate park bonus
 
-    /// <summary>An obstacle module holding the skate park spring 60 m into its street, in the centre lane.</summary>
+    /// <summary>An obstacle module holding the skate park spring 60 m into its street, in the left lane.</summary>
     static ObstacleModule SkateParkSpringModule() => Engine.CreatePrefab("SkateParkSpring", go =>
     {
         Engine.SetField(go.AddComponent<ObstacleModule>(), "m_obstacleModuleId", "SkateParkSpring");
         var spring = Child(go, "BonusSpring");
-        Engine.SetField(spring.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 60f));
+        Engine.SetField(spring.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(-LaneDistance, 0f, 60f));
         AddSkateParkSpring(spring);
+        AddPowerUpPoint(go);
     }).GetComponent<ObstacleModule>();
 
     /// <summary>The skate park spring on its own (the debug overlay drops one ahead of the runner).</summary>
@@ -302,7 +381,7 @@ public static class GameScenes
     /// </summary>
     static SkateParkBonusSetting SkateParkSetting(int chestCoins)
     {
-        var stageStreet = StreetPrefab("SkateParkStreet");
+        var stageStreet = StreetPrefab("SkateParkStreet", SkateParkTutorialStep * 13);
         var finish = Engine.CreatePrefab("FinishLine", go =>
         {
             go.AddComponent<ObstacleModule>();
@@ -367,14 +446,17 @@ public static class GameScenes
         }).GetComponent<SkateParkBonusSetting>();
     }
 
-    /// <summary>The skate park tutorial's street: a point every 8 m for each step, JumpStep1 to Completed.</summary>
+    /// <summary>The distance between two points of the skate park tutorial: a jump at the bonus's speed (about 15 m) lands before the next.</summary>
+    const float SkateParkTutorialStep = 20f;
+
+    /// <summary>The skate park tutorial's street: a point every 20 m for each step, JumpStep1 to Completed.</summary>
     static ObstacleModule SkateParkTutorialPoints() => Engine.CreatePrefab("TutorialPoints", go =>
     {
         go.AddComponent<ObstacleModule>();
         for (var phase = SkateParkTutorialPhase.JumpStep1; phase <= SkateParkTutorialPhase.Completed; phase++)
         {
             var point = Child(go, phase.ToString());
-            Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, 8f * ((int)phase + 1)));
+            Engine.SetField(point.AddComponent<ObstacleController>(), "m_modulePosition", new Vector3(0f, 0f, SkateParkTutorialStep * ((int)phase + 1)));
             Engine.SetField(point.AddComponent<SkateParkTutorialPoint>(), "m_TutorialPhase", phase);
         }
     }).GetComponent<ObstacleModule>();

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Engine.EchoLogToConsole = false;
+        Engine.PhysicsStep = PhysicsSteps.Step;
+        PhysicsSteps.Reset();
         CleanStart(false);
     }
 

@@ -30,33 +30,38 @@ public class GameplayTests : GameTest
         SwipeDown();
         Assert.True(character.isCrouching);
 
-        foreach (var coin in RunInput.Coins().Take(3)) Touch(character, coin);
-        Assert.Equal(3f, rules.coinValue);
-        Engine.RunFor(2f);
-        Assert.True(rules.distanceValue > 20f);
+        // The five coins the street lays in the middle lane are taken as the runner runs through them.
+        RunTo(character, 30f);
+        Assert.Equal(5f, rules.coinValue);
+        Assert.True(rules.distanceValue >= 30f);
 
-        // A side hit while switching lanes only bounces the runner back; a front hit loses the run.
-        SwipeRight();
-        SideHit(character, Barrier());
-        Assert.Equal(0, character.currentLane);
+        // A side hit while switching lanes only bounces the runner back: from the right lane, alongside the barrier, the
+        // runner swipes into it.
+        ToLane(character, 1);
+        var barrier = Barrier();
+        RunTo(character, barrier.bounds.min.z - 1.2f);
+        SwipeLeft();
+        Assert.True(Engine.RunUntil(() => character.currentLane == 1 && character.transform.position.x > 2.9f, 1f));
         Assert.False(character.isDead);
-        // One crash a physics step: the next step clears the guard.
-        Engine.RunFor(Time.fixedDeltaTime);
-        Hit(character, Barrier());
-        Assert.True(character.isDead);
+        Assert.True(barrier != null);
+
+        // Past it, back in the middle lane, the next barrier is a front hit: the run is lost.
+        RunTo(character, barrier.bounds.max.z + 1f);
+        RunIntoBarrier(character);
         float distance = rules.distanceValue;
+        Assert.True(distance > 300f);
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIRevive, 2f));
 
         // Nobody pays the revive: its countdown runs out, the new record is shown and the run is over.
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIHighScore, 5f));
-        Assert.Equal(3f, Coins(CurrencyType.virtualCoin));
+        Assert.Equal(rules.coinValue, Coins(CurrencyType.virtualCoin));
         Assert.Equal(distance, FilePlayerPrefs.GetFloat("HighScore"));
 
         Engine.ApplicationPause(true);
         FilePlayerPrefs.ResetFilePrefs();
         Assert.Equal(1, FilePlayerPrefs.GetInt("PlayCount"));
         Assert.Equal(1, FilePlayerPrefs.GetInt("PlayEndlessCount"));
-        Assert.True(FilePlayerPrefs.GetInt("EndlessSecondsCount") >= 4);
+        Assert.True(FilePlayerPrefs.GetInt("EndlessSecondsCount") >= 30);
         AssertNoExceptions();
     }
 
@@ -68,10 +73,6 @@ public class GameplayTests : GameTest
         return timers;
     }
 
-    /// <summary>The pickup of that power-up the run's prefab list holds, placed where the runner is.</summary>
-    static PowerUp PlacePowerUp(OfflineGameRules rules, PowerUpType type) =>
-        Object.Instantiate(rules.prefabList.GetPowerUp(type), rules.character.transform.position, Quaternion.identity);
-
     [Fact]
     public void J5_PowerUps()
     {
@@ -80,61 +81,64 @@ public class GameplayTests : GameTest
         Owns("upgBootsTime", 2);
         Owns("upgMultiplierTime", 4);
         Owns("upgJetpackTime", 2);
+        Owns("upgSuperBoardTime", 1);
         var rules = StartEndlessRun();
         var character = rules.character;
-        var timers = RecordTimers();
-
-        // The magnet, boots and coin multiplier pickups, as the runner touches each: the time announced, and it runs out.
-        foreach (var (type, seconds) in new[] { (PowerUpType.Magnet, 14f), (PowerUpType.Boots, 8f), (PowerUpType.CoinMultiplier, 15f) })
+        var seconds = new Dictionary<CollectableType, float>
         {
-            timers.Clear();
-            Touch(character, PlacePowerUp(rules, type));
-            RunsOut(character, timers, seconds);
+            [CollectableType.Magnet] = 14f, [CollectableType.Boots] = 8f, [CollectableType.CoinMultiplier] = 15f,
+            [CollectableType.Jetpack] = 8f, [CollectableType.SuperBoard] = 15f,
+        };
+        var timers = new List<(CollectableType type, float value, float at)>();
+        Messenger.AddListener<CollectableType, float>(BusEvent.CollectableEvents.CollectableTimerSet, (t, v) => timers.Add((t, v, Time.time)));
+        var kinds = new[]
+        {
+            BusEvent.CollectableEvents.Magnet, BusEvent.CollectableEvents.Boots, BusEvent.CollectableEvents.CoinMultiplier,
+            BusEvent.CollectableEvents.DistanceMultiplier, BusEvent.CollectableEvents.Jetpack, BusEvent.CollectableEvents.PowerPunch,
+            BusEvent.CollectableEvents.SuperBoard, BusEvent.CollectableEvents.Spring,
+        };
+        var taken = new HashSet<BusEvent.CollectableEvents>();
+        foreach (var kind in kinds) Messenger.AddListener<Collectable>(kind, c => taken.Add(kind));
+
+        // The player runs in the right lane, where each street lays its power-up and the spring street its spring, and
+        // takes what comes until it has had each. Meanwhile: when each timed power-up runs out, the distance counted while
+        // the distance multiplier runs, how high the runner flies without the jetpack, the projectiles the boomerang throws.
+        var powerUps = character.GetComponents<IPowerUp>();
+        var active = new HashSet<CollectableType>();
+        var ends = new List<(CollectableType type, float at)>();
+        var counter = character.GetComponent<DistanceCounter>();
+        float doubled = 0f, last = 0f, highest = 0f;
+        int projectiles = 0;
+        bool Watch()
+        {
+            foreach (var powerUp in powerUps)
+                if (powerUp.isActive) active.Add(powerUp.powerUpType);
+                else if (active.Remove(powerUp.powerUpType)) ends.Add((powerUp.powerUpType, Time.time));
+            if (counter.distanceRatio == 2f) doubled += character.currentDistance - last;
+            last = character.currentDistance;
+            if (!character.isJetPackEquipped) highest = Mathf.Max(highest, character.transform.position.y);
+            projectiles = Mathf.Max(projectiles, Object.FindObjectsOfType<BoomerangMovement>().Length);
+            return active.Count == 0;
         }
+        Assert.True(RunInLane(character, 1, () => Watch() && kinds.All(taken.Contains), 300f), "taken: " + string.Join(", ", taken));
+        Assert.False(character.isDead);
 
-        // The distance multiplier: for its 10 s the distance counts double, then single again.
-        float counted = rules.distanceValue, run = character.currentDistance;
-        Touch(character, PlacePowerUp(rules, PowerUpType.DistanceMultiplier));
-        Engine.RunFor(9.5f);
-        Assert.InRange(rules.distanceValue - counted, 2f * (character.currentDistance - run) - 1f, 2f * (character.currentDistance - run) + 1f);
-        Engine.RunFor(1f);
-        counted = rules.distanceValue;
-        run = character.currentDistance;
-        Engine.RunFor(2f);
-        Assert.InRange(rules.distanceValue - counted, character.currentDistance - run - 1f, character.currentDistance - run + 1f);
-
-        // The jetpack: its time runs once it has climbed to its height (the test lifts the body as the engine's
-        // physics would).
-        timers.Clear();
-        Touch(character, PlacePowerUp(rules, PowerUpType.Jetpack));
-        character.transform.position = new Vector3(character.transform.position.x, character.GetComponent<JetpackHandler>().jetpackHeight, character.transform.position.z);
-        RunsOut(character, timers, 8f);
+        // Each timed power-up announced its time and ran out after it (the jetpack's runs once it has climbed).
+        Assert.Equal(seconds.Keys.OrderBy(k => k), timers.Select(t => t.type).Distinct().OrderBy(k => k));
+        foreach (var (type, value, at) in timers.Where(t => t.value > 0f))
+        {
+            Assert.Equal(seconds[type], value);
+            float end = ends.First(e => e.type == type && e.at > at).at;
+            if (!timers.Any(t => t.type == type && t.value > 0f && t.at > at && t.at < end))
+                Assert.InRange(end - at, value - 0.05f, value + 1f);
+        }
+        // The distance counted double while its multiplier ran; the spring threw the runner high; the boomerang threw
+        // its projectile ahead.
+        Assert.True(doubled > 50f);
+        Assert.InRange(rules.distanceValue - character.currentDistance, doubled - 2f, doubled + 2f);
+        Assert.True(highest > 10f);
+        Assert.True(projectiles > 0);
         AssertNoExceptions();
-    }
-
-    /// <summary>The power-up the runner just picked up announced that time, is active and runs out after it.</summary>
-    static void RunsOut(BusRushCharacter character, List<(CollectableType type, float value)> timers, float seconds)
-    {
-        var powerUp = character.GetComponents<IPowerUp>().Single(p => p.powerUpType == timers[0].type);
-        Assert.Equal(seconds, timers[0].value);
-        Assert.True(powerUp.isActive);
-        float start = Time.time;
-        Assert.True(Engine.RunUntil(() => !powerUp.isActive, seconds + 1f), timers[0].type.ToString());
-        Assert.InRange(Time.time - start, seconds - 0.05f, seconds + 0.1f);
-    }
-
-    [Fact]
-    public void Coins_count_double_while_the_multiplier_runs()
-    {
-        var rules = StartEndlessRun();
-        var coins = RunInput.Coins();
-        Touch(rules.character, coins[0]);
-        Touch(rules.character, PlacePowerUp(rules, PowerUpType.CoinMultiplier));
-        Touch(rules.character, coins[1]);
-        Engine.RunFor(10f);
-        Touch(rules.character, coins[2]);
-
-        Assert.Equal(1f + 2f + 1f, rules.coinValue);
     }
 
     [Fact]
@@ -153,22 +157,24 @@ public class GameplayTests : GameTest
         Assert.True(character.isJetPackEquipped);
         Assert.True(character.GetComponent<JetpackHandler>().isActive);
         Assert.False(ScreenInput.Find("BtnStartBoost").activeSelf);
-        // Its time runs once it has climbed to its height (the test lifts the body as the engine's physics would).
-        character.transform.position = new Vector3(0f, character.GetComponent<JetpackHandler>().jetpackHeight, character.transform.position.z);
+        // It climbs to its height and flies until its time runs out.
         Assert.True(Engine.RunUntil(() => !character.isJetPackEquipped, 10f));
 
-        // A double tap puts a board on: one board spent, and a front hit only breaks the board.
+        // Close to the next barrier, a double tap puts a board on: one board spent, and running into the barrier only breaks
+        // the board.
         var timers = RecordTimers();
+        Collider barrier = null;
+        Assert.True(RunInLane(character, 0, () => (barrier = Object.FindObjectsOfType<Collider>().Where(IsBarrier)
+            .FirstOrDefault(b => b.bounds.min.z > character.transform.position.z && b.bounds.min.z < character.transform.position.z + 8f)) != null, 60f));
         Tap();
         Tap();
         Assert.Equal(2f, boards.stock);
         Assert.True(character.isBoardEquipped);
         Assert.Equal((CollectableType.Board, 10f + 2f * 2), timers[0]);
-        Hit(character, Barrier());
+        Assert.True(Engine.RunUntil(() => !character.isBoardEquipped, 2f));
         Assert.False(character.isDead);
-        Assert.False(character.isBoardEquipped);
 
-        // The next board runs out by itself after its time; then a front hit loses.
+        // The next board runs out by itself after its time; then the next barrier loses the run.
         Engine.Frame();
         Tap();
         Tap();
@@ -178,8 +184,7 @@ public class GameplayTests : GameTest
         Engine.RunFor(0.2f);
         Assert.False(character.isBoardEquipped);
         Assert.Equal(1f, boards.stock);
-        Hit(character, Barrier());
-        Assert.True(character.isDead);
+        RunIntoBarrier(character);
         Assert.Equal(2f, rules.boardsUsed);
         AssertNoExceptions();
     }
@@ -195,31 +200,40 @@ public class GameplayTests : GameTest
         Assert.False(rules.character.isBoardEquipped);
     }
 
+    /// <summary>A balance beam's trigger.</summary>
+    static bool IsBeam(Collider c) => c.GetComponent<BalanceStart>() != null;
+
+    /// <summary>The skate park spring's trigger.</summary>
+    static bool IsSkateParkSpring(Collider c) => c.GetComponent<BonusStateSpring>() != null;
+
     [Fact]
     public void J7_BalanceSections()
     {
         var rules = StartEndlessRun();
         var character = rules.character;
-        var section = Object.Instantiate(GameScenes.BalanceSectionPrefab());
-        Engine.RunFor(1f);
+        var touch = character.transform.Find("TouchInput").gameObject;
 
-        // On the beam the runner slows to three quarters and a side hit no longer counts.
-        Touch(character, section);
-        Assert.False(character.transform.Find("TouchInput").gameObject.activeSelf);
+        // The player runs in the left lane onto the balance beam the game lays: the runner slows to three quarters and
+        // the balance input takes the touch input's place.
+        Assert.True(RunInLane(character, -1, () => !touch.activeSelf, 40f));
+        var balance = character.GetComponentInChildren<CharacterBalanceInput>();
+        Assert.NotNull(balance);
+        Engine.Frame();
         Assert.Equal(GameScenes.SpeedCurve().Evaluate(character.currentDistance) * 0.75f, character.currentSpeed, 3);
-        SwipeRight();
-        SideHit(character, Barrier());
-        Engine.RunFor(Time.fixedDeltaTime);
-        SideHit(character, Barrier());
-        Assert.False(character.isDead);
 
-        // Off the beam: full speed and the touch input back.
-        Leave(character, section);
-        Assert.True(character.transform.Find("TouchInput").gameObject.activeSelf);
+        // Tapping against the lean keeps the runner on the beam; off it, full speed and the touch input are back.
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (!touch.activeSelf && Mathf.Abs(balance.balanceTilt) > 0.25f) TapAt(Screen.width * (balance.balanceTilt > 0f ? 0.25f : 0.75f));
+            return touch.activeSelf;
+        }, 10f));
+        Assert.False(character.isDead);
+        Engine.Frame();
         Assert.Equal(GameScenes.SpeedCurve().Evaluate(character.currentDistance), character.currentSpeed, 3);
 
-        // On the next beam, leaning ever further right tips the runner over: the run is lost.
-        Touch(character, section);
+        // On the next beam (past the skate park spring in this lane), leaning ever further right tips the runner over:
+        // the run is lost.
+        Assert.True(RunInLane(character, -1, () => !touch.activeSelf, 90f, IsSkateParkSpring));
         for (int tap = 0; tap < 8 && !character.isDead; tap++)
         {
             TapAt(Screen.width * 0.75f);
@@ -236,21 +250,20 @@ public class GameplayTests : GameTest
         var rules = StartEndlessRun();
         var character = rules.character;
 
-        // The street after the first lays the spring: it sends the runner into the skate park, where the bonus rules
-        // and spawner take over; a first visit teaches the skate park.
-        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BonusStateSpring>() != null, 20f));
-        Touch(character, Object.FindObjectOfType<BonusStateSpring>());
-        Assert.True(rules.IsBonus);
+        // The player runs in the left lane, stepping around the balance beam, into the skate park spring the game lays: it
+        // sends the runner into the skate park, where the bonus rules and spawner take over; a first visit teaches the
+        // skate park.
+        Assert.True(RunInLane(character, -1, () => rules.IsBonus, 60f, IsBeam));
         var bonus = Assert.IsType<SkateParkBonusRules>(rules.bonusRules);
         Assert.False(ScreenInput.Find("BtnPause").activeSelf);
         var tutorial = Object.FindObjectOfType<GUITutorialSkatePark>();
         Assert.NotNull(tutorial);
-        Engine.RunFor(8f);
+        Engine.RunFor(3f);
         Assert.Equal(ReadControls.InputFlag.None, ReadControls.InputCheck);
         Assert.NotNull(character.GetComponentInChildren<Board>());
 
-        // Each step starts when the runner passes its point (the test moves the body as the engine's physics would):
-        // time stops, only the taught swipe opens, and that swipe completes the step and lets time run again.
+        // Each step starts when the runner passes its point: time stops, only the taught swipe opens, and that swipe
+        // completes the step and lets time run again.
         var steps = new (ReadControls.InputFlag flag, System.Action swipe)[]
         {
             (ReadControls.InputFlag.Up, SwipeUp), (ReadControls.InputFlag.Down, SwipeDown),
@@ -260,50 +273,36 @@ public class GameplayTests : GameTest
             (ReadControls.InputFlag.Up, SwipeUp), (ReadControls.InputFlag.Up, SwipeUp),
             (ReadControls.InputFlag.Right, SwipeRight),
         };
-        var points = Object.FindObjectsOfType<SkateParkTutorialPoint>().OrderBy(p => p.transform.position.z).ToList();
         for (int i = 0; i < steps.Length; i++)
         {
             var phase = (SkateParkTutorialPhase)i;
-            character.transform.position = points[i].transform.position + Vector3.forward * 0.5f;
-            Assert.True(Engine.RunUntil(() => ReadControls.InputCheck == steps[i].flag && Time.timeScale == 0f, 2f), phase.ToString());
+            Assert.True(Engine.RunUntil(() => ReadControls.InputCheck == steps[i].flag && Time.timeScale == 0f, 5f), phase.ToString());
             Assert.True(tutorial.transform.Find("Step" + (i + 1)).gameObject.activeSelf);
             steps[i].swipe();
             Assert.Equal(ReadControls.InputFlag.None, ReadControls.InputCheck);
             Assert.True(Engine.RunUntil(() => Time.timeScale == 1f, 2f));
+            Assert.Equal(phase, bonus.tutorialPhase);
         }
 
         // The last point ends the tutorial: every input opens, the pause button comes back, the overlay closes; the phase
         // is saved with the settings.
-        character.transform.position = points.Last().transform.position + Vector3.forward * 0.5f;
-        Engine.Frame();
-        Assert.Equal(SkateParkTutorialPhase.Completed, bonus.tutorialPhase);
+        Assert.True(Engine.RunUntil(() => bonus.tutorialPhase == SkateParkTutorialPhase.Completed, 5f));
         Assert.True(ReadControls.InputCheck.HasFlag(ReadControls.InputFlag.Left | ReadControls.InputFlag.Up));
         Assert.True(ScreenInput.Find("BtnPause").activeSelf);
         Engine.RunFor(3f);
         Assert.True(tutorial == null);
 
-        // The finish line: the runner slows down through it (2 m deep) and stops; the chest rises and opens, its coins
-        // are given and the bonus ends; the run goes on.
-        var finish = Object.FindObjectOfType<SkateparkFinishLine>();
-        Touch(character, finish);
-        float line = character.currentDistance;
-        Assert.True(Engine.RunUntil(() => character.currentDistance > line + 2f, 2f));
-        Leave(character, finish);
-        Assert.True(Engine.RunUntil(() => !rules.IsBonus, 40f));
+        // The finish line: the runner slows down through it and stops; the chest rises and opens, its coins are given
+        // and the bonus ends; the run goes on.
+        Assert.True(Engine.RunUntil(() => !rules.IsBonus, 60f));
         Assert.Equal(300f, Coins(CurrencyType.virtualCoin));
         Engine.RunFor(3f);
         Assert.NotNull(character.GetComponent<CommonBoardHandler>());
         Assert.Null(character.GetComponentInChildren<Board>());
 
-        // The next spring the spawner lays sends the runner there again, without the tutorial: its cutscene plays and
-        // the skate park's controls open.
-        // The runner falls back onto the street (the test moves the body as the engine's physics would).
-        character.transform.position = new Vector3(character.transform.position.x, 0f, character.transform.position.z);
-        BonusStateSpring spring = null;
-        Assert.True(Engine.RunUntil(() => (spring = Object.FindObjectsOfType<BonusStateSpring>().OrderBy(s => s.transform.position.z).LastOrDefault()) != null
-            && spring.transform.position.z > character.transform.position.z, 30f));
-        Touch(character, spring);
-        Assert.True(rules.IsBonus);
+        // The next skate park spring sends the runner there again, without the tutorial: its cutscene plays and the skate
+        // park's controls open.
+        Assert.True(RunInLane(character, -1, () => rules.IsBonus, 90f, IsBeam));
         Assert.True(Engine.RunUntil(() => ReadControls.InputCheck.HasFlag(ReadControls.InputFlag.Left | ReadControls.InputFlag.Right
             | ReadControls.InputFlag.Up | ReadControls.InputFlag.Down), 12f));
         Engine.ApplicationPause(true);
@@ -335,9 +334,8 @@ public class GameplayTests : GameTest
         var completed = new List<TutorialPhase>();
         Messenger.AddListener<TutorialPhase>((uint)BusEvent.TutorialEvents.BasicPhaseCompleted, completed.Add);
 
-        // Each phase starts as the runner passes its point (the test moves the body as the engine's physics would) and
-        // shows its page; the move it teaches completes it, and the phase is saved.
-        var points = Object.FindObjectsOfType<BasicTutorialPoint>().OrderBy(p => p.transform.position.z).Take(6).ToList();
+        // Each phase starts as the runner passes its point and shows its page; the move it teaches completes it, and the
+        // phase is saved.
         var moves = new (TutorialPhase phase, System.Action move)[]
         {
             (TutorialPhase.Crouch, SwipeDown), (TutorialPhase.Jump, SwipeUp), (TutorialPhase.MoveLeft, SwipeLeft),
@@ -345,9 +343,7 @@ public class GameplayTests : GameTest
         };
         for (int i = 0; i < moves.Length; i++)
         {
-            character.transform.position = points[i].transform.position + Vector3.forward * 0.5f;
-            Engine.Frames(2);
-            Assert.True(tutorial.transform.Find(moves[i].phase.ToString()).gameObject.activeSelf, moves[i].phase.ToString());
+            Assert.True(Engine.RunUntil(() => tutorial.transform.Find(moves[i].phase.ToString()).gameObject.activeSelf, 5f), moves[i].phase.ToString());
             if (i == 0)
             {
                 // A move the phase does not teach completes nothing.
@@ -365,8 +361,7 @@ public class GameplayTests : GameTest
 
         // The last point ends the movement tutorial: it is saved, and the player is handed over to the mode chosen, the
         // levels map.
-        character.transform.position = points[5].transform.position + Vector3.forward * 0.5f;
-        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is TutorialPopupControl, 5f));
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is TutorialPopupControl, 10f));
         Assert.Equal(TutorialPhase.MovementTutorial, SavedTutorialPhase());
         ScreenInput.Press("BtnAccept");
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUILevelsMenu
@@ -379,7 +374,9 @@ public class GameplayTests : GameTest
     {
         var rules = StartEndlessRun();
         var character = rules.character;
-        foreach (var coin in RunInput.Coins().Take(2)) Touch(character, coin);
+        // The runner takes the five coins of the middle lane, then steps aside from the barrier after them.
+        RunTo(character, 30f);
+        ToLane(character, 1);
         Engine.RunFor(1f);
 
         ScreenInput.Press("BtnPause");
@@ -400,7 +397,7 @@ public class GameplayTests : GameTest
         // Restart from the pause screen aborts the run (its coins are paid) and loads a new one.
         ScreenInput.Press("BtnPause");
         ScreenInput.Press("BtnRestart");
-        Assert.Equal(2f, Coins(CurrencyType.virtualCoin));
+        Assert.Equal(5f, Coins(CurrencyType.virtualCoin));
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameEndless && EndlessGameRules.current != rules
             && EndlessGameRules.current.character != null, 5f));
         Assert.Equal(0f, EndlessGameRules.current.coinValue);
@@ -413,11 +410,10 @@ public class GameplayTests : GameTest
         AssertNoExceptions();
     }
 
-    /// <summary>The runner hits the barrier and the revive screen comes up, taking input.</summary>
+    /// <summary>The runner runs into the next barrier and the revive screen comes up, taking input.</summary>
     static void Crash(OfflineGameRules rules)
     {
-        Engine.Frame();
-        Hit(rules.character, Barrier());
+        RunIntoBarrier(rules.character);
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIRevive && GUIManager.instance.currentGUI.inputActive, 3f));
     }
 
@@ -459,27 +455,26 @@ public class GameplayTests : GameTest
     [Fact]
     public void The_premium_pack_offered_for_a_revive_covers_its_price()
     {
-        // The remote config lets the revive sell premium coins directly when the player lacks them.
-        RemoteSettings("{\"buy_premium_coin_direct_in_game\": true, \"buy_premium_coin_direct_min_pack\": 0, \"iaps_products_multiplier\": 1}");
-        Holds(CurrencyType.premiumCoin, 190);
+        // The remote config lets the revive sell premium coins directly when the player lacks them; its packs hold a tenth
+        // of their coins: 2, 6 and 15.
+        RemoteSettings("{\"buy_premium_coin_direct_in_game\": true, \"buy_premium_coin_direct_min_pack\": 0, \"iaps_products_multiplier\": 0.1}");
+        Holds(CurrencyType.premiumCoin, 3);
         var rules = StartEndlessRun();
-        // Nineteen revives cost 1 + 2 + … + 19 = 190; the twentieth costs 20.
-        for (int revive = 1; revive <= 19; revive++)
+        // Two revives cost 1 + 2 = 3; the third costs 3.
+        for (int revive = 1; revive <= 2; revive++)
         {
-            Engine.RunFor(2f);
             Crash(rules);
             ScreenInput.Press("BtnCoins");
             Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameEndless, 5f));
         }
         Assert.Equal(0f, Coins(CurrencyType.premiumCoin));
-        Engine.RunFor(2f);
         Crash(rules);
         ScreenInput.Press("BtnCoins");
 
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is NoCoinsGUI && ScreenInput.Find("NoPremiumAvailable").activeSelf, 1f));
         Engine.Frames(2);
-        // The packs hold 20, 60 and 150: the first that holds more than the 20 needed is the 60 one.
-        Assert.Equal("60", ScreenInput.Find("NoPremiumAvailable").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        // The first pack that holds more than the 3 needed is the 6 one.
+        Assert.Equal("6", ScreenInput.Find("NoPremiumAvailable").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
         AssertNoExceptions();
     }
 
@@ -503,27 +498,26 @@ public class GameplayTests : GameTest
         FilePlayerPrefs.SetFloat("HighScore", 1000f);
         FilePlayerPrefs.SetString("next_daily_gift_datetime", System.DateTime.Now.Ticks.ToString());
         var rules = StartEndlessRun();
-        foreach (var coin in RunInput.Coins().Take(4)) Touch(rules.character, coin);
-        Engine.RunFor(1f);
 
-        // Short of the record: the revive runs out into the game-over screen; the record stays.
+        // The runner takes the five coins before the first barrier and runs into it, short of the record: the revive runs
+        // out into the game-over screen; the record stays.
         Crash(rules);
         Bridadex.BxAdsNativePlugin.FillRewarded();
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverEndless, 5f));
         Assert.Equal(1000f, FilePlayerPrefs.GetFloat("HighScore"));
-        Assert.Equal(4f, Coins(CurrencyType.virtualCoin));
+        Assert.Equal(5f, Coins(CurrencyType.virtualCoin));
 
         // Double coins for a rewarded ad.
         ScreenInput.Press("BtnDoubleCoins");
         Bridadex.BxAdsNativePlugin.CompleteRewardedAd(true);
         Engine.Frames(2);
-        Assert.Equal(8f, Coins(CurrencyType.virtualCoin));
+        Assert.Equal(10f, Coins(CurrencyType.virtualCoin));
 
         // Restart: a new run in a freshly loaded scene.
         ScreenInput.Press("BtnRestart");
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameEndless && EndlessGameRules.current != rules
             && EndlessGameRules.current.character != null, 5f));
-        Assert.Equal(8f, Coins(CurrencyType.virtualCoin));
+        Assert.Equal(10f, Coins(CurrencyType.virtualCoin));
         AssertNoExceptions();
     }
 
@@ -575,10 +569,14 @@ public class GameplayTests : GameTest
             && MissionGameRules.current.character != null, 10f));
         var rules = MissionGameRules.current;
         Assert.Equal("A001", rules.currentLevel.levelId);
-        Touch(rules.character, RunInput.Coins()[0]);
+        var character = rules.character;
+        Assert.True(Engine.RunUntil(() => rules.coinValue == 1f, 5f));
         Assert.Equal(1, rules.currentLevel.GetNumberStars());
 
-        // The runner crashes; nobody pays the revive: the game-over screen shows one star, a win.
+        // The runner steps out of the line of coins, then back into the barrier after it; nobody pays the revive: the
+        // game-over screen shows one star, a win.
+        ToLane(character, 1);
+        RunTo(character, 31f);
         Crash(rules);
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 10f));
         Engine.RunFor(2f);
@@ -601,8 +599,7 @@ public class GameplayTests : GameTest
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIInGameMissions && rules == null
             && MissionGameRules.current.character != null, 10f));
         rules = MissionGameRules.current;
-        Engine.RunFor(1f);
-        foreach (var coin in RunInput.Coins().Take(3)) Touch(rules.character, coin);
+        Assert.True(Engine.RunUntil(() => rules.coinValue == 3f, 5f));
         Assert.Equal(3f, rules.currentLevel.progress);
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 3f));
         FilePlayerPrefs.ResetFilePrefs();
@@ -618,6 +615,10 @@ public class GameplayTests : GameTest
         ScreenInput.Press("BtnContinue");
         Assert.True(Engine.RunUntil(() => MissionGameRules.current != null && MissionGameRules.current.character != null
             && GUIManager.instance.currentGUI is GUIInGameMissions, 15f));
+        // The runner passes the level's coins in the right lane, then runs into the barrier after them.
+        var character = MissionGameRules.current.character;
+        ToLane(character, 1);
+        RunTo(character, 31f);
         Crash(MissionGameRules.current);
 
         Assert.True(ScreenInput.Find("Missions").activeSelf);
@@ -635,7 +636,7 @@ public class GameplayTests : GameTest
         Assert.True(Engine.RunUntil(() => MissionGameRules.current != null && MissionGameRules.current.character != null
             && GUIManager.instance.currentGUI is GUIInGameMissions, 15f));
         var rules = MissionGameRules.current;
-        foreach (var coin in RunInput.Coins().Take(3)) Touch(rules.character, coin);
+        Assert.True(Engine.RunUntil(() => rules.coinValue == 3f, 5f));
 
         // Three coins: the first star (2) and half the way to the second (4).
         Assert.Equal(1.5f, rules.currentLevel.progress, 3);

@@ -48,7 +48,7 @@ public class MultiplayerTests : GameTest
     /// <summary>Runs frames until the screen is on top and takes input (its show transition ended).</summary>
     static T Open<T>(int id, float maxSeconds = 5f) where T : GUIBase
     {
-        Assert.True(RaceContacts.RunUntil(() => GUIManager.instance.currentGUIId == id && Current.inputActive, maxSeconds), "screen " + id);
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUIId == id && Current.inputActive, maxSeconds), "screen " + id);
         return Assert.IsAssignableFrom<T>(Current);
     }
 
@@ -194,11 +194,10 @@ public class MultiplayerTests : GameTest
     {
         if (loaded != null) SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
         StartToHome();
-        RaceContacts.Reset();
         Press("BtnQuickMatch");
         Assert.True(HomeScenes.RunToScene(Scenes.MultiplayerOffline));
         Open<GUIMultiplayerLobby>(ConstGUI.multiplayerLobby);
-        Assert.True(RaceContacts.RunUntil(() => Local != null && Local.status == NetworkPlayerStatus.Playing, 20f), "race started");
+        Assert.True(Engine.RunUntil(() => Local != null && Local.status == NetworkPlayerStatus.Playing, 20f), "race started");
         Assert.Equal(ConstGUI.ingameMultiplayer, GUIManager.instance.currentGUIId);
     }
 
@@ -210,7 +209,7 @@ public class MultiplayerTests : GameTest
     static PickupHandler Pickups(BusRushCharacter racer) => racer.GetComponent<PickupHandler>();
 
     /// <summary>Runs the race until the player holds a pickup and the in-game pickup button has rolled to it.</summary>
-    static void RunToPickup() => Assert.True(RaceContacts.RunUntil(() => Pickups(Player).actualPickup != null &&
+    static void RunToPickup() => Assert.True(Engine.RunUntil(() => Pickups(Player).actualPickup != null &&
         !ButtonOnTop("BtnPickup").transform.Find("Roll").GetComponent<Animation>().isPlaying, 10f), "pickup button");
 
     /// <summary>The racers the game stuns from now on.</summary>
@@ -246,17 +245,17 @@ public class MultiplayerTests : GameTest
         Assert.Equal(MultiplayerConsumableType.Mine, Pickups(Player).actualPickup.type);
         Press("BtnPickup");
         var banana = Object.FindObjectsOfType<Banana>().Single();
-        RaceContacts.Watch(banana);
-        RaceContacts.RunFor(0.5f);
+        PhysicsSteps.Watch(banana);
+        Engine.RunFor(0.5f);
         Assert.DoesNotContain(Player, stunned);
         // The bots take the boxes of their lanes and their AI uses what they got.
         var bot = Bots.First();
-        Assert.True(RaceContacts.RunUntil(() => Pickups(bot).actualPickup != null, 5f), "bot took a box");
-        Assert.True(RaceContacts.RunUntil(() => Pickups(bot).actualPickup == null, 5f), "bot used its pickup");
+        Assert.True(Engine.RunUntil(() => Pickups(bot).actualPickup != null, 5f), "bot took a box");
+        Assert.True(Engine.RunUntil(() => Pickups(bot).actualPickup == null, 5f), "bot used its pickup");
 
         // The finish line ranks the racers in the order they cross; the race is over once all have.
         var racers = Session.playerList.ToList();
-        Assert.True(RaceContacts.RunUntil(() => racers.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
+        Assert.True(Engine.RunUntil(() => racers.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
         Assert.Equal(new byte[] { 0, 1, 2 }, racers.Select(p => p.playerPosition).OrderBy(p => p));
         Assert.Equal(NetworkGameState.GameOver, Session.networkGameInfo.state);
 
@@ -299,7 +298,7 @@ public class MultiplayerTests : GameTest
         var stunned = Stunned();
         RunToPickup();
         // The rocket is fired with the barriers in its reach.
-        if (type == MultiplayerConsumableType.Bazooka) Assert.True(RaceContacts.RunUntil(() => Player.currentDistance > 100f, 5f));
+        if (type == MultiplayerConsumableType.Bazooka) Assert.True(Engine.RunUntil(() => Player.currentDistance > 100f, 5f));
         var barriers = Object.FindObjectsOfType<ObstacleController>();
         var barrier = barriers.Single(b => Mathf.Abs(b.transform.position.x - Player.transform.position.x) < 1f);
 
@@ -307,10 +306,10 @@ public class MultiplayerTests : GameTest
 
         var shot = Object.FindObjectsOfType<MultiplayerPickup>().Single(p => p.ownerId == Local.id);
         Assert.Equal(type, shot.type);
-        RaceContacts.Watch(shot);
+        PhysicsSteps.Watch(shot);
         if (type == MultiplayerConsumableType.Bazooka)
         {
-            Assert.True(RaceContacts.RunUntil(() => barrier == null, 5f), "rocket hit");
+            Assert.True(Engine.RunUntil(() => barrier == null, 5f), "rocket hit");
             Assert.Equal(barriers.Length - 1, Object.FindObjectsOfType<ObstacleController>().Length);
             Engine.Frame();
             Assert.True(shot == null);
@@ -318,12 +317,12 @@ public class MultiplayerTests : GameTest
         }
         else
         {
-            Assert.True(RaceContacts.RunUntil(() => stunned.Count > 0, 1f), "orb hit");
+            Assert.True(Engine.RunUntil(() => stunned.Count > 0, 1f), "orb hit");
             Assert.All(stunned, racer => Assert.Contains(racer, Bots));
             Assert.All(stunned, racer => Assert.Equal(0f, racer.currentSpeed));
             Assert.NotEmpty(Object.FindObjectsOfType<LightningBolt>());
             // The stun wears off.
-            RaceContacts.RunFor(1.5f);
+            Engine.RunFor(1.5f);
             Assert.All(stunned, racer => Assert.True(racer.currentSpeed > 0f));
         }
         Assert.DoesNotContain(Player, stunned);
@@ -343,7 +342,7 @@ public class MultiplayerTests : GameTest
 
         Assert.InRange(Player.currentSpeed, normal * 1.45f, normal * 1.5f);
         Assert.NotNull(Player.armature.GetComponentInChildren<Board>());
-        Assert.True(RaceContacts.RunUntil(() => Player.GetComponentInChildren<BR.Multiplayer.Pickup.SpeedBoost>() == null, 15f), "boost over");
+        Assert.True(Engine.RunUntil(() => Player.GetComponentInChildren<BR.Multiplayer.Pickup.SpeedBoost>() == null, 15f), "boost over");
         Assert.Equal(normal, Player.currentSpeed, 2);
         Assert.Null(Player.armature.GetComponentInChildren<Board>());
         AssertNoExceptions();
@@ -361,7 +360,7 @@ public class MultiplayerTests : GameTest
         SavedPlayer(0, 0, ThreeOf(bubble ? MultiplayerConsumableType.Bubble : MultiplayerConsumableType.Mine));
         StartRace();
         RunToPickup();
-        Assert.True(RaceContacts.RunUntil(() => Player.currentDistance > 220f, 15f), "near the barriers");
+        Assert.True(Engine.RunUntil(() => Player.currentDistance > 220f, 15f), "near the barriers");
         if (bubble)
         {
             Press("BtnPickup");
@@ -370,14 +369,14 @@ public class MultiplayerTests : GameTest
         float normal = Player.currentSpeed;
         var barrier = Object.FindObjectsOfType<ObstacleController>().Single(o => Mathf.Abs(o.transform.position.x - Player.transform.position.x) < 1f);
 
-        Assert.True(RaceContacts.RunUntil(() => barrier == null, 5f), "barrier hit");
+        Assert.True(Engine.RunUntil(() => barrier == null, 5f), "barrier hit");
 
         Assert.Null(Player.GetComponentInChildren<Bubble>());
         if (bubble) Assert.Equal(normal, Player.currentSpeed, 2);
         else
         {
             Assert.Equal(normal * 0.5f, Player.currentSpeed, 0);
-            RaceContacts.RunFor(1.5f);
+            Engine.RunFor(1.5f);
             Assert.Equal(normal, Player.currentSpeed, 2);
         }
         AssertNoExceptions();

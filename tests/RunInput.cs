@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// A player's input in a run: starting one from the main menu, the touches and swipes, and the contacts the engine's
-/// physics would send (the stand-in has no physics).
+/// A player's input in a run: starting one from the main menu, the touches and swipes, and the lanes a player runs in
+/// (the engine's physics moves the runner and sends what it meets: PhysicsSteps).
 /// </summary>
 public static class RunInput
 {
@@ -73,29 +73,50 @@ public static class RunInput
     /// <summary>A tap at that point of the screen (pressed, then released the next frame).</summary>
     public static void TapAt(float x) => Swipe(new Vector2(x, 500), new Vector2(x, 500));
 
-    /// <summary>The character's collider enters the trigger (a pickup, a coin, a spring, a section).</summary>
-    public static void Touch(BusRushCharacter character, Component trigger) =>
-        trigger.gameObject.SendMessage("OnTriggerEnter", (Collider)character.motor.collider);
+    /// <summary>The runner swipes lane by lane until it runs in that lane (-1 left, 0 middle, 1 right).</summary>
+    public static void ToLane(BusRushCharacter runner, int lane)
+    {
+        while (runner.currentLane != lane)
+        {
+            float from = runner.currentLane;
+            if (lane < from) SwipeLeft();
+            else SwipeRight();
+            Assert.NotEqual(from, runner.currentLane);
+        }
+    }
 
-    /// <summary>The character's collider leaves the trigger.</summary>
-    public static void Leave(BusRushCharacter character, Component trigger) =>
-        trigger.gameObject.SendMessage("OnTriggerExit", (Collider)character.motor.collider);
-
-    /// <summary>The character runs into the collider: the collision the engine sends to the character's object.</summary>
-    public static void Hit(BusRushCharacter character, Collider obstacle) =>
-        character.gameObject.SendMessage("OnCollisionEnter", new Collision(character.motor.collider, obstacle, character.motor.velocity));
+    /// <summary>Runs until the runner is that far along the path.</summary>
+    public static void RunTo(BusRushCharacter runner, float distance, float maxSeconds = 60f) =>
+        Assert.True(Engine.RunUntil(() => runner.currentDistance >= distance, maxSeconds), "the runner did not get to " + distance + " m");
 
     /// <summary>
-    /// The character, switching lanes, runs sideways into the collider: once the body moves sideways (the motor's next
-    /// physics step), the contact that faces against the switch.
+    /// The player runs in the lane given until condition holds (false after maxSeconds), stepping into a lane beside it
+    /// while it passes what it avoids there (the colliders avoid picks, from 1 m behind to 12 m ahead).
     /// </summary>
-    public static void SideHit(BusRushCharacter character, Collider obstacle)
+    public static bool RunInLane(BusRushCharacter runner, int lane, System.Func<bool> condition, float maxSeconds, System.Func<Collider, bool> avoid = null) =>
+        Engine.RunUntil(() =>
+        {
+            if (condition()) return true;
+            int wanted = lane;
+            if (avoid != null && Blocked(runner, lane, avoid))
+                wanted = new[] { 0, -1, 1 }.Where(l => System.Math.Abs(l - lane) == 1).OrderBy(l => Blocked(runner, l, avoid)).First();
+            if (runner.currentLane != wanted) ToLane(runner, wanted);
+            return condition();
+        }, maxSeconds);
+
+    static bool Blocked(BusRushCharacter runner, int lane, System.Func<Collider, bool> avoid)
     {
-        Assert.True(Engine.RunUntil(() => character.motor.velocity.x != 0f, 0.1f), "the runner is not switching lanes");
-        Vector3 side = character.transform.right * -Mathf.Sign(character.motor.velocity.x);
-        var contact = new ContactPoint(character.transform.position - side * 0.5f, side, character.motor.collider, obstacle);
-        character.gameObject.SendMessage("OnCollisionEnter", new Collision(obstacle, character.transform.right * character.motor.velocity.x, contact));
+        float z = runner.transform.position.z;
+        return Object.FindObjectsOfType<Collider>().Any(c => c.enabled && c.gameObject.activeInHierarchy && avoid(c)
+            && Mathf.RoundToInt(c.bounds.center.x / GameScenes.LaneDistance) == lane && c.bounds.max.z > z - 1f && c.bounds.min.z < z + 12f);
     }
+
+    /// <summary>A barrier: a solid collider on the "Obstacle" layer.</summary>
+    public static bool IsBarrier(Collider c) => !c.isTrigger && c.gameObject.layer == LayerMask.NameToLayer("Obstacle");
+
+    /// <summary>The runner runs in the middle lane, where the barriers stand, into the next one: the run is lost.</summary>
+    public static void RunIntoBarrier(BusRushCharacter runner) =>
+        Assert.True(RunInLane(runner, 0, () => runner.isDead, 90f), "no barrier hit");
 
     /// <summary>The nearest obstacle the spawner laid (a solid collider on the "Obstacle" layer).</summary>
     public static Collider Barrier() => Object.FindObjectsOfType<BoxCollider>()

@@ -88,7 +88,7 @@ public static class ServicesInput
 	{
 		Assert.True(Engine.RunUntil(() => rules.character.motor.isGrounded, 1f));
 		Engine.RunFor(1f);
-		RunInput.Hit(rules.character, RunInput.Barrier());
+		RunInput.RunIntoBarrier(rules.character);
 		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is BR.UI.GUIHighScore, 10f), "no record shown");
 		ScreenInput.Press("BtnContinue");
 		return Top<BR.UI.GUIGameOverEndless>(ConstGUI.gameoverEndless);

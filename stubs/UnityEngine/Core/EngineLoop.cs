@@ -167,6 +167,7 @@ namespace UnityEngine
                     {
                         RunStarts();
                         CallAll(b => b.m_fixedUpdate, t => t.FixedUpdate);
+                        Engine.PhysicsStep?.Invoke();
                         CoroutineScheduler.RunFixedPhase();
                     }
                     finally { Time.EndFixedStep(); }

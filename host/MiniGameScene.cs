@@ -11,6 +11,7 @@ using DAO;
 using Language.Components;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using MiniCharacter = BusRush.MiniGame.CharacterController;
 using MiniGameManager = BusRush.MiniGame.GameManager;
@@ -146,10 +147,19 @@ public static class MiniGameScene
             button.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 0.1f);
         }
 
+        // The pad: its idle image and a part for each direction, which a touch (pointer down) turns that way.
         var dpad = Scenes.Child(ui, "HUDDPad");
         var controller = dpad.AddComponent<DPADController>();
-        foreach (var part in new[] { "m_inactiveGo", "m_rightGo", "m_leftGo", "m_upGo", "m_downGo" })
-            Engine.SetField(controller, part, Scenes.Child(dpad, part));
+        Engine.SetField(controller, "m_inactiveGo", Scenes.Child(dpad, "m_inactiveGo"));
+        foreach (var direction in new[] { "Right", "Left", "Up", "Down" })
+        {
+            var part = Scenes.Child(dpad, "m_" + direction.ToLower() + "Go");
+            part.AddComponent<Image>();
+            var press = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+            Engine.AddPersistentListener(press.callback, controller.ActionMove, direction);
+            part.AddComponent<EventTrigger>().triggers.Add(press);
+            Engine.SetField(controller, part.name, part);
+        }
 
         var huds = new GameObject[5];
         huds[Swipe] = swipe;
@@ -264,7 +274,7 @@ public static class MiniGameScene
         Engine.SetField(outfit, "m_characterController", character);
         var mesh = new GameObject("Body");
         mesh.transform.SetParent(pivot.transform, false);
-        mesh.AddComponent<MeshRenderer>();
+        mesh.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
     }).GetComponent<MiniCharacter>();
 
     /// <summary>Resources/DAO/{Head,Chest,Leg,Boots}CustomDataBase: part 000 of each slot (no attachment model here).</summary>

@@ -46,6 +46,16 @@ public static class SnakeDriver
         Engine.ReleaseKey(key);
     }
 
+    /// <summary>The on-screen pad: a touch on its part for that direction, as the event system sends it (pointer down there).</summary>
+    public static void Pad(SnakeDirection direction)
+    {
+        var part = Ui("UIIngame/HUDDPad/m_" + direction.ToString().ToLower() + "Go");
+        var camera = GameObject.Find("GUI Camera").GetComponent<Camera>();
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = camera.WorldToScreenPoint(part.transform.position) };
+        UnityEngine.EventSystems.ExecuteEvents.Execute(part, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+        Engine.Frame();
+    }
+
     /// <summary>Swipe: a finger put down mid-screen, moved 200 px that way (screen up is the board's Up) and lifted.</summary>
     public static void Swipe(SnakeDirection direction)
     {
@@ -94,6 +104,25 @@ public static class SnakeDriver
             Engine.Frame();
         }
         return false;
+    }
+
+    /// <summary>
+    /// Plays on with the pad until condition holds: steers onto the power-up on the board (not a bomb), else the food,
+    /// else the collectable. False once the run is no longer in play, or after maxSeconds.
+    /// </summary>
+    public static bool PlayOn(System.Func<bool> condition, float maxSeconds)
+    {
+        var taken = new HashSet<GameObject>();
+        float end = Time.unscaledTime + maxSeconds;
+        while (!condition())
+        {
+            if (GameStateManager.instance.state != BusRush.MiniGame.GameState.InGame || Time.unscaledTime > end) return false;
+            var power = Consumable();
+            var target = (power != null && power.name != "Bomb(Clone)" && !taken.Contains(power) ? power : null) ?? Food() ?? Collectable()?.gameObject;
+            if (target == null) Engine.Frame();
+            else if (SteerTo(() => condition() ? null : target, Pad) && target == power) taken.Add(power);
+        }
+        return true;
     }
 
     static readonly SnakeDirection[] Directions = { SnakeDirection.Up, SnakeDirection.Down, SnakeDirection.Left, SnakeDirection.Right };

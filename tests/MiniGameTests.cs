@@ -52,26 +52,50 @@ public class MiniGameTests : GameTest
     [Fact]
     public void J32_SnakeMiniGame()
     {
-        var game = PlayFromMenu();
+        var game = PlayFromMenu(seed: 33);
         var inventory = BusInventory.Instance;
         float coins = inventory.GetCurrencyStock(CurrencyType.virtualCoin);
         Assert.True(Ui("UIIngame/HUDDPad").activeSelf);
 
-        // A press back the way it came is refused: on it goes, Down.
-        Dpad(SnakeDirection.Up);
+        // A touch on the pad back the way it came is refused: on it goes, Down.
+        Pad(SnakeDirection.Up);
         Assert.Equal(SnakeDirection.Down, game.nextDirection);
 
-        // It eats the character and grows by it; then picks up the collectable put on the board.
-        Assert.True(SteerTo(Food, Dpad));
+        // Steered by the on-screen pad, it eats the character and grows by it; then picks up the collectable put on the board.
+        Assert.True(SteerTo(Food, Pad));
         Assert.Equal(1, game.points);
         Assert.Equal(4, game.snake.NodeCount);
         Assert.Equal("50", Ui("UIIngame/CoinsText").GetComponent<Text>().text);
         var type = Collectable().collectableType;
         float stock = Stock(type);
-        Assert.True(SteerTo(() => Collectable()?.gameObject, Dpad));
+        Assert.True(SteerTo(() => Collectable()?.gameObject, Pad));
         Engine.Frame();
         Assert.Equal(1, game.collectableGrabbed.Single(c => c.collectableType == type).quantity);
         Assert.Equal("1", Ui("UIIngame/Counter" + type + "/Text").GetComponent<Text>().text);
+
+        // It plays on, taking the power-ups that come, up to the ice (the snake is fast by then): the snake turns ice-blue,
+        // then fades back.
+        GameObject power = null;
+        Assert.True(PlayOn(() => (power = Consumable()) != null && power.name == "Ice(Clone)", 150f));
+        Assert.True(SteerTo(() => power, Pad));
+        var body = game.snake.GetNode(1).characterController.meshRenderer[0];
+        Assert.True(Engine.RunUntil(() => body.material.color.r < 0.5f, 0.5f));
+        Assert.True(PlayOn(() => body.material.color.r > 0.9f, 4f));
+
+        // Then a bomb: the snake runs over it; when it goes off, the nodes next to it are lost.
+        Assert.True(PlayOn(() => (power = Consumable()) != null && power.name == "Bomb(Clone)", 60f));
+        var bomb = Cell(power);
+        Assert.True(SteerTo(() => power, Pad));
+        int nodes = 0, near = 0;
+        Assert.True(PlayOn(() =>
+        {
+            if (power == null) return true;
+            nodes = game.snake.NodeCount;
+            near = game.snake.GetNodes().Count(n => System.Math.Abs(n.position.x - bomb.x) <= 1 && System.Math.Abs(n.position.y - bomb.y) <= 1);
+            return false;
+        }, 6f));
+        Assert.True(near > 0);
+        Assert.Equal(nodes - near, game.snake.NodeCount);
 
         // Pause: both sounds off, the tap control chosen; play goes on after the countdown.
         Click("UIIngame/BtnPause");
@@ -95,7 +119,7 @@ public class MiniGameTests : GameTest
         Assert.True(Engine.RunUntil(() => GameState == State.GameOver, 20f));
         Assert.True(Ui("UIGameOver").activeSelf);
         Assert.Equal(coins + game.coins, inventory.GetCurrencyStock(CurrencyType.virtualCoin));
-        Assert.Equal(stock + 1, Stock(type));
+        Assert.Equal(stock + game.collectableGrabbed.Single(c => c.collectableType == type).quantity, Stock(type));
 
         // Home: the prompt to turn the device back; once it is upright, the Home scene and its main menu, upright.
         Click("UIGameOver/BtnHome");
@@ -154,6 +178,7 @@ public class MiniGameTests : GameTest
         Assert.Equal(turned, game.nextDirection);
         Assert.True(Engine.RunUntil(() => Head != (x, y), 1f));
         Assert.Equal((turned == SnakeDirection.Right ? x + 1 : x - 1, y), Head);
+        AssertNoExceptions();
     }
 
     /// <summary>Two turns inside one step both take effect, one step after the other; a turn back is refused.</summary>
@@ -173,6 +198,7 @@ public class MiniGameTests : GameTest
         Assert.True(Engine.RunUntil(() => Head != (x - 1, y), 1f));
         Assert.Equal((x - 1, y + 1), Head);
         Assert.Equal(SnakeDirection.Up, game.currentDirection);
+        AssertNoExceptions();
     }
 
     /// <summary>Running into an obstacle kills: the snake falls apart, the obstacle stays put and the game is over.</summary>
@@ -188,6 +214,7 @@ public class MiniGameTests : GameTest
         Assert.Equal(0, game.snake.NodeCount);
         Assert.True(Ui("UIGameOver").activeSelf);
         Assert.Equal(RigidbodyConstraints.FreezeAll, obstacle.GetComponent<Rigidbody>().constraints);
+        AssertNoExceptions();
     }
 
     /// <summary>Leaving or restarting from the pause pays the run's coins; one goes to the orientation prompt, the other starts a new run.</summary>
@@ -214,6 +241,7 @@ public class MiniGameTests : GameTest
             Assert.True(Engine.RunUntil(() => GameState == State.InGame, 1f));
             Assert.Equal(0, RunningGame.points);
         }
+        AssertNoExceptions();
     }
 
     /// <summary>The first run is the tutorial: no pause, not even when the app goes to the background; the intro message after the countdown.</summary>
@@ -228,5 +256,6 @@ public class MiniGameTests : GameTest
         Assert.True(Ui("UIMessageWindow").activeSelf);
         Assert.Equal("tutorial_snake_minigame_tutorialMessageIntro_lbl", Ui("UIMessageWindow/Text").GetComponent<StringTMSettings>().stringId);
         Assert.Equal(SnakeDirection.None, game.nextDirection);
+        AssertNoExceptions();
     }
 }

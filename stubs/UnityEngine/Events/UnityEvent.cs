@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction; runtime listeners run for real, and so do
 // persistent (inspector) calls, which a prefab or scene gets through Engine.AddPersistentListener and keeps when cloned
-// (with the event's argument, or a fixed int, bool or object argument as the inspector can give).
+// (with the event's argument, or a fixed int, bool, string or object argument as the inspector can give).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -33,6 +33,7 @@ namespace UnityEngine.Events
             public Object objectArgument;
             public bool hasBoolArgument;
             public bool boolArgument;
+            public string stringArgument;
         }
 
         List<PersistentCall> m_persistentCalls = new List<PersistentCall>();
@@ -49,6 +50,9 @@ namespace UnityEngine.Events
         internal void AddPersistent(Object target, string methodName, bool argument) =>
             m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, hasBoolArgument = true, boolArgument = argument });
 
+        internal void AddPersistent(Object target, string methodName, string argument) =>
+            m_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, stringArgument = argument });
+
         /// <summary>Runs the inspector calls (before the runtime ones, as Unity does); a destroyed target is skipped.</summary>
         internal void InvokePersistent(params object[] args)
         {
@@ -56,7 +60,7 @@ namespace UnityEngine.Events
             {
                 if (!Object.IsAlive(call.target)) continue;
                 var callArgs = call.hasIntArgument ? new object[] { call.intArgument } : call.hasBoolArgument ? new object[] { call.boolArgument }
-                    : call.objectArgument != null ? new object[] { call.objectArgument } : args;
+                    : call.objectArgument != null ? new object[] { call.objectArgument } : call.stringArgument != null ? new object[] { call.stringArgument } : args;
                 var types = Array.ConvertAll(callArgs, a => a?.GetType() ?? typeof(object));
                 var method = GetValidMethodInfo(call.target, call.methodName, types) ?? GetValidMethodInfo(call.target, call.methodName, Type.EmptyTypes);
                 if (method == null) throw new MissingMethodException(call.target.GetType().FullName, call.methodName);

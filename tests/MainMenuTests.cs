@@ -37,6 +37,30 @@ public class MainMenuTests : GameTest
         AssertNoExceptions();
     }
 
+    /// <summary>
+    /// The back key with the exit prompt switched on remotely: the prompt (its yes/no panel without title) opens over the
+    /// menu; its Yes leaves the app (the ads layer's exit handling, then the quit).
+    /// </summary>
+    [Fact]
+    public void J15_ExitPrompt()
+    {
+        RemoteSettings("{\"exitpopup_enable\": true}");
+        StartToMainMenu();
+
+        Engine.PressKey(KeyCode.Escape);
+        Engine.Frame();
+        Engine.ReleaseKey(KeyCode.Escape);
+        Engine.Frame();
+        Assert.Equal(new[] { ConstGUI.mainMenu, ConstGUI.popupGeneric }, Stack());
+        Assert.False(Engine.QuitRequested);
+
+        ScreenInput.Press("BtnYes");
+
+        Assert.True(Engine.RunUntil(() => Engine.QuitRequested, 2f));
+        Assert.Equal("OnApplicationExit", Bridadex.BxAdsNativePlugin.Calls.Last());
+        AssertNoExceptions();
+    }
+
     /// <summary>Before the basic tutorial is done every mode button starts the tutorial run (in the endless scene) for its mode.</summary>
     [Theory]
     [InlineData("BtnModeLevels", GameMode.Mission)]

@@ -466,9 +466,10 @@ public static class StoreScreens
     public const int TicketSize = 40, BrushSize = 16;
 
     /// <summary>
-    /// GUITicketPrizeRandom: the scratch area (UIBrush: the ticket's cover texture, a 16-pixel fully transparent brush),
-    /// the ticket's and the screen's animations, the prizes (BR.Utils.RandomGameObjectGetter: 500 coins, drawn always; a Tron
-    /// board, unique, never drawn), the gift preview rig, the title and description, close and reopen.
+    /// GUITicketPrizeRandom: the scratch area (UIBrush: the ticket's cover texture, a 16-pixel fully transparent brush; fed
+    /// by the drag events of its EventTrigger), the ticket's and the screen's animations, the prizes
+    /// (BR.Utils.RandomGameObjectGetter: 500 coins, drawn always; a Tron board, unique, never drawn), the gift preview rig,
+    /// the title and description, close and reopen.
     /// </summary>
     public static GameObject TicketRandom()
     {
@@ -499,6 +500,9 @@ public static class StoreScreens
             Engine.SetField(brush, "m_textureBrush", Texture(BrushSize, BrushSize, new Color(0f, 0f, 0f, 0f)));
             Engine.SetField(brush, "m_nameCameraRender", "GUI Camera");
             Engine.SetField(brush, "m_brushSize", 1f);
+            var drag = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.Drag };
+            Engine.AddPersistentListener(drag.callback, brush.OnDrag);
+            area.AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(drag);
             Engine.SetField(ticket, "m_brushTicket", brush);
             var prizes = go.AddComponent<BR.Utils.RandomGameObjectGetter>();
             Engine.SetField(prizes, "m_globalChance", 1f);

@@ -129,14 +129,18 @@ public static class ScreenInput
     public static GameObject Find(string name) =>
         GUIManager.instance.currentGUI.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
-    /// <summary>The player scratches the card with a finger: drag events across its middle, as the event system sends them.</summary>
-    public static void Scratch(UIBrush card)
+    /// <summary>
+    /// The player draws a finger over the card (at its local point; its middle if none): the drag the event system sends
+    /// to what is under that screen point of the GUI camera, there while the card's image takes touches (its screen takes input).
+    /// </summary>
+    public static void Scratch(UIBrush card, Vector2? at = null)
     {
         Canvas.ForceUpdateCanvases();
         var camera = GameObject.Find("GUI Camera").GetComponent<Camera>();
         var rect = card.GetComponent<RectTransform>();
-        Vector3 middle = rect.TransformPoint(rect.rect.center);
-        var data = new UnityEngine.EventSystems.PointerEventData(null) { position = camera.WorldToScreenPoint(middle) };
-        UnityEngine.EventSystems.ExecuteEvents.Execute(card.gameObject, data, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+        Vector2 screen = camera.WorldToScreenPoint(rect.TransformPoint(at ?? rect.rect.center));
+        Assert.True(card.GetComponent<Graphic>().raycastTarget && RectTransformUtility.RectangleContainsScreenPoint(rect, screen, camera), "the card takes no touch at " + screen);
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen, dragging = true };
+        Assert.True(UnityEngine.EventSystems.ExecuteEvents.Execute(card.gameObject, data, UnityEngine.EventSystems.ExecuteEvents.dragHandler), "nothing on the card takes a drag");
     }
 }

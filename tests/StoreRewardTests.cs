@@ -116,13 +116,13 @@ public class StoreRewardTests : StoreTest
         var ticket = RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom);
         var brush = ticket.GetComponentInChildren<UIBrush>();
 
-        Scratch(brush, 8, 8);
+        ScreenInput.Scratch(brush, new Vector2(8, 8));
         Engine.Frames(2);
         Assert.Equal(1000, Coins);
         Assert.Equal(1, Tickets);
 
-        Scratch(brush, 24, 8);
-        Scratch(brush, 8, 24);
+        ScreenInput.Scratch(brush, new Vector2(24, 8));
+        ScreenInput.Scratch(brush, new Vector2(8, 24));
         Engine.Frames(2);
         Assert.Equal(1750, Coins);
         Assert.Equal(0, Tickets);
@@ -174,9 +174,9 @@ public class StoreRewardTests : StoreTest
         Press(card, "BtnOpen");
         var brush = RunToScreen<GUITicketPrizeRandom>(ConstGUI.ticketRandom).GetComponentInChildren<UIBrush>();
 
-        Scratch(brush, 8, 8);
-        Scratch(brush, 24, 8);
-        Scratch(brush, 8, 24);
+        ScreenInput.Scratch(brush, new Vector2(8, 8));
+        ScreenInput.Scratch(brush, new Vector2(24, 8));
+        ScreenInput.Scratch(brush, new Vector2(8, 24));
         Engine.Frames(2);
 
         Assert.True(Inventory.GetBoardProduct(BoardType.Tron).IsBought());

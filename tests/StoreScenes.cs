@@ -1,6 +1,6 @@
 // Input helpers of the store, customisation and reward tests (J16–J24): a later launch on saved data that time has
-// moved on (a saved value changed as the passing time would), the presses on the screens' own buttons, the scratch of a
-// ticket, and the accessors the asserts read. Saved stock and coins before the start: RunInput.Owns/Holds.
+// moved on (a saved value changed as the passing time would), the presses on the screens' own buttons, and the
+// accessors the asserts read. Saved stock and coins before the start: RunInput.Owns/Holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,18 +60,6 @@ public static class StoreScenes
         Press(RunToScreen<GUIConsumableStore>(ConstGUI.consumableShop), "BtnBack");
         Assert.True(Program.RunToMainMenu());
         Engine.Frames(3);
-    }
-
-    /// <summary>
-    /// A finger drawn over the ticket's scratch area at its local pixel (x, y): the screen point where the GUI camera
-    /// shows it, sent as the drag the area's event trigger passes to UIBrush.OnDrag.
-    /// </summary>
-    public static void Scratch(UIBrush brush, float x, float y)
-    {
-        // The canvas lays out its root (as a drawn frame has) before the point is read off the screen.
-        RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform)brush.transform, Vector2.zero, brush.camera, out _);
-        var screen = brush.camera.WorldToScreenPoint(brush.transform.TransformPoint(new Vector3(x, y, 0f)));
-        brush.OnDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = screen });
     }
 }
 

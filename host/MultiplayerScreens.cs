@@ -313,11 +313,15 @@ public static class MultiplayerScreens
         Button(go, "BtnShare", screen.ShareScreen);
     });
 
-    /// <summary>The podium: a pivot per place for the racer's character, with its name and flag (hidden until filled).</summary>
-    public static GameObject Podium(FlagDataBase flags) => Engine.CreatePrefab("Podium", go =>
+    /// <summary>
+    /// The podium ("PodiumView", which the multiplayer share screen finds): a pivot per place for the racer's character,
+    /// with its name and flag (hidden until filled), and its camera with the CameraShare that the share renders through.
+    /// </summary>
+    public static GameObject Podium(FlagDataBase flags) => Engine.CreatePrefab("PodiumView", go =>
     {
         var podium = go.AddComponent<PodiumController>();
-        Child(go, "Camera").AddComponent<Camera>();
+        var camera = Child(go, "Camera");
+        Engine.SetField(camera.AddComponent<CameraShare>(), "m_camera", camera.AddComponent<Camera>());
         Engine.SetField(podium, "m_characterPivots", new[] { 0, 1, 2 }.Select(i => Child(go, "Pivot" + i).transform).ToArray());
         Engine.SetField(podium, "m_playerNames", new[] { 0, 1, 2 }.Select(i => Inactive(Child(go, "Name" + i)).AddComponent<Text>()).ToArray());
         Engine.SetField(podium, "m_flagIcon", new[] { 0, 1, 2 }.Select(i => Child(Inactive(Child(go, "Flag" + i)), "Icon").AddComponent<Image>()).ToArray());

@@ -283,6 +283,38 @@ public class MultiplayerTests : GameTest
         AssertNoExceptions();
     }
 
+    /// <summary>
+    /// J38 from a race: the game over's share opens the share screen on the podium (its camera renders to the screen's
+    /// picture); share takes the podium's picture at the camera's next render and shows it in the picture popup, whose
+    /// share hands the file to the native share sheet with the multiplayer caption; back from the sheet, the game over.
+    /// </summary>
+    [Fact]
+    public void J38_SharingARace()
+    {
+        SavedPlayer(0, 0, ThreeOf(MultiplayerConsumableType.Mine));
+        StartRace();
+        Assert.True(RaceContacts.RunUntil(() => Session.playerList.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
+        Open<GUIMultiplayerGameOver>(ConstGUI.gameoverMultiplayer, 10f);
+
+        Press("BtnShare");
+        var share = Open<GUI_ShareScreen>(ConstGUI.shareScreenshot);
+        var podium = Object.FindObjectOfType<PodiumController>().GetComponentInChildren<CameraShare>();
+        Assert.Same(podium.CameraRender.targetTexture, share.transform.Find("ShareMultiplayer/Render").GetComponent<RawImage>().texture);
+        ScreenInput.Press("BtnShare");
+        // The engine renders the podium's camera (the stand-in draws nothing on its own).
+        podium.CameraRender.Render();
+        Open<GUI_imageSave>(ConstGUI.shareImage);
+        ScreenInput.Press("BtnShare");
+
+        var shared = Assert.Single(NativeShare.Shared);
+        Assert.Equal(System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png"), shared.FilePath);
+        Assert.Equal(Language.LanguageSettings.GetString("gui_gameovermultiplayer_sharedescription"), shared.Body);
+        Engine.ApplicationPause(true);
+        Engine.ApplicationPause(false);
+        Open<GUIMultiplayerGameOver>(ConstGUI.gameoverMultiplayer);
+        AssertNoExceptions();
+    }
+
     static (MultiplayerConsumableType, float) ThreeOf(MultiplayerConsumableType type) => (type, 3);
 
     /// <summary>

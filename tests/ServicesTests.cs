@@ -325,8 +325,9 @@ public class ServicesTests : GameTest
 		Assert.Equal(LayerMask.NameToLayer("UI3D"), runner.gameObject.layer);
 		Assert.Same(stage.CameraRender.targetTexture, share.transform.Find("ShareEndless/Render").GetComponent<RawImage>().texture);
 		Assert.True(BxAdsNativePlugin.InGame);
+		Assert.Null(stage.transform.parent.GetComponentInChildren<Board>());
 		Press(share, "BtnBoard");
-		Assert.NotNull(stage.transform.parent.GetComponentInChildren<BR.Attachment.CharacterAttachment>());
+		Assert.Equal(BusInventory.Instance.selectedBoard, stage.transform.parent.GetComponentInChildren<Board>().boardType);
 
 		Press(share, "BtnShare");
 		Assert.Equal(ConstGUI.shareScreenshot, GUIManager.instance.currentGUIId);

@@ -14,6 +14,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Screens;
+using Condition = BR.FeedbackHomeMultiplayer.Condition;
+using Feedback = BR.FeedbackHomeMultiplayer.Feedback;
 
 public static class MultiplayerScreens
 {
@@ -54,7 +56,8 @@ public static class MultiplayerScreens
     /// GUIMultiplayerHome: the pickup items (an icon per multiplayer consumable, laid out in a row that takes taps and
     /// drags), the three pickup slots (each a button that selects it), the preview camera rig, the nickname and
     /// free-boxes texts, its buttons (quick match, random pickups, pickup box, nickname, home, settings, show and hide the
-    /// items) and its feedback hints. Left online as the prefab holds it (m_isOffline false).
+    /// items) and its hints (FeedbackHomeMultiplayer: a phase for each hint the code names). Left online as the prefab
+    /// holds it (m_isOffline false).
     /// </summary>
     public static GameObject MultiplayerHome()
     {
@@ -67,7 +70,6 @@ public static class MultiplayerScreens
         {
             var home = go.AddComponent<GUIMultiplayerHome>();
             var feedback = go.AddComponent<BR.FeedbackHomeMultiplayer>();
-            Engine.SetField(feedback, "m_PhaseCondition", new BR.FeedbackHomeMultiplayer.PhaseConditions[0]);
             Engine.SetField(home, "m_feedbackHome", feedback);
             Engine.SetField(home, "m_pickupsIconsUI", PickupIcons(go));
 
@@ -128,7 +130,37 @@ public static class MultiplayerScreens
             Engine.SetField(home, "m_colorQuickMatchButtonToDisable", new List<Graphic> { quickMatch });
             Button(go, "BtnHome", home.ButtonHomeOnClick);
             Button(go, "BtnConfig", home.ButtonConfigOnClick);
+
+            // The hints: quick match until a first race is completed, the nickname and the slots until pressed, the box
+            // button while fewer than three pickups are in stock (or, tinted, while boxes wait to be opened).
+            Engine.SetField(feedback, "m_PhaseCondition", new[]
+            {
+                Hint(quickMatch.gameObject, Feedback.QuickMatch, (Condition.Lower, 1)),
+                Hint(go.transform.Find("BtnUserName").gameObject, Feedback.UserName, (Condition.Pressed, 0)),
+                Hint(go, Feedback.PickupSlots, (Condition.Pressed, 0)),
+                Hint(buyBox.gameObject, Feedback.PickUpBoxes, (Condition.Pickups, 0)),
+            });
+            Engine.SetField(feedback, "m_outOfBoxesColor", new Color(1f, 0.6f, 0f, 1f));
         });
+    }
+
+    /// <summary>
+    /// A hint phase of the multiplayer home: its hint on the object it points at (hidden, an image with its Animation,
+    /// off until the phase shows) and its conditions.
+    /// </summary>
+    static BR.FeedbackHomeMultiplayer.PhaseConditions Hint(GameObject at, Feedback feedback, params (Condition method, int value)[] conditions)
+    {
+        var hint = Inactive(Child(at, feedback + "Hint"));
+        hint.AddComponent<Image>();
+        var animation = Animation(hint, "Hint" + feedback);
+        animation.enabled = false;
+        return new BR.FeedbackHomeMultiplayer.PhaseConditions
+        {
+            m_feedback = feedback,
+            m_animationObj = new[] { hint },
+            m_animation = animation,
+            m_conditions = conditions.Select(c => new BR.FeedbackHomeMultiplayer.Conditions { m_compareMethod = c.method, m_value = c.value }).ToArray(),
+        };
     }
 
     /// <summary>

@@ -164,6 +164,38 @@ public class MultiplayerTests : GameTest
         AssertNoExceptions();
     }
 
+    /// <summary>The home's hint of that name shows.</summary>
+    static bool Shows(GUIMultiplayerHome home, string hint) =>
+        home.GetComponentsInChildren<Transform>(true).Single(t => t.name == hint).gameObject.activeInHierarchy;
+
+    /// <summary>
+    /// J39, the multiplayer home's hints: a new player with one box and no pickups sees them on quick match, the
+    /// nickname, the slots and the box button (white: fewer than three pickups). A slot pressed ends the slots' hint;
+    /// the box opened (its pickups make three, no box is left) ends the box's when its screen closes.
+    /// </summary>
+    [Fact]
+    public void J39_MultiplayerHomeHints()
+    {
+        SavedPlayer(0, 1);
+        var home = StartToHome();
+        Assert.All(new[] { "QuickMatchHint", "UserNameHint", "PickupSlotsHint", "PickUpBoxesHint" }, hint => Assert.True(Shows(home, hint), hint));
+        Assert.Equal(Color.white, home.transform.Find("BtnBuyBox/PickUpBoxesHint").GetComponent<Image>().color);
+
+        Press("PickupSlot0");
+        Assert.False(Shows(home, "PickupSlotsHint"));
+
+        Press("BtnBuyBox");
+        Open<GUIBuyPickups>(ConstGUI.buyPickupBox);
+        Press("BtnOpenFree");
+        Press("BtnOk");
+        Assert.True(Shows(home, "PickUpBoxesHint"));
+        Press("BtnBack");
+        Open<GUIMultiplayerHome>(ConstGUI.multiplayerHome);
+        Assert.False(Shows(home, "PickUpBoxesHint"));
+        Assert.True(Shows(home, "QuickMatchHint") && Shows(home, "UserNameHint"));
+        AssertNoExceptions();
+    }
+
     /// <summary>
     /// The multiplayer button's lock, "flag;level" kept on the device the first time: the remote flag can lift a saved
     /// lock but not set one, and a lock on level 0 never opens.

@@ -71,7 +71,7 @@ public class MultiplayerTests : GameTest
         var rect = (RectTransform)item.transform;
         var camera = GUIManager.instance.GetComponent<Canvas>().worldCamera;
         Vector2 point = camera.WorldToScreenPoint(rect.TransformPoint(rect.rect.center));
-        item.GetComponentInParent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current) { position = point });
+        ExecuteEvents.Execute(item.GetComponentInParent<EventTrigger>().gameObject, new PointerEventData(EventSystem.current) { position = point }, ExecuteEvents.pointerClickHandler);
     }
 
     static GUIButtonItemMultiplayer Item(GUIMultiplayerHome home, MultiplayerConsumableType type) =>

@@ -48,7 +48,13 @@ public static class StoreScenes
     public static Button ButtonOf(Component screen, string name) =>
         screen.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
-    public static void Press(Component screen, string name) => ButtonOf(screen, name).onClick.Invoke();
+    /// <summary>The player presses the shown button of that name under a screen.</summary>
+    public static void Press(Component screen, string name)
+    {
+        var button = screen.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == name);
+        Assert.True(button != null, "no " + name + " shows");
+        button.onClick.Invoke();
+    }
 
     /// <summary>
     /// The player goes from the main menu to the consumable store and back: the main menu opens again, and what it

@@ -75,8 +75,8 @@ public class StoreTests : StoreTest
 
     /// <summary>
     /// The customizer store opens on the character panel with the selected character marked; choosing another one
-    /// makes it the inventory's selected character (broadcast once), choosing it again changes nothing, and the choice
-    /// is there at the next launch.
+    /// makes it the inventory's selected character (broadcast once) and marks it selected in place of its select button,
+    /// and the choice is there at the next launch.
     /// </summary>
     [Fact]
     public void J17_CharacterSelection()
@@ -89,14 +89,13 @@ public class StoreTests : StoreTest
         var panel = Panel<GUICharacterSelection>(store);
         Assert.True(CharacterButton(panel, "chrRoy").transform.Find("Selected").gameObject.activeSelf);
         var darryl = CharacterButton(panel, "chrDarryl");
-        Assert.True(ButtonOf(darryl, "BtnSelect").gameObject.activeSelf);
 
-        ButtonOf(darryl, "BtnSelect").onClick.Invoke();
-        ButtonOf(darryl, "BtnSelect").onClick.Invoke();
+        Press(darryl, "BtnSelect");
 
         Assert.Equal(CharacterType.Darryl, Inventory.selectedCharacter);
         Assert.Equal(1, changes);
         Assert.True(darryl.transform.Find("Selected").gameObject.activeSelf);
+        Assert.False(ButtonOf(darryl, "BtnSelect").gameObject.activeSelf);
         Assert.False(CharacterButton(panel, "chrRoy").transform.Find("Selected").gameObject.activeSelf);
         Relaunch();
         Assert.Equal(CharacterType.Darryl, Inventory.selectedCharacter);
@@ -119,10 +118,10 @@ public class StoreTests : StoreTest
         Assert.True(buttons.Single(b => b.id == "brdDefaultBoard").transform.Find("Selected").gameObject.activeSelf);
         var tron = buttons.Single(b => b.id == "brdTron");
 
-        tron.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        UnityEngine.EventSystems.ExecuteEvents.Execute(tron.gameObject, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
         Engine.Frames(3);
         Assert.Equal(BoardType.Tron, Object.FindObjectsOfType<Board>().Single().boardType);
-        ButtonOf(tron, "BtnSelect").onClick.Invoke();
+        Press(tron, "BtnSelect");
 
         Assert.Equal(BoardType.Tron, Inventory.selectedBoard);
         Assert.True(tron.transform.Find("Selected").gameObject.activeSelf);
@@ -150,7 +149,7 @@ public class StoreTests : StoreTest
         var hat = PartButton(hats, "H001");
         Assert.Equal("4500", hat.transform.Find("PriceTag/Price").GetComponent<Text>().text);
 
-        ButtonOf(hat, "BtnBuy").onClick.Invoke();
+        Press(hat, "BtnBuy");
 
         Assert.True(Inventory.FindProduct("H001").IsBought());
         Assert.Equal(500, Coins);
@@ -159,12 +158,12 @@ public class StoreTests : StoreTest
         Assert.True(hat.transform.Find("Selected").gameObject.activeSelf);
         Assert.StartsWith("H001", hats.busRushCharacter.customization.currentPlayerCustomizationSettings);
 
-        ButtonOf(PartButton(hats, "H000"), "BtnSelect").onClick.Invoke();
+        Press(PartButton(hats, "H000"), "BtnSelect");
         Assert.Equal("H000C000L000B000", FilePlayerPrefs.GetString("RoyCustomization"));
 
         Press(store, "Tab" + ConstGUI.CustomizerStore.shirtCustom);
         var shirts = RunToPanel<GUIShirtCustom>(store);
-        ButtonOf(PartButton(shirts, "C001"), "BtnBuy").onClick.Invoke();
+        Press(PartButton(shirts, "C001"), "BtnBuy");
         var noCoins = RunToScreen<NoCoinsGUI>(ConstGUI.noCoins);
         Assert.Equal("NoAvailableCoins", Panel<GUINoCoins>(noCoins).name);
         Assert.False(Inventory.FindProduct("C001").IsBought());
@@ -207,24 +206,24 @@ public class StoreTests : StoreTest
         RunInput.Holds(CurrencyType.virtualCoin, 20000);
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.characterSelection);
-        ButtonOf(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect").onClick.Invoke();
+        Press(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect");
         Press(store, "Tab" + ConstGUI.CustomizerStore.setsCustom);
         Engine.Frames(3);
         var ninja = SetButton(Panel<GUISetCustom>(store), CharacterCustomizationSet.Ninja);
-        ButtonOf(ninja, "BtnSet").onClick.Invoke();
+        Press(ninja, "BtnSet");
         var buy = Panel<GUIBuyCustomSet>(RunToScreen<GUISets>(ConstGUI.sets));
         Assert.Equal("18000", buy.transform.Find("Prices").GetComponentInChildren<Text>().text.Replace(",", "").Replace(".", ""));
 
-        ButtonOf(buy, "BtnBuy").onClick.Invoke();
+        Press(buy, "BtnBuy");
 
         Assert.All(NinjaParts, id => Assert.True(Inventory.FindProduct(id).IsBought()));
         Assert.Equal(2000, Coins);
         RunToScreen<GUIStoreCustom>(ConstGUI.customizerStore);
         Assert.True(ButtonOf(ninja, "BtnSelect").gameObject.activeSelf);
 
-        ButtonOf(ninja, "BtnSelect").onClick.Invoke();
+        Press(ninja, "BtnSelect");
         var equip = Panel<GUIEquipCustomSet>(RunToScreen<GUISets>(ConstGUI.sets));
-        ButtonOf(equip, "BtnEquip").onClick.Invoke();
+        Press(equip, "BtnEquip");
 
         Assert.Equal("H002C002L002B002", FilePlayerPrefs.GetString("DarrylCustomization"));
         Assert.Equal(CharacterCustomizationSet.Ninja, SetManager.Instance.equippedSetType);
@@ -245,10 +244,10 @@ public class StoreTests : StoreTest
         RunInput.Holds(CurrencyType.virtualCoin, 17999);
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.characterSelection);
-        ButtonOf(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect").onClick.Invoke();
+        Press(CharacterButton(Panel<GUICharacterSelection>(store), "chrDarryl"), "BtnSelect");
         Press(store, "Tab" + ConstGUI.CustomizerStore.setsCustom);
         Engine.Frames(3);
-        ButtonOf(SetButton(Panel<GUISetCustom>(store), CharacterCustomizationSet.Ninja), "BtnSet").onClick.Invoke();
+        Press(SetButton(Panel<GUISetCustom>(store), CharacterCustomizationSet.Ninja), "BtnSet");
 
         Press(Panel<GUIBuyCustomSet>(RunToScreen<GUISets>(ConstGUI.sets)), "BtnBuy");
 
@@ -266,7 +265,7 @@ public class StoreTests : StoreTest
     {
         HomeScenes.StartToMainMenu();
         var store = OpenCustomizerStore(ConstGUI.CustomizerStore.setsCustom);
-        ButtonOf(SetButton(Panel<GUISetCustom>(store), CharacterCustomizationSet.Loro), "BtnSet").onClick.Invoke();
+        Press(SetButton(Panel<GUISetCustom>(store), CharacterCustomizationSet.Loro), "BtnSet");
         var loro = Panel<GUIBuyLoroSet>(RunToScreen<GUISets>(ConstGUI.sets));
         Assert.All(new[] { "PartH", "PartC", "PartL", "PartB" }, part => Assert.False(loro.transform.Find(part + "/Bought").gameObject.activeSelf));
 

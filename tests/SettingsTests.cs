@@ -198,6 +198,9 @@ public class SettingsTests : GameTest
 		Assert.Equal(new[] { "https://store.example/app" }, Engine.OpenedUrls);
 		Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
 
+		// Four more games before a later launch (saved as the game counts them): a prompt would be due again, but rated, none comes.
+		Engine.ApplicationPause(true);
+		FilePlayerPrefs.SetInt("PlayCount", 8);
 		Relaunch();
 		Engine.Frames(5);
 		Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());

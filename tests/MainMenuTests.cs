@@ -11,14 +11,15 @@ public class MainMenuTests : GameTest
 {
     /// <summary>
     /// Each mode button once, as the player finds the menu (multiplayer switched on remotely): it leads to the scene or
-    /// screen the code names, in its mode; endless before the basic tutorial is done starts the tutorial run.
+    /// screen the code names, in its mode and the screen's orientation (the mini game turns it to landscape); endless
+    /// before the basic tutorial is done starts the tutorial run.
     /// </summary>
     [Theory]
-    [InlineData("BtnModeEndless", false, Scenes.Endless, ConstGUI.ingameEndless, GameMode.Endless)]
-    [InlineData("BtnModeLevels", true, "Home", ConstGUI.levelsMenu, GameMode.Mission)]
-    [InlineData("BtnModeMultiplayer", true, "Home", ConstGUI.multiplayerHome, GameMode.Multiplayer)]
-    [InlineData("BtnMiniGameSnake", true, Scenes.MiniGame, ConstGUI.changeOrientation, GameMode.Endless)]
-    public void J15_MainMenu(string button, bool tutorialDone, string scene, int screen, GameMode mode)
+    [InlineData("BtnModeEndless", false, Scenes.Endless, ConstGUI.ingameEndless, GameMode.Endless, ScreenOrientation.Portrait)]
+    [InlineData("BtnModeLevels", true, "Home", ConstGUI.levelsMenu, GameMode.Mission, ScreenOrientation.Portrait)]
+    [InlineData("BtnModeMultiplayer", true, "Home", ConstGUI.multiplayerHome, GameMode.Multiplayer, ScreenOrientation.Portrait)]
+    [InlineData("BtnMiniGameSnake", true, Scenes.MiniGame, ConstGUI.changeOrientation, GameMode.Endless, ScreenOrientation.Landscape)]
+    public void J15_MainMenu(string button, bool tutorialDone, string scene, int screen, GameMode mode, ScreenOrientation orientation)
     {
         RemoteSettings("{\"multiplayer_enabled\": true}");
         if (tutorialDone) TutorialDone();
@@ -32,6 +33,7 @@ public class MainMenuTests : GameTest
         Engine.Frames(2); // the screen opens in the frame after it is put on the stack
         Assert.DoesNotContain(ConstGUI.mainMenu, Stack());
         Assert.Equal(mode, Configuration.currentGameMode);
+        Assert.Equal(orientation, Screen.orientation);
         if (!tutorialDone) Assert.Equal(GameMode.Endless, Configuration.tutorialGameMode);
         Assert.Equal(scene != "Home", Bridadex.BxAdsNativePlugin.InGame);
         AssertNoExceptions();
@@ -137,12 +139,11 @@ public class MainMenuTests : GameTest
     /// <summary>The basic tutorial done in an earlier session.</summary>
     static void TutorialDone() => FilePlayerPrefs.SetInt("LastCompletedTutorialPhase", (int)TutorialPhase.Completed);
 
-    /// <summary>Level n of city 1 done with one star, saved as the game saves it.</summary>
+    /// <summary>Saved state: level n of city 1 unlocked and done with one star.</summary>
     static void CompleteLevel(int number)
     {
-        var level = new LevelData("A" + number.ToString("000"));
-        level.progress = 1f;
-        level.SaveLevelData();
+        FilePlayerPrefs.SetFloat("LevelData_A" + number.ToString("000") + "_Progress", 1f);
+        FilePlayerPrefs.SetInt("LevelData_A" + number.ToString("000") + "_Unlocked", 1);
     }
 
     /// <summary>The gates: multiplayer shows only when remote config enables it, the mini game unless remote config disables it.</summary>

@@ -71,7 +71,7 @@ public class MultiplayerTests : GameTest
         var rect = (RectTransform)item.transform;
         var camera = GUIManager.instance.GetComponent<Canvas>().worldCamera;
         Vector2 point = camera.WorldToScreenPoint(rect.TransformPoint(rect.rect.center));
-        item.GetComponentInParent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current) { position = point });
+        ExecuteEvents.Execute(item.GetComponentInParent<EventTrigger>().gameObject, new PointerEventData(EventSystem.current) { position = point }, ExecuteEvents.pointerClickHandler);
     }
 
     static GUIButtonItemMultiplayer Item(GUIMultiplayerHome home, MultiplayerConsumableType type) =>
@@ -161,6 +161,38 @@ public class MultiplayerTests : GameTest
         Assert.DoesNotContain(MultiplayerConsumableType.None, Slots(home));
         Engine.ApplicationPause(true);
         Assert.Equal(Slots(home), Enumerable.Range(0, 3).Select(i => (MultiplayerConsumableType)FilePlayerPrefs.GetInt("EquippedConsumable" + i, -1)));
+        AssertNoExceptions();
+    }
+
+    /// <summary>The home's hint of that name shows.</summary>
+    static bool Shows(GUIMultiplayerHome home, string hint) =>
+        home.GetComponentsInChildren<Transform>(true).Single(t => t.name == hint).gameObject.activeInHierarchy;
+
+    /// <summary>
+    /// J39, the multiplayer home's hints: a new player with one box and no pickups sees them on quick match, the
+    /// nickname, the slots and the box button (white: fewer than three pickups). A slot pressed ends the slots' hint;
+    /// the box opened (its pickups make three, no box is left) ends the box's when its screen closes.
+    /// </summary>
+    [Fact]
+    public void J39_MultiplayerHomeHints()
+    {
+        SavedPlayer(0, 1);
+        var home = StartToHome();
+        Assert.All(new[] { "QuickMatchHint", "UserNameHint", "PickupSlotsHint", "PickUpBoxesHint" }, hint => Assert.True(Shows(home, hint), hint));
+        Assert.Equal(Color.white, home.transform.Find("BtnBuyBox/PickUpBoxesHint").GetComponent<Image>().color);
+
+        Press("PickupSlot0");
+        Assert.False(Shows(home, "PickupSlotsHint"));
+
+        Press("BtnBuyBox");
+        Open<GUIBuyPickups>(ConstGUI.buyPickupBox);
+        Press("BtnOpenFree");
+        Press("BtnOk");
+        Assert.True(Shows(home, "PickUpBoxesHint"));
+        Press("BtnBack");
+        Open<GUIMultiplayerHome>(ConstGUI.multiplayerHome);
+        Assert.False(Shows(home, "PickUpBoxesHint"));
+        Assert.True(Shows(home, "QuickMatchHint") && Shows(home, "UserNameHint"));
         AssertNoExceptions();
     }
 
@@ -279,6 +311,38 @@ public class MultiplayerTests : GameTest
         Assert.True(HomeScenes.RunToScene("Home", 20f));
         Open<GUIMultiplayerHome>(ConstGUI.multiplayerHome, 20f);
         Assert.Null(Session);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// J38 from a race: the game over's share opens the share screen on the podium (its camera renders to the screen's
+    /// picture); share takes the podium's picture at the camera's next render and shows it in the picture popup, whose
+    /// share hands the file to the native share sheet with the multiplayer caption; back from the sheet, the game over.
+    /// </summary>
+    [Fact]
+    public void J38_SharingARace()
+    {
+        SavedPlayer(0, 0, ThreeOf(MultiplayerConsumableType.Mine));
+        StartRace();
+        Assert.True(RaceContacts.RunUntil(() => Session.playerList.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
+        Open<GUIMultiplayerGameOver>(ConstGUI.gameoverMultiplayer, 10f);
+
+        Press("BtnShare");
+        var share = Open<GUI_ShareScreen>(ConstGUI.shareScreenshot);
+        var podium = Object.FindObjectOfType<PodiumController>().GetComponentInChildren<CameraShare>();
+        Assert.Same(podium.CameraRender.targetTexture, share.transform.Find("ShareMultiplayer/Render").GetComponent<RawImage>().texture);
+        ScreenInput.Press("BtnShare");
+        // The engine renders the podium's camera (the stand-in draws nothing on its own).
+        podium.CameraRender.Render();
+        Open<GUI_imageSave>(ConstGUI.shareImage);
+        ScreenInput.Press("BtnShare");
+
+        var shared = Assert.Single(NativeShare.Shared);
+        Assert.Equal(System.IO.Path.Combine(Application.persistentDataPath, "Screenshot.png"), shared.FilePath);
+        Assert.Equal(Language.LanguageSettings.GetString("gui_gameovermultiplayer_sharedescription"), shared.Body);
+        Engine.ApplicationPause(true);
+        Engine.ApplicationPause(false);
+        Open<GUIMultiplayerGameOver>(ConstGUI.gameoverMultiplayer);
         AssertNoExceptions();
     }
 

@@ -199,7 +199,7 @@ public class ServicesTests : GameTest
 	/// first purchase with coins unlocks the achievement; the settings screen shows the player signed in, its achievements
 	/// and leaderboard buttons open the platform's screens. The player saves to the cloud from the settings; on a later
 	/// launch, after the progress changed, the cloud load (the platform's picker, the slot picked, confirmed) brings the
-	/// saved progress back.
+	/// saved progress back, the play count with it, and the next launch keeps it.
 	/// </summary>
 	[Fact]
 	public void J36_PlayGames()
@@ -262,6 +262,9 @@ public class ServicesTests : GameTest
 		Assert.Equal("Rider", FilePlayerPrefs.GetString("nickname", ""));
 		Assert.Equal(highScore, FilePlayerPrefs.GetFloat("HighScore", 0f));
 		Assert.Equal(coins, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
+		Assert.Equal(1, Configuration.playCount);
+		Relaunch();
+		Assert.Equal(1, Configuration.playCount);
 		AssertNoExceptions();
 	}
 

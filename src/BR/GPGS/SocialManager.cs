@@ -329,6 +329,8 @@ namespace BR.GPGS
 
             if (dictionary.ContainsKey("PlayCount"))
                 Configuration.playCount = Convert.ToInt32(dictionary["PlayCount"]);
+            if (dictionary.ContainsKey("PlayCount"))
+                FilePlayerPrefs.SetInt("PlayCount", Convert.ToInt32(dictionary["PlayCount"]));
 
             if (dictionary.ContainsKey("nickname"))
                 FilePlayerPrefs.SetString("nickname", (string)dictionary["nickname"]);

@@ -74,7 +74,7 @@ public class StoreIAPTests : StoreTest
 
     /// <summary>
     /// The subscription from its store button's popup: unpaid, nothing; paid, it gives what it includes (no ads, coin
-    /// multiplier) and its daily prize ticket; a launch two days later gives two more tickets; once the store reports
+    /// multiplier) and its daily prize ticket; a launch two days later finds it still paid and gives two more tickets; once the store reports
     /// it ended, the next launch puts back what it included as it was before, and the tickets stay.
     /// </summary>
     [Fact]
@@ -105,6 +105,8 @@ public class StoreIAPTests : StoreTest
             extra["lastGiveTicks"] = new DateTime(extra.Value<long>("lastGiveTicks")).AddDays(-2).Ticks;
             return extra.ToString(Newtonsoft.Json.Formatting.None);
         }));
+        Assert.True(Inventory.FindProductIAP("subscrip1").isSubscribed);
+        Assert.True(Inventory.FindProduct("coinsMultiplier").IsBought());
         Assert.Equal(3, Tickets);
         Assert.Equal(2, Inventory.FindProductIAP<BusSubscriptionProduct>("subscrip1").dailyProductsGiven);
 

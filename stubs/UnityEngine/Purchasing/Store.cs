@@ -1,8 +1,11 @@
 // Stand-in for the Unity IAP package's store (UnityEngine.Purchasing): initialization, purchases, restore. It answers
 // UNPAID: every purchase fails with UserCancelled unless a test paid for it with StandInStore.PayNext (not Unity API);
 // StandInStore.EndSubscription (not Unity API) ends a paid subscription as the store would when it is not renewed.
+// The account (receipts, pending purchases) is kept in StandInStoreAccount.json in persistentDataPath.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -70,11 +73,11 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// The stand-in store (NOT Unity API). State lives for the device, like the account on a real store: paid
-    /// non-consumables and subscriptions keep their receipts at the next initialization, and purchases the game left
-    /// Pending are delivered again then, also after the app is started again on the same saved data (Engine.Reset
-    /// with the same persistentDataPath); a new persistentDataPath (a new test) starts with a new account. Nothing is
-    /// paid unless a test calls PayNext.
+    /// The stand-in store (NOT Unity API). The account lives with the device's saved data, like the account on a real
+    /// store: paid non-consumables and subscriptions keep their receipts at the next initialization, and purchases the
+    /// game left Pending are delivered again then, also in a new process on the same saved data (the account file in
+    /// persistentDataPath, read again after Engine.Reset); a new persistentDataPath (a new test) starts with a new
+    /// account. Nothing is paid unless a test calls PayNext.
     /// </summary>
     public static class StandInStore
     {
@@ -82,10 +85,8 @@ namespace UnityEngine.Purchasing
 
         static readonly Dictionary<string, Queue<TimeSpan>> s_payments = new Dictionary<string, Queue<TimeSpan>>();
         static readonly Dictionary<string, ProductMetadata> s_listings = new Dictionary<string, ProductMetadata>();
-        static readonly Dictionary<string, Product> s_owned = new Dictionary<string, Product>();
-        static readonly List<Product> s_pending = new List<Product>();
+        static Account s_account;
         static Controller s_controller;
-        static int s_transactions;
         static string s_device;
 
         static StandInStore()
@@ -97,14 +98,15 @@ namespace UnityEngine.Purchasing
         static void Reset()
         {
             s_controller = null;
+            s_account = null;
             if (s_device == Application.persistentDataPath) return;
             s_device = Application.persistentDataPath;
             s_payments.Clear();
             s_listings.Clear();
-            s_owned.Clear();
-            s_pending.Clear();
-            s_transactions = 0;
         }
+
+        /// <summary>The device's account, read from its file on first use after a reset.</summary>
+        static Account Current => s_account ??= Account.Load();
 
         /// <summary>
         /// For tests only: the next purchase of productId is paid and succeeds (one payment per call). A subscription
@@ -119,7 +121,9 @@ namespace UnityEngine.Purchasing
         /// <summary>For tests only: the account's subscription to productId ends now (its period is over, as if it was not renewed).</summary>
         public static void EndSubscription(string productId)
         {
-            if (s_owned.TryGetValue(productId, out var p)) p.subscriptionPeriod = DateTime.UtcNow - p.purchaseDate;
+            if (!Current.owned.TryGetValue(productId, out var r)) return;
+            r.subscriptionPeriod = DateTime.UtcNow - r.purchaseDate;
+            Current.Save();
         }
 
         /// <summary>For tests only: the store's listing (price, currency) of productId. Unlisted products have price 0 and no currency.</summary>
@@ -142,49 +146,86 @@ namespace UnityEngine.Purchasing
             foreach (var d in definitions)
             {
                 var p = new Product(d, Metadata(d));
-                if (s_owned.TryGetValue(d.id, out var owned)) CopyReceipt(owned, p);
+                if (Current.owned.TryGetValue(d.id, out var owned)) owned.CopyTo(p);
                 products.Add(p);
             }
             s_controller = new Controller(listener, new ProductCollection(products.ToArray()));
             listener.OnInitialized(s_controller, s_controller);
 
-            foreach (var pending in s_pending.ToArray())
+            foreach (var pending in Current.pending.ToArray())
             {
-                var p = s_controller.products.WithID(pending.definition.id);
+                var p = s_controller.products.WithID(pending.id);
                 if (p == null) continue;
-                CopyReceipt(pending, p);
-                s_pending.Remove(pending);
+                pending.CopyTo(p);
+                Confirm(p);
                 s_controller.Deliver(p);
             }
         }
 
-        static void CopyReceipt(Product from, Product to)
-        {
-            to.receipt = from.receipt;
-            to.transactionID = from.transactionID;
-            to.purchaseDate = from.purchaseDate;
-            to.subscriptionPeriod = from.subscriptionPeriod;
-        }
-
         internal static void MarkPending(Product p)
         {
-            if (!s_pending.Contains(p)) s_pending.Add(p);
+            if (Current.pending.Exists(r => r.Is(p))) return;
+            Current.pending.Add(Receipt.Of(p));
+            Current.Save();
         }
 
-        internal static void Confirm(Product p) => s_pending.Remove(p);
+        internal static void Confirm(Product p)
+        {
+            if (Current.pending.RemoveAll(r => r.Is(p)) > 0) Current.Save();
+        }
 
         /// <summary>Takes the test's payment for the product, if there is one, and writes its receipt.</summary>
         internal static bool TakePayment(Product p)
         {
             if (!s_payments.TryGetValue(p.definition.id, out var queue) || queue.Count == 0) return false;
             var period = queue.Dequeue();
-            s_transactions++;
-            p.transactionID = "standin." + s_transactions;
+            Current.transactions++;
+            p.transactionID = "standin." + Current.transactions;
             p.purchaseDate = DateTime.UtcNow;
             p.subscriptionPeriod = period;
             p.receipt = "{\"Store\":\"" + StoreName + "\",\"TransactionID\":\"" + p.transactionID + "\",\"Payload\":\"" + p.definition.storeSpecificId + "\"}";
-            if (p.definition.type != ProductType.Consumable) s_owned[p.definition.id] = p;
+            if (p.definition.type != ProductType.Consumable) Current.owned[p.definition.id] = Receipt.Of(p);
+            Current.Save();
             return true;
+        }
+
+        /// <summary>What the account keeps of a purchase: its receipt, transaction, date and subscription period.</summary>
+        sealed class Receipt
+        {
+            public string id, transactionID, receipt;
+            public DateTime purchaseDate;
+            public TimeSpan subscriptionPeriod;
+
+            internal static Receipt Of(Product p) => new Receipt
+            {
+                id = p.definition.id, transactionID = p.transactionID, receipt = p.receipt,
+                purchaseDate = p.purchaseDate, subscriptionPeriod = p.subscriptionPeriod
+            };
+
+            internal bool Is(Product p) => id == p.definition.id && transactionID == p.transactionID;
+
+            internal void CopyTo(Product p)
+            {
+                p.receipt = receipt;
+                p.transactionID = transactionID;
+                p.purchaseDate = purchaseDate;
+                p.subscriptionPeriod = subscriptionPeriod;
+            }
+        }
+
+        /// <summary>The device's store account: paid non-consumables and subscriptions by product id, purchases left pending, transactions made.</summary>
+        sealed class Account
+        {
+            public Dictionary<string, Receipt> owned = new Dictionary<string, Receipt>();
+            public List<Receipt> pending = new List<Receipt>();
+            public int transactions;
+
+            static string FilePath => Path.Combine(Application.persistentDataPath, "StandInStoreAccount.json");
+
+            internal static Account Load() =>
+                File.Exists(FilePath) ? JsonConvert.DeserializeObject<Account>(File.ReadAllText(FilePath)) : new Account();
+
+            internal void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, Formatting.Indented));
         }
 
         internal sealed class Controller : IStoreController, IExtensionProvider, IGooglePlayStoreExtensions

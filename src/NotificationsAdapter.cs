@@ -1,12 +1,15 @@
+using System;
 using System.Collections.Generic;
 using AlbeTix;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
 /// Local notifications by type, over BxPushNotificationService. The service keeps a single list that it
 /// can only clear whole, so the adapter keeps one notification per type and schedules the list anew on
-/// every change. Extended text, the flag, the repeat interval, sound, image and color have no
-/// counterpart in the service and are not passed on.
+/// every change, each for the time it is due. The list is kept in the save file, so a reminder set in an
+/// earlier launch stays scheduled until it is due, replaced or removed. Extended text, the flag, the
+/// repeat interval, sound, image and color have no counterpart in the service and are not passed on.
 /// </summary>
 public class NotificationsAdapter
 {
@@ -15,13 +18,16 @@ public class NotificationsAdapter
 		public string title;
 		public string text;
 		public string icon;
-		public int delay;
+		public long dueTicks;
 		public int priority;
 		public int repeats;
 	}
 
+	private const string kSavedKey = "scheduled_notifications";
+
 	private static NotificationsAdapter s_instance;
-	private readonly Dictionary<string, Notification> m_notifications = new Dictionary<string, Notification>();
+	private readonly Dictionary<string, Notification> m_notifications =
+		JsonConvert.DeserializeObject<Dictionary<string, Notification>>(FilePlayerPrefs.GetString(kSavedKey, "{}"));
 
 	public static NotificationsAdapter GetInstance()
 	{
@@ -66,24 +72,38 @@ public class NotificationsAdapter
 	public void updateNotification(string type, string title, string text, string extendedText, bool flag, int delay,
 		int priority, int repeats, int repeatInterval, string icon, string sound, string image, int color)
 	{
-		m_notifications[type] = new Notification { title = title, text = text, icon = icon, delay = delay, priority = priority, repeats = repeats };
-		Reschedule();
+		DateTime now = DateTime.Now;
+		m_notifications[type] = new Notification { title = title, text = text, icon = icon, dueTicks = now.AddMilliseconds(delay).Ticks, priority = priority, repeats = repeats };
+		Reschedule(now);
 	}
 
 	public void removeNotification(string type)
 	{
 		if (m_notifications.Remove(type))
 		{
-			Reschedule();
+			Reschedule(DateTime.Now);
 		}
 	}
 
-	private void Reschedule()
+	/// <summary>
+	/// Schedules every kept notification for the time left until it is due; those whose time has come
+	/// (shown already) are dropped. Saves the list.
+	/// </summary>
+	private void Reschedule(DateTime now)
 	{
 		service.ClearGameNotifications();
-		foreach (Notification notification in m_notifications.Values)
+		foreach (KeyValuePair<string, Notification> pair in new List<KeyValuePair<string, Notification>>(m_notifications))
 		{
-			service.SetGameNotification(notification.title, notification.text, notification.delay, notification.priority, notification.repeats, notification.icon);
+			Notification notification = pair.Value;
+			if (notification.dueTicks <= now.Ticks)
+			{
+				m_notifications.Remove(pair.Key);
+				continue;
+			}
+			int delay = (int)((notification.dueTicks - now.Ticks) / TimeSpan.TicksPerMillisecond);
+			service.SetGameNotification(notification.title, notification.text, delay, notification.priority, notification.repeats, notification.icon);
 		}
+		FilePlayerPrefs.SetString(kSavedKey, JsonConvert.SerializeObject(m_notifications));
+		FilePlayerPrefs.Save();
 	}
 }

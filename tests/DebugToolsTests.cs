@@ -11,7 +11,7 @@ using static DebugToolsInput;
 
 public class DebugToolsTests : GameTest
 {
-	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, n.time / (24 * 60 * 60 * 1000))).OrderBy(n => n.Item2).ToArray();
+	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, (int)System.Math.Round(n.time / (24 * 60 * 60 * 1000.0)))).OrderBy(n => n.Item2).ToArray();
 
 	// ------------------------------------------------------------------ J40 debug tools
 

@@ -242,11 +242,12 @@ public class SettingsTests : GameTest
 
 	const int Day = 24 * 60 * 60 * 1000;
 
-	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, n.time / Day)).OrderBy(n => n.Item2).ToArray();
+	static (string, int)[] Scheduled() => BxAdsNativePlugin.Notifications.Select(n => (n.description, (int)Math.Round(n.time / (double)Day))).OrderBy(n => n.Item2).ToArray();
 
 	/// <summary>
 	/// The start schedules the inactivity reminder (3 days); after a first run (pause → home) the menu offers the daily
-	/// gift, whose claim adds tomorrow's reminder; a token from cloud messaging reaches the game.
+	/// gift, whose claim adds tomorrow's reminder; a token from cloud messaging reaches the game. At the next launch the
+	/// gift's reminder is still scheduled, for the time it was due, beside a new inactivity reminder.
 	/// </summary>
 	[Fact]
 	public void J28_Notifications()
@@ -264,6 +265,10 @@ public class SettingsTests : GameTest
 
 		Firebase.Messaging.FirebaseMessaging.DeliverToken("token-1");
 		Assert.Contains("=============== TOKEN received", Engine.Log);
+
+		Relaunch();
+		Assert.Equal(new[] { ("Your daily gift is waiting.", 1), ("We miss you! Come back and run.", 3) }, Scheduled());
+		Assert.InRange(BxAdsNativePlugin.Notifications.Single(n => n.description.Contains("gift")).time, Day - 60000, Day - 1);
 		AssertNoExceptions();
 	}
 

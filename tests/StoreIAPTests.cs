@@ -74,8 +74,8 @@ public class StoreIAPTests : StoreTest
 
     /// <summary>
     /// The subscription from its store button's popup: unpaid, nothing; paid, it gives what it includes (no ads, coin
-    /// multiplier) and its daily prize ticket; a launch two days later finds it still paid and gives two more tickets; once the store reports
-    /// it ended, the next launch puts back what it included as it was before, and the tickets stay.
+    /// multiplier) and its daily prize ticket; a launch two days later finds it still paid and gives two more tickets;
+    /// once the store reports it ended, the next launch puts back what it included as it was before, and the tickets stay.
     /// </summary>
     [Fact]
     public void SubscriptionGrantsDailyAndEndsWithItsPeriod()

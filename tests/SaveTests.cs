@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using BR.Store;
 using UnityEngine;
 using Xunit;
 
@@ -6,34 +8,36 @@ public class SaveTests : GameTest
 {
     /// <summary>
     /// An update from the version that kept progress in PlayerPrefs: the boot moves the listed keys into the save file
-    /// (and out of PlayerPrefs; the language stays there) and counts a later session; a sound switch is changed in the
-    /// settings. The app goes to the background and is started again: all is read back from the file, which holds no
-    /// readable text (encrypted).
+    /// (and out of PlayerPrefs). The player plays an endless run (three coins picked up, a crash into a barrier: a play
+    /// and a record) and buys a hoverboard in the store. The app goes to the background and is started again: all of it
+    /// is read back from the file, which holds no readable text (encrypted).
     /// </summary>
     [Fact]
     public void J2_SaveAndLoadProgress()
     {
         PlayerPrefs.SetInt("SessionCounter", 3);
         PlayerPrefs.SetString("nickname", "Oldtimer");
-        PlayerPrefs.SetInt("PlayCount", 3);
-        PlayerPrefs.SetFloat("HighScore", 900.5f);
-        PlayerPrefs.SetString("currentLanguage", "English");
-        FilePlayerPrefs.SetString("next_daily_gift_datetime", System.DateTime.Now.Ticks.ToString());
+        PlayerPrefs.SetInt("PlayCount", 1);
+        RunInput.Holds(CurrencyType.virtualCoin, 1000);
+        ServicesInput.GiftClaimedToday();
 
-        Assert.True(Program.StartToMainMenu());
-        Assert.Equal(("Oldtimer", 3, 900.5f), (Configuration.nicknameUser, Configuration.playCount, FilePlayerPrefs.GetFloat("HighScore")));
+        var rules = RunInput.StartEndlessRun();
         Assert.False(PlayerPrefs.HasKey("nickname"));
-        Assert.Equal("English", PlayerPrefs.GetString("currentLanguage"));
-        Assert.False(PlayerPrefs.HasKey("SessionCounter"));
-        Assert.Equal(new[] { ConstGUI.mainMenu }, HomeScenes.Stack());
-        HomeScenes.Press("BtnConfig");
-        ServicesInput.Toggle(ServicesInput.Top<BR.UI.GUIConfig>(ConstGUI.config), "ToggleMusic").isOn = false;
+        foreach (var coin in RunInput.Coins().Take(3)) RunInput.Touch(rules.character, coin);
+        ServicesInput.LoseRun(rules);
+        ScreenInput.Press("BtnHome");
+        Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
+        Engine.Frames(3);
+        ServicesInput.BuyHoverboard();
+        float highScore = FilePlayerPrefs.GetFloat("HighScore");
 
         Relaunch();
 
-        Assert.Equal(("Oldtimer", 3, 900.5f), (Configuration.nicknameUser, Configuration.playCount, FilePlayerPrefs.GetFloat("HighScore")));
-        Assert.Equal(2, Configuration.sessionCounter);
-        Assert.False(BR.SoundManager.Instance.musicEnabled);
+        Assert.Equal(("Oldtimer", 2, 2), (Configuration.nicknameUser, Configuration.playCount, Configuration.sessionCounter));
+        Assert.True(highScore > 0f);
+        Assert.Equal(highScore, FilePlayerPrefs.GetFloat("HighScore"));
+        Assert.Equal(1000 + 3 - 450, StoreScenes.Coins);
+        Assert.Equal(4, StoreScenes.Inventory.GetConsumableProduct(ConsumableType.Board).stock);
         string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "data.dat"));
         Assert.DoesNotContain("Oldtimer", file);
         Assert.DoesNotContain("HighScore", file);

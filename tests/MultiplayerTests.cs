@@ -324,7 +324,7 @@ public class MultiplayerTests : GameTest
     {
         SavedPlayer(0, 0, ThreeOf(MultiplayerConsumableType.Mine));
         StartRace();
-        Assert.True(RaceContacts.RunUntil(() => Session.playerList.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
+        Assert.True(Engine.RunUntil(() => Session.playerList.All(p => p.status == NetworkPlayerStatus.GameOver), 40f), "all finished");
         Open<GUIMultiplayerGameOver>(ConstGUI.gameoverMultiplayer, 10f);
 
         Press("BtnShare");

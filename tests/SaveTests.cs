@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using BR.Store;
 using UnityEngine;
 using Xunit;
@@ -8,7 +7,7 @@ public class SaveTests : GameTest
 {
     /// <summary>
     /// An update from the version that kept progress in PlayerPrefs: the boot moves the listed keys into the save file
-    /// (and out of PlayerPrefs). The player plays an endless run (three coins picked up, a crash into a barrier: a play
+    /// (and out of PlayerPrefs). The player plays an endless run (the five coins before the first barrier, a crash into it: a play
     /// and a record) and buys a hoverboard in the store. The app goes to the background and is started again: all of it
     /// is read back from the file, which holds no readable text (encrypted).
     /// </summary>
@@ -23,7 +22,6 @@ public class SaveTests : GameTest
 
         var rules = RunInput.StartEndlessRun();
         Assert.False(PlayerPrefs.HasKey("nickname"));
-        foreach (var coin in RunInput.Coins().Take(3)) RunInput.Touch(rules.character, coin);
         ServicesInput.LoseRun(rules);
         ScreenInput.Press("BtnHome");
         Assert.True(Engine.RunUntil(Program.MainMenuOnStack, 10f));
@@ -36,7 +34,7 @@ public class SaveTests : GameTest
         Assert.Equal(("Oldtimer", 2, 2), (Configuration.nicknameUser, Configuration.playCount, Configuration.sessionCounter));
         Assert.True(highScore > 0f);
         Assert.Equal(highScore, FilePlayerPrefs.GetFloat("HighScore"));
-        Assert.Equal(1000 + 3 - 450, StoreScenes.Coins);
+        Assert.Equal(1000 + 5 - 450, StoreScenes.Coins);
         Assert.Equal(4, StoreScenes.Inventory.GetConsumableProduct(ConsumableType.Board).stock);
         string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "data.dat"));
         Assert.DoesNotContain("Oldtimer", file);

@@ -21,7 +21,7 @@ public static class GameScenes
     };
 
     /// <summary>The lane and distance of a module's power-up spawn point (the right lane, 80 m into the street).</summary>
-    public static readonly Vector3 PowerUpPoint = new Vector3(LaneDistance, 0f, 80f);
+    static readonly Vector3 PowerUpPoint = new Vector3(LaneDistance, 0f, 80f);
 
     /// <summary>
     /// Registers the game scenes of the endless (build index 5) and missions (6) modes and what a run loads through

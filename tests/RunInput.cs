@@ -118,12 +118,8 @@ public static class RunInput
     public static void RunIntoBarrier(BusRushCharacter runner) =>
         Assert.True(RunInLane(runner, 0, () => runner.isDead, 90f), "no barrier hit");
 
-    /// <summary>The nearest obstacle the spawner laid (a solid collider on the "Obstacle" layer).</summary>
-    public static Collider Barrier() => Object.FindObjectsOfType<BoxCollider>()
-        .Where(c => !c.isTrigger && c.gameObject.layer == LayerMask.NameToLayer("Obstacle")).OrderBy(c => c.transform.position.z).First();
-
-    /// <summary>The coins laid along the path, nearest first.</summary>
-    public static Coin[] Coins() => Object.FindObjectsOfType<Coin>().OrderBy(c => c.transform.position.z).ToArray();
+    /// <summary>The nearest barrier the spawner laid.</summary>
+    public static Collider Barrier() => Object.FindObjectsOfType<Collider>().Where(IsBarrier).OrderBy(c => c.transform.position.z).First();
 }
 
 /// <summary>A player's presses on the screens.</summary>

@@ -38,9 +38,10 @@ public static class GameScenes
         Engine.RegisterResource("SpawnScripts/Default/Barriers", SpawnScriptPrefab("Barriers", new[] { street },
             new[] { barrier, BalanceModule(), SkateParkSpringModule(), barrier, SpringModule() }));
         var spawner = EndlessSpawnerPrefab(SpawnScriptPrefab("Tutorial", new[] { street }, new[] { BasicTutorialPoints() }));
+        // Each load of a scene holds a list of its own, as a scene file's load deserialises one: PrefabManager clears it.
         var powerUps = PowerUps.Select(PowerUpPrefab).ToList();
-        Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps));
-        Engine.RegisterScene(Scenes.Missions, 6, () => BuildGameScene<MissionGameRules>(spawner, powerUps));
+        Engine.RegisterScene(Scenes.Endless, 5, () => BuildGameScene<EndlessGameRules>(spawner, powerUps.ToList()));
+        Engine.RegisterScene(Scenes.Missions, 6, () => BuildGameScene<MissionGameRules>(spawner, powerUps.ToList()));
     }
 
     /// <summary>

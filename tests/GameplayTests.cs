@@ -402,6 +402,12 @@ public class GameplayTests : GameTest
             && EndlessGameRules.current.character != null, 5f));
         Assert.Equal(0f, EndlessGameRules.current.coinValue);
         Assert.Equal(2, Configuration.playCount);
+        // The new run lays its power-ups as the first did: the runner steers into the right lane and takes the pickup on
+        // its first street, and that pickup's handler turns on.
+        character = EndlessGameRules.current.character;
+        var pickup = Object.FindObjectsOfType<PowerUp>().Single(p => p.transform.position.z < GameScenes.StreetLength);
+        string type = pickup.powerUpType.ToString();
+        Assert.True(RunInLane(character, 1, () => character.GetComponents<IPowerUp>().Any(p => p.isActive && p.powerUpType.ToString() == type), 10f), type);
 
         // Home from the pause screen aborts this run too and goes back to the main menu in the Home scene.
         ScreenInput.Press("BtnPause");

@@ -128,6 +128,10 @@ namespace AlbeTix.Ads
                 {
                     var nextAd = GetBestAd();
                     LoadedAd = nextAd;
+                    if (null == nextAd)
+                    {
+                        State = BxAdPlacementState.Loading;
+                    }
 
                     // OutOfAds only when no other ad is ready, the closed ad won't reload itself,
                     // and no ad is still loading or retrying.

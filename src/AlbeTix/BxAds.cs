@@ -1109,11 +1109,19 @@ namespace AlbeTix
             StopForceCallbackAd();
             if (m_CallbackShowAd != null)
             {
+                if (m_interstitialClosedCallbackOld == m_CallbackShowAd)
+                {
+                    m_interstitialClosedCallbackOld = null;
+                }
                 m_CallbackShowAd();
                 m_CallbackShowAd = null;
             }
             if (m_CallbackRewarded != null)
             {
+                if (m_rewardedClosedCallbackOld == m_CallbackRewarded)
+                {
+                    m_rewardedClosedCallbackOld = null;
+                }
                 m_CallbackRewarded(m_GivePrize);
                 m_CallbackRewarded = null;
             }

@@ -60,7 +60,7 @@ namespace AlbeTix
     }
 
     public string GetError() {
-      m_error = androidObj.Call<string>("getRequestError");
+      m_error = androidObj.CallStatic<string>("getRequestError");
       return m_error;
     }
 
@@ -126,7 +126,7 @@ namespace AlbeTix
     }
     public string GetCountryCode()
     {
-      return System.Globalization.RegionInfo.CurrentRegion.DisplayName;
+      return System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
     }
   }
 }

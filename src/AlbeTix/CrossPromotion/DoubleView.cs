@@ -116,7 +116,7 @@ namespace AlbeTix.CrossPromotion
 
         public void Promotion2OnClick()
         {
-            AdClicked(m_DoubleSetting[1]);
+            AdClicked(m_DoubleSetting[m_DoubleSetting.Count - 1]);
         }
 
         void AdClicked(DoubleSetting setting)

@@ -237,6 +237,7 @@ namespace CrossPromotion
 										{
 											ray.direction = Vector3.up;
 										}
+										ray.origin = position - (ray.direction * radius);
 									}
 									
 									if(!valid)

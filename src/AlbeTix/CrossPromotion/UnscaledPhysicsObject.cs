@@ -221,6 +221,7 @@ namespace AlbeTix.CrossPromotion
                                         case 2: ray.direction = Vector3.up; break;
                                         default: break;
                                     }
+                                    ray.origin = center - ray.direction * radius;
                                 }
 
                                 // No ray hit but the bounds overlapped, so a contact at this

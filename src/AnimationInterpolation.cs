@@ -44,7 +44,7 @@ public class AnimationStateCharacterVelocityInterpolation : StateMachineBehaviou
     }
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if (m_character != null)
+        if (m_character != null && m_character == animator.transform.root.GetComponentInChildren<BusRushCharacter>())
         {
             // The forward multiplier is refreshed each update and read by AlterVelocity when the
             // speed getter is called.
@@ -55,7 +55,7 @@ public class AnimationStateCharacterVelocityInterpolation : StateMachineBehaviou
     }
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if (m_character != null)
+        if (m_character != null && m_character == animator.transform.root.GetComponentInChildren<BusRushCharacter>())
         {
             m_forwardMultiplier = m_forwardMultiplierInterpolation.Evaluate(stateInfo.normalizedTime);
             m_sideMultiplier = m_sideMultiplierInterpolation.Evaluate(stateInfo.normalizedTime);

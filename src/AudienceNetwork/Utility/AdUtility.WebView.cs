@@ -15,7 +15,7 @@ namespace AudienceNetwork.Utility
 
         private static IAdUtilityBridge createInstance()
         {
-            if (Application.platform != RuntimePlatform.OSXEditor)
+            if (Application.platform == RuntimePlatform.Android)
                 return new AdUtilityBridgeAndroid();
 
             return new AdUtilityBridge();

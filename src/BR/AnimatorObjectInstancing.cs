@@ -34,14 +34,14 @@ namespace BR
             }
             else
             {
-                // Non-local mode sets world position and rotation before parenting; the instance
-                // keeps that world pose while following the character afterwards.
+                // Non-local mode sets world position and rotation and leaves the instance in the
+                // scene, so it keeps that world pose and does not follow the character.
                 instance.transform.position = m_position;
                 instance.transform.rotation = Quaternion.Euler(m_rotation);
                 // Scale is set while the instance has no parent, so the value applies in world
-                // terms until parenting compensates it.
+                // terms.
                 instance.transform.localScale = m_scale;
-                instance.transform.parent = animatorTransform;
+                instance.transform.parent = null;
             }
 
             // Enter-time destruction starts right after spawning, so the effect plays out during

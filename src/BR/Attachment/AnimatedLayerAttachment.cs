@@ -31,6 +31,8 @@ namespace BR.Attachment
         [SerializeField]
         private float m_dettachTransitionDuration = default(float);
 
+        private AnimatorLayerWeightChanger m_layerWeightChanger;
+
         public string animatorLayerName
         {
             get
@@ -110,9 +112,14 @@ namespace BR.Attachment
 
                 if(layerIndex != -1)
                 {
-                    // Each call adds a new changer that destroys itself when the fade ends, so an
-                    // attach and a detach that overlap run two changers on the same layer at once.
-                    armature.gameObject.AddComponent<AnimatorLayerWeightChanger>().ChangeWeightOverTime(armature.animator, layerIndex, animatorAttachLayerWeight, attachTransitionDuration, true);
+                    // Each call adds a new changer that destroys itself when the fade ends; a changer
+                    // still running from this piece is removed first, so only one fades the layer.
+                    if(m_layerWeightChanger != null)
+                    {
+                        Destroy(m_layerWeightChanger);
+                    }
+                    m_layerWeightChanger = armature.gameObject.AddComponent<AnimatorLayerWeightChanger>();
+                    m_layerWeightChanger.ChangeWeightOverTime(armature.animator, layerIndex, animatorAttachLayerWeight, attachTransitionDuration, true);
                 }
             }
         }
@@ -128,7 +135,12 @@ namespace BR.Attachment
 
                 if(layerIndex != -1)
                 {
-                    armature.gameObject.AddComponent<AnimatorLayerWeightChanger>().ChangeWeightOverTime(armature.animator, layerIndex, m_animatorDettachLayerWeight, dettachTransitionDuration, true);
+                    if(m_layerWeightChanger != null)
+                    {
+                        Destroy(m_layerWeightChanger);
+                    }
+                    m_layerWeightChanger = armature.gameObject.AddComponent<AnimatorLayerWeightChanger>();
+                    m_layerWeightChanger.ChangeWeightOverTime(armature.animator, layerIndex, m_animatorDettachLayerWeight, dettachTransitionDuration, true);
                 }
             }
         }

@@ -133,7 +133,7 @@ namespace BR.Attachment {
                 } else if (destination != null) {
                     // With a counterpart, plain child transforms of the destination move onto the
                     // source bone. Children that have a MergeableBone stay where they are.
-                    foreach (Transform child in destination) {
+                    foreach (Transform child in GetChildren(destination)) {
                         MergeableBone mergeableChild = child.GetComponent<MergeableBone>();
                         if (mergeableChild == null) {
                             Retarget(child, source);
@@ -142,7 +142,7 @@ namespace BR.Attachment {
                     result.Add(destination);
                 }
                 if (destination != null) {
-                    foreach (Transform child in source) {
+                    foreach (Transform child in GetChildren(source)) {
                         Transform mergeableChildPair = destination.Find(child.name);
                         // Recursion continues only while a destination exists, using the source
                         // bone as root once it has been moved in.
@@ -161,6 +161,14 @@ namespace BR.Attachment {
                 isComp = a.name.Equals(b.name);
             }
             return isComp;
+        }
+
+        private static Transform[] GetChildren(Transform parent) {
+            Transform[] children = new Transform[parent.childCount];
+            for (int i = 0; i < children.Length; i++) {
+                children[i] = parent.GetChild(i);
+            }
+            return children;
         }
     }
 }

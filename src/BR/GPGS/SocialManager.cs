@@ -268,7 +268,7 @@ namespace BR.GPGS
             {
                 Debug.Log("Error durante el casteo de datos - ERROR ERROR ERROR");
                 Debug.Log("volver para atras del tutorialPhase");
-                dictionary = new Dictionary<string, object>();
+                return false;
             }
 
             // From here on, local progress is wiped, so an empty dictionary leaves the player with

@@ -90,9 +90,8 @@ namespace BR.Multiplayer
             {
                 case MultiplayerInvincibilityMessage.Destroy:
                     {
-                        // Destroys the whole receiving GameObject, not just this component as the
-                        // host does.
-                        Destroy(gameObject);
+                        // Destroys only this component, as the host does.
+                        Destroy(this);
                         break;
                     }
             }

@@ -38,6 +38,10 @@ namespace BR.Multiplayer
             m_character = GetComponent<BusRushCharacter>();
 
         }
+        protected void OnDestroy()
+        {
+            UnregisterToNetwork();
+        }
         void Update()
         {
             if (network.localClientId != clientId)

@@ -278,10 +278,11 @@ namespace BR.Multiplayer
                 {
                     foreach (NetworkPlayerInfo psi in m_players.Values)
                     {
-                        if(exactStatus ? psi.status == status : psi.status >= status){
+                        if(!(exactStatus ? psi.status == status : psi.status >= status)){
                             SendConnectionRefused(psi.id, "Wait time exceeded");
                         }
                     }
+                    break;
                 }
             }
             UnityEngine.Debug.LogFormat("WaitStatus {0} finished.", status.ToString());

@@ -170,6 +170,10 @@ namespace BR.Multiplayer
 		public virtual void InterpolateTransform(float renderDeltaTime)
 		{
 			m_interpolationTimer = Mathf.Clamp(m_interpolationTimer + renderDeltaTime * m_interpolationStrenght, 0f, 1.25f);
+
+			this.transform.localPosition = Vector3.Lerp(this.transform.localPosition, m_samplePosition, m_interpolationTimer);
+			this.transform.localRotation = Quaternion.Slerp(this.transform.localRotation, m_sampleRotation, m_interpolationTimer);
+			this.transform.localScale = Vector3.Lerp(this.transform.localScale, m_sampleScale, m_interpolationTimer);
 		}
 
 		public virtual void WritePosition(BinaryWriter writer, Vector3 position)

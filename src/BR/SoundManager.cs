@@ -154,7 +154,7 @@ namespace BR{
                     VolumenUpAudio(m_audioSourceMusic, timeTransition);
                 }
             }
-            else if (m_audioSourceMusic.clip != clip){
+            else if (m_audioSourceMusic.clip != clip || !m_audioSourceMusic.isPlaying){
                 m_audioSourceMusic.clip = clip;
                 if (m_musicEnabled && !m_audioSourceMusic.mute){
                     m_audioSourceMusic.Play();
@@ -200,9 +200,9 @@ namespace BR{
 
             if (m_musicEnabled && !m_audioSourceMusic.mute) {
 
-                // Only when nothing has ever played does it pick a new track; otherwise the last
+                // Only when no in-game track has played yet does it pick a new track; otherwise the last
                 // in-game track starts again from the beginning.
-                if (m_audioSourceMusic.clip == null && m_LastAudioMusic == null) {
+                if (m_LastAudioMusic == null) {
                     PlayInGame(timeTransition);
                 } else {
                     m_audioSourceMusic.clip = m_LastAudioMusic;
@@ -217,7 +217,9 @@ namespace BR{
         }
 
         public void StopInGame(float timeTransition){
-            VolumenUpAudio(m_audioSourceMusic, timeTransition);
+            VolumenDownAudio(m_audioSourceMusic, timeTransition, () => {
+                m_audioSourceMusic.Stop();
+            });
         }
 
         /// <summary>
@@ -467,6 +469,7 @@ namespace BR{
             m_audioSourceMusic.mute = !m_musicEnabled;
 
             ChangeStateSFX(m_sfxEnabled);
+            ChangeStateUI(m_sfxEnabled);
 
             Messenger.AddListener((uint)BusEvent.GameStateEvents.GamePaused, OnGamePaused);
             Messenger.AddListener((uint)BusEvent.GameStateEvents.GameResumed, OnGameResumed);            

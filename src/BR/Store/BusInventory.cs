@@ -570,7 +570,8 @@ namespace BR.Store
 		private void LoadRemoteConfiguration()
 		{
 			float globalMultiplier = 1;
-			float.TryParse(BxRemoteConfig.instance.GetStringProperty("coin_pack_quantity_multiplier", "1"), out globalMultiplier);
+			if (!float.TryParse(BxRemoteConfig.instance.GetStringProperty("coin_pack_quantity_multiplier", "1"), out globalMultiplier))
+				globalMultiplier = 1;
 
 			for (int i = products.Count-1; i > -1; i--)
 			{

@@ -94,7 +94,7 @@ namespace BR.UI {
 
             // Which product to buy is decided by the offers active at click time, not by the state
             // when the button started.
-            string productId = CheckProductOffer(storeId)? m_productOffer.id : storeId;
+            string productId = (m_productOffer != null && CheckProductOffer(storeId))? m_productOffer.id : storeId;
 
             BusInventory.Instance.BuyPackCoinsIAP(productId, (success) => {
                 if (success) {

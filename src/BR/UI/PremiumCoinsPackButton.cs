@@ -109,7 +109,7 @@ namespace BR.UI
             SoundManager.Instance.PlayButtonGeneric();
             // Offer state is re-checked at click time so an offer that ended since Start buys the
             // base product.
-            string idProduct = CheckProductOffer(storeId) ? m_productOffer.id : storeId;
+            string idProduct = (m_productOffer != null && CheckProductOffer(storeId)) ? m_productOffer.id : storeId;
             BusInventory.Instance.BuyPremiumCoinsIAP(idProduct, (success) =>
             {
                 if (success)

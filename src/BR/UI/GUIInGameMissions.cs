@@ -36,6 +36,8 @@ namespace BR.UI
 
         private bool m_playingObjetiveHideAnimation;
 
+        private Coroutine m_timerShowObjectiveRoutine;
+
         protected override void Awake()
         {
             base.Awake();
@@ -190,8 +192,7 @@ namespace BR.UI
         {
             base.Focus();
 
-            // Each Focus starts a new timer coroutine; they all add to the same static timer, so
-            // several running at once make it advance faster.
+            // Each Focus restarts the timer coroutine, replacing any one already running.
             StartTimerShowObjetive();
         }
 
@@ -199,7 +200,8 @@ namespace BR.UI
         {
             if (Configuration.lastCompletedBasicTutorialPhase.CompareTo(TutorialPhase.MovementTutorial) >= 0)
             {
-                StartCoroutine(WaitShowObjetive());
+                if (m_timerShowObjectiveRoutine != null) StopCoroutine(m_timerShowObjectiveRoutine);
+                m_timerShowObjectiveRoutine = StartCoroutine(WaitShowObjetive());
             }
         }
 
@@ -223,6 +225,8 @@ namespace BR.UI
 
         void ResetTimer()
         {
+            if (m_timerShowObjectiveRoutine != null) StopCoroutine(m_timerShowObjectiveRoutine);
+            m_timerShowObjectiveRoutine = null;
             s_timerShowObjective = -1;
         }
 

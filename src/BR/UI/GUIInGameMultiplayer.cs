@@ -444,6 +444,7 @@ namespace BR.UI
 
         private void HideButtonPickup()
         {
+            m_buttonPickupAvailable = false;
             m_pickupButtonAnim.Play("HideButtonPickupIngame");
         }
 

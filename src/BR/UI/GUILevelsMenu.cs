@@ -289,8 +289,8 @@ namespace BR.UI
 		{
 			while (m_animatedGUI || GUILoadingIngame.m_LoadingActive) yield return null;
 			
-			// Input is not re-enabled anywhere in this sequence; the forced click on the unlocked
-			// level leaves this screen.
+			// Input is re-enabled only when there is no level to unlock; otherwise the forced
+			// click on the unlocked level leaves this screen.
 			inputActive = false;
 			if (buttonLevelUnlock != null)
 			{
@@ -357,6 +357,10 @@ namespace BR.UI
 
 					buttonLevelUnlock.OnForceClick();
 				}
+			}
+			else
+			{
+				inputActive = true;
 			}
 		}
 

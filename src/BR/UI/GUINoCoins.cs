@@ -79,8 +79,9 @@ namespace BR.UI
 
 			// Exactly one store button is visible: the small one beside the free coins button, or
 			// the big one when that button is hidden.
-			m_buttonStoreSmall.SetActive(m_buttonFreeCoins.activeSelf);
-			m_buttonStoreBig.SetActive(!m_buttonFreeCoins.activeSelf);
+			bool freeCoinsShown = m_buttonFreeCoins != null && m_buttonFreeCoins.activeSelf;
+			m_buttonStoreSmall.SetActive(freeCoinsShown);
+			m_buttonStoreBig.SetActive(!freeCoinsShown);
 		}
 
 		public void ButtonCloseOnClick()

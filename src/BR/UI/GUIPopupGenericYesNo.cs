@@ -56,9 +56,9 @@ namespace BR.UI
                 }
                 else
                 {
-                    // In this branch, descriptionExtra is read both as the text and as the
+                    // In this branch, descriptionText is the text and descriptionExtra the
                     // argument array.
-                    m_descriptionText.SetText(GetStringExtra("descriptionExtra", string.Empty), GetObjectExtra<object[]>("descriptionExtra", null));
+                    m_descriptionText.SetText(GetStringExtra("descriptionText", string.Empty), GetObjectExtra<object[]>("descriptionExtra", null));
                 }
             }
 

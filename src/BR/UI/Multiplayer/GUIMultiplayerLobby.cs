@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using RalreZo;
 using System;
+using System.Globalization;
 using BR.Multiplayer;
 
 namespace BR.UI.Multiplayer
@@ -184,11 +185,11 @@ namespace BR.UI.Multiplayer
 
         IEnumerator WaitToShowHomeButton()
         {
-            // The remote value is parsed as a float with the current culture. A malformed string
+            // The remote value is parsed as a float with the invariant culture. A malformed string
             // throws here and the home button never appears.
             yield return new WaitForSeconds(float.Parse(
                 AlbeTix.BxRemoteConfig.instance.GetStringProperty("multiplayer_lobby_show_back_time",
-                    m_timeWaitForShowHomeButton.ToString())));
+                    m_timeWaitForShowHomeButton.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture));
             m_homeButton.SetActive(true);
         }
 

@@ -80,6 +80,8 @@ public class Board : MonoBehaviour
     /// </summary>
     protected virtual IEnumerator StartActiveFx()
     {
+        yield return null;
+
         if (m_StartActiveFx != null)
             PlayEnableSound();
 

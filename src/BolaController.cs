@@ -72,9 +72,10 @@ public class BolaController : MonoBehaviour {
         transform.rotation  = Quaternion.Lerp(m_startRotation, m_endRotation, (Mathf.Sin(m_offset + m_startTime * m_characterSpeed * m_velocity / 100f + Mathf.PI/2) + 1f)/2);
 
         m_characterDistance = PathController.Instance.GetGlobalDistance(m_streetReference, obstacleController.modulePosition.z);
-        // Estimated seconds until the player reaches the ball; with zero speed this divides by
-        // zero, as right after a revive.
-        m_startTime         = (m_characterDistance - m_character.currentDistance ) /m_characterSpeed;
+        // Estimated seconds until the player reaches the ball; skipped while speed is zero, as
+        // right after a revive.
+        if (m_characterSpeed > 0f)
+            m_startTime     = (m_characterDistance - m_character.currentDistance ) /m_characterSpeed;
         m_startTime         += Time.deltaTime;
     }
 

@@ -81,7 +81,7 @@ namespace Bus.Achievement
 
         protected virtual void OnDestroy()
         {
-            if (_isInitialized)
+            if (_achievementManager != null)
             {
                 Messenger.RemoveListener((uint)BusEvent.SocialEvents.logged, LoggedEvent);
             }

@@ -123,11 +123,15 @@ namespace BusRush.MiniGame
             if (!enabled)
                 return;
 
-            // Custom bounds never set _collider or _meshRenderer, so this check leaves the shadow
-            // frozen where Start placed it.
-            if (_collider != null || _meshRenderer != null)
+            // Custom bounds never set _collider or _meshRenderer, so they are checked on their own
+            // and keep their size while the center follows this object.
+            if (useCustomBoundsSize || _collider != null || _meshRenderer != null)
             {
-                if(useMeshBoundsSize)
+                if (useCustomBoundsSize)
+                {
+                    _bounds.center = transform.position;
+                }
+                else if(useMeshBoundsSize)
                 {
                     _bounds = _meshRenderer.bounds;
                 }

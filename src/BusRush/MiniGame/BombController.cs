@@ -205,10 +205,10 @@ namespace BusRush.MiniGame {
 		void LateUpdate() {
 			foreach (SpriteRenderer sprite in spriteRenderers) {
 				Color newColor = sprite.color;
-                // This multiplies the current alpha instead of setting it, so the fade builds on
-                // the previous frame. The factor stays 0 at the start and is capped at 1 from half
+                // This sets the alpha from the elapsed fraction each frame. The factor stays 0 at
+                // the start and is capped at 1 from half
                 // of explosionTime onward.
-                newColor.a*= Mathf.Lerp(0, 1,(elapsedTime/explosionTime)*2f);
+                newColor.a = Mathf.Lerp(0, 1,(elapsedTime/explosionTime)*2f);
 				sprite.color = newColor;
 			}
 		}

@@ -157,9 +157,9 @@ namespace BusRush.MiniGame {
         }
 
         private void SavePartCustomization(string value) {
-            // With nothing saved, this reads an empty string, which has no letter to replace, so
-            // nothing is written but the event still fires.
-            string customization = FilePlayerPrefs.GetString(m_customizationId, string.Empty);
+            // With nothing saved, this reads the template, so the chosen part replaces the
+            // template's matching part before it is written.
+            string customization = FilePlayerPrefs.GetString(m_customizationId, m_customizationTemplate);
             if (ReplaceCustomizationString(ref customization, value)) {
                 FilePlayerPrefs.SetString(m_customizationId, customization);
                 Messenger.Broadcast((uint)BusEvent.CustomizationEvents.SavedCustomizationChanged, savedPlayerCustomizationSettings);
@@ -245,8 +245,8 @@ namespace BusRush.MiniGame {
                 if (index > -1) {
                     customization = customization.Remove(index, 4);
                     customization = customization.Insert(index, value);
+                    return true;
                 }
-                return true;
             }
             return false;
         }

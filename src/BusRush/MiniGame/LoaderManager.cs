@@ -33,7 +33,10 @@ namespace BusRush.MiniGame
         {
             SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
             // Clearing the static lets a later LoaderManager load the data again.
-            _loaderManager = null;
+            if (_loaderManager == this)
+            {
+                _loaderManager = null;
+            }
         }
 
         /// <summary>

@@ -89,6 +89,7 @@ namespace BusRush.MiniGame
                     else if(elapsedTime >= maxSwipeTime)
                     {
                         swipeEnd = true;
+                        touchStarted = false;
 
                         // Construct a ray from the current touch coordinates
                         Ray ray = mainCamera.ScreenPointToRay(touch.position);
@@ -191,7 +192,7 @@ namespace BusRush.MiniGame
                 }
                 else if(swipeStarted || touchStarted)
                 {
-                    if (!sentVertical && !sentHorizontal)
+                    if (touchStarted && !sentVertical && !sentHorizontal)
                     {
                         // Construct a ray from the current touch coordinates
                         Ray ray = mainCamera.ScreenPointToRay(touch.position);

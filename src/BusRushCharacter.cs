@@ -543,7 +543,7 @@ public class BusRushCharacter : MonoBehaviour, IBusRushCharacterType
         float yPoint = this.transform.position.y + yAmount;
         float moveSpeed = speed * Mathf.Sign(yPoint - startY);
 
-        while (Mathf.Abs(yPoint - transform.position.y) > Mathf.Epsilon)
+        while (percent < 1.0f && Mathf.Abs(yPoint - transform.position.y) > Mathf.Epsilon)
         {
             float deltaY = yPoint - transform.position.y;
 
@@ -560,6 +560,7 @@ public class BusRushCharacter : MonoBehaviour, IBusRushCharacterType
                 yield return new WaitForFixedUpdate();
             }
             elapsed += Time.fixedDeltaTime;
+            percent = elapsed * Mathf.Abs(speed) / Mathf.Abs(yAmount);
         }
         motor.SetVelocityAxis(0, Vector3.up);
     }

@@ -92,8 +92,8 @@ public class BusStation : MonoBehaviour
 
     /// <summary>
     /// Picked once and cached; a stored index is reused so the same prize comes back after reloads.
-    /// Steps forward with wraparound to the first valid prize; if no element passes CheckPrize this
-    /// never ends.
+    /// Steps forward with wraparound to the first valid prize; if no element passes CheckPrize the
+    /// starting prize is kept.
     /// </summary>
     public BusPrize prize
     {
@@ -107,8 +107,10 @@ public class BusStation : MonoBehaviour
                 }
 
                 m_prize = m_prizes.GetElement(prizeIndex).GetComponent<BusPrize>();
-                while (!CheckPrize(m_prize.storeId))
+                int tries = 0;
+                while (!CheckPrize(m_prize.storeId) && tries < m_prizes.elements.Count)
                 {
+                    tries++;
                     prizeIndex++;
                     if (prizeIndex >= m_prizes.elements.Count)
                     {

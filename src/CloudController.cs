@@ -166,9 +166,8 @@ public class CloudController : MonoBehaviour
 
         while (percent < 1f)
         {
-            // Time 0 divides by zero; percent then becomes NaN or infinity, so the loop does not
-            // step through gradually.
-            percent = elapsed / time;
+            // Time 0 or less jumps straight to the target scale.
+            percent = time > 0f ? elapsed / time : 1f;
 
             currentFactor = Mathf.Lerp(1f, targetScale, percent);
             for (int i = 0; i < _activeClouds.Length; i++)
@@ -198,9 +197,10 @@ public class CloudController : MonoBehaviour
     {
         for (int i = 0; i < _activeClouds.Length; i++)
         {
-            // Recycling happens only when maxSpeed is positive: a cloud whose left edge passes the
-            // camera's half-width, or whose bottom passes its half-height, is respawned.
-            if (maxSpeed > 0 && ((_activeClouds[i].bounds.min.x > cameraBounds.x || _activeClouds[i].bounds.min.y > cameraBounds.y)))
+            // With positive maxSpeed a cloud whose left edge passes the camera's half-width, or whose
+            // bottom passes its half-height, is respawned; negative maxSpeed mirrors this.
+            if ((maxSpeed > 0 && ((_activeClouds[i].bounds.min.x > cameraBounds.x || _activeClouds[i].bounds.min.y > cameraBounds.y)))
+                || (maxSpeed < 0 && ((_activeClouds[i].bounds.max.x < -cameraBounds.x || _activeClouds[i].bounds.max.y < -cameraBounds.y))))
             {
                 _activeClouds[i].sprite = cloudSprites[UnityEngine.Random.Range(0, cloudSprites.Length)];
 
@@ -228,8 +228,8 @@ public class CloudController : MonoBehaviour
                 _activeClouds[i].transform.localPosition = pos;
                 pos = _activeClouds[i].transform.position;
                 // Moving back by the bounds' half-diagonal along the world right axis puts the
-                // cloud fully off the left edge before it reappears.
-                pos -= transform.right * _activeClouds[i].bounds.extents.magnitude;
+                // cloud fully off the entry edge before it reappears.
+                pos -= transform.right * Mathf.Sign(maxSpeed) * _activeClouds[i].bounds.extents.magnitude;
                 _activeClouds[i].transform.position = pos;
             }
             else

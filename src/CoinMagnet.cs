@@ -137,6 +137,11 @@ public class CoinMagnet : MonoBehaviour
             elapsed += Time.deltaTime;
         }
         // If the coin was destroyed mid-flight, target is null here.
+        if (target == null)
+        {
+            m_coroutineCount--;
+            yield break;
+        }
         Collectable collectable = target.GetComponent<Collectable>();
         if (collectable != null && collectable is CollectableSound)
         {

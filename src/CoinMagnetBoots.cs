@@ -170,6 +170,11 @@ public class CoinMagnetBoots : MonoBehaviour
             yield return null;
             elapsed += Time.deltaTime;
         }
+        if (target == null)
+        {
+            m_coroutineCount--;
+            yield break;
+        }
         Collectable collectable = target.GetComponent<Collectable>();
         if (collectable != null && collectable is CollectableSound)
         {

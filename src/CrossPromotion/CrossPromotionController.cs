@@ -506,7 +506,7 @@ namespace CrossPromotion
 			}
 
 			// The first docked bubble after Start is clicked automatically once it arrives.
-			if(this._firstBubble)
+			if(this._firstBubble && bubble != null)
 			{
 				this._firstBubble = false;
 				bubble.GetComponent<AdBubbleEventHandler>().OnClick();

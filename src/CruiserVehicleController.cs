@@ -89,9 +89,8 @@ public class CruiserVehicleController : MonoBehaviour
             }
             else
             {
-                // Vector2.Distance drops z, so only x and y count; along a z-facing path this
-                // stays constant and braking may never start.
-                var distanceDeceleration = Vector2.Distance(m_StopPosition, transform.position);
+                // Vector3.Distance measures x, y and z, so braking starts along any facing.
+                var distanceDeceleration = Vector3.Distance(m_StopPosition, transform.position);
                 float lerp = 1;
                 if (distanceDeceleration < m_DecelerationDistance)
                 {

@@ -29,23 +29,23 @@ public class CurrencyCounter : MonoBehaviour
 
     private void Start()
     {
-        Messenger.AddListener<BusCurrency>((uint)BusEvent.InventoryEvents.CurrencyStockChanged, UpdateCurrency);
 
         // The "#" format has no required digits, so zero formats as an empty string, which is
         // mapped back to "0". Fractions round, so 12.6 becomes 13.
-        var playerstock = BR.Store.BusInventory.Instance.GetCurrencyStock(m_currencyType).ToString("##########");
-        // The Instance check comes after Instance has already been used on the line above.
+        var playerstock = BR.Store.BusInventory.Instance != null ? BR.Store.BusInventory.Instance.GetCurrencyStock(m_currencyType).ToString("##########") : string.Empty;
+        // Without an inventory Instance the stock falls back to zero.
         stock = BR.Store.BusInventory.Instance != null ? int.Parse(playerstock.Equals(string.Empty) ? "0" : playerstock) : 0;
         UpdateText();
     }
 
     protected virtual void OnEnable()
     {
+        Messenger.AddListener<BusCurrency>((uint)BusEvent.InventoryEvents.CurrencyStockChanged, UpdateCurrency);
         UpdateText();
     }
 
     /// <summary>
-    /// Unsubscribes on disable, but the subscription is made only in Start.
+    /// Unsubscribes on disable; OnEnable subscribes again.
     /// </summary>
     protected virtual void OnDisable()
     {

@@ -91,13 +91,14 @@ public class CustomJumpObstacle : MonoBehaviour {
             AnimatorStateInfo actualState = m_character.armature.animator.GetCurrentAnimatorStateInfo(0);
             // Past 13% of the state length the obstacle collider stays off until 85%, letting the
             // character pass through mid-jump.
-            if (actualState.normalizedTime > actualState.length * 0.13f)
+            if (actualState.normalizedTime > 0.13f)
             {
-                col.enabled = actualState.normalizedTime > actualState.length * 0.85f;
+                col.enabled = actualState.normalizedTime > 0.85f;
             }
             yield return null;
         }
 
+        col.enabled = true;
         m_character.motor.BlockJump = false;
         m_character.armature.CustomJump = false;
         m_CustomJumpCoroutine = null;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 
@@ -15,7 +16,7 @@ public class DistanceSpeedMultiplier : MonoBehaviour {
         float sf = 1;
 
         // A missing or unparsable remote value keeps the factor at 1.
-        if (!string.IsNullOrEmpty(speedFactor) && float.TryParse(speedFactor, out sf)) {
+        if (!string.IsNullOrEmpty(speedFactor) && float.TryParse(speedFactor, NumberStyles.Float, CultureInfo.InvariantCulture, out sf)) {
             m_multiplierFactor = sf;
         }
 

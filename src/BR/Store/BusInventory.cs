@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -473,7 +474,7 @@ namespace BR.Store
 					bool success = true;
 					for (int i=0; i < 5; i++)
 					{
-						if (!float.TryParse(strPrices[i], out prices[i]))
+						if (!float.TryParse(strPrices[i], NumberStyles.Float, CultureInfo.InvariantCulture, out prices[i]))
 						{
 							success = false;
 							break;
@@ -557,7 +558,7 @@ namespace BR.Store
 			if (!string.IsNullOrEmpty(strPirce))
 			{
 				float price = 0;
-				if (float.TryParse(strPirce, out price))
+				if (float.TryParse(strPirce, NumberStyles.Float, CultureInfo.InvariantCulture, out price))
 				{
 					busProduct.SetPrice(price);
 					return true;
@@ -570,7 +571,7 @@ namespace BR.Store
 		private void LoadRemoteConfiguration()
 		{
 			float globalMultiplier = 1;
-			if (!float.TryParse(BxRemoteConfig.instance.GetStringProperty("coin_pack_quantity_multiplier", "1"), out globalMultiplier))
+			if (!float.TryParse(BxRemoteConfig.instance.GetStringProperty("coin_pack_quantity_multiplier", "1"), NumberStyles.Float, CultureInfo.InvariantCulture, out globalMultiplier))
 				globalMultiplier = 1;
 
 			for (int i = products.Count-1; i > -1; i--)

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,7 +47,7 @@ namespace BR.UI
             // or unparseable value keeps the inspector value.
             string revoveTimeParam = AlbeTix.BxRemoteConfig.instance.GetStringProperty ("revive_time", string.Empty);
             float time;
-            if (!string.IsNullOrEmpty (revoveTimeParam) && float.TryParse (revoveTimeParam, out time)) {
+            if (!string.IsNullOrEmpty (revoveTimeParam) && float.TryParse (revoveTimeParam, NumberStyles.Float, CultureInfo.InvariantCulture, out time)) {
                 m_timeNextGUI = time;
             }
             // Must stay paired with the RemoveListener in OnDestroy, or the bus keeps calling into

@@ -139,19 +139,28 @@ namespace Facebook
 						callback(success);
 				});
 			}
+			else if (callback != null)
+			{
+				callback(false);
+			}
 		}
 
 		public void SaveLocalData(Action<bool> callback = null)
 		{
 			if (isPlayerLogged)
 			{
-				m_callbackToSend = callback;
+				m_callbackToSend += callback;
 
-				// Only one upload coroutine runs at a time; a new callback replaces any earlier
+				// Only one upload coroutine runs at a time; a new callback joins any earlier
 				// pending one.
 				if (m_waitSendDataCoroutine == null && IsAvailableSendData())
 				{
 					m_waitSendDataCoroutine = StartCoroutine(WaitSendLocalData());
+				}
+				else if (m_waitSendDataCoroutine == null && callback != null)
+				{
+					m_callbackToSend = null;
+					callback(false);
 				}
 			}
 			else if (callback != null)
@@ -359,8 +368,16 @@ namespace Facebook
 							{
 								PublishFeed(message, callback);
 							}
+							else if (callback != null)
+							{
+								callback(false);
+							}
 						}));
 				}
+			}
+			else if (callback != null)
+			{
+				callback(false);
 			}
 		}
 
@@ -374,6 +391,14 @@ namespace Facebook
 						{
 							// Uploads the photo without a story, then posts a feed link to it; if
 							// the post fails the photo is deleted.
+							if (response.Cancelled || (response.Error != null))
+							{
+								if (callback != null)
+								{
+									callback(false);
+								}
+								return;
+							}
 							bool result = true;
 							string photoId = string.Empty;
 							Utilities.TryGetValue(response.ResultDictionary, "id", out photoId);
@@ -401,8 +426,16 @@ namespace Facebook
 							{
 								PublishPhoto(message, image, callback);
 							}
+							else if (callback != null)
+							{
+								callback(false);
+							}
 						}));
 				}
+			}
+			else if (callback != null)
+			{
+				callback(false);
 			}
 		}
 
@@ -446,9 +479,11 @@ namespace Facebook
 							if (success)
 							{
 								ResetDataToSend();
-								if (m_callbackToSend != null)
+								Action<bool> sentCallback = m_callbackToSend;
+								m_callbackToSend = null;
+								if (sentCallback != null)
 								{
-									m_callbackToSend(true);
+									sentCallback(true);
 								}
 								m_dataSended = true;
 								m_numberAttemptSendData = -1;
@@ -468,7 +503,12 @@ namespace Facebook
 			// succeeded.
 			m_numberAttempt++;
 			m_waitSendDataCoroutine = null;
+			Action<bool> pendingCallback = m_callbackToSend;
 			m_callbackToSend = null;
+			if (pendingCallback != null)
+			{
+				pendingCallback(false);
+			}
 		}
 
 		private bool IsAvailableSendData()

@@ -211,6 +211,11 @@ public static class FilePlayerPrefs
             {
                 Debug.LogException(new Exception("FilePlayerPrefs: Error opening file"));
             }
+
+            if (_latestData == null)
+            {
+                _latestData = new FilePlayerPrefsModel();
+            }
         }
 
         return _latestData;

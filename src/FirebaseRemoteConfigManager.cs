@@ -16,6 +16,8 @@ public class FirebaseRemoteConfigManager : Singleton<FirebaseRemoteConfigManager
 
 	public Action onFetchCompleted;
 
+	private volatile bool m_FetchDone;
+
 	public bool IsFetching { get; protected set;}
 	public bool Fetched { get { return IsFetching; } }
 
@@ -83,15 +85,9 @@ public class FirebaseRemoteConfigManager : Singleton<FirebaseRemoteConfigManager
 		{
 			FirebaseRemoteConfig.FetchAsync(cacheExpiration).ContinueWith(fetchTask =>
 				{
-					// onFetchCompleted runs before the fetched values are activated, so listeners
-					// still read the earlier values. This continuation may run off the Unity main
-					// thread.
+					// onFetchCompleted runs on the Unity main thread once the fetched values are
+					// activated. This continuation may run off the Unity main thread.
 					IsFetching = false;
-				
-					if (onFetchCompleted != null)
-					{
-						onFetchCompleted();
-					}
 
 					ConfigInfo info = FirebaseRemoteConfig.Info;
 					switch (info.LastFetchStatus)
@@ -104,7 +100,9 @@ public class FirebaseRemoteConfigManager : Singleton<FirebaseRemoteConfigManager
 
 							break;
 					}
+					m_FetchDone = true;
 				} );
+			StartCoroutine(WaitFetchCompleted());
 		}
 	}
 
@@ -119,6 +117,19 @@ public class FirebaseRemoteConfigManager : Singleton<FirebaseRemoteConfigManager
 		}
 	}
 
+
+	private IEnumerator WaitFetchCompleted()
+	{
+		while (!m_FetchDone)
+		{
+			yield return null;
+		}
+
+		if (onFetchCompleted != null)
+		{
+			onFetchCompleted();
+		}
+	}
 
 	public string GetValueString(string key)
 	{

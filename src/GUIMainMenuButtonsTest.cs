@@ -53,7 +53,7 @@ public class GUIMainMenuButtonsTest : MonoBehaviour
             FilePlayerPrefs.SetString("order_button_menu", orderButtonMenu);
         }
 
-        // Each name here must match some button, since a null from GetButtonByName would throw on
+        // A name that matches no button is skipped, since a null from GetButtonByName would throw on
         // SetSiblingIndex.
         string[] indices = orderButtonMenu.Split(';');
 
@@ -61,7 +61,11 @@ public class GUIMainMenuButtonsTest : MonoBehaviour
         {
             // Sibling index i puts the button at position i in its parent, so the order in the
             // string becomes the menu order.
-            GetButtonByName(indices[i]).SetSiblingIndex(i);
+            Transform orderedButton = GetButtonByName(indices[i]);
+            if (orderedButton != null)
+            {
+                orderedButton.SetSiblingIndex(i);
+            }
         }
 
         // multiplayer buttons active or not, depending on the remote config

@@ -13,7 +13,7 @@ public class GUIPremiumCounter : MonoBehaviour
 	float timeToHide = 2f;
 	
 	
-    void Start()
+    void OnEnable()
     {
         Messenger.AddListener<BusCurrency>((uint)BusEvent.InventoryEvents.CurrencyStockChanged, onPickup);
         _animation = GetComponent<Animation>();

@@ -102,10 +102,10 @@ public class GameLiftServerInit : Singleton<GameLiftServerInit>
 
     bool OnHealthCheck()
     {
-        TimeSpan timeSinceGoingLive = m_creationTime.Subtract(DateTime.Now);
+        TimeSpan timeSinceGoingLive = DateTime.Now.Subtract(m_creationTime);
         bool isHealthy = MultiplayerSessionManager.currentSession != null &&
             (MultiplayerSessionManager.currentSession.playerCount > 0 ||
-            timeSinceGoingLive.Seconds < 15 * 60);
+            timeSinceGoingLive.TotalSeconds < 15 * 60);
 
         if (!isHealthy)
         {

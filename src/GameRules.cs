@@ -365,6 +365,7 @@ public class GameRules : MonoBehaviour
         m_distanceValue = 0;
         m_premiumValue = 0;
         m_boardsUsed = 0;
+        m_timePaused = 0;
         m_gameStartedTime = Time.realtimeSinceStartup;
     }
 

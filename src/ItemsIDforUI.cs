@@ -87,6 +87,7 @@ public class ItemsIDforUI : MonoBehaviour {
         UnityEngine.Object objectReference = GetObject(id);
         if (objectReference != null)
         {
+            objectReference = Instantiate(objectReference);
             // Components are disabled only when the stored object is itself a MonoBehaviour; the
             // search covers its children as well.
             if (objectReference is MonoBehaviour)
@@ -97,7 +98,7 @@ public class ItemsIDforUI : MonoBehaviour {
                     // Each entry must be a MonoBehaviour type, since the loop casts every found
                     // component to MonoBehaviour.
                     var components = monoBehaviour.GetComponentsInChildren(m_componentDisable[i]);
-                    // Disabling acts on the stored object itself, not a copy.
+                    // Disabling acts on the new instance, not the stored object.
                     foreach(MonoBehaviour component in components)
                     {
                         component.enabled = false;
@@ -105,7 +106,7 @@ public class ItemsIDforUI : MonoBehaviour {
                 }
             }
         }
-        return null;
+        return objectReference;
     }
 
     /// <summary>
@@ -117,9 +118,8 @@ public class ItemsIDforUI : MonoBehaviour {
     /// <returns></returns>
     public T GetInstance<T,M>(string id, params M[] m_componentDisable) where T : UnityEngine.Object where M:MonoBehaviour
     {
-        // The given components are not passed on; an empty type list is sent, so nothing is
-        // disabled.
-        UnityEngine.Object objectReference = GetInstance(id, new System.Type[0]);
+        // The types of the given components are passed on to be disabled.
+        UnityEngine.Object objectReference = GetInstance(id, Array.ConvertAll<M, System.Type>(m_componentDisable, c => c.GetType()));
         if (objectReference != null)
         {
             return (T)objectReference;

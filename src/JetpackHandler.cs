@@ -133,6 +133,7 @@ public class JetpackHandler : PowerupHandler, IPowerUp {
 	private IEnumerator MoveToPointY( float yPoint, float speed ) {
 		float percent = 0f;
 		float elapsed = 0f;
+		bool finalStep = false;
 		float startY = transform.position.y;
 		// Sign picks up or down; with yPoint equal to the start the loop never runs.
 		float moveSpeed = speed * Mathf.Sign( yPoint - startY );
@@ -143,6 +144,7 @@ public class JetpackHandler : PowerupHandler, IPowerUp {
 			}
 			else {
 				m_character.motor.SetVelocityAxis( deltaY / Time.fixedDeltaTime, Vector3.up );
+				finalStep = true;
 			}
 
 			// percent never changes from 0, so every step waits a fixed update.
@@ -150,6 +152,8 @@ public class JetpackHandler : PowerupHandler, IPowerUp {
 				yield return new WaitForFixedUpdate();
 
 			elapsed += Time.fixedDeltaTime;
+			if( finalStep )
+				break;
 		}
 
 		m_character.motor.SetVelocityAxis( 0f, Vector3.up );

@@ -221,7 +221,7 @@ namespace Language.Components
 			if (obj.GetType() != typeof(TextMeshProUGUI)) return false;
 			TextMeshProUGUI setting = (TextMeshProUGUI)obj;
 			if (setting.font != this.font) return false;
-			if (setting.fontMaterial != fontMaterial) return false;
+			if (setting.material != fontMaterial) return false;
 			if (setting.color != color) return false;
 			if (setting.enableVertexGradient != enableVertexGradient) return false;
 			if (setting.colorGradientPreset != colorGradientPreset) return false;

@@ -63,7 +63,7 @@ public class MessageSubscriber : MonoBehaviour {
     }
 
     private void OnEnable() {
-        if (m_subscribeOn == SubscribeCallback.OnEnable) {
+        if (m_subscribeOn == SubscribeCallback.OnEnable && m_callbackReference == null) {
             SubscribeToEvent();
         }
     }
@@ -169,6 +169,7 @@ public class MessageSubscriber : MonoBehaviour {
             else {
                 Messenger.RemoveListener(m_eventId, m_callbackReference as Callback);
             }
+            m_callbackReference = null;
         }
     }
 }

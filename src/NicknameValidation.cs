@@ -64,21 +64,21 @@ public class NicknameValidation : MonoBehaviour
 	/// <param name="targetNick">Cadena a verificar.</param>
 	public bool BinarySearch(string targetNick)
 	{
-		// The comparison uses targetNick as given, not modifiedNick, and ordinal order. It works
-		// correctly only if data is sorted ordinally.
-		var modifiedNick = targetNick.ToLower();
+		// The comparison uses the upper-cased modifiedNick, as ContainingWords does, and ordinal
+		// order. It works correctly only if data is sorted ordinally.
+		var modifiedNick = targetNick.ToUpper();
 		{
 			int lowerBound = 0, upperBound = data.Count - 1, midpoint = 0;
 			while (lowerBound <= upperBound)
 			{
 				midpoint = (lowerBound + upperBound) / 2;
-				if (string.CompareOrdinal(targetNick, data[midpoint]) == 0)
+				if (string.CompareOrdinal(modifiedNick, data[midpoint]) == 0)
 				{
 					return true;
 				}
 				else
 				{
-					if (string.CompareOrdinal(targetNick, data[midpoint]) < 0)
+					if (string.CompareOrdinal(modifiedNick, data[midpoint]) < 0)
 					{
 						upperBound = midpoint - 1;
 					}

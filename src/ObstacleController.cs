@@ -198,7 +198,7 @@ public class ObstacleController : MonoBehaviour {
             // rewriting modulePosition to match.
             m_modulePosition    = new Vector3(v.x, v.y, time * str.streetLength);
 
-            transform.position 	= point + v;
+            transform.position 	= point + right * v.x + Vector3.up * v.y;
         }
     }
 

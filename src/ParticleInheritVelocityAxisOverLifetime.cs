@@ -91,6 +91,7 @@ public class ParticleInheritVelocityAxisOverLifetime : MonoBehaviour{
                 } else{
                     // With no accumulated motion, step by frame time.
                     particleSystem.Simulate(Time.deltaTime, false, false);
+                    accumDeltaTime = 0f;
                 }
             }
         }

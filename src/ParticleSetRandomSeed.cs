@@ -18,6 +18,7 @@ public class ParticleSetRandomSeed : MonoBehaviour{
 
     private void Awake(){
         if (!useRandom){        
+            particleSystem.Stop();
             particleSystem.randomSeed = m_seed;
         }else{
             // The seed can only be changed while the system is stopped.

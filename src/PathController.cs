@@ -102,9 +102,9 @@ public class PathController : MonoBehaviour {
     /// <param name="point2">The local distance of point 2</param>
     public float GetDistanceBetween(StreetController street1, float point1, StreetController street2, float point2) {
         float gap = 0f;
-        // The last street is never visited by this loop, so a point lying on it leaves its index
+        // Every street is visited by this loop; a point lying on no listed street leaves its index
         // at -1 and the result is just the summed gap.
-        int count = m_streetList.Count - 1;
+        int count = m_streetList.Count;
         int f0 = -1;
         int f1 = -1;
         for(int i = 0; i < count; i++) {
@@ -118,7 +118,7 @@ public class PathController : MonoBehaviour {
             }
             // Whole streets strictly between the two points add their full length; the two end
             // streets only add partial lengths below.
-            if (m_streetList[i] != street2 && m_streetList[i] != street1)
+            if ((f0 >= 0 || f1 >= 0) && m_streetList[i] != street2 && m_streetList[i] != street1)
                 gap += m_streetList[i].streetLength;
         }
 

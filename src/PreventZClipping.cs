@@ -30,10 +30,10 @@ public class PreventZClipping : StateMachineBehaviour
     #region PRIVATE VARIABLES
 
     /// <summary>
-    /// Static, so one helper exists across every instance of this behaviour; entering any such
-    /// state removes the previous helper first.
+    /// Per instance, so each state of each character keeps its own helper; entering the
+    /// state removes its previous helper first.
     /// </summary>
-    private static PreventZMonobehaviour m_monoReference;
+    private PreventZMonobehaviour m_monoReference;
 
     #endregion
 

@@ -263,6 +263,8 @@ namespace PrinoNex.UNet
                 m_initialized = false;
             }
 
+            m_connectedClientIdMap.Clear();
+            m_connectedClientIds.Clear();
             m_listeners.Clear();
         }
 
@@ -345,7 +347,7 @@ namespace PrinoNex.UNet
                     }
                 }
                 while (networkEvent != NetworkEventType.Nothing && 
-                    m_connectionId != -1 && 
+                    (isHost || m_connectionId != -1) && 
                     m_clientSocketId != -1 && 
                     m_initialized);
             }
@@ -402,6 +404,8 @@ namespace PrinoNex.UNet
                 if (newClient)
                 {
                     SendClientId(clientId, connectionId);
+                    SendPeerClientConnection(clientId);
+                    SendConnectedClientList();
                 }
             }
         }

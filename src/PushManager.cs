@@ -198,8 +198,9 @@ public class PushManager : MonoBehaviour
         bool showPush = false;
 
         int looksCount = 0;
-        // Tries each entry at most once per call, starting at the saved index. Every unavailable
-        // entry invokes callbackOnClose right away, so one call can run it more than once.
+        bool invokeCallback = false;
+        // Tries each entry at most once per call, starting at the saved index. If no entry is
+        // shown, callbackOnClose runs once after the loop.
         while (!showPush)
         {
             switch (m_pushOrderList[index])
@@ -219,7 +220,7 @@ public class PushManager : MonoBehaviour
                     }
                     else if (callbackOnClose != null)
                     {
-                        callbackOnClose();
+                        invokeCallback = true;
                     }
                     break;
                 case PushType.starterpack2:
@@ -236,7 +237,7 @@ public class PushManager : MonoBehaviour
                     }
                     else if (callbackOnClose != null)
                     {
-                        callbackOnClose();
+                        invokeCallback = true;
                     }
                     break;
                 case PushType.coinspack:
@@ -257,7 +258,7 @@ public class PushManager : MonoBehaviour
                     }
                     else if (callbackOnClose != null)
                     {
-                        callbackOnClose();
+                        invokeCallback = true;
                     }
                     break;
             }
@@ -266,6 +267,7 @@ public class PushManager : MonoBehaviour
             {
                 // The interval restarts only when a popup is actually shown.
                 FilePlayerPrefs.SetString("Push_last_time", System.DateTime.Now.Ticks.ToString());
+                invokeCallback = false;
             }
 
             //incrementamos siempre en el orden correspondiente
@@ -285,5 +287,10 @@ public class PushManager : MonoBehaviour
         }
 
         FilePlayerPrefs.SetInt("Push_index", index);
+
+        if (invokeCallback)
+        {
+            callbackOnClose();
+        }
     }
 }

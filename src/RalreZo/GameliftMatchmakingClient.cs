@@ -306,11 +306,12 @@ namespace RalreZo
             {
                 // GetResponse throws a WebException for non-success HTTP codes, so those also end
                 // in the catch with their message as status.
-                HttpWebResponse httpWebResponse = (HttpWebResponse)request.GetResponse();
-                Stream stream = httpWebResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(stream);
-
-                response = reader.ReadToEnd();
+                using (HttpWebResponse httpWebResponse = (HttpWebResponse)request.GetResponse())
+                using (Stream stream = httpWebResponse.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream))
+                {
+                    response = reader.ReadToEnd();
+                }
                 status = "OK";
             }
             catch (Exception e)

@@ -61,7 +61,7 @@ namespace RalreZo
                 // the URL should not be relied on.
                 foreach (KeyValuePair<string, string> pair in parameters)
                 {
-                    parameterList.Add(string.Format("{0}={1}", pair.Key, pair.Value));
+                    parameterList.Add(string.Format("{0}={1}", pair.Key, Uri.EscapeDataString(pair.Value ?? string.Empty)));
                 }
 
                 urlBuilder = string.Format("{0}?{1}", url, string.Join("&", parameterList.ToArray()));

@@ -212,11 +212,11 @@ public class EnviromentType : IEquatable<EnviromentType>, IComparable<Enviroment
 
     public bool ContainsCity(EnviromentCity v)
     {
-        return style[(int)v - 1] != 0;
+        return style[(int)v] != 0;
     }
     public bool ContainsStyle(EnviromentCity c, EnviromentStyle s)
     {
-        return (style[(int)c - 1] & (int)s) != 0;
+        return (style[(int)c] & (int)s) != 0;
     }
     public bool ContainsLanes(EnviromentLaneWidth v)
     {
@@ -358,12 +358,13 @@ public class EnviromentType : IEquatable<EnviromentType>, IComparable<Enviroment
 
     public static bool operator ==(EnviromentType env1, EnviromentType env2)
     {
-        return env1.Equals(env2);
+        return ReferenceEquals(env1, env2)
+            || (!ReferenceEquals(env1, null) && !ReferenceEquals(env2, null) && env1.Equals(env2));
     }
 
     public static bool operator !=(EnviromentType env1, EnviromentType env2)
     {
-        return !env1.Equals(env2);
+        return !(env1 == env2);
     }
 
     public int CompareTo(object obj)

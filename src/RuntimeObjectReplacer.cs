@@ -47,18 +47,23 @@ public class RuntimeObjectReplacer : MonoBehaviour
             ReplaceObject();
     }
     /// <summary>
-    /// FirstUpdate and FirstFixedUpdate replace on every frame unless this object is destroyed by
-    /// the swap.
+    /// FirstUpdate and FirstFixedUpdate replace only once, on the first call of their callback.
     /// </summary>
     private void Update()
     {
         if (m_replaceOn == ReplaceCallback.FirstUpdate)
+        {
+            m_replaceOn = ReplaceCallback.WaitForCall;
             ReplaceObject();
+        }
     }
     private void FixedUpdate()
     {
         if (m_replaceOn == ReplaceCallback.FirstFixedUpdate)
+        {
+            m_replaceOn = ReplaceCallback.WaitForCall;
             ReplaceObject();
+        }
     }
 
     public void ReplaceObject()
@@ -121,7 +126,7 @@ public class RuntimeObjectReplacer : MonoBehaviour
                     }
                 }
 
-                // Destroying this object also stops the per-frame replacement above.
+                // Removes the original object once it has been swapped.
                 if (m_DestroyGo)
                     Destroy(m_GoToReplace);
             }

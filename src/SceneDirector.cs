@@ -76,7 +76,8 @@ public class SceneDirector : MonoBehaviour {
 	/// Clears the singleton so Exists returns false once the director is gone.
 	/// </summary>
 	void OnDestroy() {
-		_instance = null;
+		if (_instance == this)
+			_instance = null;
 	}
 	
 	// Use this for initialization

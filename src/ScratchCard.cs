@@ -14,8 +14,8 @@ public class ScratchCard : MonoBehaviour
 
     void Start()
     {
-        // The texture matches the screen size, because CircleBrush indexes pixels with
-        // Screen.width as the row length.
+        // The texture matches the screen size, so screen points map directly to canvas
+        // pixels.
         canvas = new Texture2D(Screen.width, Screen.height);
         paintColor = Color.black;
         canvasColor = Color.white;
@@ -75,13 +75,14 @@ public class ScratchCard : MonoBehaviour
 
     /// <summary>
     /// Fills a circle of radius r by mirroring each quarter column into the four quadrants; d =
-    /// ceil(sqrt(r² − x²)), so with r = 25 and x = 7, d = 24. Indexes are not clamped, so the
-    /// circle must fit inside the texture.
+    /// ceil(sqrt(r² − x²)), so with r = 25 and x = 7, d = 24. Pixels that fall outside the
+    /// texture are skipped.
     /// </summary>
     public void CircleBrush(Texture2D tex, int cx, int cy, int r, Color col)
     {
         int x, y, px, nx, py, ny, d;
         var pixels = tex.GetPixels32();
+        int w = tex.width, h = tex.height;
         for (x = 0; x <= r; x++)
         {
             d = (int)Mathf.Ceil(Mathf.Sqrt(r * r - x * x));
@@ -92,14 +93,20 @@ public class ScratchCard : MonoBehaviour
                 py = cy + y;
                 ny = cy - y;
 
-                pixels[py * Screen.width + px] = col;
-                pixels[py * Screen.width + nx] = col;
-                pixels[ny * Screen.width + px] = col;
-                pixels[ny * Screen.width + nx] = col;
+                SetIfInside(pixels, w, h, px, py, col);
+                SetIfInside(pixels, w, h, nx, py, col);
+                SetIfInside(pixels, w, h, px, ny, col);
+                SetIfInside(pixels, w, h, nx, ny, col);
             }
         }
 
         tex.SetPixels32(pixels);
         tex.Apply(false);
+    }
+
+    private static void SetIfInside(Color32[] pixels, int w, int h, int x, int y, Color col)
+    {
+        if (x >= 0 && x < w && y >= 0 && y < h)
+            pixels[y * w + x] = col;
     }
 }

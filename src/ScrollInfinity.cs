@@ -40,6 +40,7 @@ public class ScrollInfinity : UIBehaviour, IBeginDragHandler, IEndDragHandler, I
     [SerializeField]
     [Tooltip("Porcentaje de pantalla que tiene tiene que recorrer el dedo para forzar el drag")]
     private float m_distanceForceDrag = 20f;
+    private float m_distanceForceDragPixels;
     private List<Vector3> m_listTouches = new List<Vector3>();
     private bool m_semaphoreRutine;
 
@@ -111,7 +112,7 @@ public class ScrollInfinity : UIBehaviour, IBeginDragHandler, IEndDragHandler, I
         int inCenter = 0;
         if (centerInItem)
         {
-            inCenter = position;
+            inCenter = position != -1 ? position : m_content.childCount;
         }
         else
         {
@@ -456,7 +457,7 @@ public class ScrollInfinity : UIBehaviour, IBeginDragHandler, IEndDragHandler, I
     {
         // Scales the setting against a 480-pixel-wide reference: 20 on a 960-pixel screen becomes
         // 40 pixels.
-        m_distanceForceDrag = Screen.width * m_distanceForceDrag / 480f;
+        m_distanceForceDragPixels = Screen.width * m_distanceForceDrag / 480f;
         m_currentMovement = MovementScroll.inactive;
     }
 
@@ -466,7 +467,7 @@ public class ScrollInfinity : UIBehaviour, IBeginDragHandler, IEndDragHandler, I
         // slide is running.
         if(m_currentMovement != MovementScroll.drag && m_currentMovement != MovementScroll.inactive && !m_semaphoreRutine)
         {
-            if (m_scrollRect.velocity.x < 100f || m_scrollRect.velocity.y < 100f)
+            if (Mathf.Abs(m_scrollRect.velocity.x) < 100f && Mathf.Abs(m_scrollRect.velocity.y) < 100f)
                 StartCoroutine(CenterInItemCoroutine());
         }
     }
@@ -632,7 +633,7 @@ public class ScrollInfinity : UIBehaviour, IBeginDragHandler, IEndDragHandler, I
             // Only the last five pointer samples are compared, so this measures the recent flick,
             // not the whole drag. A pointer moving right sets left, which steps to the child
             // before the centred one.
-            if(Vector3.Distance(m_listTouches[0],m_listTouches[count -1]) > m_distanceForceDrag)
+            if(Vector3.Distance(m_listTouches[0],m_listTouches[count -1]) > m_distanceForceDragPixels)
             {
                 if(m_listTouches[0].x < m_listTouches[count - 1].x)
                 {

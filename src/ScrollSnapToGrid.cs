@@ -59,9 +59,9 @@ public class ScrollSnapToGrid : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     {
         m_scrollRect.velocity = Vector2.zero;
         int i = Mathf.Clamp(index, 0, m_itemCount - 1);
-        // Normalized position of cell i. For example, a 200 cell with 20 spacing and a 2200 width
-        // gives cell 3 at 660 / 2200 = 0.3.
-        m_snapEndPosition = m_cellDistance.x * i / scrollLength;
+        // Normalized position of cell i over the scrollable width. For example, a 200 cell with 20
+        // spacing, a 2200 width and a 1100 viewport gives cell 3 at 660 / 1100 = 0.6.
+        m_snapEndPosition = NormalizedPosition(m_cellDistance.x * i);
         if (m_scrollRect.horizontalNormalizedPosition < m_snapEndPosition)
         {
             m_snapStartPosition = (m_cellDistance.x * (i - 1)) / scrollLength;
@@ -80,13 +80,20 @@ public class ScrollSnapToGrid : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     public void ForceSnapInstant(int index)
     {
         m_scrollRect.velocity = Vector2.zero;
-        m_scrollRect.horizontalNormalizedPosition = m_cellDistance.x * index / scrollLength;
+        m_scrollRect.horizontalNormalizedPosition = NormalizedPosition(m_cellDistance.x * index);
         m_selectedItem = index;
 
         if (m_onSelectedChanged != null)
         {
             m_onSelectedChanged.Invoke(index);
         }
+    }
+
+    float NormalizedPosition(float offset)
+    {
+        RectTransform view = m_scrollRect.viewport != null ? m_scrollRect.viewport : (RectTransform)m_scrollRect.transform;
+        float hiddenLength = scrollLength - view.rect.width;
+        return hiddenLength > 0 ? offset / hiddenLength : 0;
     }
 
     void OnSetSelectedItem(int value)
@@ -126,7 +133,7 @@ public class ScrollSnapToGrid : MonoBehaviour, IBeginDragHandler, IEndDragHandle
                 // Content moves left as the list scrolls, so the offset is negated before dividing
                 // by the cell pitch.
                 int nearIndex = Mathf.Clamp(Mathf.RoundToInt((-scrollContent.anchoredPosition.x / m_cellDistance.x)), 0, m_itemCount - 1);
-                m_snapEndPosition = m_cellDistance.x * nearIndex / scrollLength;
+                m_snapEndPosition = NormalizedPosition(m_cellDistance.x * nearIndex);
                 if (m_scrollRect.horizontalNormalizedPosition < m_snapEndPosition)
                 {
                     m_snapStartPosition = (m_cellDistance.x * (nearIndex - 1)) / scrollLength;

@@ -40,6 +40,8 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
 
+        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
+
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         /// <summary>Content speed in units per second (inertia after a drag); it decays to zero.</summary>

@@ -202,12 +202,13 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IEndDragHa
                 m_itemImages[selected].transform.SetLocalPositionZ(m_selectedOffset);
             }
 
+            int previousIndex = m_selectedIndex;
             m_selectedIndex = selected;
 
             if (m_onSelectionChanged != null)
             {
-                // The index is assigned first, so both arguments always carry the new value.
-                m_onSelectionChanged.Invoke(selected, m_selectedIndex);
+                // The second argument carries the index that was selected before this change.
+                m_onSelectionChanged.Invoke(selected, previousIndex);
             }
         }
     }
@@ -327,8 +328,8 @@ public class ScrollViewController : MonoBehaviour, IBeginDragHandler, IEndDragHa
         m_snapStartPosition = Mathf.Clamp01(m_scrollRect.horizontalNormalizedPosition);
 
         // Target is the item's distance from centre as a fraction of the last item's distance.
-        // lastPosition is filled only by ForceSnap or by Update, so before either has run it still
-        // holds zero.
+        // lastPosition is refreshed here from the last item before it is used.
+        lastPosition = (m_itemImages[m_itemImages.Length - 1].transform.parent as RectTransform).anchoredPosition;
         m_snapEndPosition = Mathf.Clamp01(Mathf.Abs(itemTransform.anchoredPosition.x - centerPoint) / Mathf.Abs(lastPosition.x - centerPoint));
 
 

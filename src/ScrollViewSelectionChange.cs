@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 /// <summary>
 /// ScrollViewController's selection event, wired in the inspector. Raised with (selected,
-/// selectedIndex); the controller stores the new index first, so both carry it.
+/// previous): the new index and the one selected before it.
 /// </summary>
 [Serializable]
 public class ScrollViewSelectionChange : UnityEvent<int, int>

@@ -43,10 +43,9 @@ public class SerializedMethodInvoker : MonoBehaviour {
 		}
 
 		if (info != null ) {
-			// Binding to Action requires a parameterless void method. Any other signature makes
-			// CreateDelegate throw.
-			var action = (Action)Delegate.CreateDelegate (typeof(Action), m_targetComponent, info);
-			action();
+			// Invoked through reflection so any signature works; each parameter receives its
+			// type's default value, and any return value is ignored.
+			info.Invoke (m_targetComponent, new object[info.GetParameters().Length]);
 		}
 	}
 }

@@ -176,12 +176,13 @@ public class SkateParkBonusRules : ABonusRules
 		Board _skate = m_GameRules.prefabList.GetBoard(BoardType.SkateBoard);
 		skate = Instantiate(_skate);
 
-		// If the board cannot attach it is destroyed and skate is null, yet the lines below still
-		// read skate.
+		// If the board cannot attach it is destroyed and skate is null, so the particles below are
+		// not set up.
 		if(!skate.characterAttachment.Attach(m_character.armature))
 		{
 			Destroy(skate.gameObject);
 			skate = null;
+			return;
 		}
 
 		m_fistParticles = Instantiate(Resources.Load("ParticlesSystem/SkateBoardChispas")) as GameObject;

@@ -168,8 +168,8 @@ public class SkateparkFinishLine : MonoBehaviour
     }
 
     /// <summary>
-    /// Board and pickup prizes set the stock to the amount, while coins are added to the current
-    /// balance.
+    /// Board, jetpack (the start boost) and pickup prizes set the stock to the amount, while coins
+    /// are added to the current balance.
     /// </summary>
     private void SavePrizeData(List<BoxPrizes> prizes)
     {
@@ -181,7 +181,7 @@ public class SkateparkFinishLine : MonoBehaviour
                     BR.Store.BusInventory.Instance.GetConsumableProduct(ConsumableType.Board).stock = prizes[i].m_amount;
                     break;
                 case PrizeType.Jetpack:
-                    BR.Store.BusInventory.Instance.GetConsumableProduct(ConsumableType.Board).stock = prizes[i].m_amount;
+                    BR.Store.BusInventory.Instance.GetConsumableProduct(ConsumableType.StartBoost).stock = prizes[i].m_amount;
                     break;
                 case PrizeType.PremiumCoin:
                     BR.Store.BusInventory.Instance.AddCurrencyStock(BR.Store.CurrencyType.premiumCoin, prizes[i].m_amount);

@@ -66,6 +66,8 @@ public class SpringHandler : CollectableHandler {
 		m_character.motor.allowAirJump = true;
 		m_character.motor.Jump( jumpPower );
 		m_character.motor.allowAirJump = false;
+		// Wait one step so the coroutine handle is assigned before landing is checked.
+		yield return new WaitForFixedUpdate();
 		while (!m_character.motor.isGrounded) {
 			yield return new WaitForFixedUpdate();
 		}

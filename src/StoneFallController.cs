@@ -58,7 +58,7 @@ public class StoneFallController : MonoBehaviour {
 	private Vector3 GetPositionBySpeed(Transform obj, float baseSpeed, float currentSpeed)
     {
         // Example: distance 10, base speed 10, current speed 15 moves the trigger 5 units back.
-        var backPos = transform.InverseTransformDirection(Vector3.back);
+        var backPos = transform.TransformDirection(Vector3.back);
         var distance = Vector3.Distance(transform.position, obj.position);
 
         return obj.position + (backPos * ((currentSpeed * distance) / baseSpeed - distance));

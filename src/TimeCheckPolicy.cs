@@ -8,7 +8,7 @@ public class TimeCheckPolicy : AdLoadPolicy
 
     public override bool loadAd()
     {
-		if (lastLoad > SecondsToRefreshAds) {
+		if ((long) (Time.time * 1000) - lastLoad > SecondsToRefreshAds * 1000) {
 			// Time.time is in seconds and is stored in milliseconds, so 2.5 s becomes 2500.
 			lastLoad = (long) (Time.time * 1000);
 			return true;

@@ -340,7 +340,6 @@ namespace UI
 				callback();
 			}
 
-			m_guiTransitionCoroutine = null;
 			m_lockBack = false;
 		}
 
@@ -369,7 +368,7 @@ namespace UI
 				return;
 			}
 
-			StartCoroutine(ExecutePushTransition(uiId, lockbackNewUI, delayShowNewUI, callback, datas));
+			m_guiTransitionCoroutine = StartCoroutine(ExecutePushTransition(uiId, lockbackNewUI, delayShowNewUI, callback, datas));
 		}
 
 		private IEnumerator ExecutePushTransition(int newGUIId, bool lockbackNewUI, float delayShowNewUI, Action callback, Dictionary<object, object> datas)
@@ -624,6 +623,7 @@ namespace UI
 			}
 			// Wait for hideGUI before transition
 			yield return m_hideGUICoroutine;
+			m_hideGUICoroutine = null;
 
 			if (callbackHide != null)
 			{
@@ -690,6 +690,7 @@ namespace UI
 			}
 
 			m_guiTransitionCoroutine = null;
+			m_lockBack = false;
 		}
 
 		private IEnumerator RevertLastGUI()
@@ -942,7 +943,6 @@ namespace UI
 				callback();
 			}
 
-			m_guiTransitionCoroutine = null;
 			m_lockBack = false;
 		}
 

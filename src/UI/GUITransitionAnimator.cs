@@ -35,7 +35,7 @@ namespace UI
             set { m_animationCoroutine = value; }
         }
 
-        public override bool isTransition { get { return m_currentAnimationState != null; } }
+        public override bool isTransition { get { return m_animationCoroutine != null; } }
 
         /// <summary>
         /// Only one transition runs at a time; while one is active, the running coroutine is

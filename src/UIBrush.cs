@@ -116,7 +116,7 @@ public class UIBrush : MonoBehaviour
             RectTransformUtility.RectangleContainsScreenPoint(m_rectTransform, pointScreen, m_camera) 
             && RectTransformUtility.ScreenPointToLocalPointInRectangle(m_rectTransform, pointScreen, m_camera, out localPostition))
         {
-            return localPostition;
+            return localPostition - m_rectTransform.rect.min;
         }
 
 
@@ -133,8 +133,8 @@ public class UIBrush : MonoBehaviour
         if (m_instanceBrush == null)
             return;
         PointerEventData pointerEventData = (PointerEventData)evenData;
-        // The local rect position is used as mask pixel coordinates. That matches only when the
-        // rect pivot sits at the bottom left, since local points are measured from the pivot.
+        // The local rect position, measured from the bottom left corner of the rect, is used as
+        // mask pixel coordinates, whatever the pivot.
         Vector2 position = GetImagePosition(pointerEventData.position);
 
         TextureBrush(position);

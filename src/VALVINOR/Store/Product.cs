@@ -153,7 +153,6 @@ namespace BR.Store
 			float priceMultPerLevel = 1.5f)
 			: base(id, name, description, quantity, priceDef, maxLevel, t)
 		{
-			maxLevel = maxLevel;
 			int defLength = priceDef.Length;
 			m_priceDefinitions = new BusPriceDefinition[defLength * maxLevel];
 			for (int i = 0; i < maxLevel; ++i)
@@ -172,7 +171,9 @@ namespace BR.Store
 		{
 			get
 			{
-				return m_priceDefinitions.Length;
+				// The stock is the level, so the last level is the stock's cap (the price table
+				// holds a row per level and an entry per currency in each).
+				return m_maxStock;
 			}
 		}
 		

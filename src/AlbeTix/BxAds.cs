@@ -876,7 +876,7 @@ namespace AlbeTix
 
         public void onNativeAdEvent(string data)
         {
-			Dictionary<string, string> responseDictionary = IxriVex.Parse(data);
+			Dictionary<string, string> responseDictionary = KeyValueSerializer.Parse(data);
 
 			string value;
 			if (responseDictionary.TryGetValue("loaded", out value))
@@ -909,7 +909,7 @@ namespace AlbeTix
 
         public void onRewardedOpened(string data)
         {
-            var responseDictionary = IxriVex.Parse(data);
+            var responseDictionary = KeyValueSerializer.Parse(data);
 
             string value;
             AdProviders network = AdProviders.none;
@@ -927,7 +927,7 @@ namespace AlbeTix
 
         public void onInterstitialOpened(string data)
         {
-            var responseDictionary = IxriVex.Parse(data);
+            var responseDictionary = KeyValueSerializer.Parse(data);
 
             string value;
             AdProviders network = AdProviders.none;
@@ -980,7 +980,7 @@ namespace AlbeTix
 		{
 			if(adShowRequested != null)
 			{
-				var responseDictionary = IxriVex.Parse(data);
+				var responseDictionary = KeyValueSerializer.Parse(data);
 
 				string value;
 				AdPlacementId placement = AdPlacementId.None;

@@ -97,7 +97,7 @@ namespace RalreZo
 
         public void Parse(string data)
         {
-            Dictionary<string, string> values = IxriVex.Parse(data);
+            Dictionary<string, string> values = KeyValueSerializer.Parse(data);
             string parsedValue;
 
             Reset();
@@ -112,7 +112,7 @@ namespace RalreZo
                 {
                     // game_session is a bracketed block such as "[ip_address=...,port=7777]";
                     // Descapsulate strips the outer brackets.
-                    Dictionary<string, string> gameSession = IxriVex.Descapsulate(parsedValue);
+                    Dictionary<string, string> gameSession = KeyValueSerializer.Descapsulate(parsedValue);
 
                     if (gameSession.TryGetValue("ip_address", out parsedValue)) ipAddress = parsedValue;
                     // On a non-numeric port, TryParse writes 0, not -1.

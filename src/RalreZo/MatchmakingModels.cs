@@ -260,8 +260,8 @@ namespace RalreZo
         public void Parse(string data)
         {
             // Decode the object -- it comes into us as a JSON object
-            var jsonObject = IxriVex.Parse(data);
-            // Reset runs after the decode. If IxriVex.Parse throws, the values from the previous
+            var jsonObject = KeyValueSerializer.Parse(data);
+            // Reset runs after the decode. If KeyValueSerializer.Parse throws, the values from the previous
             // call stay in place.
             this.Reset();
 
@@ -286,7 +286,7 @@ namespace RalreZo
                     // If "player_session" is absent, Success stays true while IPAddress is empty
                     // and Port is -1. Callers should check the connection fields as well as
                     // Success.
-                    var gameDataDecapsulated = IxriVex.Descapsulate(temp);
+                    var gameDataDecapsulated = KeyValueSerializer.Descapsulate(temp);
 
                     if (gameDataDecapsulated.TryGetValue("ip_address", out temp))
                     {
@@ -587,7 +587,7 @@ namespace RalreZo
         public void Parse(string data)
         {
             // Decode the object -- it comes into us as a JSON object
-            var jsonObject = IxriVex.Parse(data);
+            var jsonObject = KeyValueSerializer.Parse(data);
             // Defaults to true, so a reply without "result" counts as a success. A "result" that
             // is present but unparsable makes TryParse write false, and the reply counts as a
             // failure.
@@ -610,7 +610,7 @@ namespace RalreZo
                 // If we have a realm list subsection, load information about it
                 if (jsonObject.TryGetValue("realm_list", out temp))
                 {
-                    var realmList = IxriVex.ParseArrayMap(temp);
+                    var realmList = KeyValueSerializer.ParseArrayMap(temp);
                     foreach (var item in realmList)
                     {
                         // Keys missing from this entry leave the Realm's empty-string and
@@ -629,7 +629,7 @@ namespace RalreZo
 
                         if (item.TryGetValue("custom_data", out temp))
                         {
-                            var customData = IxriVex.Descapsulate(temp);
+                            var customData = KeyValueSerializer.Descapsulate(temp);
                             foreach (KeyValuePair<string, string> customDataPair in customData)
                             {
                                 // Indexer assignment, unlike Add, never throws on a repeated key;
@@ -648,7 +648,7 @@ namespace RalreZo
                 {
                     // Contains compares strings ordinally and case-sensitively, so "us-east-1" and
                     // "US-EAST-1" are both kept. Each check scans the whole list.
-                    var regionList = IxriVex.ParseArray(temp);
+                    var regionList = KeyValueSerializer.ParseArray(temp);
                     foreach (var item in regionList)
                     {
                         // Only add the region once
@@ -663,7 +663,7 @@ namespace RalreZo
                 {
                     // Builds are deduplicated with the same ordinal, case-sensitive comparison as
                     // regions.
-                    var buildLists = IxriVex.ParseArray(temp);
+                    var buildLists = KeyValueSerializer.ParseArray(temp);
                     foreach (var item in buildLists)
                     {
                         // Only add the build once

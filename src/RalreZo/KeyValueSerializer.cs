@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace RalreZo
 {
-    public class IxriVex
+    public class KeyValueSerializer
     {
-        public IxriVex()
+        public KeyValueSerializer()
         {
             
         }

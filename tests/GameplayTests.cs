@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using BR;
 using BR.Store;
@@ -63,6 +64,23 @@ public class GameplayTests : GameTest
         Assert.Equal(1, FilePlayerPrefs.GetInt("PlayEndlessCount"));
         Assert.True(FilePlayerPrefs.GetInt("EndlessSecondsCount") >= 30);
         AssertNoExceptions();
+    }
+
+    /// <summary>The remote speed factor reads alike in every device language: "1.5" on a German device runs at 1.5 times the curve.</summary>
+    [Fact]
+    public void The_remote_speed_factor_reads_alike_in_every_language()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            RemoteSettings("{\"speed_factor\": \"1.5\"}");
+            var character = StartEndlessRun().character;
+            Engine.RunFor(1f);
+            Assert.Equal(GameScenes.SpeedCurve().Evaluate(character.currentDistance) * 1.5f, character.currentSpeed, 3);
+            AssertNoExceptions();
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     /// <summary>The power-up timers the run announces (CollectableTimerSet).</summary>
@@ -610,6 +628,26 @@ public class GameplayTests : GameTest
         Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUIGameOverMissions, 3f));
         FilePlayerPrefs.ResetFilePrefs();
         Assert.Equal(3f, new LevelData("A001").progress);
+        AssertNoExceptions();
+    }
+
+    /// <summary>With every level of the map done, the map's tour ends with the map taking input: a level opens its popup.</summary>
+    [Fact]
+    public void With_every_level_done_the_map_takes_input_after_its_tour()
+    {
+        // No try-a-set popup before a level, no subscription offer over the menu (both remote config).
+        RemoteSettings("{\"sets_try_popup_levels_probability\": -1, \"subscripion1_condition\": \"false;8;10\"}");
+        for (int level = 1; level <= 10; level++)
+        {
+            FilePlayerPrefs.SetFloat("LevelData_A" + level.ToString("000") + "_Progress", 3f);
+            FilePlayerPrefs.SetInt("LevelData_A" + level.ToString("000") + "_Unlocked", 1);
+        }
+        FilePlayerPrefs.SetString("GUILevelUnlock", "A010");
+        OpenLevelsMenu();
+
+        Engine.RunFor(1f);
+        ScreenInput.Press("Level0");
+        Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI is GUISelectLevel, 5f));
         AssertNoExceptions();
     }
 

@@ -41,4 +41,16 @@ public class SaveTests : GameTest
         Assert.DoesNotContain("HighScore", file);
         AssertNoExceptions();
     }
+
+    /// <summary>An empty save file (0 bytes): the save's own read error is logged, and the game starts to the main menu on fresh progress.</summary>
+    [Fact]
+    public void An_empty_save_file_starts_the_game_on_fresh_progress()
+    {
+        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "data.dat"), new byte[0]);
+        FilePlayerPrefs.ResetFilePrefs();
+
+        HomeScenes.StartToMainMenu();
+
+        Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception") && !l.Contains("FilePlayerPrefs"));
+    }
 }

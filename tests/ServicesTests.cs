@@ -26,8 +26,8 @@ public class ServicesTests : GameTest
 	/// <summary>
 	/// The start asks for the load ad; a run tells the ads the player is in play; leaving the run (pause → home) plays the interstitial
 	/// and goes home once the native side says it closed; the menu puts the banner on top; the in-app store's free coins
-	/// play a rewarded ad: the player comes back from it without a native answer and is paid a second later; the back
-	/// key on the menu plays the exit ad and quits once it closes.
+	/// play a rewarded ad: the player comes back from it without a native answer and is paid a second later, once (the native
+	/// answer that comes after pays nothing more); the back key on the menu plays the exit ad and quits once it closes.
 	/// </summary>
 	[Fact]
 	public void J33_Ads()
@@ -54,6 +54,9 @@ public class ServicesTests : GameTest
 		Engine.ApplicationFocus(true);
 		Engine.RunFor(1.1f);
 		Top<GUITransactionInfo>(ConstGUI.transactionInfo);
+		Assert.Equal(250, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
+		BxAdsNativePlugin.CompleteRewardedAd(true);
+		Engine.Frames(3);
 		Assert.Equal(250, BusInventory.Instance.GetCurrencyStock(CurrencyType.virtualCoin));
 		Press(GUIManager.instance.currentGUI, "BtnAccept");
 		Press(store, "BtnClose");
@@ -139,6 +142,20 @@ public class ServicesTests : GameTest
 		AssertNoExceptions();
 	}
 
+	/// <summary>A splash whose first named game is unknown shows the other one, and a click on it opens that game's store page.</summary>
+	[Fact]
+	public void A_splash_naming_an_unknown_game_first_opens_the_known_ones_store_page()
+	{
+		RemoteSettings("{\"double_crosspromotion_active\": true, \"games_in_double_ad\": \"NEW;CAR\"}");
+		Program.RegisterScenes();
+		Engine.LoadSceneNow(0);
+		Assert.True(RunUntilAnswered(() => Object.FindObjectOfType<DoubleView>() != null, 2000));
+		Engine.Frame();
+		Object.FindObjectOfType<DoubleView>().transform.Find("Position2").GetComponentInChildren<Button>().onClick.Invoke();
+		Assert.Equal("https://play.google.com/store/apps/details?id=com.example.car", Engine.OpenedUrls.LastOrDefault());
+		AssertNoExceptions();
+	}
+
 	// ------------------------------------------------------------------ J35 analytics
 
 	static string Analytics(int firebase, int custom, int screens) =>
@@ -199,7 +216,8 @@ public class ServicesTests : GameTest
 	/// first purchase with coins unlocks the achievement; the settings screen shows the player signed in, its achievements
 	/// and leaderboard buttons open the platform's screens. The player saves to the cloud from the settings; on a later
 	/// launch, after the progress changed, the cloud load (the platform's picker, the slot picked, confirmed) brings the
-	/// saved progress back, the play count with it, and the next launch keeps it.
+	/// saved progress back, the play count with it, and the next launch keeps it. A cloud save that cannot be read is
+	/// refused and leaves the progress as it is.
 	/// </summary>
 	[Fact]
 	public void J36_PlayGames()
@@ -265,6 +283,19 @@ public class ServicesTests : GameTest
 		Assert.Equal(1, Configuration.playCount);
 		Relaunch();
 		Assert.Equal(1, Configuration.playCount);
+
+		PlayGamesStandIn.SavedGames[CloudSlot] = new GooglePlayGames.BasicApi.SavedGame.SavedGameSlot { Data = System.Text.Encoding.UTF8.GetBytes("{\"store\":\"") };
+		PlayGamesStandIn.SignInSucceeds = true;
+		HomeScenes.Press("BtnConfig");
+		PlayGamesStandIn.PickSavedGame = CloudSlot;
+		Press(Top<GUIConfig>(ConstGUI.config), "BtnLoadCloud");
+		Engine.Frames(2);
+		Press("NoYesWithTitle/BtnYes");
+		Assert.True(Engine.RunUntil(() => GUIManager.instance.currentGUI.transform.Find("AcceptNoTitle").gameObject.activeSelf, 1f));
+		Engine.Frames(2);
+		Assert.Equal("The game could not be loaded.", Text(GUIManager.instance.currentGUI.transform.Find("AcceptNoTitle"), "Description"));
+		Assert.Equal("Rider", FilePlayerPrefs.GetString("nickname", ""));
+		Assert.Equal(highScore, FilePlayerPrefs.GetFloat("HighScore", 0f));
 		AssertNoExceptions();
 	}
 
@@ -371,6 +402,18 @@ public class ServicesTests : GameTest
 		Assert.Equal(new[] { "BtnModeMultiplayer", "BtnMiniGameSnake", "BtnModeLevels", "BtnModeEndless" }, Order(modes));
 		Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(0, 4).Select(i => modes.GetChild(i).gameObject.activeSelf));
 		Assert.Equal("Multiplayer;Snake;Levels;Endless", FilePlayerPrefs.GetString("order_button_menu", ""));
+		AssertNoExceptions();
+	}
+
+	/// <summary>A server order that names a button the menu lacks still switches the modes by remote config.</summary>
+	[Fact]
+	public void A_server_order_naming_an_unknown_button_still_switches_the_modes()
+	{
+		RemoteSettings("{\"order_button_menu\": \"Multiplayer;Tournament;Snake;Levels;Endless\", \"endless_enabled\": 0}");
+
+		HomeScenes.StartToMainMenu();
+
+		Assert.False(HomeScenes.MenuButton("BtnModeEndless").gameObject.activeSelf);
 		AssertNoExceptions();
 	}
 

@@ -49,6 +49,21 @@ public class StoreIAPTests : StoreTest
         AssertNoExceptions();
     }
 
+    /// <summary>A remote coin pack multiplier that is no number leaves the packs as they are: a paid pack gives its coins.</summary>
+    [Fact]
+    public void An_unreadable_remote_pack_multiplier_leaves_the_packs_coins()
+    {
+        RemoteSettings("{\"coin_pack_quantity_multiplier\": \"x\"}");
+        HomeScenes.StartToMainMenu();
+        var store = OpenIAPStore();
+
+        StandInStore.PayNext("coinspack1");
+        Press(store.transform.Find("Scroll/Viewport/Content/Coinspack1Panel"), "BtnBuy");
+        Assert.IsType<GUIPurchaseSuccess>(ResultPanel());
+        Assert.Equal(7500, Coins);
+        AssertNoExceptions();
+    }
+
     /// <summary>
     /// The 72 h premium multiplier, paid: it runs until its end time, which the main menu checks when it opens; at a
     /// later launch whose saved end time is still ahead it runs on, once that time has passed it ends.

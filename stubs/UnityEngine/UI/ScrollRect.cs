@@ -40,7 +40,7 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
 
-        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
+        public RectTransform viewport => m_Viewport;
 
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 

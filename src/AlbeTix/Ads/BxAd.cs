@@ -181,7 +181,13 @@ namespace AlbeTix.Ads
 
         public virtual void Close() {}
 
-        public virtual void Destroy() { State = BxAdState.Uninitialized; }
+        public virtual void Destroy()
+        {
+            State = BxAdState.Uninitialized;
+            // A pending retry would load the destroyed ad again.
+            if (retryCoroutine != null) Wrapper.StopCoroutine(retryCoroutine);
+            retryCoroutine = null;
+        }
 
         /// <summary>
         /// Calls to these two methods are removed from the build unless DEBUG_BUILD is defined.

@@ -465,7 +465,7 @@ namespace BR.Multiplayer {
             pickupHandler.sharedMessageId = "pickupHandler" + playerInfo.id;
 
             var botSpeedMultiplier = character.GetOrAddComponent<RubberbandingSpeedMultiplier>();
-            botSpeedMultiplier.CopyTo(botSpeedMultiplier);
+            _characterRubberbanding.CopyTo(botSpeedMultiplier);
 
             if (session.networkGameInfo.playerCollisionEnabled) {
                 var collisionInstance = GameObject.Instantiate(_characterCollisionHandler);

@@ -71,9 +71,7 @@ namespace BR.Multiplayer
 		{
 			m_id = id;
 			m_playerName = playerName;
-			// playerIndex is ignored here and the index is set to 99, so a caller has to assign
-			// playerIndex afterwards for it to take effect.
-			m_playerIndex = 99;
+			m_playerIndex = playerIndex;
 			m_lastHeardFromTime = Time.unscaledTime;
 			m_lastHeardFromDeltaTime = 0d;
 			m_status = NetworkPlayerStatus.Connecting;
@@ -245,7 +243,6 @@ namespace BR.Multiplayer
 				{
 					m_playerIndex = reader.ReadByte();
 				} catch {
-					// This fallback is 0, while the constructors use 99 for the index.
 					m_playerIndex = 0;
 				}
 			}

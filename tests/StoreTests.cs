@@ -74,7 +74,8 @@ public class StoreTests : StoreTest
     }
 
     /// <summary>
-    /// The customizer store opens on the character panel with the selected character marked; choosing another one
+    /// The customizer store opens on the character panel with the selected character marked; a character only browsed
+    /// (its page turned to, not chosen) is no longer named when the panel is shown again; choosing another one
     /// makes it the inventory's selected character (broadcast once) and marks it selected in place of its select button,
     /// and the choice is there at the next launch.
     /// </summary>
@@ -89,6 +90,14 @@ public class StoreTests : StoreTest
         var panel = Panel<GUICharacterSelection>(store);
         Assert.True(CharacterButton(panel, "chrRoy").transform.Find("Selected").gameObject.activeSelf);
         var darryl = CharacterButton(panel, "chrDarryl");
+        var name = panel.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>();
+        UnityEngine.EventSystems.ExecuteEvents.Execute(darryl.gameObject, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+        Engine.Frames(3);
+        Assert.Equal(Inventory.FindProduct("chrDarryl").name, name.text);
+        Press(store, "Tab" + ConstGUI.CustomizerStore.boardSelection);
+        Press(store, "Tab" + ConstGUI.CustomizerStore.characterSelection);
+        Engine.Frames(3);
+        Assert.Equal(Inventory.FindProduct("chrRoy").name, name.text);
 
         Press(darryl, "BtnSelect");
 

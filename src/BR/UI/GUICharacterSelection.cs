@@ -150,8 +150,8 @@ namespace BR.UI
         }
 
         /// <summary>
-        /// Called by the scroll as the page changes. It only rebuilds the preview and name when the
-        /// shown page holds a different character type.
+        /// Called by the scroll as the page changes. It shows the name of a different character, and
+        /// rebuilds the preview only when that character has a different type.
         /// </summary>
         public void ItemShown(int index)
         {
@@ -163,8 +163,8 @@ namespace BR.UI
                 if (m_busRushCharacter.characterType != m_currentCharacterSelected.type)
                 {
                     InstantiatePlayer(m_currentCharacterSelected.type);
-                    m_nameCharacterText.text = m_currentCharacterSelected.name;
                 }
+                m_nameCharacterText.text = m_currentCharacterSelected.name;
             }
             
         }

@@ -19,8 +19,9 @@ namespace BR.UI
 
         private GameObject m_characterCameraInstance;
 
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
             // Preview rig sits at (-600, 1100), apart from other rigs such as GUIConnected's.
             this.m_characterCameraInstance = UnityEngine.Object.Instantiate<GameObject>(this.m_characterCamera, new Vector3(-600f, 1100f, 0f), Quaternion.identity);
             BusRushCharacter[] componentsInChildren = this.m_characterCameraInstance.GetComponentsInChildren<BusRushCharacter>();

@@ -70,6 +70,11 @@ namespace BR.UI
             // When opened with currentGUI 4, the equip button is hidden.
             HideEquipButton(currentGUI);            
             
+            // Equipping acts on the character found in the scene, so it is searched before
+            // PrepareCharacter builds the preview copy.
+            if(m_busRushCharacter == null)
+                m_busRushCharacter = FindObjectOfType<BusRushCharacter>();
+
             InstantiateScene();                        
             
             int yy = m_products.Count;
@@ -88,11 +93,6 @@ namespace BR.UI
                 part.partIcon.sprite = texture.Create();                 
             }
 
-            // Equipping acts on the character found in the scene, not the preview copy built in
-            // PrepareCharacter.
-            if(m_busRushCharacter == null)
-                m_busRushCharacter = FindObjectOfType<BusRushCharacter>();
-            
             m_titleText.SetIdString("guiequipcustomset_titlecomplete_lbl",Language.LanguageSettings.GetString("setname_"+m_products[0].set.ToString()+"_lbl"));            
             
         }

@@ -56,8 +56,9 @@ namespace BR.UI
             // Nothing happens until a star is picked; m_star stays 0 until then.
             if (m_star != 0)
             {
-                // At or above "rate_min_stars" (default 4) the thanks panel opens; lower ratings
-                // open the store rating panel.
+                // At or above "rate_min_stars" (default 4) the store rating panel opens; lower
+                // ratings open the thanks panel. The panels follow ConstGUI.Rate, where 3 is the
+                // store rating and 2 the thanks, so RatePanel's names for these two are swapped.
                 if (m_star >= BxRemoteConfig.instance.GetIntProperty("rate_min_stars", 4))
                 {
                     GetComponentInParent<GUIRate>().ShowSubGui((int)GUIRate.RatePanel.rateThanksFeedback);

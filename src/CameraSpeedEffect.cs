@@ -14,8 +14,9 @@ public class CameraSpeedEffect : MonoBehaviour {
 		Messenger.AddListener<BusRushCharacter>((uint)MultiplayerEvents.CharacterEvents.SpeedBoostStart, OnCharacterSpeedBoostStart);
 		Messenger.AddListener<BusRushCharacter>((uint)MultiplayerEvents.CharacterEvents.SpeedBoostEnd, OnCharacterSpeedBoostEnd);
 
-		gameObject.SetActive(false);
+		// Looked up while still active, as the lookup can miss from an inactive object.
 		m_shakeManager = GetComponentInParent<CameraShakeManager>();
+		gameObject.SetActive(false);
 	}
 
 	// Use this for initialization

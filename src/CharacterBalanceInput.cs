@@ -188,11 +188,11 @@ public class CharacterBalanceInput : MonoBehaviour
         // trigger while moving toward zero.
         if (balanceTilt >= 0)
         {
-            StartCoroutine(BalanceRight(balanceTilt, 0));
+            StartCoroutine(BalanceLeft(balanceTilt, 0));
         }
         else
         {
-            StartCoroutine(BalanceLeft(balanceTilt, 0));
+            StartCoroutine(BalanceRight(balanceTilt, 0));
         }
         armature.ResetBalanceState();
         HideBalanceIndicator();
